@@ -1,0 +1,7 @@
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+
+
+namespace CommonCustomControlLib
+{
+}

@@ -1,0 +1,15 @@
+using ConfigurationManager.SubWindow;
+using ConfigurationManager.ViewModel;
+using DBDataInfoSet;
+
+namespace ConfigurationManager.View
+{
+    public partial class RecordingScheduleListView
+    {
+        public RecordingScheduleListView()
+        {
+            // Named key borders such as brMotion stay null until this runs.
+            InitializeComponent();
+        }
+    }
+}

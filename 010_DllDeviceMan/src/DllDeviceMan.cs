@@ -1,0 +1,323 @@
+using System;
+using System.Diagnostics;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using CommonLib;
+using CommonLib.Control;
+using CommonLib.IManager;
+using DataCenterLib;
+using LogLib;
+
+namespace DllDeviceMan
+{
+	///<summary>
+	///DeviceMan클래스는 CommonLib.IManager.BaseMan 클래스로부터 상속을 받슴니다.
+	///시스템으로부터 요청을 수행하는 main 기능을 수행합니다.
+	///
+	///responsed function
+	///Req_ServiceStart
+	///Req_ServiceStop
+	///Req_DeviceAutoScan
+	///Req_HeartBeat
+	///</summary>
+	///
+	public class DeviceMan : BaseMan, IDisposable
+	{
+		/// <summary>
+		/// Result codes returned to callers; event and media sink misses share the value 1077, so a
+		/// caller cannot tell them apart by code.
+		/// </summary>
+		private const int IOT_SUCCESS = 0;
+		private const int IOT_ERROR_UndefinedRequestor = 1;
+		private const int IOT_ERROR_ManInstanceNotStarted = 260;
+		private const int IOT_ERROR_NoMatchingEventMan = 1077;
+		private const int IOT_ERROR_NoMatchingMediaMan = 1077;
+		private const int IOT_ERROR_EXCEPTION = 65535;
+		private const int IOT_ERROR_InvalidParameter = -1;
+
+		private MGDataCenter m_DataCenter;
+		private IManInputSink m_ISystemSink;
+		private DeviceCenter m_DevCenter;
+		private System.Threading.Timer m_hAutoScanTimer;
+		private int m_nAutoScanIterator;
+
+		public DeviceMan(MGDataCenter dc, MAN_TYPE nManType)
+		{
+			try
+			{
+				m_DataCenter = dc;
+				m_nManType = nManType;
+				m_DevCenter = new DeviceCenter(dc, this);
+
+				m_ISystemSink = null;
+				m_hAutoScanTimer = null;
+				m_nAutoScanIterator = 0;
+
+			}
+			catch (System.Exception)
+			{
+				Dispose(true);
+
+				throw;
+			}
+		}
+
+		private void en()
+		{
+			Debug.WriteLine("[ENTER] MediaMan::~MediaMan()");
+			Release();
+			Debug.WriteLine("[EXIT] MediaMan::~MediaMan()");
+		}
+
+		public override int OnResponse(RequestObj ResObj)
+		{
+			int ret = this.OnResponseEx(ResObj);
+			return ret;
+		}
+
+		public override int OnEvent(EventObj EvtObj)
+		{
+			// The sink field is copied to a local once, so a concurrent Release that nulls it
+			// cannot cause a null dereference between the check and the call.
+			IManInputSink pSink = this.m_ISystemSink;
+			if (pSink == null)
+				return IOT_ERROR_ManInstanceNotStarted;
+
+			return pSink.OnEvent(EvtObj);
+		}
+
+		public override int OnMedia(MediaObj MedObj)
+		{
+			IManInputSink pSink = this.m_ISystemSink;
+			if (pSink == null)
+				return IOT_ERROR_NoMatchingMediaMan;
+
+			return pSink.OnMedia(MedObj);
+		}
+
+		public override int OnResponseEx(RequestObj ResObj)
+		{
+			int ret;
+			MAN_TYPE nMan = default(MAN_TYPE);
+
+			try
+			{
+				IManInputSink pSink;
+
+				// A negative result from PopRequestor means no requesting manager could be taken
+				// from the request, and it is answered with the undefined-requestor code.
+				if (ResObj.PopRequestor(ref nMan) < 0)
+				{
+					ret = IOT_ERROR_UndefinedRequestor;
+				}
+				else
+				{
+					pSink = GetInputSink(nMan);
+					if (pSink == null)
+					{
+						ret = IOT_ERROR_NoMatchingEventMan;
+					}
+					else
+					{
+						ret = pSink.OnResponse(ResObj);
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				LogManager.OutputDebugString((int)LogManager.LEVEL.level_error, this, String.Format("[EXCEPTION] OnResponseEx : {0}\n{1}", e.Message, e.StackTrace));
+				return IOT_ERROR_EXCEPTION;
+			}
+
+			return ret;
+		}
+
+		public override int StartService()
+		{
+			m_nStatus = SERVICE_STATUS.SERVICE_RUNNING;
+			return 0;
+		}
+
+		public override int StopService()
+		{
+			// The status is set to stop-pending before callbacks are turned off and sessions are
+			// deleted.
+			m_nStatus = SERVICE_STATUS.SERVICE_STOP_PENDING;
+			m_DevCenter.Req_CallbackEvent(false, 0);
+			m_DevCenter.DeleteAllDeviceSession();
+
+			return 0;
+		}
+
+		public void AC_OnResponse(IAsyncResult ar)
+		{
+			RequestObj obj = (RequestObj)ar.AsyncState;
+		}
+
+		public void Release()
+		{
+			if (m_hAutoScanTimer != null)
+			{
+				// Dispose(WaitHandle) signals once any running callback has finished; the wait is
+				// capped at 2000 ms, so Release can go on while a scan callback is still running.
+				AutoResetEvent signal = new AutoResetEvent(false);
+				m_hAutoScanTimer.Dispose(signal);
+				signal.WaitOne(2000);
+				signal.Close();
+
+			}
+			m_hAutoScanTimer = null;
+			m_ISystemSink = null;
+
+			ClearInputSink();
+			this.m_DevCenter.Release();
+		}
+
+		protected int Req_ServiceStart(RequestObj ReqObj)
+		{
+			// A start while already running first stops the service, which turns callbacks off and
+			// deletes all device sessions, so sessions never carry over a restart.
+			if (m_nStatus == SERVICE_STATUS.SERVICE_RUNNING)
+				StopService();
+			StartService();
+
+			return OnResponseEx(ReqObj);
+		}
+
+		protected int Req_ServiceStop(RequestObj ReqObj)
+		{
+			StopService();
+			return OnResponseEx(ReqObj);
+		}
+
+		protected int Req_HeartBeat(RequestObj ReqObj)
+		{
+			LogManager.OutputDebugString((int)LogManager.LEVEL.level_trace, this, "Req_HeartBeat");
+			return OnResponseEx(ReqObj);
+		}
+
+		protected int Req_DeleteObject(RequestObj ReqObj)
+		{
+			if (ReqObj.m_lstData.Count == 0)
+				return IOT_ERROR_InvalidParameter;
+
+			// A device-info payload disconnects the device; otherwise the discovery-scan
+			// subcommand deletes cameras, and any other request is answered unchanged.
+			if (ReqObj.m_lstData[0].DataType == DATA_TYPE.DT_DEVICE_INFO)
+				return this.m_DevCenter.Req_DeviceDisConnect(ReqObj);
+			else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.DEV_DISCOVERY_SCAN)
+				return this.m_DevCenter.Req_CameraDelete(ReqObj);
+
+			return this.OnResponse(ReqObj);
+		}
+
+		protected int Req_DeviceAutoScan(RequestObj ReqObj)
+		{
+			// The first scan runs at once, using the request's own data.
+			this.m_DevCenter.Req_DeviceAutoScan(ReqObj);
+			if (m_hAutoScanTimer == null)
+			{
+				m_hAutoScanTimer = new System.Threading.Timer(new TimerCallback(OnTimer_AutoScan));
+			}
+
+			// Two timed follow-up scans are made, 4000 ms apart: the first is 4 s after this call
+			// and the next 4 s after the first finishes. A new request resets the count to 2.
+			m_nAutoScanIterator = 2;
+			// A period of 0 makes the timer fire once; OnTimer_AutoScan re-arms it itself.
+			m_hAutoScanTimer.Change(4000, 0);
+
+			return IOT_SUCCESS;
+		}
+
+		protected void OnTimer_AutoScan(object state)
+		{
+			try
+			{
+				LogManager.OutputDebugString((int)LogManager.LEVEL.level_error, this, "[INFO] OnTimer_AutoScan : Start");
+				// The loop body always runs exactly once because of the break.
+				for (;;)
+				{
+					DeviceIpScan scan;
+					RequestObj ResObj = new RequestObj(REQ_TYPE.REQ_DeviceAutoScan);
+
+					scan = new DeviceIpScan();
+					// Timed scans use a fixed m_nScanWaitTime of 10, not the value from the
+					// original request.
+					scan.m_nScanWaitTime = 10;
+					ResObj.m_lstData.Add((BaseObj)scan);
+					this.m_DevCenter.Req_DeviceAutoScan(ResObj);
+
+					m_nAutoScanIterator--;
+					break;
+				}
+			}
+			catch (System.Exception e)
+			{
+				Trace.WriteLine("[EXCEPTION] DeviceMan::OnTimer_AutoScan : " + e.Message);
+			}
+			finally
+			{
+				// The timer is re-armed in finally, so a failed scan still counts toward the
+				// remaining runs. A timer already cleared by Release is not restarted.
+				System.Threading.Timer timer = m_hAutoScanTimer;
+				if (timer != null)
+				{
+					if (m_nAutoScanIterator > 0)
+					{
+						timer.Change(4000, 0);
+					}
+				}
+				LogManager.OutputDebugString((int)LogManager.LEVEL.level_error, this, "[INFO] OnTimer_AutoScan : End");
+			}
+
+		}
+
+		/// <summary>
+		/// This attribute lets the finally below run base.Dispose even when Release fails with a
+		/// corrupted-state exception.
+		/// </summary>
+		[HandleProcessCorruptedStateExceptions]
+		protected virtual void Dispose(bool t)
+		{
+			if (t)
+			{
+				try
+				{
+					en();
+				}
+				finally
+				{
+					base.Dispose();
+				}
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+
+	internal class ISystemInputSink : IManInputSink
+	{
+		public ISystemInputSink(BaseMan baseMan, MAN_TYPE nManType, MAN_TYPE nDstMan)
+		{
+			m_nManType = nManType;
+			m_nDestManType = nDstMan;
+			m_BaseMan = baseMan;
+		}
+
+		public override int Request(ref RequestObj ReqObj)
+		{
+			return this.m_BaseMan.Request(ref ReqObj);
+		}
+	}
+
+	public unsafe delegate int Dele_OnAudio(uint handle, xns_audio_header2_tag* audioHeader);
+	public unsafe delegate int Dele_OnEvent(xns_event_tag* eventInfo);
+	public unsafe delegate int Dele_OnLog(uint level, sbyte* category, sbyte* message);
+	public unsafe delegate int Dele_OnMetadata(uint handle, xns_metadata_header_tag* metadataHeader);
+	public unsafe delegate int Dele_OnResponse(xns_request_tag* request);
+	public unsafe delegate int Dele_OnVideo(uint handle, xns_video_header2_tag* videoHeader);
+}
