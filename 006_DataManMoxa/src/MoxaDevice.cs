@@ -29,6 +29,10 @@ namespace DataManMoxa
         public string password;
 
         public const int CHANNEL_COUNT = 16;
+        /// <summary>
+        /// Port of the box's web page (network_adapter); 80 on a box, a setting may point it elsewhere.
+        /// </summary>
+        public static int webPort = 80;
         public delegate void DeviceEventSink(int serverGroupID, DeviceEventArgs e);
         public event DeviceEventSink Event = null;
         public event DeviceEventSink Response = null;
@@ -279,7 +283,7 @@ namespace DataManMoxa
             devInfo.Port = port;
             devInfo.ModelType = "MOXA";
 
-            string url = "http://" + ipAddress + "/cgi/network_adapter";
+            string url = "http://" + ipAddress + ":" + webPort + "/cgi/network_adapter";
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
 
             request.Method = "GET";
