@@ -33,8 +33,7 @@ namespace NetworkLib
         // Callbacks
         public Dele_DeleteSession OnDeleteSession = null;
 
-        [DllImport("kernel32.dll")]
-        public static extern uint GetTickCount();
+        public static uint GetTickCount() { return Win32API.GetTickCount(); } // kernel32 has no GetTickCount under Mono
         
         // Members
         private static uint m_nNextSessID = 0;

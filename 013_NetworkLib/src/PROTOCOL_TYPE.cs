@@ -13,5 +13,6 @@ namespace NetworkLib
         UDP,               //UDP
         UDP_MULTICAST,          //UDP組播
         TCP_SSL,            //TCPSSL
+        SSL = TCP_SSL, TYPE_TCP_SSL = TCP_SSL, PTCL_TCP_SSL = TCP_SSL, PTC_UDP = UDP, PTCL_TYPE_UDP = UDP, // other spellings callers use
     }
 }
