@@ -90,13 +90,13 @@ namespace DataManMoxa
 
             if (device != null)
             {
-                // Unsubscribing first means the shutdown of the thread and timer raises no further
-                // events to this manager.
-                device.Event -= new MoxaDevice.DeviceEventSink(this.OnEvent);
-                device.Response -= new MoxaDevice.DeviceEventSink(this.OnResponse);
                 device.Disconnect();
                 deviceList.Remove(device);
                 device.Dispose();
+                // Unsubscribed only once the thread and timer have stopped: they raise events
+                // without a null check.
+                device.Event -= new MoxaDevice.DeviceEventSink(this.OnEvent);
+                device.Response -= new MoxaDevice.DeviceEventSink(this.OnResponse);
                 device = null;
             }
         }

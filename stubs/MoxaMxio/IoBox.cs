@@ -20,6 +20,9 @@ namespace MoxaMxio
         private uint[] m_outputs;
         private List<TcpClient> m_links = new List<TcpClient>();
 
+        /// <summary>The port it listens on (kept after Stop).</summary>
+        public readonly int Port;
+
         public string Subnet = "";
         public string Gateway = "";
         public string MacAddress = "";
@@ -32,12 +35,8 @@ namespace MoxaMxio
             m_outputs = new uint[slotTypes.Length];
             m_listener = new TcpListener(IPAddress.Parse(address), port);
             m_listener.Start();
+            Port = ((IPEndPoint)m_listener.LocalEndpoint).Port;
             new Thread(AcceptLoop) { IsBackground = true, Name = "IoBox" }.Start();
-        }
-
-        public int Port
-        {
-            get { return ((IPEndPoint)m_listener.LocalEndpoint).Port; }
         }
 
         public void SetInput(int slot, int channel, bool on)
