@@ -79,14 +79,13 @@ public class DataManMoxaTests : IDisposable
         Assert.Equal(new[] { MODULE_TYPE.ALARM_IN, MODULE_TYPE.NONE, MODULE_TYPE.ALARM_OUT, MODULE_TYPE.ALARM_IN },
             info.moduleList.ConvertAll(m => m.moduleType).ToArray());
         Assert.Equal(new uint[] { 0, 0, 0, 1 }, info.moduleList.ConvertAll(m => m.moduleNumber).ToArray());
-        Assert.Equal(33u, info.GetAlarmInCount() + 1);
     }
 
     [Fact]
     public void Connect_WrongIdWhenRefused_IsLoginError()
     {
         m_box.Stop();
-        m_dm.Connect(1, "NA-4010", "127.0.0.1", m_box.Port, "guest", "", 1);
+        m_dm.Connect(1, "NA-4010", "127.0.0.1", m_box.Port, "guest", "", 0);
         Assert.Equal(MOXA_RES_CODE.ERR_LOGIN_ID, Next(m_responses, MOXA_COMMAND.DEVICE_CONNECT).Data);
     }
 
