@@ -3,10 +3,10 @@ using System.Runtime.InteropServices;
 
 namespace DataMan
 {
-    using DataMan.Structs;
-    using DataMan.Network;
-    using DataMan.Utility;
-    using DataMan.Diagnostics;
+    using global::DataMan.Structs;
+    using global::DataMan.Network;
+    using global::DataMan.Utility;
+    using global::DataMan.Diagnostics;
 
     // This class wrap VNP_AUDIO_STREAM_PACKET
     public sealed class AudioStream : MediaStream

@@ -4,7 +4,7 @@ using System.ComponentModel;
 
 namespace DataMan
 {
-    using DataMan.Utility;
+    using global::DataMan.Network;
 
     // this list will be sorted by frame_sequence
     // Audio frame 시퀀스가 이전 frame 시퀀스보다 +-31676 (MAX_PACKET_GAP)이내에 있으면.

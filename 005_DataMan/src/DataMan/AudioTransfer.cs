@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 namespace DataMan
 {
-    using DataMan.Structs;
-    using DataMan.Network;
-    using DataMan.Utility;
+    using global::DataMan.Structs;
+    using global::DataMan.Network;
+    using global::DataMan.Utility;
 
     internal class AudioTransfer
     {

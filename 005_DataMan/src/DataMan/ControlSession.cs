@@ -3,11 +3,11 @@ using System.Threading;
 
 namespace DataMan
 {
-    using DataMan.Network;
-    using DataMan.Utility;
-    using DataMan.EventArgs;
-    using DataMan.Structs;
-    using DataMan.Diagnostics;
+    using global::DataMan.Network;
+    using global::DataMan.Utility;
+    using global::DataMan.EventArgs;
+    using global::DataMan.Structs;
+    using global::DataMan.Diagnostics;
 
     abstract class ControlSession : Session
     {

@@ -10,7 +10,6 @@ using DataMan.Utility;
 using DataMan.EventArgs;
 using DataMan.Enumerations;
 using DataMan.Structs;
-using DataMan.StorageDatas;
 using DataMan.Diagnostics;
 using DataMan.InterfaceParams;
 using DataMan.Information;
@@ -140,7 +139,7 @@ namespace DataMan
             // different sequence numbers.
             get
             {
-                return Utility.Seq.Increment();
+                return Seq.Increment();
             }
         }
         #endregion

@@ -7,10 +7,6 @@ using System.Runtime.InteropServices;
 using DataMan.Structs;
 using DataMan.Enumerations;
 using DataMan.Network;
-using PacketParsing;
-using PacketParsing.Attributes;
-using PacketParsing.Operations;
-using PacketParsing.Operations.Builder;
 
 using DataMan.EventArgs;
 

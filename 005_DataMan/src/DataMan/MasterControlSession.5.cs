@@ -13,10 +13,6 @@ namespace DataMan
 {
     internal sealed partial class MasterControlSession : ControlSession
     {
-        private object _thisLock;
-
-        private List<VNP_BASE_UNIT> _objList;
-        private List<VideoInfo> _videoInfoList;
 
         #region Event Handler
 

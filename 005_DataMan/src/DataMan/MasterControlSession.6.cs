@@ -5,7 +5,6 @@ using DataMan.Structs;
 using System.Runtime.InteropServices;
 using DataMan.Enumerations;
 using DataMan.Diagnostics;
-using DataMan.Extensions;
 using DataMan.Utility;
 
 namespace DataMan
@@ -227,7 +226,7 @@ namespace DataMan
 							foreach (XMLHelper cameraXml in item.GetXmlsByNames("CAMERA"))
 							{
 								VNP_BASE_UNIT vnpCamera = cameraXml.XmlToObj<VNP_BASE_UNIT>();
-								vnpCamera.type = (UInt32)VNPE_DEVICE_TYPE.VNP_OTYPE_CAMERA;
+								vnpCamera.type = (byte)VNPE_DEVICE_TYPE.VNP_OTYPE_CAMERA;
 								objList.Add(vnpCamera);
 							}
 						}
@@ -455,6 +454,11 @@ namespace DataMan
 			ParseXmlLogList(ref logList, logStructs, offset, size);
 		}
 
+		private void ParseSolralixLogList(ref List<VNP_LOG_ITEM> logList, byte[] logStructs, int offset, int size)
+		{
+			ParseXmlLogList(ref logList, logStructs, offset, size);
+		}
+
 		private void ParseXmlLogList(ref List<VNP_LOG_ITEM> logList, byte[] logStructs, int offset, int size)
 		{
 			if (logList.Count > 0)
@@ -499,7 +503,7 @@ namespace DataMan
 				majorversion = 0x02,
 				minorversion = 0x00,
 				type = (byte)VNPE_COMMAND_TYPE.VNP_CMD_TYPE_IRCP,
-				command = (uint)VNPE_COMMAND_ID.COMMAND_ID_SYSTEM_INTERNET_TIME,
+				command = (byte)VNPE_COMMAND_ID.COMMAND_ID_SYSTEM_INTERNET_TIME,
 				length = (uint)Marshal.SizeOf(typeof(VNP_INTERNET_TIME)),
 				session = SessionID
 			};

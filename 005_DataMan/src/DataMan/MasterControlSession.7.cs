@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DataMan.Packet;
 using DataMan.Utility;
 using DataMan.Structs;
 using DataMan.Enumerations;
-using DataMan.CrossPlatform;
 
 namespace DataMan
 {
@@ -25,7 +23,7 @@ namespace DataMan
             foreach (VNP_BASE_UNIT cameraAlarm in cameraAlarmList)
             {
                 alarmIns.AddRange(_objList.FindAll
-                    (obj => obj.uid == cameraAlarm.uid && obj.type == (byte)DataMan.Enumerations.UnitType.ALARM_IN));
+                    (obj => obj.uid == cameraAlarm.uid && obj.type == (byte)global::DataMan.Enumerations.UnitType.ALARM_IN));
             }
             return alarmIns;
         }
@@ -55,7 +53,7 @@ namespace DataMan
                 if (cameraAlarm.email_uid == emailID)
                 {
                     alarmIns.AddRange(_objList.FindAll
-                        (obj => obj.uid == cameraAlarm.uid && obj.type == (byte) DataMan.Enumerations.UnitType.ALARM_IN));
+                        (obj => obj.uid == cameraAlarm.uid && obj.type == (byte) global::DataMan.Enumerations.UnitType.ALARM_IN));
                 }
             }
             return alarmIns;
@@ -63,17 +61,17 @@ namespace DataMan
 
         public List<VNP_BASE_UNIT> GetAllAlarmOuts()
         {
-            return _objList.FindAll(obj => obj.type == (byte)DataMan.Enumerations.UnitType.ALARM_OUT);
+            return _objList.FindAll(obj => obj.type == (byte)global::DataMan.Enumerations.UnitType.ALARM_OUT);
         }
 
         public List<VNP_BASE_UNIT> GetAllLayouts()
         {
-            return _objList.FindAll(obj => obj.type == (byte)DataMan.Enumerations.UnitType.LAYOUT);
+            return _objList.FindAll(obj => obj.type == (byte)global::DataMan.Enumerations.UnitType.LAYOUT);
         }
 
         public List<VNP_BASE_UNIT> GetAllSchedules()
         {
-            return _objList.FindAll(obj => obj.type == (byte)DataMan.Enumerations.UnitType.SCHEDULE);
+            return _objList.FindAll(obj => obj.type == (byte)global::DataMan.Enumerations.UnitType.SCHEDULE);
         }
 
         /// <summary>
@@ -83,35 +81,35 @@ namespace DataMan
         public List<VNP_BASE_UNIT> GetAllScheduleLines(uint scheduleID)
         {
             return _objList.FindAll(obj => obj.uid == scheduleID && obj.type == 
-                (byte)DataMan.Enumerations.UnitType.SCHEDULE_LINE);
+                (byte)global::DataMan.Enumerations.UnitType.SCHEDULE_LINE);
         }
 
         public List<VNP_BASE_UNIT> GetAllScheduleRemoteBackupLines(uint scheduleID)
         {
             return _objList.FindAll(obj => obj.uid == scheduleID && obj.type ==
-                (byte)DataMan.Enumerations.UnitType.SCHEDULE_REMOTE_BACKUP_LINE);
+                (byte)global::DataMan.Enumerations.UnitType.SCHEDULE_REMOTE_BACKUP_LINE);
         }
 
         public List<VNP_BASE_UNIT> GetAllHolidays()
         {
-            return _objList.FindAll(obj => obj.type == (byte)DataMan.Enumerations.UnitType.HOLIDAY);
+            return _objList.FindAll(obj => obj.type == (byte)global::DataMan.Enumerations.UnitType.HOLIDAY);
         }
 
         public List<VNP_BASE_UNIT> GetAllEmails()
         {
-            return _objList.FindAll(obj => obj.type == (byte)DataMan.Enumerations.UnitType.EMAIL);
+            return _objList.FindAll(obj => obj.type == (byte)global::DataMan.Enumerations.UnitType.EMAIL);
         }
 
         public List<VNP_BASE_UNIT> GetAllEmailReceivers(uint emailID)
         {
             return _objList.Where(obj => obj.parent_l_uid == emailID
-                && obj.type == (byte)DataMan.Enumerations.UnitType.EMAIL_RECEIVER).ToList();
+                && obj.type == (byte)global::DataMan.Enumerations.UnitType.EMAIL_RECEIVER).ToList();
         }
 
         public List<VNP_BASE_UNIT> GetAllEmailCCs(uint emailID)
         {
             return _objList.FindAll(obj => obj.parent_l_uid == emailID
-                && obj.type == (byte)DataMan.Enumerations.UnitType.EMAIL_CC);
+                && obj.type == (byte)global::DataMan.Enumerations.UnitType.EMAIL_CC);
         }
 
         public List<VNP_BASE_UNIT> GetAllEmailCameras(uint emailID)
@@ -119,71 +117,71 @@ namespace DataMan
             // E-mail cameras are matched by uid, whereas receivers, CCs and camera alarms are
             // matched by parent_l_uid.
             return _objList.FindAll(obj => obj.uid == emailID
-                && obj.type == (byte)DataMan.Enumerations.UnitType.EMAIL_CAMERA);
+                && obj.type == (byte)global::DataMan.Enumerations.UnitType.EMAIL_CAMERA);
         }
 
         public List<VNP_BASE_UNIT> GetAllEmailCameraAlrams(uint emailID)
         {
 
             return _objList.FindAll(obj => obj.parent_l_uid == emailID
-                && obj.type == (byte)DataMan.Enumerations.UnitType.EMAIL_CAMERA_ALARM);
+                && obj.type == (byte)global::DataMan.Enumerations.UnitType.EMAIL_CAMERA_ALARM);
         }
 
         public List<VNP_BASE_UNIT> GetAllBackupCommon()
         {
-            return _objList.FindAll(obj => obj.type == (byte)DataMan.Enumerations.UnitType.BACKUP_COMMON);
+            return _objList.FindAll(obj => obj.type == (byte)global::DataMan.Enumerations.UnitType.BACKUP_COMMON);
         }
 
         public List<VNP_BASE_UNIT> GetAllBackupSchedules()
         {
-            return _objList.FindAll(obj => obj.type == (byte)DataMan.Enumerations.UnitType.BACKUP_SCHEDULE);
+            return _objList.FindAll(obj => obj.type == (byte)global::DataMan.Enumerations.UnitType.BACKUP_SCHEDULE);
         }
 
         public List<VNP_BASE_UNIT> GetAllBackupRemotes()
         {
-            return _objList.FindAll(obj => obj.type == (byte)DataMan.Enumerations.UnitType.BACKUP_REMOTE);
+            return _objList.FindAll(obj => obj.type == (byte)global::DataMan.Enumerations.UnitType.BACKUP_REMOTE);
         }
 
         public List<VNP_BASE_UNIT> GetAllUserGroups()
         {
-            return _objList.FindAll(obj => obj.type == (byte)DataMan.Enumerations.UnitType.USER_GROUP);
+            return _objList.FindAll(obj => obj.type == (byte)global::DataMan.Enumerations.UnitType.USER_GROUP);
         }
 
         public List<VNP_BASE_UNIT> GetAllUsers(uint userGroupID)
         {
             return _objList.FindAll
-                (obj => obj.parent_l_uid == userGroupID && obj.type == (byte)DataMan.Enumerations.UnitType.USER);
+                (obj => obj.parent_l_uid == userGroupID && obj.type == (byte)global::DataMan.Enumerations.UnitType.USER);
         }
 
         public List<VNP_BASE_UNIT> GetAllDiskInfos()
         {
-            return _objList.FindAll(obj => obj.type == (byte)DataMan.Enumerations.UnitType.DISK);
+            return _objList.FindAll(obj => obj.type == (byte)global::DataMan.Enumerations.UnitType.DISK);
         }
 
         public List<VNP_BASE_UNIT> GetAllIpFilters()
         {
-            return _objList.FindAll(obj => obj.type == (byte)DataMan.Enumerations.UnitType.IP_FILTER);
+            return _objList.FindAll(obj => obj.type == (byte)global::DataMan.Enumerations.UnitType.IP_FILTER);
         }
 
         public List<VNP_BASE_UNIT> GetAllDeviceSps()
         {
-            return _objList.FindAll(obj => obj.type == (byte)DataMan.Enumerations.UnitType.DEVICE_SP);
+            return _objList.FindAll(obj => obj.type == (byte)global::DataMan.Enumerations.UnitType.DEVICE_SP);
         }
 
         public List<VNP_BASE_UNIT> GetAllVendors()
         {
-            return _objList.FindAll(obj => obj.type == (byte)DataMan.Enumerations.UnitType.VENDOR);
+            return _objList.FindAll(obj => obj.type == (byte)global::DataMan.Enumerations.UnitType.VENDOR);
         }
 
         public List<VNP_BASE_UNIT> GetAllEventSounds()
         {
-            return _objList.FindAll(obj => obj.type == (byte)DataMan.Enumerations.UnitType.EVENT_SOUND);
+            return _objList.FindAll(obj => obj.type == (byte)global::DataMan.Enumerations.UnitType.EVENT_SOUND);
         }
 
         public List<VNP_BASE_UNIT> GetAllEventSoundFiles()
         {
             return _objList.FindAll
-                (obj => obj.type == (byte)DataMan.Enumerations.UnitType.EVENT_SOUND_FILE);
+                (obj => obj.type == (byte)global::DataMan.Enumerations.UnitType.EVENT_SOUND_FILE);
         }
 
         /// <summary>
@@ -215,7 +213,7 @@ namespace DataMan
             if (camera != null)
             {
                 List<VNP_BASE_UNIT> videos = _objList.FindAll(obj => obj.parent_p_uid == camera.uid
-                    && obj.type == (byte)DataMan.Enumerations.UnitType.VIDEO);
+                    && obj.type == (byte)global::DataMan.Enumerations.UnitType.VIDEO);
                 for (int i = 0; i < videos.Count; i++)
                 {
                     VNP_VIDEO video = (VNP_VIDEO)videos[i];
@@ -251,7 +249,7 @@ namespace DataMan
                 lock (_thisLock)
                 {
                     videos = _objList.FindAll(obj => obj.parent_p_uid == camera.uid
-                    && obj.type == (byte) DataMan.Enumerations.UnitType.VIDEO);
+                    && obj.type == (byte) global::DataMan.Enumerations.UnitType.VIDEO);
                 }
 
                 for (int i = 0; i < videos.Count; i++)
@@ -323,7 +321,7 @@ namespace DataMan
                         // root node and obj is nested under it; with no NVR in the cache, nvr is
                         // null here.
                         VNP_NVR nvr = _objList.Find(obj1 => obj1.type ==
-                            (byte)DataMan.Enumerations.UnitType.NVR) as VNP_NVR;
+                            (byte)global::DataMan.Enumerations.UnitType.NVR) as VNP_NVR;
                         switch ((VNPE_SUB_COMMAND_ID)subType)
                         {
                             case VNPE_SUB_COMMAND_ID.CMD_SUB_SYSTEM_SETTING:
@@ -405,14 +403,14 @@ namespace DataMan
                     {
                         List<VNP_BASE_UNIT> cameraList = obj as List<VNP_BASE_UNIT>;
                         List<VNP_BASE_UNIT> cameras
-                            = cameraList.FindAll(obj1 => obj1.type == (byte)DataMan.Enumerations.UnitType.CAMERA);
+                            = cameraList.FindAll(obj1 => obj1.type == (byte)global::DataMan.Enumerations.UnitType.CAMERA);
                         xmlHelper = new XMLHelper("CAMERA_LIST");
                         foreach (var camera in cameras)
                         {
                             // No EndNode follows here, unlike the e-mail branch, so the CAMERA
                             // node stays open.
                             xmlHelper.BeginNode("CAMERA", camera);
-                            List<VNP_BASE_UNIT> alarms = cameraList.FindAll(obj2 => obj2.type == (byte)DataMan.Enumerations.UnitType.ALARM_IN &&
+                            List<VNP_BASE_UNIT> alarms = cameraList.FindAll(obj2 => obj2.type == (byte)global::DataMan.Enumerations.UnitType.ALARM_IN &&
                             obj2.parent_l_uid == camera.uid);
                             foreach (var alarm in alarms)
                             {
@@ -448,9 +446,9 @@ namespace DataMan
                         // Uses the first SCHEDULE in the list as the root; without one, schedule
                         // is null.
                         VNP_BASE_UNIT schedule = (obj as List<VNP_BASE_UNIT>).Find(obj1 =>
-                            obj1.type == (byte)DataMan.Enumerations.UnitType.SCHEDULE);
+                            obj1.type == (byte)global::DataMan.Enumerations.UnitType.SCHEDULE);
                         List<VNP_BASE_UNIT> scheduleLines = scheduleList.FindAll(obj1 => 
-                            obj1.type == (byte)DataMan.Enumerations.UnitType.SCHEDULE_LINE);
+                            obj1.type == (byte)global::DataMan.Enumerations.UnitType.SCHEDULE_LINE);
                         xmlHelper = XMLHelperEx.ObjToXml(schedule, "SCHEDULE");
                         foreach (var scheduleLine in scheduleLines)
                         {
@@ -471,13 +469,13 @@ namespace DataMan
                         // Only the first EMAIL in the list becomes the root; receivers, CCs and
                         // cameras are read from the same list.
                         VNP_BASE_UNIT email = emailList.Find(obj1 => obj1.type == 
-                            (byte)DataMan.Enumerations.UnitType.EMAIL);
+                            (byte)global::DataMan.Enumerations.UnitType.EMAIL);
                         List<VNP_BASE_UNIT> receivers = emailList.FindAll(obj1 => obj1.type ==
-                            (byte)DataMan.Enumerations.UnitType.EMAIL_RECEIVER);
+                            (byte)global::DataMan.Enumerations.UnitType.EMAIL_RECEIVER);
                         List<VNP_BASE_UNIT> ccs = emailList.FindAll(obj1 => obj1.type ==
-                            (byte)DataMan.Enumerations.UnitType.EMAIL_CC);
+                            (byte)global::DataMan.Enumerations.UnitType.EMAIL_CC);
                         List<VNP_BASE_UNIT> cameras = emailList.FindAll(obj1 => obj1.type ==
-                            (byte)DataMan.Enumerations.UnitType.EMAIL_CAMERA);
+                            (byte)global::DataMan.Enumerations.UnitType.EMAIL_CAMERA);
                         xmlHelper = XMLHelperEx.ObjToXml(email, "EMAIL");
 
                         foreach (var receiver in receivers)
@@ -496,7 +494,7 @@ namespace DataMan
                             // An alarm is nested under a camera when its parent_l_uid equals that
                             // camera's uid.
                             List<VNP_BASE_UNIT> alarms = emailList.FindAll(obj2 => obj2.type 
-                                == (byte)DataMan.Enumerations.UnitType.EMAIL_CAMERA_ALARM &&
+                                == (byte)global::DataMan.Enumerations.UnitType.EMAIL_CAMERA_ALARM &&
                             obj2.parent_l_uid == camera.uid);
                             foreach (var alarm in alarms)
                             {

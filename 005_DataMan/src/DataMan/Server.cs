@@ -3,7 +3,6 @@ using System.ComponentModel;
 using DataMan.Structs;
 using DataMan.Network;
 using DataMan.Enumerations;
-using DataMan.Utilities;
 //------------------------------------------------------------------
 /// <summary>
 /// class for DataMan (class for Server)
@@ -38,7 +37,7 @@ namespace DataMan
 		/// "OnVideo" function and "OnAudio" function are declared on this class
 		/// </remarks>
 		//-------------------------------------------------------------------------
-		public delegate int MediaEventSink(uint serverID, DataMan.EventArgs.MediaEventArgs e);
+		public delegate int MediaEventSink(uint serverID, global::DataMan.EventArgs.MediaEventArgs e);
 
         public event DeviceEventSink Event, Response;
 		public event MediaEventSink Video, Audio;

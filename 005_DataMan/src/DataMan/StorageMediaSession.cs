@@ -404,7 +404,7 @@ namespace DataMan
 
                         if (index != -1)
                         {
-                            DataMan.Diagnostics.NiwDebug.WriteLine(String.Format(
+                            global::DataMan.Diagnostics.NiwDebug.WriteLine(String.Format(
                                     "[NVR.SP] drops {0} incomplete video streams.", index));
 
                             videoStreamList.RemoveRange(0, index);
@@ -512,7 +512,7 @@ namespace DataMan
 
                         if (index != -1)
                         {
-                            DataMan.Diagnostics.NiwDebug.WriteLine(String.Format(
+                            global::DataMan.Diagnostics.NiwDebug.WriteLine(String.Format(
                                     "[NVR.SP] drops {0} incomplete audio streams.", index));
 
                             audioStreamList.RemoveRange(0, index);

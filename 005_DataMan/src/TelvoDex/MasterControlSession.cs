@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 
-namespace TelvoDex
+namespace DataMan
 {
     /// <summary>
     /// Represents MasterControlServer session

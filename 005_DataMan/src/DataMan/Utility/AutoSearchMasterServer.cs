@@ -91,7 +91,7 @@ namespace DataMan.Utility
         /// <summary>
         /// Fires when an event occurs on a device
         /// </summary>
-        public event DeviceEventSink Event;
+        public event global::DataMan.DataMan.DeviceEventSink Event;
         #endregion
 
         #region Constructors
@@ -167,10 +167,10 @@ namespace DataMan.Utility
                 // Need a cast to convert from ep to recvIPEndPoint
                 EndPoint ep = recvIPEndPoint;
                 int nLength = Marshal.SizeOf(typeof(NIW_DATAPACKET_IPINSTALLER));
-                byte[] Buf = new byte[Marshal.SizeOf(typeof(NIW_DATAPACKET_IPINSTALLER))];
+                byte[] Buf = abytDataBuffer = new byte[Marshal.SizeOf(typeof(NIW_DATAPACKET_IPINSTALLER))];
 
                 m_RecvSock.BeginReceiveFrom(Buf, 0, nLength, SocketFlags.None, ref ep,
-                                    new AsyncCallback(this.ReceiveDataPacket),
+                                    new AsyncCallback(this.OnEvent),
                                     Buf);
             }
             catch (SocketException e)
@@ -255,7 +255,7 @@ namespace DataMan.Utility
         {
             m_ScanSec = nScanDuration;
             m_Timer.Change(0, 1000);
-            IPEndPoint clientip = new IPEndPoint(IPAddress.Broadcast, CLIENT_TO_MASTER);
+            IPEndPoint clientip = new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("DATAMAN_SEARCH_ADDRESS") ?? "255.255.255.255"), CLIENT_TO_MASTER);
 
             NIW_DATAPACKET_IPINSTALLER client_to_mastersvr = new NIW_DATAPACKET_IPINSTALLER();
             byte[] send_buffer = new byte[Marshal.SizeOf(typeof(NIW_DATAPACKET_IPINSTALLER))];
