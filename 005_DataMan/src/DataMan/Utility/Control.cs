@@ -16,8 +16,8 @@ namespace DataMan.Utility
         /// GetTickCount
         /// </summary>
         /// <returns>uint</returns>
-        [DllImport("Kernel32.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern uint GetTickCount();
+        // Milliseconds since start (Environment.TickCount is the same counter, also under Mono).
+        public static uint GetTickCount() { return (uint)Environment.TickCount; }
 
         /// <summary>
         /// Converts a DateTime object to a time_t, UTC seconds since 1970

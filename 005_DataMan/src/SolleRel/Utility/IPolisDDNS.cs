@@ -29,7 +29,7 @@ namespace SolleRel.Utility
             
             try
             {
-                hostEntry = Dns.GetHostEntry(strServerAddress);
+                hostEntry = Dns.GetHostEntry(System.Environment.GetEnvironmentVariable("IPOLIS_DDNS_ADDRESS") ?? strServerAddress);
             }
             catch
             {

@@ -1,0 +1,424 @@
+// Stand-in (not the product): a master (management) server and its storage (recording) server speaking
+// VNP on loopback, for the DataMan client (005) and its DataManMS fork (007). The master answers login
+// (right / wrong user or password), heartbeat, logout and the object list (one NVR, its cameras, their
+// live video channels, alarm ins and outs) and sends object events; the storage server answers login,
+// pushes the media info (TCP live media), opens and closes media sessions, streams generated video and
+// audio frames on the media link, keeps presets and recordings per camera and answers PTZ, recording and
+// calendar / time / event searches from them. It also answers the master discovery datagram.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+
+namespace VnpServer
+{
+    public class VnpStandIn : IDisposable
+    {
+        public const uint RES_OK = 0, RES_LOGIN_INVALID_ID = 0x1001, RES_LOGIN_INVALID_PASSWORD = 0x1002, RES_NOTCONNECT = 0x1008, RES_MEDIA_NO_SESSION = 0x1101;
+        public const uint NvrUid = 1;
+
+        public string User = "admin";
+        public string Password = "4321";
+        public int CameraCount = 2;
+        public int FrameIntervalMs = 40;
+
+        public int MasterPort { get; private set; }
+        public int StoragePort { get; private set; }
+        public int MediaPort { get; private set; }
+
+        private IPAddress _address;
+        private readonly List<TcpListener> _listeners = new List<TcpListener>();
+        private readonly List<Client> _masterClients = new List<Client>();
+        private readonly List<StorageClient> _storageClients = new List<StorageClient>();
+        private readonly Dictionary<uint, string> _names = new Dictionary<uint, string>();
+        private readonly Dictionary<uint, SortedDictionary<int, string>> _presets = new Dictionary<uint, SortedDictionary<int, string>>();
+        private readonly List<int[]> _recordings = new List<int[]>();   // uid, start, end (0 = running), type
+        private UdpClient _discovery;
+        private volatile bool _stopped;
+        private int _nextSession;
+
+        private class Client
+        {
+            public TcpClient Tcp;
+            public NetworkStream Stream;
+            public readonly object Gate = new object();
+            public void Send(byte[] bytes) { try { Wire.Write(Stream, Gate, bytes); } catch (Exception) { Tcp.Close(); } }
+            public void Send(VnpCommand c) { Send(c.ToBytes()); }
+        }
+
+        private class StorageClient : Client
+        {
+            public ushort Session;
+            public Client LiveLink;
+            public readonly Dictionary<uint, uint> Streams = new Dictionary<uint, uint>();   // media session -> camera
+            public ushort FrameSequence;
+        }
+
+        public IEnumerable<uint> CameraUids { get { return Enumerable.Range(0, CameraCount).Select(i => (uint)(11 + i)); } }
+
+        public void Start(IPAddress address)
+        {
+            _address = address;
+            foreach (uint uid in CameraUids)
+            {
+                _names[uid] = "Camera " + (uid - 10);
+                _presets[uid] = new SortedDictionary<int, string> { { 1, "Gate" }, { 2, "Door" } };
+                int now = Now();
+                _recordings.Add(new[] { (int)uid, now - 3600, now - 60, 32 });
+            }
+            MasterPort = Listen(ServeMaster);
+            StoragePort = Listen(ServeStorage);
+            MediaPort = Listen(ServeMedia);
+            new Thread(Stream) { IsBackground = true, Name = "VnpServer media" }.Start();
+        }
+
+        /// <summary>
+        /// Answers the master discovery datagram on listenPort of bindAddress with this server's address,
+        /// sent to the asker's replyPort.
+        /// </summary>
+        public void StartDiscovery(IPAddress bindAddress, int listenPort, int replyPort)
+        {
+            _discovery = new UdpClient(new IPEndPoint(bindAddress, listenPort));
+            new Thread(() =>
+            {
+                while (!_stopped)
+                {
+                    try
+                    {
+                        IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
+                        _discovery.Receive(ref from);
+                        byte[] answer = new byte[16];
+                        Encoding.ASCII.GetBytes(_address.ToString()).CopyTo(answer, 0);
+                        _discovery.Send(answer, answer.Length, new IPEndPoint(from.Address, replyPort));
+                    }
+                    catch (Exception) { }
+                }
+            }) { IsBackground = true, Name = "VnpServer discovery" }.Start();
+        }
+
+        /// <summary>
+        /// Renames a camera and tells every logged-in master client (object event, update).
+        /// </summary>
+        public void UpdateCamera(uint uid, string name)
+        {
+            lock (_names) _names[uid] = name;
+            XElement list = new XElement("OBJECT_LIST", CameraXml(uid, 9));
+            byte[] evt = Wire.Event(11, 0, list);
+            lock (_masterClients)
+                foreach (Client c in _masterClients) c.Send(evt);
+        }
+
+        /// <summary>
+        /// Closes every master link, as a master that went away.
+        /// </summary>
+        public void DropMasterClients()
+        {
+            lock (_masterClients)
+            {
+                foreach (Client c in _masterClients) c.Tcp.Close();
+                _masterClients.Clear();
+            }
+        }
+
+        public void Dispose()
+        {
+            _stopped = true;
+            foreach (TcpListener l in _listeners) l.Stop();
+            if (_discovery != null) _discovery.Close();
+            DropMasterClients();
+            lock (_storageClients)
+                foreach (StorageClient c in _storageClients) { c.Tcp.Close(); if (c.LiveLink != null) c.LiveLink.Tcp.Close(); }
+        }
+
+        private int Listen(Action<Client> serve)
+        {
+            TcpListener listener = new TcpListener(_address, 0);
+            listener.Start();
+            _listeners.Add(listener);
+            new Thread(() =>
+            {
+                while (!_stopped)
+                {
+                    TcpClient tcp;
+                    try { tcp = listener.AcceptTcpClient(); }
+                    catch (Exception) { return; }
+                    tcp.NoDelay = true;
+                    new Thread(() =>
+                    {
+                        try { serve(new StorageClient { Tcp = tcp, Stream = tcp.GetStream() }); }
+                        catch (Exception e) { Console.WriteLine("VnpServer: link closed: " + e.Message); }
+                        tcp.Close();
+                    }) { IsBackground = true }.Start();
+                }
+            }) { IsBackground = true, Name = "VnpServer accept" }.Start();
+            return ((IPEndPoint)listener.LocalEndpoint).Port;
+        }
+
+        private static int Now() { return (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds; }
+
+        /// <summary>
+        /// Checks the REQ_LOGIN body; 0 when the user and password are right.
+        /// </summary>
+        private uint CheckLogin(VnpCommand request)
+        {
+            XElement xml = request.Xml;
+            if (xml == null || (string)xml.Attribute("id") != User)
+                return RES_LOGIN_INVALID_ID;
+            return (string)xml.Attribute("password") == Password ? RES_OK : RES_LOGIN_INVALID_PASSWORD;
+        }
+
+        #region Master
+
+        private void ServeMaster(Client client)
+        {
+            bool loggedIn = false;
+            VnpCommand request;
+            while ((request = VnpCommand.Read(client.Stream)) != null)
+            {
+                switch (request.Command)
+                {
+                    case 1: // login
+                        uint res = CheckLogin(request);
+                        VnpCommand reply = request.Reply(res, res != RES_OK ? null : new XElement("RES_LOGIN",
+                            new XAttribute("id", User), new XAttribute("uid", 1), new XAttribute("cur_time", Now()),
+                            new XAttribute("timezone", 0), new XAttribute("is_daylight", 0), new XAttribute("max_camera_count", CameraCount),
+                            new XElement("MAC", new XAttribute("mac_addr", "02:00:00:00:00:01")),
+                            new XElement("TIMEZONE", new XAttribute("timezone", 0), new XAttribute("is_daylight", 0)),
+                            new XElement("USER_GROUP", new XAttribute("uid", 100), CameraUids.Select(uid => new XElement("CAMERA", new XAttribute("uid", uid))))));
+                        reply.Session = (ushort)Interlocked.Increment(ref _nextSession);
+                        client.Send(reply);
+                        if (res == RES_OK && !loggedIn)
+                        {
+                            loggedIn = true;
+                            lock (_masterClients) _masterClients.Add(client);
+                        }
+                        break;
+                    case 2: // logout
+                        client.Send(request.Reply(RES_OK, null));
+                        return;
+                    case 5: // get object: 1 object list, 2 disk info list
+                        client.Send(request.Reply(loggedIn ? RES_OK : RES_NOTCONNECT, request.Sub == 1 ? ObjectList() : new XElement("OBJECT_LIST")));
+                        break;
+                    default:
+                        client.Send(request.Reply(loggedIn ? RES_OK : RES_NOTCONNECT, null));
+                        break;
+                }
+            }
+            lock (_masterClients) _masterClients.Remove(client);
+        }
+
+        private XElement ObjectList()
+        {
+            XElement list = new XElement("OBJECT_LIST",
+                new XElement("NVR", new XAttribute("uid", NvrUid), new XAttribute("type", 32), new XAttribute("name", "NVR"),
+                    new XAttribute("oid", Oid(NvrUid, 0)), new XAttribute("model", "VNP-STANDIN"),
+                    new XAttribute("storage_control_port", StoragePort), new XAttribute("storage_media_port", MediaPort),
+                    new XElement("ADDRESS", new XAttribute("address", _address.ToString())),
+                    new XElement("NETWORK_INFO", new XAttribute("uid", NvrUid), new XAttribute("type", 42), new XAttribute("multicast_port", 0))));
+            foreach (uint uid in CameraUids)
+            {
+                list.Add(CameraXml(uid, 0));
+                list.Add(new XElement("CHANNEL", new XAttribute("uid", uid + 10), new XAttribute("type", 8), new XAttribute("parent_p_uid", uid),
+                    new XAttribute("parent_l_uid", uid), new XAttribute("oid", Oid(uid + 10, 0)),
+                    new XElement("VIDEO_INFO", new XElement("CODEC_INFO", new XAttribute("codec_type", 1),
+                        new XElement("RESOLUTION", new XAttribute("width", 640), new XAttribute("height", 360))))));
+                list.Add(new XElement("ALARM_IN", new XAttribute("uid", uid + 20), new XAttribute("type", 6), new XAttribute("parent_p_uid", uid), new XAttribute("name", "Alarm in " + (uid - 10))));
+                list.Add(new XElement("ALARM_OUT", new XAttribute("uid", uid + 30), new XAttribute("type", 7), new XAttribute("parent_p_uid", uid), new XAttribute("name", "Alarm out " + (uid - 10))));
+            }
+            return list;
+        }
+
+        private XElement CameraXml(uint uid, int eventType)
+        {
+            string name;
+            lock (_names) name = _names[uid];
+            return new XElement("CAMERA", new XAttribute("uid", uid), new XAttribute("type", 4), new XAttribute("event_type", eventType),
+                new XAttribute("parent_p_uid", NvrUid), new XAttribute("parent_l_uid", NvrUid), new XAttribute("name", name),
+                new XAttribute("oid", Oid(uid, 0)), new XAttribute("is_activated", 1));
+        }
+
+        /// <summary>
+        /// 16-byte object id in hex: the uid in the first four bytes, byte 8 the video source.
+        /// </summary>
+        private static string Oid(uint uid, byte source)
+        {
+            byte[] oid = new byte[16];
+            BitConverter.GetBytes(uid).CopyTo(oid, 0);
+            oid[8] = source;
+            return BitConverter.ToString(oid).Replace("-", "");
+        }
+
+        #endregion
+
+        #region Storage
+
+        private void ServeStorage(Client plain)
+        {
+            StorageClient client = (StorageClient)plain;
+            bool loggedIn = false;
+            VnpCommand request;
+            while ((request = VnpCommand.Read(client.Stream)) != null)
+            {
+                XElement xml = request.Xml;
+                uint uid = xml == null ? 0 : (uint?)xml.Attribute("uid") ?? 0;
+                bool known = _names.ContainsKey(uid);
+                if (request.Command == 1)
+                {
+                    uint res = CheckLogin(request);
+                    VnpCommand reply = request.Reply(res, null);
+                    if (res == RES_OK)
+                    {
+                        client.Session = reply.Session = (ushort)Interlocked.Increment(ref _nextSession);
+                        loggedIn = true;
+                        lock (_storageClients) _storageClients.Add(client);
+                    }
+                    client.Send(reply);
+                    if (res == RES_OK)
+                        client.Send(Wire.Event(4, 0, new XElement("MEDIA_INFO", new XAttribute("timezone", 0), new XAttribute("is_daylight", 0), new XAttribute("protocol", 1))));
+                    continue;
+                }
+                if (!loggedIn)
+                {
+                    client.Send(request.Reply(RES_NOTCONNECT, null));
+                    continue;
+                }
+                switch (request.Command)
+                {
+                    case 2: // logout
+                        client.Send(request.Reply(RES_OK, null));
+                        lock (_storageClients) _storageClients.Remove(client);
+                        return;
+                    case 13: // media request: cmd 1 start, 2 stop
+                        {
+                            uint session = (uint?)xml.Attribute("media_session_id") ?? 0;
+                            bool start = (int?)xml.Attribute("cmd") != 2;
+                            lock (client.Streams)
+                            {
+                                if (start && known) client.Streams[session] = uid;
+                                else if (!start) known = client.Streams.Remove(session);
+                            }
+                            client.Send(request.Reply(known ? RES_OK : RES_NOTCONNECT, new XElement("CMD_MEDIA_REQUEST", new XAttribute("media_session_id", session),
+                                new XAttribute("uid", uid), new XAttribute("mtype", (int?)xml.Attribute("mtype") ?? 1), new XAttribute("cmd", start ? 1 : 2))));
+                        }
+                        break;
+                    case 11: // data search: 1 calendar, 2 time, 3 event
+                        client.Send(request.Reply(RES_OK, Search(request.Sub, xml)));
+                        break;
+                    case 20: // preset: 1 set, 2 delete, 5 list, other go to
+                        if (!known) { client.Send(request.Reply(RES_NOTCONNECT, null)); break; }
+                        SortedDictionary<int, string> presets = _presets[uid];
+                        int action = (int?)xml.Attribute("command_sub") ?? 0, index = (int?)xml.Attribute("index") ?? 0;
+                        XElement body = null;
+                        lock (presets)
+                        {
+                            if (action == 1) presets[index] = (string)xml.Attribute("name") ?? "";
+                            else if (action == 2) presets.Remove(index);
+                            else if (action == 5) body = new XElement("PTZ_LIST", new XAttribute("uid", uid), presets.Select(p => new XElement("PRESET", new XAttribute("index", p.Key), new XAttribute("name", p.Value))));
+                            else if (!presets.ContainsKey(index)) { client.Send(request.Reply(RES_NOTCONNECT, null)); break; }
+                        }
+                        client.Send(request.Reply(RES_OK, body));
+                        break;
+                    case 29: // record: mode 1 start, 0 stop
+                        bool on = (int?)xml.Attribute("mode") == 1;
+                        lock (_recordings)
+                        {
+                            int[] running = _recordings.FirstOrDefault(r => r[0] == uid && r[2] == 0);
+                            if (on && running == null && known) _recordings.Add(new[] { (int)uid, Now(), 0, 16 });
+                            else if (!on && running != null) running[2] = Now();
+                            else known = false;
+                        }
+                        client.Send(request.Reply(known ? RES_OK : RES_NOTCONNECT, new XElement("RECORD", new XAttribute("uid", uid))));
+                        break;
+                    case 17: case 18: case 19: case 21: case 22: case 23: case 54: case 55: case 58: case 59: case 63: case 72: case 74: case 77: case 82:
+                        client.Send(request.Reply(known ? RES_OK : RES_NOTCONNECT, null)); // PTZ moves
+                        break;
+                    default:
+                        client.Send(request.Reply(RES_OK, null));
+                        break;
+                }
+            }
+            lock (_storageClients) _storageClients.Remove(client);
+        }
+
+        /// <summary>
+        /// The recordings of the asked cameras overlapping start..end; a calendar search gives one item per
+        /// day (UTC) holding recordings, an event search only recordings of the asked type bits.
+        /// </summary>
+        private XElement Search(byte sub, XElement xml)
+        {
+            int start = (int?)xml.Attribute("start") ?? 0, end = (int?)xml.Attribute("end") ?? int.MaxValue, type = (int?)xml.Attribute("type") ?? 0;
+            HashSet<int> cameras = new HashSet<int>(xml.Elements("CAMERA").Select(c => (int)c.Attribute("uid")));
+            XElement result = new XElement("SEARCH_RESULT", new XAttribute("is_daylight", 0));
+            lock (_recordings)
+            {
+                foreach (int[] r in _recordings.Where(r => cameras.Contains(r[0]) && r[1] <= end && (r[2] == 0 ? Now() : r[2]) >= start && (sub != 3 || type == 0 || (r[3] & type) != 0)))
+                {
+                    int rEnd = r[2] == 0 ? Now() : r[2];
+                    if (sub == 1)
+                    {
+                        for (int day = Math.Max(r[1], start) / 86400 * 86400; day <= Math.Min(rEnd, end); day += 86400)
+                            if (!result.Elements().Any(e => (int)e.Attribute("uid") == r[0] && (int)e.Attribute("start") == day))
+                                result.Add(new XElement("ITEM", new XAttribute("uid", r[0]), new XAttribute("start", day), new XAttribute("end", day + 86399), new XAttribute("type", r[3])));
+                    }
+                    else
+                        result.Add(new XElement("ITEM", new XAttribute("uid", r[0]), new XAttribute("start", r[1]), new XAttribute("end", rEnd), new XAttribute("type", r[3])));
+                }
+            }
+            return result;
+        }
+
+        private void ServeMedia(Client link)
+        {
+            VnpCommand request = VnpCommand.Read(link.Stream);
+            if (request == null || request.Command != 28)
+                return;
+            StorageClient owner;
+            lock (_storageClients) owner = _storageClients.FirstOrDefault(c => c.Session == request.Session);
+            link.Send(request.Reply(owner == null ? RES_MEDIA_NO_SESSION : RES_OK, null));
+            if (owner == null)
+                return;
+            if (request.Body.Length > 0 && request.Body[0] == 1)
+                owner.LiveLink = link;
+            while (VnpCommand.Read(link.Stream) != null) { }  // talk-back audio and the like are read and dropped
+        }
+
+        /// <summary>
+        /// Sends a video frame (a key frame every tenth) and every fourth period an audio frame to each open
+        /// live media session.
+        /// </summary>
+        private void Stream()
+        {
+            for (int tick = 0; !_stopped; tick++)
+            {
+                Thread.Sleep(FrameIntervalMs);
+                StorageClient[] clients;
+                lock (_storageClients) clients = _storageClients.ToArray();
+                foreach (StorageClient c in clients)
+                {
+                    Client link = c.LiveLink;
+                    if (link == null)
+                        continue;
+                    KeyValuePair<uint, uint>[] streams;
+                    lock (c.Streams) streams = c.Streams.ToArray();
+                    foreach (KeyValuePair<uint, uint> s in streams)
+                    {
+                        ushort seq = c.FrameSequence++;
+                        bool key = seq % 10 == 0;
+                        byte[] frame = new byte[key ? 4000 : 900];
+                        frame[3] = 1; frame[4] = (byte)(key ? 0x65 : 0x41);
+                        for (int i = 5; i < frame.Length; i++) frame[i] = (byte)(seq + i);
+                        foreach (byte[] p in Wire.Frame(1, s.Key, seq, frame, 640, 360, key, 1400)) link.Send(p);
+                        if (tick % 4 == 0)
+                            foreach (byte[] p in Wire.Frame(2, s.Key, seq, new byte[320], 0, 0, false, 1400)) link.Send(p);
+                    }
+                }
+            }
+        }
+
+        #endregion
+    }
+}
