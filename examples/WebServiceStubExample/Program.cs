@@ -16,6 +16,9 @@ namespace WebServiceStubExample
             string strID = args.Length > 2 ? args[2] : "admin";
             string strPassword = args.Length > 3 ? args[3] : "admin";
 
+            // Mono's HttpWebRequest waits on thread-pool work: GET_PARALLEL's blocked callers starve a pool that grows slowly
+            System.Threading.ThreadPool.SetMinThreads(100, 100);
+
             WebServiceStub stub = new WebServiceStub(strAddress, strPort, true);
 
             // 1. no session yet : the call is refused before it is sent

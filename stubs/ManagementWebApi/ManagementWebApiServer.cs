@@ -177,9 +177,8 @@ namespace ManagementWebApi
                         int nStatus = OnRequest(request, ref strReply);
                         byte[] body = Encoding.UTF8.GetBytes(strReply);
                         string strHead = "HTTP/1.1 " + nStatus + " " + (HttpStatusCode)nStatus + "\r\nContent-Type: application/json;charset=UTF-8\r\nContent-Length: " + body.Length + "\r\n" + request.m_strReplyHeaders + "\r\n";
-                        byte[] head = Encoding.ASCII.GetBytes(strHead);
-                        stream.Write(head, 0, head.Length);
-                        stream.Write(body, 0, body.Length);
+                        byte[] reply = Encoding.ASCII.GetBytes(strHead).Concat(body).ToArray();
+                        stream.Write(reply, 0, reply.Length);
                         string strConnection;
                         if (request.m_dicHeader.TryGetValue("Connection", out strConnection) && strConnection.Equals("close", StringComparison.OrdinalIgnoreCase))
                         {
