@@ -25,6 +25,7 @@ namespace VnpServer
         public string Password = "4321";
         public int CameraCount = 2;
         public int FrameIntervalMs = 40;
+        public int Heartbeats;
 
         public int MasterPort { get; private set; }
         public int StoragePort { get; private set; }
@@ -200,6 +201,10 @@ namespace VnpServer
                     case 2: // logout
                         client.Send(request.Reply(RES_OK, null));
                         return;
+                    case 50: // heartbeat
+                        Interlocked.Increment(ref Heartbeats);
+                        client.Send(request.Reply(loggedIn ? RES_OK : RES_NOTCONNECT, null));
+                        break;
                     case 5: // get object: 1 object list, 2 disk info list
                         client.Send(request.Reply(loggedIn ? RES_OK : RES_NOTCONNECT, request.Sub == 1 ? ObjectList() : new XElement("OBJECT_LIST")));
                         break;
