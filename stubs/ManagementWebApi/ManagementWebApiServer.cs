@@ -186,8 +186,9 @@ namespace ManagementWebApi
                         }
                     }
                 }
-                catch (IOException)
+                catch (Exception)
                 {
+                    // connection closed or a request it can't read : drop the connection
                 }
             }
         }
@@ -236,7 +237,12 @@ namespace ManagementWebApi
                 }
             }
 
-            string strLength;
+            string strLength, strExpect;
+            if (request.m_dicHeader.TryGetValue("Expect", out strExpect) && strExpect.Equals("100-continue", StringComparison.OrdinalIgnoreCase))
+            {
+                byte[] proceed = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
+                stream.Write(proceed, 0, proceed.Length);
+            }
             if (request.m_dicHeader.TryGetValue("Content-Length", out strLength))
             {
                 byte[] body = new byte[int.Parse(strLength)];
@@ -512,14 +518,24 @@ namespace ManagementWebApi
                     }
                     return 200;
                 case "DELETE":
-                    table.Remove(item);
-                    foreach (JObject child in m_Channels.m_lstItem.Where(o => (string)o["parentGuid"] == (string)item["guid"]).ToList())
-                    {
-                        m_Channels.Remove(child);
-                    }
+                    Delete(table, item);
                     return 200;
             }
             return 405;
+        }
+
+        // an object goes with its components or channels
+        private void Delete(Table table, JObject item)
+        {
+            table.Remove(item);
+            Table children = table == m_Servers ? m_Components : table == m_Components ? m_Channels : null;
+            if (children != null)
+            {
+                foreach (JObject child in children.m_lstItem.Where(o => (string)o["parentGuid"] == (string)item["guid"]).ToList())
+                {
+                    Delete(children, child);
+                }
+            }
         }
 
         private static JObject Summary(JObject item)
