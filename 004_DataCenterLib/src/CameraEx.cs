@@ -5,7 +5,6 @@ using CommonLib.Channels;
 using CommonLib.Channels.Entities;
 using CommonLib.Control;
 using CommonLib;
-using CommonLib.Device;
 using CommonLib.Json;
 
 using LogLib;

@@ -1,0 +1,48 @@
+using System;
+using Newtonsoft.Json;
+
+namespace CommonLib
+{
+    /// <summary>
+    /// Base of every object the managers pass around: identified by Uuid, placed under ParentUuid.
+    /// </summary>
+    [Serializable]
+    public class BaseObj
+    {
+        protected Guid m_Uuid = Guid.Empty;
+
+        protected Guid m_ParentUuid = Guid.Empty;
+
+        protected DATA_TYPE m_nDataType = DATA_TYPE.NONE;
+
+        public BaseObj()
+        {
+        }
+
+        public BaseObj(Guid uuid, Guid parent_uuid)
+        {
+            m_Uuid = uuid;
+            m_ParentUuid = parent_uuid;
+        }
+
+        [JsonProperty("Uuid")]
+        public Guid Uuid
+        {
+            get { return m_Uuid; }
+            set { m_Uuid = value; }
+        }
+
+        [JsonProperty("ParentUuid")]
+        public Guid ParentUuid
+        {
+            get { return m_ParentUuid; }
+            set { m_ParentUuid = value; }
+        }
+
+        [JsonIgnore]
+        public DATA_TYPE DataType
+        {
+            get { return m_nDataType; }
+        }
+    }
+}

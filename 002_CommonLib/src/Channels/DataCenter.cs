@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CommonLib.Channels.Entities;
+
+namespace CommonLib.Channels
+{
+    /// <summary>
+    /// Register of units (channels and components) and of their entities, keyed by uuid. Every
+    /// table is locked on itself.
+    /// </summary>
+    public class DataCenter
+    {
+        /// <summary>
+        /// One row of the channel table.
+        /// </summary>
+        public class ChannelItem
+        {
+            public BaseUnit m_Unit;
+
+            public ChannelItem(BaseUnit unit)
+            {
+                m_Unit = unit;
+            }
+        }
+
+        protected Dictionary<Guid, ChannelItem> m_lstChannel = new Dictionary<Guid, ChannelItem>();
+
+        protected Dictionary<Guid, BaseEntity> m_lstEntity = new Dictionary<Guid, BaseEntity>();
+
+        /// <summary>
+        /// Adds the unit, or replaces the one stored under its uuid.
+        /// </summary>
+        public virtual void AddChannel(ref BaseUnit unit)
+        {
+            lock (m_lstChannel)
+                m_lstChannel[unit.Uuid] = new ChannelItem(unit);
+        }
+
+        /// <summary>
+        /// Replaces the stored unit of that uuid; an unknown uuid is not added.
+        /// </summary>
+        public virtual void UpdateChannel(BaseUnit unit)
+        {
+            lock (m_lstChannel)
+            {
+                if (m_lstChannel.ContainsKey(unit.Uuid))
+                    m_lstChannel[unit.Uuid].m_Unit = unit;
+            }
+        }
+
+        public virtual void DeleteChannel(Guid uuid)
+        {
+            lock (m_lstChannel)
+                m_lstChannel.Remove(uuid);
+        }
+
+        public BaseUnit GetChannel(Guid uuid)
+        {
+            ChannelItem item;
+            lock (m_lstChannel)
+                return m_lstChannel.TryGetValue(uuid, out item) ? item.m_Unit : null;
+        }
+
+        public List<BaseUnit> GetAllChannelList()
+        {
+            lock (m_lstChannel)
+                return m_lstChannel.Values.Select(item => item.m_Unit).ToList();
+        }
+
+        /// <summary>
+        /// Appends to lstChannel the units whose parent is uuid.
+        /// </summary>
+        public void GetSubChannels(Guid uuid, ref List<BaseUnit> lstChannel)
+        {
+            lock (m_lstChannel)
+                lstChannel.AddRange(m_lstChannel.Values.Select(item => item.m_Unit).Where(unit => unit.ParentUuid == uuid));
+        }
+
+        /// <summary>
+        /// Adds or replaces the entity and lists it in its parent channel's entity map.
+        /// </summary>
+        public virtual void AddEntity(ref BaseEntity entity)
+        {
+            lock (m_lstEntity)
+                m_lstEntity[entity.Uuid] = entity;
+
+            BaseChannel channel = GetChannel(entity.ParentUuid) as BaseChannel;
+            if (channel != null)
+                channel.m_lstEntity[entity.Uuid] = entity.Type;
+        }
+
+        /// <summary>
+        /// Replaces the stored entity of that uuid; an unknown uuid is not added.
+        /// </summary>
+        public virtual void UpdateEntity(BaseEntity entity)
+        {
+            lock (m_lstEntity)
+            {
+                if (m_lstEntity.ContainsKey(entity.Uuid))
+                    m_lstEntity[entity.Uuid] = entity;
+            }
+        }
+
+        public virtual void DeleteEntity(Guid uuid)
+        {
+            lock (m_lstEntity)
+                m_lstEntity.Remove(uuid);
+        }
+
+        public BaseEntity GetEntity(Guid uuid)
+        {
+            BaseEntity entity;
+            lock (m_lstEntity)
+                return m_lstEntity.TryGetValue(uuid, out entity) ? entity : null;
+        }
+    }
+}

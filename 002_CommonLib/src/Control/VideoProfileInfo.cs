@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+
+namespace CommonLib.Control
+{
+    [Flags]
+    public enum PROFILE_STATUS : uint
+    {
+        NONE = 0,
+        DISABLED = 0x01,
+    }
+
+    /// <summary>
+    /// One stream profile of a camera and the codec settings it offers.
+    /// </summary>
+    [Serializable]
+    public class VideoProfileInfo
+    {
+        public uint m_nProfile;
+        public Guid m_nCamUuid = Guid.Empty;
+        public uint Capability;
+        public VideoInfo m_VideoGetInfo = new VideoInfo();
+        public uint m_nResolutionCap;
+        public uint m_nFrameRateCap;
+        public uint m_nQualityCap;
+        public CODEC_TYPE m_nVideoCodec;
+        public uint m_nFisheyeLensType;
+        public uint m_nInstType;
+        public uint m_nCameraViewMode;
+        public List<FishEyeSubMenu> m_lstFishEyeSubMemu = new List<FishEyeSubMenu>();
+    }
+
+    [Serializable]
+    public class VideoInfo
+    {
+        public uint m_nProfile;
+        public uint m_nCodecCount;
+        public uint m_nCurrentCodecID;
+        public List<CodecInfo> m_lstCodecInfo = new List<CodecInfo>();
+    }
+
+    [Serializable]
+    public class ResolutionInfo
+    {
+        public int m_nWidth;
+        public int m_nHeight;
+    }
+
+    /// <summary>
+    /// Settings of one codec of a profile; the *Value fields are 1-based positions in their lists.
+    /// </summary>
+    [Serializable]
+    public class CodecInfo
+    {
+        public uint m_nCodecID;
+        public uint m_ChangedType;
+        public CODEC_TYPE m_CodecType;
+        public uint m_nQualityCount;
+        public uint m_nQualityValue;
+        public uint m_nCompressCount;
+        public uint m_nCompressValue;
+        public uint m_nFrameRateCount;
+        public uint m_nFrameRateValue;
+        public uint m_nResolutionCount;
+        public int m_nResolutionValue;
+        public List<ushort> m_lstFrameRateInfo = new List<ushort>();
+        public List<ResolutionInfo> m_lstResolutionInfo = new List<ResolutionInfo>();
+        public uint m_nBitrateControlCount;
+        public uint m_BitrateControlValue;
+        public uint m_nBitrateValue;
+        public uint m_nGOPSizeMin;
+        public uint m_nGOPSizeMax;
+        public uint m_nGOPSizeValue;
+        public uint m_ProfileMode;
+        public uint m_nSensorResolutionWidth;
+        public uint m_nSensorResolutionHeight;
+        public uint m_nCropMode;
+        public uint m_nCropX;
+        public uint m_nCropY;
+        public uint m_nCropWidth;
+        public uint m_nCropHeight;
+    }
+
+    [Serializable]
+    public class FishEyeSubMenu
+    {
+        public uint m_nIndex;
+        public uint m_nType;
+        public float m_fPan;
+        public float m_fTilt;
+        public float m_fZoom;
+    }
+
+    /// <summary>
+    /// A privacy mask of a camera's picture.
+    /// </summary>
+    [Serializable]
+    public class MaskRect
+    {
+        public int m_nX;
+        public int m_nY;
+        public int m_nWidth;
+        public int m_nHeight;
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using CommonLib;
+
+namespace LogLib
+{
+    /// <summary>
+    /// Writes the programs' log lines, with time, level and the writing class, to the console and,
+    /// once LogFile is set, to that file.
+    /// </summary>
+    public static class LogManager
+    {
+        public enum LEVEL
+        {
+            level_error = 1,
+            level_warning,
+            level_info,
+            level_trace,
+        }
+
+        public const int LOG_LEVEL_ERROR = (int)LEVEL.level_error;
+        public const int LOG_LEVEL_INFO = (int)LEVEL.level_info;
+
+        private static readonly object m_Lock = new object();
+
+        /// <summary>
+        /// File the lines are appended to; null writes to the console only.
+        /// </summary>
+        public static string LogFile = null;
+
+        public static void OutputDebugString(string strMessage)
+        {
+            Write("INFO", null, strMessage);
+        }
+
+        public static void OutputDebugString(int nLevel, object Sender, string strMessage)
+        {
+            Write(((LEVEL)nLevel).ToString(), Sender, strMessage);
+        }
+
+        public static void OutputDebugString(LOG_TYPE nType, object Sender, string strMessage)
+        {
+            Write(nType.ToString(), Sender, strMessage);
+        }
+
+        private static void Write(string strLevel, object Sender, string strMessage)
+        {
+            string strLine = string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} [{1}] {2}{3}", DateTime.Now, strLevel,
+                                           Sender == null ? "" : "[" + Sender.GetType().Name + "] ", strMessage);
+            lock (m_Lock)
+            {
+                Console.WriteLine(strLine);
+                Console.Out.Flush();
+                if (LogFile != null)
+                    File.AppendAllText(LogFile, strLine + Environment.NewLine);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Identities of this gateway and of the management server it belongs to.
+    /// </summary>
+    public static class GlobalValue
+    {
+        public static Guid MediaGatewayUuid = Guid.Empty;
+
+        public static Guid ManagementServerUuid = Guid.Empty;
+    }
+}

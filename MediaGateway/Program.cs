@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Threading;
+using CommonLib;
+using DataCenterLib;
+using LogLib;
+
+namespace MediaGateway
+{
+    /// <summary>
+    /// The media gateway host: reads the settings, creates the data center and the managers, runs
+    /// until it is told to stop (Ctrl+C, or "stop" on its input) and then stops them.
+    /// </summary>
+    public class Program
+    {
+        private MGDataCenter m_DataCenter = null;
+
+        public static int Main(string[] args)
+        {
+            string strConfig = args.Length > 0 ? args[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MediaGateway.ini");
+            Program gateway = new Program();
+            ManualResetEvent evtStop = new ManualResetEvent(false);
+
+            Console.CancelKeyPress += delegate (object sender, ConsoleCancelEventArgs e) { e.Cancel = true; evtStop.Set(); };
+            Thread inputThread = new Thread(delegate ()
+            {
+                string strLine;
+                while ((strLine = Console.ReadLine()) != null)
+                {
+                    if (strLine.Trim() == "stop")
+                    {
+                        evtStop.Set();
+                        break;
+                    }
+                }
+            });
+            inputThread.IsBackground = true;
+
+            gateway.Start(strConfig);
+            inputThread.Start();
+            evtStop.WaitOne();
+            gateway.Stop();
+            return 0;
+        }
+
+        public void Start(string strConfig)
+        {
+            SystemConfig.Load(strConfig);
+            string strLogFile = SystemConfig.GetValue("LogFile", "");
+            if (strLogFile != "")
+                LogManager.LogFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(strConfig)), strLogFile);
+
+            m_DataCenter = new MGDataCenter();
+
+            LogManager.OutputDebugString(LOG_TYPE.INFO, this, "[INFO] Media gateway running");
+        }
+
+        public void Stop()
+        {
+            LogManager.OutputDebugString(LOG_TYPE.INFO, this, "[INFO] Media gateway stopped");
+        }
+    }
+}
