@@ -49,6 +49,7 @@ namespace MediaGateway
             string strLogFile = SystemConfig.GetValue("LogFile", "");
             if (strLogFile != "")
                 LogManager.LogFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(strConfig)), strLogFile);
+            NetworkLib.Util.D_OutputDebugString = LogManager.OutputDebugString;
 
             m_DataCenter = new MGDataCenter();
 
