@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading;
 using CommonLib;
 using DataCenterLib;
+using DllCsServerMan;
 using LogLib;
 
 namespace MediaGateway
@@ -14,6 +15,7 @@ namespace MediaGateway
     public class Program
     {
         private MGDataCenter m_DataCenter = null;
+        private CsServerMan m_CsServerMan = null;
 
         public static int Main(string[] args)
         {
@@ -52,12 +54,16 @@ namespace MediaGateway
             NetworkLib.Util.D_OutputDebugString = LogManager.OutputDebugString;
 
             m_DataCenter = new MGDataCenter();
+            m_CsServerMan = new CsServerMan(m_DataCenter);
+
+            m_CsServerMan.StartService();
 
             LogManager.OutputDebugString(LOG_TYPE.INFO, this, "[INFO] Media gateway running");
         }
 
         public void Stop()
         {
+            m_CsServerMan.StopService();
             LogManager.OutputDebugString(LOG_TYPE.INFO, this, "[INFO] Media gateway stopped");
         }
     }

@@ -25,14 +25,23 @@ namespace CommonLib
             m_ParentUuid = parent_uuid;
         }
 
-        [JsonProperty("Uuid")]
+        /// <summary>
+        /// Name of the class, sent with the object so the receiver can make the same class.
+        /// </summary>
+        [JsonProperty("TypeName")]
+        public virtual string TypeName
+        {
+            get { return GetType().Name; }
+        }
+
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command), JsonProperty("Uuid")]
         public Guid Uuid
         {
             get { return m_Uuid; }
             set { m_Uuid = value; }
         }
 
-        [JsonProperty("ParentUuid")]
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command), JsonProperty("ParentUuid")]
         public Guid ParentUuid
         {
             get { return m_ParentUuid; }

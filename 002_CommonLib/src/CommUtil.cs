@@ -1,4 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Text;
 
 namespace CommonLib
@@ -15,6 +20,75 @@ namespace CommonLib
             foreach (byte b in btOID)
                 sb.Append(b.ToString("X2"));
             strOID = sb.ToString();
+        }
+    
+        /// <summary>
+        /// MAC addresses of the network interfaces that are up, as 12 hex digits.
+        /// </summary>
+        public static List<string> GetMacAddressList()
+        {
+            return NetworkInterface.GetAllNetworkInterfaces()
+                .Where(nic => nic.OperationalStatus == OperationalStatus.Up && nic.GetPhysicalAddress().GetAddressBytes().Length == 6)
+                .Select(nic => nic.GetPhysicalAddress().ToString()).ToList();
+        }
+
+        /// <summary>
+        /// IPv4 addresses of this machine.
+        /// </summary>
+        public static List<string> GetIPAddressList()
+        {
+            return NetworkInterface.GetAllNetworkInterfaces()
+                .SelectMany(nic => nic.GetIPProperties().UnicastAddresses)
+                .Where(a => a.Address.AddressFamily == AddressFamily.InterNetwork)
+                .Select(a => a.Address.ToString()).ToList();
+        }
+
+        /// <summary>
+        /// First IPv4 address of the interface with that MAC (separators ignored); "" if none.
+        /// </summary>
+        public static string GetIPAddressFromMac(string strMac)
+        {
+            string strKey = strMac.Replace(":", "").Replace("-", "").ToUpper();
+            foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
+            {
+                if (nic.GetPhysicalAddress().ToString() != strKey)
+                    continue;
+                foreach (UnicastIPAddressInformation addr in nic.GetIPProperties().UnicastAddresses)
+                {
+                    if (addr.Address.AddressFamily == AddressFamily.InterNetwork)
+                        return addr.Address.ToString();
+                }
+            }
+            return "";
+        }
+
+        public static bool IsExistsFile(string strFileName)
+        {
+            return File.Exists(strFileName);
+        }
+
+        /// <summary>
+        /// Writes nLength bytes of btData from nOffset to the file, replacing it.
+        /// </summary>
+        public static void SaveFile(string strFileName, byte[] btData, int nOffset, int nLength)
+        {
+            using (FileStream stream = new FileStream(strFileName, FileMode.Create, FileAccess.Write))
+                stream.Write(btData, nOffset, nLength);
+        }
+
+        /// <summary>
+        /// Reads a value under the machine's software key; strKey is "subkey\\value". The value
+        /// stays as it is when the key is missing.
+        /// </summary>
+        public static void GetRegValue(string strKey, ref string strValue)
+        {
+            int nPos = strKey.LastIndexOf('\\');
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\" + strKey.Substring(0, Math.Max(nPos, 0))))
+            {
+                object value = key == null ? null : key.GetValue(strKey.Substring(nPos + 1));
+                if (value != null)
+                    strValue = value.ToString();
+            }
         }
     }
 }

@@ -13,6 +13,8 @@ namespace CommonLib
 
         public Dictionary<ADDRESS_TYPE, ushort> m_lstPort = new Dictionary<ADDRESS_TYPE, ushort>();
 
+        public bool m_bUseSSL = false;
+
         public void SetAddress(ADDRESS_TYPE nType, string strAddress, ushort nPort)
         {
             m_lstAddress[nType] = strAddress;

@@ -7,12 +7,53 @@ namespace CommonLib
     public enum SUB_REQ_TYPE : uint
     {
         NONE = 0,
+        OBJECT_CAMERA,
+        OBJECT_MANAGEMENT_SERVER,
+        OBJECT_MEDIA_GATEWAY_USE_STATUS,
+        OBJECT_UPDATE_MULTICAST,
+        SUB_LIVE_OPEN_PAI,
+        SUB_LIVE_OPEN_PU,
+        SUB_PLAY_OPEN,
+        SUB_LIVE_TALK,
+        SUB_ACTIVATE_OFFLINE_EVENT,
     }
 
     public enum RES_CODE : int
     {
         RES_SUCCESS = 0,
-        RES_FAIL,
+        RES_FAILED,
+        ERR_AUTHORITY,
+        ERR_NOTCONNECT,
+        RES_NO_FILE,
+        SUCCESS = RES_SUCCESS,
+        RES_INVALID_LOGIN_ID = ERR_AUTHORITY,
+        RES_FAIL = RES_FAILED,
+    }
+
+    public enum RESULT : int
+    {
+        SUCCESS = 0,
+        FAILED = -1,
+    }
+
+    /// <summary>
+    /// Results the managers return from their calls.
+    /// </summary>
+    public static class Consts
+    {
+        public const int SUCCESS = 0;
+        public const int NOT_CONNECTED = -1;
+        public const int ERR_NOTCONNECT = -2;
+        public const int ERR_INVALID_SESSID = -3;
+        public const int ERR_STREAM_TYPE = -4;
+    }
+
+    /// <summary>
+    /// Result codes of service-level replies.
+    /// </summary>
+    public static class ResCode
+    {
+        public const RES_CODE RSLT_SERVICE_IS_INVALID_STATE = RES_CODE.ERR_NOTCONNECT;
     }
 
     /// <summary>
@@ -195,6 +236,16 @@ namespace CommonLib
     }
 
     /// <summary>
+    /// Metadata that goes with a stream's frames.
+    /// </summary>
+    [Serializable]
+    public class MetaInfo
+    {
+        public byte[] m_btMetaData;
+        public uint m_nTimeStamp;
+    }
+
+    /// <summary>
     /// Frames of one stream (m_nMediaID) of one unit, on their way to the session that asked.
     /// </summary>
     [Serializable]
@@ -204,6 +255,9 @@ namespace CommonLib
         public uint m_nSessID;
         public uint m_nMediaID;
         public STREAM_TYPE m_nStreamType;
+        public uint m_nMediaControlID;
+        public CAMERA_VIEW_MODE m_nViewMode;
+        public MetaInfo m_MetaInfo = null;
         public ushort m_nMulticastPort;
         public string m_strMulticastIP = "";
         public string m_strName = "";

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace CommonLib
 {
@@ -6,6 +7,7 @@ namespace CommonLib
     /// Calendar time as the devices and consoles exchange it; bDST is 1 in daylight saving time.
     /// </summary>
     [Serializable]
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public class SYSTEM_TIME
     {
         public int wYear;

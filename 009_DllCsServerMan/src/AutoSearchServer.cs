@@ -176,10 +176,11 @@ namespace DllCsServerMan
                     return;
                 }
 
-                // Replies go to the broadcast address, not to the sender, so any listener on the
-                // client port receives them.
+                // Replies go to the address of the AutoScanReplyAddress setting (the broadcast
+                // address by default), not to the sender, so any listener on the client port there
+                // receives them.
                 IPEndPoint destEP =
-                    new IPEndPoint(IPAddress.Broadcast, (int)DEF_VALUE.AUTOSCAN_CLIENT_MG_PORT);
+                    new IPEndPoint(IPAddress.Parse(SystemConfig.GetValue("AutoScanReplyAddress", IPAddress.Broadcast.ToString())), (int)DEF_VALUE.AUTOSCAN_CLIENT_MG_PORT);
 
                 int nAutoscanRspPacketSize = Marshal.SizeOf(typeof(CS_AUTOSCAN_PACKET));
                 byte[] abytPacket = new byte[nAutoscanRspPacketSize];

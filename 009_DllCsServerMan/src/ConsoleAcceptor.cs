@@ -4,6 +4,7 @@ using System.Security.Cryptography;
 
 using LogLib;
 using CommonLib;
+using IManager = CommonLib.IManager;
 using NetworkLib;
 
 namespace DllCsServerMan

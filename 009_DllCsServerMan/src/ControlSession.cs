@@ -1,6 +1,7 @@
 namespace DllCsServerMan
 {
     using CommonLib;
+    using IManager = CommonLib.IManager;
     using CommonLib.Control;
     using CommonLib.Json;
     using CommonLib.Network;
@@ -82,11 +83,14 @@ namespace DllCsServerMan
                     switch (ResObj.m_nCommand)
                     {
                         case REQ_TYPE.REQ_LOGIN:
+                            buffer = this.MakeResponsePacket(ResObj, MessageType.CSCommJsonPacket);
                             if (ResObj.m_nResCode == RES_CODE.RES_INVALID_LOGIN_ID)
                             {
+                                // The refusal is sent before the session is closed.
+                                base.Send(new NetworkLib.SendPacket(base.Client, buffer));
                                 base.Close();
+                                return 0;
                             }
-                            buffer = this.MakeResponsePacket(ResObj, MessageType.CSCommJsonPacket);
                             break;
 
                         case REQ_TYPE.REQ_GET_STATUS:

@@ -311,8 +311,6 @@ namespace DllCsServerMan
 						Marshal.StructureToPtr(LoginPacket, bodyBuffer, false);
 						Marshal.Copy(bodyBuffer, bSendData, byteOfCSHeaderPacket, PacketHeader.nBodySize);
 						Marshal.FreeHGlobal(bodyBuffer);
-						SendPacket packet = new SendPacket(Client, bSendData); 
-						base.BeginSend(packet, true);
 					}
 
 					else if (ResObj.m_nCommand == REQ_TYPE.REQ_SERV_UNREGIST_MEDIA_SRC)

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 
 using NetworkLib;
 using CommonLib;
+using IManager = CommonLib.IManager;
 using LogLib;
 using DataCenterLib;
 
@@ -217,7 +218,7 @@ namespace DllCsServerMan
                         if (bBuffer.Length <= nUdpPackSize)
                         {
                             SendPacket oPacket = new SendPacket(m_Sock, bBuffer, endp);
-                            BeginSend(oPacket);
+                            BeginSend(oPacket, true);
                         }
                         else
                         {
@@ -242,7 +243,7 @@ namespace DllCsServerMan
         {
             SendPacket packet = (SendPacket) state;
 
-            BeginSend(packet);
+            BeginSend(packet, true);
         }
 
         #region UDPÀü¼Û½Ã frame drop Ã³¸®

@@ -8,7 +8,6 @@ using LogLib;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using CommonLib.JSON.VNPE;
 
 namespace DllCsServerMan
 {
@@ -19,6 +18,7 @@ namespace DllCsServerMan
         STAT_CONNECTED,      // ¿¬°á ¿Ï·á ÈÄ
         STAT_DISCONNECTING,  // ¿¬°á Á¾·á ÁøÇàÁß 
         STAT_DISCONNECTED,   // ¿¬°á Á¾·á ¿Ï·á
+        STAT_UNKNOWN,
     }
 
 	/// <summary>

@@ -5,6 +5,26 @@ using CommonLib;
 namespace LogLib
 {
     /// <summary>
+    /// Kind of a log line, written beside its level.
+    /// </summary>
+    public enum SUB_LOG_TYPE
+    {
+        ERROR,
+        LOG_CRITICAL,
+        LOG_DEBUG,
+        LOG_ERROR,
+        LOG_TYPE_FILE,
+        SERVERMAN,
+        SUB_LOG_SOCK_CLOSE,
+    }
+
+    public enum DEBUG_LOG_TYPE
+    {
+        DEBUG_LOG_IMAGE,
+        MSG_MP_MONITOR,
+    }
+
+    /// <summary>
     /// Writes the programs' log lines, with time, level and the writing class, to the console and,
     /// once LogFile is set, to that file.
     /// </summary>
@@ -31,6 +51,26 @@ namespace LogLib
         public static void OutputDebugString(string strMessage)
         {
             Write("INFO", null, strMessage);
+        }
+
+        public static void OutputDebugString(string strMessage, SUB_LOG_TYPE nSubType)
+        {
+            Write(nSubType.ToString(), null, strMessage);
+        }
+
+        public static void OutputDebugString(LOG_TYPE nType, object Sender, string strMessage, SUB_LOG_TYPE nSubType)
+        {
+            Write(nType + "/" + nSubType, Sender, strMessage);
+        }
+
+        public static void OutputDebugString(LOG_TYPE nType, object Sender, string strMessage, DEBUG_LOG_TYPE nDebugType)
+        {
+            Write(nType + "/" + nDebugType, Sender, strMessage);
+        }
+
+        public static void OutputDebugString(int nLevel, object Sender, string strMessage, SUB_LOG_TYPE nSubType)
+        {
+            Write((LEVEL)nLevel + "/" + nSubType, Sender, strMessage);
         }
 
         public static void OutputDebugString(int nLevel, object Sender, string strMessage)

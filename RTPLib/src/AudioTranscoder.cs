@@ -8,7 +8,6 @@ namespace RTPLib
     /// Turns an audio frame into G.711 in place (the callers packetize the same object after):
     /// linear PCM (16-bit little-endian signed, or 8-bit unsigned; any channels and rate) is mixed
     /// to mono, brought to 8 kHz and encoded; µ-law and A-law are converted into each other.
-    /// CommonLib has no codec name for linear PCM, so a frame with CODEC_TYPE.NONE counts as PCM.
     /// Other codecs need a decoder this library lacks: NotSupportedException (the callers log it
     /// and send the frame as it is).
     /// </summary>
@@ -29,7 +28,7 @@ namespace RTPLib
                 for (int i = 0; i < btSrc.Length; i++)
                     nSamples[i] = frame.m_nCodecType == CODEC_TYPE.G711_ULAW ? MuLawDecode(btSrc[i]) : ALawDecode(btSrc[i]);
             }
-            else if (frame.m_nCodecType == CODEC_TYPE.NONE)
+            else if (frame.m_nCodecType == CODEC_TYPE.PCM)
             {
                 nSamples = ToMono8k(btSrc, frame.m_nBits, Math.Max(1, frame.m_nChannel), frame.m_nSampling);
             }

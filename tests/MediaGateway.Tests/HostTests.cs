@@ -17,7 +17,10 @@ namespace MediaGateway.Tests
             string strDir = Path.Combine(Path.GetTempPath(), "mg-host-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(strDir);
             string strIni = Path.Combine(strDir, "MediaGateway.ini");
-            File.WriteAllText(strIni, "LogFile=gw.log\n");
+            System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            File.WriteAllText(strIni, "LogFile=gw.log\nMGPort=" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "\n");
+            probe.Stop();
 
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MediaGateway.exe") + "\" \"" + strIni + "\"");
             psi.UseShellExecute = false;

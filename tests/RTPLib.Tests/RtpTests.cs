@@ -132,19 +132,19 @@ public class RtpTests
         short[] pcm = { 0, 32767, -32768, 1000, -1 };
         byte[] raw = pcm.SelectMany(BitConverter.GetBytes).ToArray();
         var t = new AudioTranscoder();
-        var f = new AudioFrame { m_nCodecType = CODEC_TYPE.NONE, m_btFrame = raw };
+        var f = new AudioFrame { m_nCodecType = CODEC_TYPE.PCM, m_btFrame = raw };
         t.TranscodeToG711(ref f);
         Assert.Equal(new byte[] { 0xFF, 0x80, 0x00, 0xCE, 0x7F }, f.m_btFrame);
         Assert.Equal(CODEC_TYPE.G711_ULAW, f.m_nCodecType);
         t.TranscodeToG711(ref f, CODEC_TYPE.G711_ALAW);                 // µ-law -> A-law through linear
         Assert.Equal(new byte[] { 0xD5, 0xAA, 0x2A, 0xFB, 0xD5 }, f.m_btFrame);
-        var a = new AudioFrame { m_nCodecType = CODEC_TYPE.NONE, m_btFrame = raw };
+        var a = new AudioFrame { m_nCodecType = CODEC_TYPE.PCM, m_btFrame = raw };
         t.TranscodeToG711(ref a, CODEC_TYPE.G711_ALAW);
         Assert.Equal(new byte[] { 0xD5, 0xAA, 0x2A, 0xFA, 0x55 }, a.m_btFrame);
 
         // 16 kHz stereo: channels averaged, pairs of samples averaged to 8 kHz.
         short[] st = { 1000, 3000, 1000, 3000, -500, -500, -1500, -1500 };
-        var s = new AudioFrame { m_nCodecType = CODEC_TYPE.NONE, m_nChannel = 2, m_nSampling = 16000, m_btFrame = st.SelectMany(BitConverter.GetBytes).ToArray() };
+        var s = new AudioFrame { m_nCodecType = CODEC_TYPE.PCM, m_nChannel = 2, m_nSampling = 16000, m_btFrame = st.SelectMany(BitConverter.GetBytes).ToArray() };
         t.TranscodeToG711(ref s, CODEC_TYPE.G711_ALAW);
         Assert.Equal(new byte[] { 0xEA, 0x7A }, s.m_btFrame);        // 2000, -1000
         Assert.Equal(8000, s.m_nSampling);

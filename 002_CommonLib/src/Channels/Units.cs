@@ -78,7 +78,7 @@ namespace CommonLib.Channels
         {
         }
 
-        public virtual string TypeName
+        public override string TypeName
         {
             get { return "Camera"; }
         }
@@ -118,6 +118,11 @@ namespace CommonLib.Channels
     [Serializable]
     public class ManagementServer : BaseComponent
     {
+        /// <summary>
+        /// Certificate (PFX) the gateway's TLS ports use when NetInfo.m_bUseSSL is set.
+        /// </summary>
+        public string m_strCertFileName = "";
+
         public ManagementServer(Guid uuid, Guid parent_uuid)
             : base(uuid, parent_uuid, CHANNEL_TYPE.MANAGEMENT_SERVER)
         {

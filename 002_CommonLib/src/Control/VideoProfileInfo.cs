@@ -26,7 +26,7 @@ namespace CommonLib.Control
         public CODEC_TYPE m_nVideoCodec;
         public uint m_nFisheyeLensType;
         public uint m_nInstType;
-        public uint m_nCameraViewMode;
+        public CAMERA_VIEW_MODE m_nCameraViewMode;
         public List<FishEyeSubMenu> m_lstFishEyeSubMemu = new List<FishEyeSubMenu>();
     }
 

@@ -9,6 +9,13 @@ namespace CommonLib.Json
     {
         Command,
         INF_CAMERA,
+        CSCommJsonPacket,
+        CSContainer,
+        CSEventContainer,
+        CSNodeChannelListPacket,
+        CSActive_OfflineEvents,
+        EXTERNAL_TYPE,
+        MAX_TYPE = 0xFFFF,
     }
 
     /// <summary>
