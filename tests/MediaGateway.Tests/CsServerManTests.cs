@@ -29,7 +29,7 @@ namespace MediaGateway.Tests
             m_nPort = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             string strIni = Path.GetTempFileName();
-            File.WriteAllText(strIni, string.Format("MGPort={0}\nMacAddress=02:00:00:00:00:01\nMGNIC1=127.0.0.1\nAutoScanReplyAddress=127.0.0.1\n", m_nPort));
+            File.WriteAllText(strIni, string.Format("MGPort={0}\nSSLPort={1}\nMacAddress=02:00:00:00:00:01\nMGNIC1=127.0.0.1\nAutoScanReplyAddress=127.0.0.1\n", m_nPort, m_nPort + 2));
             SystemConfig.Load(strIni);
             m_Cs = new CsServerMan(new MGDataCenter());
             m_Cs.StartService();
@@ -83,6 +83,53 @@ namespace MediaGateway.Tests
                     anyone.LogIn("", out nRes);
                     Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
                 }
+            }
+        }
+
+        [Fact]
+        public void ManagementServerWithSslOpensTheTlsPorts()
+        {
+            string strDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(strDir);
+            foreach (string strArgs in new[] {
+                "req -x509 -newkey rsa:2048 -nodes -keyout k.pem -out c.pem -subj /CN=mg-test -days 2",
+                "pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 -inkey k.pem -in c.pem -out c.pfx -passout pass:" + m_Cs.GetMgOID() })
+            {
+                System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo("openssl", strArgs) { WorkingDirectory = strDir, UseShellExecute = false, RedirectStandardError = true };
+                using (System.Diagnostics.Process p = System.Diagnostics.Process.Start(psi))
+                {
+                    p.StandardError.ReadToEnd();
+                    Assert.True(p.WaitForExit(30000) && p.ExitCode == 0);
+                }
+            }
+
+            Guid smUuid = Guid.NewGuid();
+            using (CsClient sm = new CsClient(m_nPort))
+            {
+                RES_CODE nRes;
+                sm.LogIn("", out nRes);
+                sm.Send(CS_PACKET_TYPE.CS_PACKET_JSON, REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.OBJECT_MANAGEMENT_SERVER,
+                        "[{\"TypeName\":\"ManagementServer\",\"Uuid\":\"" + smUuid + "\",\"NetInfo\":{\"m_bUseSSL\":true},\"m_strCertFileName\":\"" + Path.Combine(strDir, "c.pfx") + "\"}]");
+                System.Threading.Thread.Sleep(1000);
+            }
+
+            using (TcpClient tcp = new TcpClient("127.0.0.1", m_nPort + 2))
+            using (System.Net.Security.SslStream ssl = new System.Net.Security.SslStream(tcp.GetStream(), false, (o, cert, chain, err) => true))
+            {
+                ssl.AuthenticateAsClient("mg-test");
+                CS_HEADER_PACKET header = new CS_HEADER_PACKET();
+                byte[] btBody = Encoding.UTF8.GetBytes("[{\"TypeName\":\"LogInMedia\",\"SessionType\":0,\"ID\":\"" + smUuid + "\"}]");
+                header.SetHeader(0, CS_PACKET_TYPE.CS_PACKET_JSON, new RequestObj(REQ_TYPE.REQ_LOGIN), btBody.Length);
+                byte[] btPacket = CS_HEADER_PACKET.Binary_StructuresToBytes(header, btBody);
+                ssl.Write(btPacket, 0, btPacket.Length);
+                byte[] btReply = new byte[CsClient.HeaderSize];
+                int nRead = 0;
+                while (nRead < btReply.Length)
+                    nRead += ssl.Read(btReply, nRead, btReply.Length - nRead);
+                header = CS_HEADER_PACKET.Read_BytesToHeader(btReply);
+                Assert.Equal((ushort)REQ_TYPE.REQ_LOGIN, header.nCommand);
+                Assert.Equal((ushort)RES_CODE.RES_SUCCESS, header.nResCode);
+                Assert.NotEqual(0u, header.nSessID);
             }
         }
 
