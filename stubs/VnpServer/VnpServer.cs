@@ -5,11 +5,20 @@
 // pushes the media info (TCP live media), opens and closes media sessions, streams generated video and
 // audio frames on the media link, keeps presets and recordings per camera and answers PTZ, recording and
 // calendar / time / event searches from them. It also answers the master discovery datagram.
+// For the DataManMS client (media servers) it also: listens with TLS on a second port of each server
+// (master, storage, media) once Certificate is set, and names those ports and the TLS setting in the
+// object list; streams metadata frames when Metadata is set; sends camera disconnect / reconnect,
+// alarm and motion events (ObjectStatus); answers the monitoring info (MonitoringXml), the network
+// drive check and the camera IP install.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.IO;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Xml.Linq;
@@ -26,6 +35,12 @@ namespace VnpServer
         public int CameraCount = 2;
         public int FrameIntervalMs = 40;
         public int Heartbeats;
+        public bool Metadata;
+        public X509Certificate2 Certificate;
+        public string MonitoringXml = "<MONITORING_SERVER_INFO cpu=\"12\" occurence_time=\"0\" total_memory=\"4096\" memory=\"1024\"><MONITORING_APP_INFO name=\"VnpServer\" cpu=\"3\" virtual_bytes=\"100\" working_set_private=\"50\" /></MONITORING_SERVER_INFO>";
+        public int MasterSslPort { get; private set; }
+        public int StorageSslPort { get; private set; }
+        public int MediaSslPort { get; private set; }
 
         public int MasterPort { get; private set; }
         public int StoragePort { get; private set; }
@@ -45,7 +60,7 @@ namespace VnpServer
         private class Client
         {
             public TcpClient Tcp;
-            public NetworkStream Stream;
+            public Stream Stream;
             public readonly object Gate = new object();
             public void Send(byte[] bytes) { try { Wire.Write(Stream, Gate, bytes); } catch (Exception) { Tcp.Close(); } }
             public void Send(VnpCommand c) { Send(c.ToBytes()); }
@@ -74,6 +89,12 @@ namespace VnpServer
             MasterPort = Listen(ServeMaster);
             StoragePort = Listen(ServeStorage);
             MediaPort = Listen(ServeMedia);
+            if (Certificate != null)
+            {
+                MasterSslPort = Listen(ServeMaster, true);
+                StorageSslPort = Listen(ServeStorage, true);
+                MediaSslPort = Listen(ServeMedia, true);
+            }
             new Thread(Stream) { IsBackground = true, Name = "VnpServer media" }.Start();
         }
 
@@ -135,7 +156,27 @@ namespace VnpServer
                 foreach (StorageClient c in _storageClients) { c.Tcp.Close(); if (c.LiveLink != null) c.LiveLink.Tcp.Close(); }
         }
 
+        /// <summary>
+        /// Sends an object event to every logged-in master client: the object uid (camera or alarm in)
+        /// with its new status; sub is the event parameter (5 disconnect, 11 reconnect, 4 record status
+        /// with detail 2 start / 3 stop, as alarm and motion are reported).
+        /// </summary>
+        public void ObjectStatus(uint uid, byte sub, byte detail, int status)
+        {
+            XElement obj = ObjectList().Elements().First(e => (uint)e.Attribute("uid") == uid && (string)e.Attribute("type") != "8");
+            obj.SetAttributeValue("status", status);
+            obj.SetAttributeValue("event_type", 9);
+            byte[] evt = Wire.Event(13, sub, detail, new XElement("OBJECT_LIST", obj));
+            lock (_masterClients)
+                foreach (Client c in _masterClients) c.Send(evt);
+        }
+
         private int Listen(Action<Client> serve)
+        {
+            return Listen(serve, false);
+        }
+
+        private int Listen(Action<Client> serve, bool tls)
         {
             TcpListener listener = new TcpListener(_address, 0);
             listener.Start();
@@ -150,7 +191,17 @@ namespace VnpServer
                     tcp.NoDelay = true;
                     new Thread(() =>
                     {
-                        try { serve(new StorageClient { Tcp = tcp, Stream = tcp.GetStream() }); }
+                        try
+                        {
+                            Stream stream = tcp.GetStream();
+                            if (tls)
+                            {
+                                SslStream ssl = new SslStream(stream);
+                                ssl.AuthenticateAsServer(Certificate, false, SslProtocols.Tls12, false);
+                                stream = ssl;
+                            }
+                            serve(new StorageClient { Tcp = tcp, Stream = stream });
+                        }
                         catch (Exception e) { Console.WriteLine("VnpServer: link closed: " + e.Message); }
                         tcp.Close();
                     }) { IsBackground = true }.Start();
@@ -205,6 +256,18 @@ namespace VnpServer
                         Interlocked.Increment(ref Heartbeats);
                         client.Send(request.Reply(loggedIn ? RES_OK : RES_NOTCONNECT, null));
                         break;
+                    case 110: // monitoring info
+                        client.Send(loggedIn ? new VnpCommand { Command = 110, Session = request.Session, Sequence = request.Sequence, Body = Encoding.UTF8.GetBytes(MonitoringXml) } : request.Reply(RES_NOTCONNECT, null));
+                        break;
+                    case 116: // network drive check: the drive comes back mounted
+                        XElement nas = request.Xml;
+                        client.Send(request.Reply(loggedIn && nas != null ? RES_OK : RES_NOTCONNECT, nas == null ? null : new XElement("OBJECT_LIST",
+                            new XElement("NAS", new XAttribute("uid", 500), new XAttribute("type", 39), new XAttribute("parent_p_uid", NvrUid),
+                                new XAttribute("disk_name", (string)nas.Attribute("disk_name") ?? ""), new XAttribute("nas_path", (string)nas.Attribute("nas_path") ?? ""), new XAttribute("status", 1)))));
+                        break;
+                    case 32: // camera IP install
+                        client.Send(request.Reply(loggedIn && request.Xml != null && (string)request.Xml.Attribute("ip_addr") != null ? RES_OK : RES_NOTCONNECT, null));
+                        break;
                     case 5: // get object: 1 object list, 2 disk info list
                         client.Send(request.Reply(loggedIn ? RES_OK : RES_NOTCONNECT, request.Sub == 1 ? ObjectList() : new XElement("OBJECT_LIST")));
                         break;
@@ -222,8 +285,13 @@ namespace VnpServer
                 new XElement("NVR", new XAttribute("uid", NvrUid), new XAttribute("type", 32), new XAttribute("name", "NVR"),
                     new XAttribute("oid", Oid(NvrUid, 0)), new XAttribute("model", "VNP-STANDIN"),
                     new XAttribute("storage_control_port", StoragePort), new XAttribute("storage_media_port", MediaPort),
+                    new XAttribute("storage_control_ssl_port", StorageSslPort), new XAttribute("storage_media_ssl_port", MediaSslPort),
                     new XElement("ADDRESS", new XAttribute("address", _address.ToString())),
-                    new XElement("NETWORK_INFO", new XAttribute("uid", NvrUid), new XAttribute("type", 42), new XAttribute("multicast_port", 0))));
+                    new XElement("NETWORK_INFO", new XAttribute("uid", NvrUid), new XAttribute("type", 42), new XAttribute("multicast_port", 0),
+                        new XAttribute("master_control_ssl_port", MasterSslPort))));
+            if (Certificate != null)
+                list.Add(new XElement("SSL_CONFIG", new XAttribute("uid", NvrUid), new XAttribute("type", 64), new XAttribute("use_ssl", 1),
+                    new XAttribute("host_name", Certificate.GetNameInfo(X509NameType.SimpleName, false))));
             foreach (uint uid in CameraUids)
             {
                 list.Add(CameraXml(uid, 0));
@@ -419,6 +487,8 @@ namespace VnpServer
                         foreach (byte[] p in Wire.Frame(1, s.Key, seq, frame, 640, 360, key, 1400)) link.Send(p);
                         if (tick % 4 == 0)
                             foreach (byte[] p in Wire.Frame(2, s.Key, seq, new byte[320], 0, 0, false, 1400)) link.Send(p);
+                        if (Metadata && tick % 4 == 2)
+                            foreach (byte[] p in Wire.Frame(4, s.Key, seq, Encoding.UTF8.GetBytes("<Metadata camera=\"" + s.Value + "\" frame=\"" + seq + "\" />"), 0, 0, false, 1400)) link.Send(p);
                     }
                 }
             }

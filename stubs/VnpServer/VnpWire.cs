@@ -7,8 +7,9 @@
 //   media header   38 bytes: VNP type major minor media_type is_extension is_marker reserved
 //                            frame_sequence(2) packet_sequence(2) media_session(4) length(4) dev_id(16)
 //   a frame's first media packet starts with the 28-byte video header (frame_size(4) width(2) height(2)
-//   codec frame_type stream_type reserved rec_time_high(8, s) rec_time_low(4, ms) reserved(4)) or the
-//   40-byte audio header (frame_size(4) + 36 reserved).
+//   codec frame_type stream_type reserved rec_time_high(8, s) rec_time_low(4, ms) reserved(4)), the
+//   40-byte audio header (frame_size(4) + 36 reserved) or the 8-byte metadata header (media type 4:
+//   frame_size(4) metadata_type stream_type frame_type reserved).
 using System;
 using System.IO;
 using System.Net.Sockets;
@@ -82,22 +83,30 @@ namespace VnpServer
 
         public static byte[] Event(byte eventId, byte sub, XElement body)
         {
+            return Event(eventId, sub, 0, body);
+        }
+
+        /// <summary>
+        /// An event packet; sub and detail are the header's reserved1 and reserved2.
+        /// </summary>
+        public static byte[] Event(byte eventId, byte sub, byte detail, XElement body)
+        {
             byte[] xml = Encoding.UTF8.GetBytes(body.ToString(SaveOptions.DisableFormatting));
             byte[] b = new byte[12 + xml.Length];
             Start(b, 0, 3);
-            b[4] = eventId; b[5] = sub; b[7] = 1;
+            b[4] = eventId; b[5] = sub; b[6] = detail; b[7] = 1;
             BitConverter.GetBytes((uint)xml.Length).CopyTo(b, 8);
             xml.CopyTo(b, 12);
             return b;
         }
 
         /// <summary>
-        /// The media packets of one frame: mediaType 1 video (28-byte header) or 2 audio (40-byte header),
+        /// The media packets of one frame: mediaType 1 video (28-byte header), 2 audio (40-byte header) or 4 metadata (8-byte header),
         /// split into payloads of at most chunk bytes.
         /// </summary>
         public static byte[][] Frame(byte mediaType, uint mediaSession, ushort frameSequence, byte[] frame, ushort width, ushort height, bool keyFrame, int chunk)
         {
-            int lead = mediaType == 1 ? 28 : 40;
+            int lead = mediaType == 1 ? 28 : mediaType == 4 ? 8 : 40;
             byte[] payload = new byte[lead + frame.Length];
             BitConverter.GetBytes((uint)frame.Length).CopyTo(payload, 0);
             if (mediaType == 1)
@@ -147,10 +156,13 @@ namespace VnpServer
             return b;
         }
 
-        public static void Write(NetworkStream stream, object gate, byte[] bytes)
+        public static void Write(Stream stream, object gate, byte[] bytes)
         {
             lock (gate)
+            {
                 stream.Write(bytes, 0, bytes.Length);
+                stream.Flush();
+            }
         }
     }
 }

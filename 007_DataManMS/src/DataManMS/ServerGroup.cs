@@ -62,7 +62,7 @@ namespace DataManMS
         {
             get
             {
-                return this.storageServer == null ? 0 : this.storageServer.LiveMediaProtocol;
+                return this.storageServer == null ? (byte)0 : this.storageServer.LiveMediaProtocol;
             }
         }
 
@@ -73,7 +73,7 @@ namespace DataManMS
         {
             get
             {
-                return this.storageServer == null ? 0 : this.storageServer.SearchMediaProtocol;
+                return this.storageServer == null ? (byte)0 : this.storageServer.SearchMediaProtocol;
             }
         }
 

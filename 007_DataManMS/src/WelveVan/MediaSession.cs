@@ -1,7 +1,7 @@
-using WelveVan.EventArgs;
+using DataManMS.EventArgs;
 using System.Net.Sockets;
 
-namespace WelveVan
+namespace DataManMS
 {
     abstract class MediaSession : Session
     {

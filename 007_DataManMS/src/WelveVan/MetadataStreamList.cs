@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 
-namespace WelveVan
+namespace DataManMS
 {
     internal sealed class MetadataStreamList : List<MetadataStream>
     {

@@ -66,8 +66,12 @@ namespace DataManMS.Network
 			m_strAddress = address;
 			m_nPort		= port;
 
+			// Sends queued for the previous link are dropped; loops of a stopped worker end on its own flag.
+			lock (sendListLock)
+				queSendList.Clear();
 			if (!worker.IsAlive)
 			{
+				worker = new Worker();
 				worker.RequestStart();
 				ThreadPool.QueueUserWorkItem(new WaitCallback(worker.DoWork), this);
 				ThreadPool.QueueUserWorkItem(new WaitCallback(worker.DoSend), this);
@@ -151,8 +155,12 @@ namespace DataManMS.Network
 			m_nSSLPort = port;
 			m_strHostName = hostName;
 	
+			// Sends queued for the previous link are dropped; loops of a stopped worker end on its own flag.
+			lock (sendListLock)
+				queSendList.Clear();
 			if (!worker.IsAlive)
 			{
+				worker = new Worker();
 				worker.RequestStart();
 				ThreadPool.QueueUserWorkItem(new WaitCallback(worker.DoWork), this);
 				ThreadPool.QueueUserWorkItem(new WaitCallback(worker.DoSend), this);
