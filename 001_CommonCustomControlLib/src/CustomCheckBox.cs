@@ -290,7 +290,7 @@ namespace CommonCustomControlLib
 
     public class CustomCheckBoxEx : CustomCheckBox
     {
-        private int _Style;
+        private uint _Style;
         public CustomCheckBoxEx()
             : base()
         {
@@ -298,7 +298,7 @@ namespace CommonCustomControlLib
         }
 
 
-        public int Style
+        public uint Style
         {
             get
             {

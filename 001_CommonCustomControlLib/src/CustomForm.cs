@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 using CommonLib;
 using CommonLib.IManager;
+using WeifenLuo.WinFormsUI.Docking;
 
 namespace CommonCustomControlLib
 {

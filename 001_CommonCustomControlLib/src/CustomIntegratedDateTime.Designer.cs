@@ -1,3 +1,4 @@
+using CommonCustomControlLib.CustomControls;
 using System.Windows.Forms;
 using System;
 using System.ComponentModel;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using CommonLib.Channels;
 using CommonLib;
-using CommonLib.Control.SearchTime;
+using static CommonLib.Control.SearchTime;
 namespace CommonCustomControlLib
 {
     public static class TimeLineCommonFuction

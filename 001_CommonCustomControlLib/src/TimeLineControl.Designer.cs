@@ -1,3 +1,4 @@
+using CommonCustomControlLib.CustomControls;
 namespace CommonCustomControlLib
 {
     partial class TimeLineControl

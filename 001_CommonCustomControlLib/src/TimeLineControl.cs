@@ -6,7 +6,9 @@ using System.Windows.Forms;
 using CommonLib;
 using CommonLib.Channels;
 using CommonLib.Control;
-using CommonLib.Control.SearchTime;
+using static CommonLib.Control.SearchTime;
+using CommonCustomControlLib.CustomControls;
+using CommonCustomControlLib.CustomControls.CustomTimeLine;
 
 
 namespace CommonCustomControlLib

@@ -62,6 +62,31 @@ namespace CommonLib
             return "";
         }
 
+        /// <summary>
+        /// Name of the font family the user interface draws with.
+        /// </summary>
+        public static string GetDefaultFont()
+        {
+            return System.Drawing.SystemFonts.DefaultFont.FontFamily.Name;
+        }
+
+        /// <summary>
+        /// Size of the text drawn in that font on one line.
+        /// </summary>
+        public static System.Drawing.Size MeasureString(string strText, System.Drawing.Font font)
+        {
+            return System.Windows.Forms.TextRenderer.MeasureText(strText, font);
+        }
+
+        /// <summary>
+        /// Unix seconds as a time of that kind: UTC, or this machine's local time.
+        /// </summary>
+        public static DateTime ConvertTimeTToDateTime(long nTime, DateTimeKind nKind)
+        {
+            DateTime utc = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(nTime);
+            return nKind == DateTimeKind.Utc ? utc : utc.ToLocalTime();
+        }
+
         public static bool IsExistsFile(string strFileName)
         {
             return File.Exists(strFileName);

@@ -15,10 +15,24 @@ namespace CommonLib
 
         public bool m_bUseSSL = false;
 
+        public string m_strModelName = "";
+
         public void SetAddress(ADDRESS_TYPE nType, string strAddress, ushort nPort)
         {
             m_lstAddress[nType] = strAddress;
             m_lstPort[nType] = nPort;
+        }
+
+        /// <summary>
+        /// Address and port of that type; false (and "" and 0) when the unit has none.
+        /// </summary>
+        public bool GetAddress(ADDRESS_TYPE nType, out string strAddress, out ushort nPort)
+        {
+            if (!m_lstAddress.TryGetValue(nType, out strAddress))
+                strAddress = "";
+            if (!m_lstPort.TryGetValue(nType, out nPort))
+                nPort = 0;
+            return m_lstAddress.ContainsKey(nType);
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace CommonLib
 {
@@ -22,5 +23,11 @@ namespace CommonLib
         {
             return (int)(nEnd - nStart);
         }
+
+        [DllImport("user32.dll")]
+        public static extern bool ReleaseCapture();
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr SendMessage(IntPtr hWnd, int nMsg, int wParam, int lParam);
     }
 }

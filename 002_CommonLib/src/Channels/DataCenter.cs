@@ -29,6 +29,40 @@ namespace CommonLib.Channels
         protected Dictionary<Guid, BaseEntity> m_lstEntity = new Dictionary<Guid, BaseEntity>();
 
         /// <summary>
+        /// Configuration records (federation sites ...) by uuid.
+        /// </summary>
+        public Dictionary<Guid, BaseConfig> m_lstConfig = new Dictionary<Guid, BaseConfig>();
+
+        public EventTable EvtTable = new EventTable();
+
+        public SystemInfo SysInfo = new SystemInfo();
+
+        private static DataCenter m_Instance = null;
+
+        /// <summary>
+        /// The register of the client process, made on first use.
+        /// </summary>
+        public static DataCenter GetInstance()
+        {
+            lock (typeof(DataCenter))
+            {
+                if (m_Instance == null)
+                    m_Instance = new DataCenter();
+                return m_Instance;
+            }
+        }
+
+        /// <summary>
+        /// The federation site of that uuid; null when there is none.
+        /// </summary>
+        public BaseConfig GetFederationUnit(Guid uuid)
+        {
+            BaseConfig config;
+            lock (m_lstConfig)
+                return m_lstConfig.TryGetValue(uuid, out config) && config.ConfigType == CONFIGURATION_TYPE.FEDERATION_SITE ? config : null;
+        }
+
+        /// <summary>
         /// Adds the unit, or replaces the one stored under its uuid.
         /// </summary>
         public virtual void AddChannel(ref BaseUnit unit)
@@ -60,6 +94,24 @@ namespace CommonLib.Channels
             ChannelItem item;
             lock (m_lstChannel)
                 return m_lstChannel.TryGetValue(uuid, out item) ? item.m_Unit : null;
+        }
+
+        /// <summary>
+        /// Uuid of the unit's parent; Guid.Empty when the unit is unknown.
+        /// </summary>
+        public Guid GetParentUuid(Guid uuid)
+        {
+            BaseUnit unit = GetChannel(uuid);
+            return unit == null ? Guid.Empty : unit.ParentUuid;
+        }
+
+        /// <summary>
+        /// The unit's parent (a camera's recorder); null when either is unknown.
+        /// </summary>
+        public BaseUnit GetParentChannel(Guid uuid)
+        {
+            BaseUnit unit = GetChannel(uuid);
+            return unit == null ? null : GetChannel(unit.ParentUuid);
         }
 
         public List<BaseUnit> GetAllChannelList()

@@ -45,6 +45,8 @@ namespace CommonLib.Channels
     {
         public NetworkInfo NetInfo = new NetworkInfo();
 
+        public TimeZoneInfo2 m_TimeZone = null;
+
         public BaseComponent(Guid uuid, Guid parent_uuid, CHANNEL_TYPE nChannelType)
             : base(uuid, parent_uuid, nChannelType)
         {

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using CommonLib;
 using CommonCustomControlLib.Properties;
 using CommonLib.Control;
-using CommonLib.Util;
 
 namespace CommonCustomControlLib.CustomControls.CustomTimeLine
 {

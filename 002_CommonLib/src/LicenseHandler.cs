@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+
+namespace CommonLib
+{
+    /// <summary>
+    /// Capabilities the installed licence activates; the licence manager lists them here and
+    /// nothing else does, so without a licence every check answers false.
+    /// </summary>
+    public static class LicenseHandler
+    {
+        private static HashSet<LICENSE_CAP> m_lstActivated = new HashSet<LICENSE_CAP>();
+
+        public static bool CheckActivation(LICENSE_CAP nCap)
+        {
+            lock (m_lstActivated)
+                return m_lstActivated.Contains(nCap);
+        }
+    }
+}
