@@ -38,11 +38,32 @@ namespace CommonCustomControlLib
             return true;
         }
 
+        /// <summary>
+        /// A dot typed when the address already has its three dots moves the caret into the next
+        /// part instead; anything but digits, dots and control keys is dropped.
+        /// </summary>
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
             if (!char.IsDigit(e.KeyChar) && e.KeyChar != '.' && !char.IsControl(e.KeyChar))
                 e.Handled = true;
+            else if (e.KeyChar == '.' && Text.Split('.').Length == 4)
+            {
+                int nNext = Text.IndexOf('.', SelectionStart);
+                if (nNext >= 0)
+                    Select(nNext + 1, 0);
+                e.Handled = true;
+            }
             base.OnKeyPress(e);
+        }
+
+        /// <summary>
+        /// Typing into an empty address starts in its first part.
+        /// </summary>
+        protected override void OnEnter(EventArgs e)
+        {
+            base.OnEnter(e);
+            if (Text == "...")
+                Select(0, 0);
         }
 
         protected override void OnTextChanged(EventArgs e)
@@ -65,6 +86,8 @@ namespace CommonCustomControlLib
         protected override void OnClick(EventArgs e)
         {
             base.OnClick(e);
+            if (Text == "...")
+                Select(0, 0);
             if (OnClickIPTextBox != null)
                 OnClickIPTextBox(this, EventArgs.Empty);
         }
