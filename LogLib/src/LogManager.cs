@@ -89,10 +89,18 @@ namespace LogLib
                                            Sender == null ? "" : "[" + Sender.GetType().Name + "] ", strMessage);
             lock (m_Lock)
             {
-                Console.WriteLine(strLine);
-                Console.Out.Flush();
-                if (LogFile != null)
-                    File.AppendAllText(LogFile, strLine + Environment.NewLine);
+                // A line that cannot be written (the console closed while the process ends) is
+                // dropped rather than thrown at the caller.
+                try
+                {
+                    Console.WriteLine(strLine);
+                    Console.Out.Flush();
+                    if (LogFile != null)
+                        File.AppendAllText(LogFile, strLine + Environment.NewLine);
+                }
+                catch (Exception)
+                {
+                }
             }
         }
     }

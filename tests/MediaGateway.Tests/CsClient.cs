@@ -77,5 +77,35 @@ namespace MediaGateway.Tests
         {
             m_Client.Close();
         }
+
+        /// <summary>
+        /// First port of nCount consecutive ports that are free on 127.0.0.1.
+        /// </summary>
+        public static int FreePorts(int nCount)
+        {
+            while (true)
+            {
+                TcpListener probe = new TcpListener(System.Net.IPAddress.Loopback, 0);
+                probe.Start();
+                int nPort = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                bool bFree = nPort + nCount < 65536;
+                for (int i = 0; i < nCount && bFree; i++)
+                {
+                    try
+                    {
+                        TcpListener next = new TcpListener(System.Net.IPAddress.Loopback, nPort + i);
+                        next.Start();
+                        next.Stop();
+                    }
+                    catch (SocketException)
+                    {
+                        bFree = false;
+                    }
+                }
+                if (bFree)
+                    return nPort;
+            }
+        }
     }
 }

@@ -24,10 +24,7 @@ namespace MediaGateway.Tests
 
         public CsServerManTests()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            m_nPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            m_nPort = CsClient.FreePorts(4);
             string strIni = Path.GetTempFileName();
             File.WriteAllText(strIni, string.Format("MGPort={0}\nSSLPort={1}\nMacAddress=02:00:00:00:00:01\nMGNIC1=127.0.0.1\nAutoScanReplyAddress=127.0.0.1\n", m_nPort, m_nPort + 2));
             SystemConfig.Load(strIni);

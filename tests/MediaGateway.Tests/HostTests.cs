@@ -17,10 +17,7 @@ namespace MediaGateway.Tests
             string strDir = Path.Combine(Path.GetTempPath(), "mg-host-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(strDir);
             string strIni = Path.Combine(strDir, "MediaGateway.ini");
-            System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            probe.Start();
-            File.WriteAllText(strIni, "LogFile=gw.log\nMGPort=" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "\n");
-            probe.Stop();
+            File.WriteAllText(strIni, "LogFile=gw.log\nMGPort=" + CsClient.FreePorts(2) + "\n");
 
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MediaGateway.exe") + "\" \"" + strIni + "\"");
             psi.UseShellExecute = false;
