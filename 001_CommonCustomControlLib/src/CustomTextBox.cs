@@ -454,10 +454,10 @@ namespace CommonCustomControlLib
                 {
                     selectionStart = 1;
                 }
-                // Bytes over the limit are halved to get a character count, which assumes two-byte
-                // characters. For example, 23 bytes against a MaxLength of 20 gives (23-20)/2 = 1
-                // character removed before the caret.
-                int num2 = (destinationArray.Length - this.MaxLength) / 2;
+                // Characters before the caret are removed until the text fits in MaxLength bytes.
+                int num2 = 1;
+                while (num2 < selectionStart && Encoding.Default.GetByteCount(this.Text.Remove(selectionStart - num2, num2)) > this.MaxLength)
+                    num2++;
                 string text = this.Text.Remove(selectionStart - num2, num2);
                 this.Text = text;
                 this.txtBox.SelectionStart = selectionStart - num2;

@@ -2475,7 +2475,9 @@ namespace CommonCustomControlLib
             TempNode = null;
 
             /* 폰트 */
-            if (DrawFont != null)
+            // DrawFont is usually the control's own Font (shared with every control), which is
+            // not this control's to dispose.
+            if (DrawFont != null && DrawFont != Font)
             {
                 DrawFont.Dispose();
                 DrawFont = null;
