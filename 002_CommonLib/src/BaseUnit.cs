@@ -10,7 +10,17 @@ namespace CommonLib
     [Serializable]
     public class BaseUnit : BaseObj
     {
-        protected CHANNEL_TYPE m_nChannelType = CHANNEL_TYPE.NONE;
+        /// <summary>
+        /// The unit kinds as some callers spell them (BaseUnit.CHANNEL_TYPE.X).
+        /// </summary>
+        public static class CHANNEL_TYPE
+        {
+            public const CommonLib.CHANNEL_TYPE ST_CHANNEL = CommonLib.CHANNEL_TYPE.RECORDER;
+        }
+
+        protected CommonLib.CHANNEL_TYPE m_nChannelType = CommonLib.CHANNEL_TYPE.NONE;
+
+        public Dictionary<Guid, CommonLib.Channels.Entities.ENTITY_TYPE> m_lstEntity = new Dictionary<Guid, CommonLib.Channels.Entities.ENTITY_TYPE>();
 
         public string Name = "";
 
@@ -40,13 +50,13 @@ namespace CommonLib
         {
         }
 
-        public BaseUnit(Guid uuid, Guid parent_uuid, CHANNEL_TYPE nChannelType)
+        public BaseUnit(Guid uuid, Guid parent_uuid, CommonLib.CHANNEL_TYPE nChannelType)
             : base(uuid, parent_uuid)
         {
             m_nChannelType = nChannelType;
         }
 
-        public CHANNEL_TYPE ChannelType
+        public CommonLib.CHANNEL_TYPE ChannelType
         {
             get { return m_nChannelType; }
         }

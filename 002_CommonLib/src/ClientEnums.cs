@@ -76,6 +76,18 @@ namespace CommonLib
         NONE = 0,
         CAP_ALBUM,
         CAP_CHEMICAL,
+        MEDIAGW_TRANSC,
+        TRANSACTIONANALYZE,
+        // The mobile transcoding that MediaAgent checks is the gateway's transcoder licence.
+        LC_MOBILE_TRANSCODING = MEDIAGW_TRANSC,
+    }
+
+    /// <summary>
+    /// Features of the licence key the gateway logs in to.
+    /// </summary>
+    public enum LICENSE_FEATURE_ID : int
+    {
+        TRANSCODER = 1,
     }
 
     /// <summary>

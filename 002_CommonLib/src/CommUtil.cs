@@ -14,6 +14,43 @@ namespace CommonLib
         /// Writes the OID bytes as upper-case hex, two characters a byte, so byte n starts at
         /// character 2n.
         /// </summary>
+        private static int m_nSeqID = 0;
+
+        private static string m_strServiceName = "";
+
+        /// <summary>
+        /// Next sequence number for requests this process makes.
+        /// </summary>
+        public static uint GetNextSeqID()
+        {
+            return (uint)System.Threading.Interlocked.Increment(ref m_nSeqID);
+        }
+
+        /// <summary>
+        /// Names the service this process runs as (for its log lines).
+        /// </summary>
+        public static void SetServiceName(string strName)
+        {
+            m_strServiceName = strName;
+        }
+
+        /// <summary>
+        /// Seconds since 1970-01-01 UTC.
+        /// </summary>
+        public static long ConvertDateTimeToTimeT(DateTime time)
+        {
+            return (long)(time.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+        }
+
+        /// <summary>
+        /// Reads a hex OID (two characters a byte) into btOID, as many bytes as both hold.
+        /// </summary>
+        public static void ConvertstrOIDTbyteOID(ref byte[] btOID, string strOID)
+        {
+            for (int i = 0; i < btOID.Length && i * 2 + 1 < strOID.Length; i++)
+                btOID[i] = Convert.ToByte(strOID.Substring(i * 2, 2), 16);
+        }
+
         public static void ConvertbyteOIDTostrOID(ref string strOID, byte[] btOID)
         {
             StringBuilder sb = new StringBuilder(btOID.Length * 2);

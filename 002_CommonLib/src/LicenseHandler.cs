@@ -11,6 +11,21 @@ namespace CommonLib
     {
         private static HashSet<LICENSE_CAP> m_lstActivated = new HashSet<LICENSE_CAP>();
 
+        /// <summary>
+        /// Lists the capability as activated by the licence of that feature.
+        /// </summary>
+        public static void SetLicense(LICENSE_FEATURE_ID nFeature, LICENSE_CAP nCap)
+        {
+            lock (m_lstActivated)
+                m_lstActivated.Add(nCap);
+        }
+
+        public static void ClearLicense(LICENSE_FEATURE_ID nFeature, LICENSE_CAP nCap)
+        {
+            lock (m_lstActivated)
+                m_lstActivated.Remove(nCap);
+        }
+
         public static bool CheckActivation(LICENSE_CAP nCap)
         {
             lock (m_lstActivated)

@@ -15,6 +15,17 @@ namespace CommonLib
 
         public bool m_bUseSSL = false;
 
+        public string m_strMacAddress = "";
+
+        public bool m_bUseDdns = false;
+
+        public string m_strDdnsID = "";
+
+        /// <summary>
+        /// Extra passwords the device asks for, in order.
+        /// </summary>
+        public string[] m_arrAdditionalPassword = new string[3];
+
         public string m_strModelName = "";
 
         public void SetAddress(ADDRESS_TYPE nType, string strAddress, ushort nPort)

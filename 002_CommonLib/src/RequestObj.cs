@@ -16,6 +16,71 @@ namespace CommonLib
         SUB_PLAY_OPEN,
         SUB_LIVE_TALK,
         SUB_ACTIVATE_OFFLINE_EVENT,
+        CHANGE_DEVICE_ADDRESS = 100,
+        DATA_STATUS_CHANGE = 101,
+        DEVICE = 102,
+        DEVICE_ADD = 103,
+        DEVICE_ADD_COMPLETE = 104,
+        DEVICE_CONNECT = 105,
+        DEVICE_DELETE = 106,
+        DEVICE_GET_ALL_VIDEOPROFILE = 107,
+        DEVICE_GET_VIDEO_INFO = 108,
+        DEVICE_INFO_UPDATE_ELE = 109,
+        DEVICE_LOAD = 110,
+        DEVICE_RECONNECT = 111,
+        DVC_INFO_EX = 112,
+        FORCE_ADD_OBJECT = 113,
+        FORCE_DELETE_OBJECT = 114,
+        GET_SCHEDULE_LIST = 115,
+        IMPORT_CONFIG = 116,
+        REGISTER = 117,
+        REGISTER_CAMERA = 118,
+        REMOVE_CAMERA = 119,
+        REQ_DEFAULT_CAMERA_SETTING = 120,
+        REQ_DISCONNECT_CAMERA = 121,
+        REQ_DISCONNECT_DEVICE = 122,
+        REQ_ENABLE_DNS_SERVICE = 123,
+        REQ_GET_NETWORK_INFO = 124,
+        REQ_GET_VIDEO_CHANNEL_INFO = 125,
+        REQ_SET_ENVIRONMENT = 126,
+        REQ_SET_NETWORK_INFO = 127,
+        REQ_TEST_CAMERA_CONNECTION = 128,
+        REQ_TEST_DEV_CONNECTION = 129,
+        REQ_TEST_NETWORK = 130,
+        RESETTING = 131,
+        RESET_DB = 132,
+        RESP_DISCONNECT_CAMERA = 133,
+        RESP_DISCONNECT_DEVICE = 134,
+        RESP_GET_NETWORK_INFO = 135,
+        RESP_GET_VIDEO_CHANNEL_INFO = 136,
+        RESP_SYNC_TIME = 137,
+        RESP_TEST_DEV_CONNECTION = 138,
+        RESP_TEST_NETWORK = 139,
+        SEARCH_DEVICE = 140,
+        SMR_MEDIA_REOPEN = 141,
+        SMR_MEDIA_START = 142,
+        SREQ_MEDIA_OPEN_FOR_PARSER = 143,
+        SREQ_MEDIA_RESTORE_STREAMING = 144,
+        SREQ_METADATA_OPEN_FOR_PARSER = 145,
+        SREQ_METADATA_RESTORE_STREAMING = 146,
+        SREQ_MULTICAST_FIRST_PROFILE_INFO = 147,
+        STREAMING = 148,
+        SUBCMD_CLOSE_MAINSUB = 149,
+        SUBCMD_DELETE_CAMERA_GROUP = 150,
+        SUBCMD_DELETE_DEVICE = 151,
+        SUBCMD_DELETE_DEVICE_CHANNEL = 152,
+        SUB_REQ_GET_CFG_INITILIZE = 153,
+        SUB_REQ_GET_CHANNELS = 154,
+        SUB_REQ_GET_DEVICE_SCHEDULE = 155,
+        SUB_REQ_GW_CHANNELS = 156,
+        SUB_REQ_MANUAL_LOGIN = 157,
+        SUB_REQ_TYPE_INSTALL_IP = 158,
+        SUB_REQ_TYPE_MEDIA_INFO = 159,
+        SYSTEM_DB_BUILD = 160,
+        UPDATE_ENTITY = 161,
+        UPDATE_TIME = 162,
+        VIDEO_CHANNEL = 163,
+        VIDEO_INFO = 164,
     }
 
     public enum RES_CODE : int
@@ -28,6 +93,34 @@ namespace CommonLib
         SUCCESS = RES_SUCCESS,
         RES_INVALID_LOGIN_ID = ERR_AUTHORITY,
         RES_FAIL = RES_FAILED,
+        ALREADY_EXIST = 10,
+        BADREQUEST = 11,
+        FAIL = RES_FAILED,
+        INVALID_DATA = 12,
+        INVALID_PARAM = 13,
+        IS_PTZ_DROP = 14,
+        IS_SUPPORT_PTZ = 15,
+        LOGIN_USER_DUP = 16,
+        NOTFOUND = 17,
+        NOT_AVAILABLE_CHANNEL = 18,
+        NOT_AVAILABLE_TRANSCODER = 19,
+        NOT_SUPPORT_PTZ = 20,
+        OK = RES_SUCCESS,
+        PRODUCT_ACCESS_ERROR = 21,
+        RC_ENTITY_NOT_FOUND = 22,
+        RC_MEDAI_NOT_FOUND_AGENT = 23,
+        RC_OK = RES_SUCCESS,
+        RC_OK_NO_DATA = 24,
+        RC_SMIL_INVALID_SETTING = 25,
+        RES_DEVICE_ALREADY_ADDED = 26,
+        RES_INVALID_DATA = 27,
+        RES_INVALID_OBJECT = 28,
+        RES_MORE_INFO = 29,
+        RES_OBJECT_UUID_INVALID = 30,
+        RES_OK = RES_SUCCESS,
+        RES_VALUE_INVALID_DATA = 31,
+        TARGET_NOT_EXIST = 32,
+        UNIT_NOT_FOUND = 33,
     }
 
     public enum RESULT : int
@@ -156,7 +249,10 @@ namespace CommonLib
         public RES_CODE m_nResCode = RES_CODE.RES_SUCCESS;
         public uint m_nSessID;
         public DateTime m_tEvent = DateTime.UtcNow;
-        public DateTime m_tDeviceEvent;
+        /// <summary>
+        /// When the device saw the event, in seconds since 1970 (UTC).
+        /// </summary>
+        public long m_tDeviceEvent;
         public List<BaseObj> m_lstData = new List<BaseObj>();
 
         public EventObj()
@@ -219,6 +315,17 @@ namespace CommonLib
         public VideoFrame()
         {
             m_nMediaType = MEDIA_TYPE.VIDEO;
+        }
+    }
+
+    [Serializable]
+    public class MetaFrame : BaseFrame
+    {
+        public METADATA_TYPE m_nMetaType;
+
+        public MetaFrame()
+        {
+            m_nMediaType = MEDIA_TYPE.METADATA;
         }
     }
 

@@ -35,21 +35,6 @@ public class MsUnit {
 [System.ComponentModel.DesignerCategoryAttribute("code")]
 [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
 [System.Xml.Serialization.XmlRootAttribute(Namespace="", IsNullable=false)]
-public class ObjectList {
-
-    private DataManMS.MsCamera[] msCameraField;
-
-    [System.Xml.Serialization.XmlElementAttribute("MsCamera")]
-    public DataManMS.MsCamera[] MsCamera {
-        get { return this.msCameraField; }
-        set { this.msCameraField = value; }
-    }
-}
-
-[System.SerializableAttribute()]
-[System.ComponentModel.DesignerCategoryAttribute("code")]
-[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
-[System.Xml.Serialization.XmlRootAttribute(Namespace="", IsNullable=false)]
 public class MsDeviceIpInstall {
 
     public string VendorName { get; set; }

@@ -5,11 +5,9 @@ using System.Threading;
 using CommonLib;
 using CommonLib.Channels;
 using CommonLib.Control;
-using CommonLib.Event;
 using CommonLib.IManager;
 using DataCenterLib;
 using LogLib;
-using CommonLib.License;
 using DllTranscoderWrapper;
 using DllDasherWrapper;
 

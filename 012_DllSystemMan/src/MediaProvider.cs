@@ -4,13 +4,11 @@ using System.Linq;
 using System.Threading;
 
 using CommonLib;
-using CommonLib.IProvider;
 using CommonLib.IManager;
 using CommonLib.Channels;
 using CommonLib.Channels.Entities;
 using CommonLib.Control;
 using DataCenterLib;
-using CommonLib.Control.CameraPtzCmd;
 using LogLib;
 
 namespace DllSystemMan

@@ -20,7 +20,6 @@ using DataCenterLib;
 using CommonLib;
 using CommonLib.Channels;
 using CommonLib.Control;
-using CommonLib.EventArgs;
 
 
 using System.Text.RegularExpressions;

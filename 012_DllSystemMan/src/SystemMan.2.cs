@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using XmlLib.SysConfigure;
 using XmlLib;
 using LogLib;
 
@@ -421,7 +420,7 @@ namespace DllSystemMan
                             {
                                 if (mr.m_lstTime.Count > 0)
                                 {
-                                    CommonLib.Control.TimedSearch ts = mr.m_lstTime[0];
+                                    CommonLib.Control.MediaReq.TimeInfo ts = mr.m_lstTime[0];
                                     LogManager.OutputDebugString(LOG_TYPE.INFO, this, string.Format("[REQ2] [CMD({0}/{1}),SEQ({2}),SessID({3}),ReqMan({4})]",
                                         ReqObj.m_nCommand, ReqObj.m_nSubCommand, ReqObj.m_nSeqID,
                                         ReqObj.m_nSessID, ReqObj.PeekLastManType()) +

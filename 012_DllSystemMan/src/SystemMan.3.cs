@@ -4,7 +4,6 @@ using System.Linq;
 using System.ServiceProcess;
 using System.Management;
 using CommonLib;
-using CommonLib.Entities;
 using CommonLib.Channels;
 using CommonLib.Control;
 using CommonLib.IManager;

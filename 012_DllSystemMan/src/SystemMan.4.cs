@@ -14,7 +14,6 @@ namespace DllSystemMan
 
 	using BaseObj = CommonLib.BaseObj;
 	using RequestObj = CommonLib.RequestObj;
-	using ResponseObj = CommonLib.ResponseObj;
 	using EventObj = CommonLib.EventObj;
 	using CommUtil = CommonLib.CommUtil;
 
@@ -745,7 +744,7 @@ namespace DllSystemMan
 			}
 
 			// Only CAM_EX channels and RTSP-server recorders ask for all video profiles at once.
-			if (BaseUnit.ChannelType == CommonLib.Channels.CHANNEL_BASE_TYPE.CAM_EX || (BaseUnit.ChannelType == CommonLib.Channels.CHANNEL_BASE_TYPE.RECORDER && ((CommonLib.Channels.Recorder)BaseUnit).RecorderType == CommonLib.Channels.RECORDER_TYPE.SVR_RTSP))
+			if (BaseUnit.ChannelType == CommonLib.Channels.CHANNEL_BASE_TYPE.CAM_EX || (BaseUnit.ChannelType == CommonLib.Channels.CHANNEL_BASE_TYPE.RECORDER && ((CommonLib.Channels.Recorder)BaseUnit).RecorderType == CommonLib.RECORDER_TYPE.SVR_RTSP))
 			{
 				RequestObj Request = new RequestObj(REQ_TYPE.NVR_REQ_GET_PARAM, SUB_REQ_TYPE.DEVICE_GET_ALL_VIDEOPROFILE);
 				Request.m_nSeqID = CommUtil.GetNextSeqID();

@@ -1,33 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CommonLib.MessageQueue;
 using LogLib;
-using hasp_net_windows;
 using System.Management;
 using System.Xml.Serialization;
 using XmlLib;
 using CommonLib.Control;
 using System.Runtime.InteropServices;
-using DataCenterLib.Network;
 using System.Threading;
-using CommonLib.MessageQueue.Sys;
 using System.ServiceProcess;
 using DllTranscoderWrapper;
 using DllSystemMan;
 using DataCenterLib;
-using hasp_net_windows.hasp_net_exception;
 using CommonLib;
-using DataCenterLib.LinkSite;
 using DataCenterLib.Seamless;
 using CommonLib.IManager;
 using CommonLib.Channels;
 using CommonLib.Channels.Entities;
-using CommonLib.Events;
-using DashPack;
-using GpsLib;
-using DataCenterLib.DB;
-using CommonLib.LinkSite;
 
 namespace DllSystemMan
 {

@@ -9,6 +9,7 @@ using LogLib;
 using CommonLib.Control;
 using XmlLib;
 using ConvertLib;
+using MsCamera = DataManMS.MsCamera;
 using DataCenterLib;
 
 namespace DllSystemMan

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using CommonLib;
 using CommonLib.Channels;
 using CommonLib.Control;
-using CommonLib.Function;
 using CommonLib.IManager;
 using ConvertLib;
 using DataCenterLib;
@@ -449,7 +448,7 @@ namespace DllSystemMan
                             // Schedule retrieval goes out per ONVIF recorder, and the replies come
                             // back through Res_MediaServerConfig. This call itself returns 0
                             // without a response.
-                            List<CommonLib.BaseUnit> lstRecorders = m_DataCenter.GetChannelList(CommonLib.CHANNEL_TYPE.DT_CH_RECORDER).FindAll(obj => { return ((CommonLib.Channels.Recorder)obj).RecorderType == CommonLib.Channels.RECORDER_TYPE.RECORDER_TYPE_ONVIF; });
+                            List<CommonLib.BaseUnit> lstRecorders = m_DataCenter.GetChannelList(CommonLib.CHANNEL_TYPE.DT_CH_RECORDER).FindAll(obj => { return ((CommonLib.Channels.Recorder)obj).RecorderType == CommonLib.RECORDER_TYPE.RECORDER_TYPE_ONVIF; });
                             foreach (CommonLib.Channels.BaseComponent Rec in lstRecorders)
                             {
                                 this.Req_GetMediaServerSchedule(Rec.Uuid); //·¹Äڴ崩±¸/mep_GetDeviceSchedule

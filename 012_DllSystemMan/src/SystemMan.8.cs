@@ -8,7 +8,6 @@ using CommonLib.IManager;
 using CommonLib.Channels.Entities;
 using CommonLib.Channels;
 using CommonLib.Control;
-using CommonLib.Tools;
 using XmlLib;
 using ConvertLib;
 
@@ -387,7 +386,7 @@ namespace DllSystemMan
                             }
 
                         }
-                        ResetChannel(CamChannel);
+                        ResetChannel((BaseChannel)CamChannel);
                         m_DataCenter.UpdateChannel(CamChannel);
                     }
                 }

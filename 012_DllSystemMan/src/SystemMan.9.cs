@@ -17,8 +17,6 @@ using CommonLib.Channels.Entities;
 using LogLib;
 using XmlLib;
 using DataCenterLib;
-using DataCenterLib.SystemConfig;
-using DataCenterLib.Module;
 using CommonLib.Control;
 
 namespace DllSystemMan
@@ -39,7 +37,7 @@ namespace DllSystemMan
         {
             // A device-get sub-command is handed to Evt_UpdateVideoInfo, and the rest of this
             // method does not run.
-            if (EvtObj.m_nSubCommand == SUB_EVENT_TYPE.SUB_ET_GET.SUB_ET_GET_DEVICE)
+            if (EvtObj.m_nSubCommand == SUB_EVENT_TYPE.SUB_ET_GET_DEVICE)
             {
                 return Evt_UpdateVideoInfo(EvtObj);
             }
@@ -631,7 +629,7 @@ namespace DllSystemMan
 
             // The console always gets a device-status refresh carrying the updated unit, in
             // addition to the original event.
-            EventObj evObjSend = new EventObj(EVENT_TYPE.GET_ENTITY_DATA, SUB_EVENT_TYPE.SUB_ET_GET.SUB_ET_GET_DEVICE_STATUS);
+            EventObj evObjSend = new EventObj(EVENT_TYPE.GET_ENTITY_DATA, SUB_EVENT_TYPE.SUB_ET_GET_DEVICE_STATUS);
             evObjSend.m_lstData.Add((BaseUnit)evUnit);
             evObjSend.m_Uuid = ((BaseUnit)evUnit).Uuid;
             evObjSend.m_ParentUuid = ((BaseUnit)evUnit).ParentUuid;

@@ -2,11 +2,8 @@ using System;
 
 using CommonLib;
 using CommonLib.Control;
-using CommonLib.Mosaic;
 
 using XmlLib;
-using XmlLib.System;
-using XmlLib.RequestMessage;
 
 namespace DllSystemMan
 {

@@ -16,12 +16,34 @@ namespace LogLib
         LOG_TYPE_FILE,
         SERVERMAN,
         SUB_LOG_SOCK_CLOSE,
+        EXCEPTION,
+        SLT_ABNORMAL,
+    }
+
+    /// <summary>
+    /// Other spellings of a line's level.
+    /// </summary>
+    public enum LogType
+    {
+        Normal,
+        My,
+    }
+
+    public enum LOG_LEVEL
+    {
+        NORMAL,
+        MIDDLE,
+        HIGH,
+        ERROR,
+        INFO,
+        DEBUG,
     }
 
     public enum DEBUG_LOG_TYPE
     {
         DEBUG_LOG_IMAGE,
         MSG_MP_MONITOR,
+        DLT_DEVELOP,
     }
 
     /// <summary>
@@ -71,6 +93,21 @@ namespace LogLib
         public static void OutputDebugString(int nLevel, object Sender, string strMessage, SUB_LOG_TYPE nSubType)
         {
             Write((LEVEL)nLevel + "/" + nSubType, Sender, strMessage);
+        }
+
+        public static void OutputDebugString(LogType nType, object Sender, string strMessage)
+        {
+            Write(nType.ToString(), Sender, strMessage);
+        }
+
+        public static void OutputDebugString(LOG_LEVEL nLevel, object Sender, string strMessage)
+        {
+            Write(nLevel.ToString(), Sender, strMessage);
+        }
+
+        public static void OutputDebugString(int nLevel, object Sender, string strMessage, DEBUG_LOG_TYPE nDebugType)
+        {
+            Write((LEVEL)nLevel + "/" + nDebugType, Sender, strMessage);
         }
 
         public static void OutputDebugString(int nLevel, object Sender, string strMessage)

@@ -43,6 +43,9 @@ namespace XmlLib
     [XmlRoot(Namespace = "", IsNullable = false)]
     public class Holiday
     {
+        public string GUID { get; set; }
+
+        public string Name { get; set; }
     }
 
     /// <summary>

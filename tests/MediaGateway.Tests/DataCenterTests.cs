@@ -110,12 +110,12 @@ namespace MediaGateway.Tests
             CameraEx cam = new CameraEx(Guid.NewGuid(), Guid.Empty);
             cam.SetVideoProfileInfo(1, new VideoProfileInfo { m_nProfile = 1 });
             cam.SetVideoProfileInfo(2, new VideoProfileInfo { m_nProfile = 2 });
-            cam.SetVideoProfileInfo(3, new VideoProfileInfo { m_nProfile = 3, Capability = (uint)PROFILE_STATUS.DISABLED });
+            cam.SetVideoProfileInfo(3, new VideoProfileInfo { m_nProfile = 3, Capability = VideoProfileInfo.VIDEO_CAPABILITY.CAPABILITY_CHANNEL_DISABLE });
             Assert.Equal(2u, cam.GetLastProfileIndex());
             Assert.Equal(1u, cam.GetActivateVideoProfileInfo().m_nProfile);
 
             bool bChanged;
-            cam.ReplaceVideoProfileInfos(new List<VideoProfileInfo> { new VideoProfileInfo { m_nProfile = 1 }, new VideoProfileInfo { m_nProfile = 2 }, new VideoProfileInfo { m_nProfile = 3, Capability = (uint)PROFILE_STATUS.DISABLED } }, out bChanged);
+            cam.ReplaceVideoProfileInfos(new List<VideoProfileInfo> { new VideoProfileInfo { m_nProfile = 1 }, new VideoProfileInfo { m_nProfile = 2 }, new VideoProfileInfo { m_nProfile = 3, Capability = VideoProfileInfo.VIDEO_CAPABILITY.CAPABILITY_CHANNEL_DISABLE } }, out bChanged);
             Assert.False(bChanged);
 
             VideoProfileInfo changed = new VideoProfileInfo { m_nProfile = 2 };

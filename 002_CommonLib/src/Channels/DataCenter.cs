@@ -89,6 +89,83 @@ namespace CommonLib.Channels
                 m_lstChannel.Remove(uuid);
         }
 
+        /// <summary>
+        /// Updates the stored unit and tells whether its attributes (name, description, order,
+        /// disable, capability) or its status changed.
+        /// </summary>
+        public void UpdateChannel(BaseUnit unit, out bool bAttrChanged, out bool bStatusChanged)
+        {
+            BaseUnit old = GetChannel(unit.Uuid);
+            bAttrChanged = old == null || old.Name != unit.Name || old.Description != unit.Description ||
+                           old.Order != unit.Order || old.Disable != unit.Disable || old.Capability != unit.Capability;
+            bStatusChanged = old == null || old.Status != unit.Status;
+            UpdateChannel(unit);
+        }
+
+        public void AddChannels(ref List<BaseUnit> lstUnit)
+        {
+            for (int i = 0; i < lstUnit.Count; i++)
+            {
+                BaseUnit unit = lstUnit[i];
+                AddChannel(ref unit);
+            }
+        }
+
+        public void AddEntities(ref List<BaseEntity> lstEntity)
+        {
+            for (int i = 0; i < lstEntity.Count; i++)
+            {
+                BaseEntity entity = lstEntity[i];
+                AddEntity(ref entity);
+            }
+        }
+
+        /// <summary>
+        /// The unit and every unit below it, the unit first.
+        /// </summary>
+        public List<BaseUnit> GetChannelWithSubChannels(Guid uuid)
+        {
+            List<BaseUnit> lstUnit = new List<BaseUnit>();
+            BaseUnit unit = GetChannel(uuid);
+            if (unit == null)
+                return lstUnit;
+            lstUnit.Add(unit);
+            for (int i = 0; i < lstUnit.Count; i++)
+                GetSubChannels(lstUnit[i].Uuid, ref lstUnit);
+            return lstUnit;
+        }
+
+        /// <summary>
+        /// Deletes the unit, every unit below it and their entities.
+        /// </summary>
+        public void DeleteChannelWithSubChannels(Guid uuid)
+        {
+            foreach (BaseUnit unit in GetChannelWithSubChannels(uuid))
+            {
+                foreach (Guid entityUuid in unit.m_lstEntity.Keys)
+                    DeleteEntity(entityUuid);
+                DeleteChannel(unit.Uuid);
+            }
+        }
+
+        public List<BaseUnit> GetChannelList(CHANNEL_TYPE nType)
+        {
+            return GetAllChannelList().FindAll(unit => unit.ChannelType == nType);
+        }
+
+        /// <summary>
+        /// True when another recorder is reached at the same device address and port.
+        /// </summary>
+        public bool IsDuplicatedRecorder(Recorder recorder)
+        {
+            string strAddress;
+            ushort nPort;
+            if (!recorder.NetInfo.GetAddress(ADDRESS_TYPE.DEVICE_CONTROL, out strAddress, out nPort))
+                return false;
+            return GetChannelList(CHANNEL_TYPE.RECORDER).Exists(unit => unit.Uuid != recorder.Uuid &&
+                ((Recorder)unit).NetInfo.ContainAddress(ADDRESS_TYPE.DEVICE_CONTROL, strAddress, nPort));
+        }
+
         public BaseUnit GetChannel(Guid uuid)
         {
             ChannelItem item;
@@ -137,7 +214,7 @@ namespace CommonLib.Channels
             lock (m_lstEntity)
                 m_lstEntity[entity.Uuid] = entity;
 
-            BaseChannel channel = GetChannel(entity.ParentUuid) as BaseChannel;
+            BaseUnit channel = GetChannel(entity.ParentUuid);
             if (channel != null)
                 channel.m_lstEntity[entity.Uuid] = entity.Type;
         }

@@ -55,7 +55,7 @@ namespace CommonLib.Channels
         public bool IsBeep = false;
 
         public Relay(Guid uuid, Guid parent_uuid)
-            : base(uuid, parent_uuid, CHANNEL_TYPE.RELAY)
+            : base(uuid, parent_uuid, CommonLib.CHANNEL_TYPE.RELAY)
         {
         }
     }
@@ -69,7 +69,7 @@ namespace CommonLib.Channels
         public List<Guid> m_lstCameraGuid = new List<Guid>();
 
         public Epos(Guid uuid, Guid parent_uuid)
-            : base(uuid, parent_uuid, CHANNEL_TYPE.EPOS)
+            : base(uuid, parent_uuid, CommonLib.CHANNEL_TYPE.EPOS)
         {
         }
     }

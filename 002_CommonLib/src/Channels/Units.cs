@@ -28,9 +28,7 @@ namespace CommonLib.Channels
     {
         public CHANNEL_SUB_TYPE ChannelSubType = CHANNEL_SUB_TYPE.NONE;
 
-        public Dictionary<Guid, ENTITY_TYPE> m_lstEntity = new Dictionary<Guid, ENTITY_TYPE>();
-
-        public BaseChannel(Guid uuid, Guid parent_uuid, CHANNEL_TYPE nChannelType)
+        public BaseChannel(Guid uuid, Guid parent_uuid, CommonLib.CHANNEL_TYPE nChannelType)
             : base(uuid, parent_uuid, nChannelType)
         {
             m_nDataType = DATA_TYPE.CHANNEL;
@@ -47,7 +45,7 @@ namespace CommonLib.Channels
 
         public TimeZoneInfo2 m_TimeZone = null;
 
-        public BaseComponent(Guid uuid, Guid parent_uuid, CHANNEL_TYPE nChannelType)
+        public BaseComponent(Guid uuid, Guid parent_uuid, CommonLib.CHANNEL_TYPE nChannelType)
             : base(uuid, parent_uuid, nChannelType)
         {
             m_nDataType = DATA_TYPE.COMPONENT;
@@ -58,11 +56,11 @@ namespace CommonLib.Channels
     public class Camera : BaseChannel
     {
         /// <summary>
-        /// Stream number the camera uses for each profile slot.
+        /// Stream number the camera uses for each profile slot that has one.
         /// </summary>
-        private ushort[] m_arrVideoProfile = new ushort[(int)PROFILE_TYPE.EVENT_SUB + 1];
+        public Dictionary<PROFILE_TYPE, ushort> m_lstProfile = new Dictionary<PROFILE_TYPE, ushort>();
 
-        public MEDIA_PROTOCOL_TYPE m_nPtclType = MEDIA_PROTOCOL_TYPE.TCP;
+        public MEDIA_PROTOCOL_TYPE m_nPtclType = MEDIA_PROTOCOL_TYPE.UNKNOWN;
         public bool m_bVideoOn = true;
         public bool m_bAudioOn = false;
         public bool m_bCovert = false;
@@ -76,7 +74,7 @@ namespace CommonLib.Channels
         public List<MaskRect> m_ltMask = new List<MaskRect>();
 
         public Camera(Guid uuid, Guid parent_uuid)
-            : base(uuid, parent_uuid, CHANNEL_TYPE.CAMERA)
+            : base(uuid, parent_uuid, CommonLib.CHANNEL_TYPE.CAMERA)
         {
         }
 
@@ -85,14 +83,18 @@ namespace CommonLib.Channels
             get { return "Camera"; }
         }
 
+        /// <summary>
+        /// 0 when the slot has no stream.
+        /// </summary>
         public ushort GetVideoProfile(PROFILE_TYPE nType)
         {
-            return m_arrVideoProfile[(int)nType];
+            ushort nProfile;
+            return m_lstProfile.TryGetValue(nType, out nProfile) ? nProfile : (ushort)0;
         }
 
         public void SetVideoProfile(PROFILE_TYPE nType, ushort nProfile)
         {
-            m_arrVideoProfile[(int)nType] = nProfile;
+            m_lstProfile[nType] = nProfile;
         }
     }
 
@@ -101,8 +103,34 @@ namespace CommonLib.Channels
     {
         public RECORDER_TYPE RecorderType;
 
+        /// <summary>
+        /// The recorder's capability bits as a number (media server capabilities included).
+        /// </summary>
+        public new long Capability
+        {
+            get { return (long)base.Capability; }
+            set { base.Capability = (ENTITY_CAPABILITY)value; }
+        }
+
+        /// <summary>
+        /// Copy with its own temp parameters and network info.
+        /// </summary>
+        public Recorder(Recorder recorder)
+            : this(recorder.Uuid, recorder.ParentUuid, recorder.RecorderType)
+        {
+            Name = recorder.Name;
+            Name2 = recorder.Name2;
+            Description = recorder.Description;
+            base.Capability = (ENTITY_CAPABILITY)recorder.Capability;
+            Status = recorder.Status;
+            Disable = recorder.Disable;
+            m_lstTempParam = new Dictionary<string, string>(recorder.m_lstTempParam);
+            NetInfo = recorder.NetInfo.Copy();
+            m_TimeZone = recorder.m_TimeZone;
+        }
+
         public Recorder(Guid uuid, Guid parent_uuid, RECORDER_TYPE nType)
-            : base(uuid, parent_uuid, CHANNEL_TYPE.RECORDER)
+            : base(uuid, parent_uuid, CommonLib.CHANNEL_TYPE.RECORDER)
         {
             RecorderType = nType;
         }
@@ -111,8 +139,13 @@ namespace CommonLib.Channels
     [Serializable]
     public class MediaGateway : BaseComponent
     {
+        public bool m_bUseTranscoder = false;
+        public bool m_bTranscoderLicense = false;
+        public int m_nMaxCpuUsage = 80;
+        public int m_nMaxMemoryUsage = 80;
+
         public MediaGateway(Guid uuid, Guid parent_uuid)
-            : base(uuid, parent_uuid, CHANNEL_TYPE.MEDIA_GATEWAY)
+            : base(uuid, parent_uuid, CommonLib.CHANNEL_TYPE.MEDIA_GATEWAY)
         {
         }
     }
@@ -125,9 +158,35 @@ namespace CommonLib.Channels
         /// </summary>
         public string m_strCertFileName = "";
 
+        /// <summary>
+        /// Seconds within which a repeat of the same event on the same channel is dropped.
+        /// </summary>
+        public uint m_nEventDiscardDuration = 3;
+
         public ManagementServer(Guid uuid, Guid parent_uuid)
-            : base(uuid, parent_uuid, CHANNEL_TYPE.MANAGEMENT_SERVER)
+            : base(uuid, parent_uuid, CommonLib.CHANNEL_TYPE.MANAGEMENT_SERVER)
         {
         }
+    }
+
+    /// <summary>
+    /// An alarm input (sensor) channel.
+    /// </summary>
+    [Serializable]
+    public class Sensor : BaseChannel
+    {
+        public Sensor(Guid uuid, Guid parent_uuid)
+            : base(uuid, parent_uuid, CommonLib.CHANNEL_TYPE.SENSOR)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The unit kinds as some callers spell them.
+    /// </summary>
+    public static class CHANNEL_BASE_TYPE
+    {
+        public const CommonLib.CHANNEL_TYPE CAM_EX = CommonLib.CHANNEL_TYPE.CAMERA;
+        public const CommonLib.CHANNEL_TYPE RECORDER = CommonLib.CHANNEL_TYPE.RECORDER;
     }
 }

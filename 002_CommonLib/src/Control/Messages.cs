@@ -39,6 +39,15 @@ namespace CommonLib.Control
     [Serializable]
     public class CfgImport : CfgExport
     {
+        public CHANNEL_TYPE m_nChannelType = CHANNEL_TYPE.NONE;
+    }
+
+    /// <summary>
+    /// Asks for the configuration to be set back to its initial state.
+    /// </summary>
+    [Serializable]
+    public class CfgInitilize : BaseCommand
+    {
     }
 
     [Serializable]
@@ -49,6 +58,11 @@ namespace CommonLib.Control
         /// </summary>
         [MessageDistributor(MessageType.Command), JsonProperty("IsSendFile")]
         public bool m_bIsSendFile;
+
+        public CHANNEL_TYPE m_nChannelType = CHANNEL_TYPE.NONE;
+
+        [MessageDistributor(MessageType.Command), JsonProperty("Progress")]
+        public int m_nProgress;
     }
 
     [Serializable]
@@ -63,7 +77,21 @@ namespace CommonLib.Control
     [Serializable]
     public class MediaServerConfig : BaseCommand
     {
+        [MessageDistributor(MessageType.Command), JsonProperty("MsCommand")]
+        public uint m_nMsCommand;
+
+        [MessageDistributor(MessageType.Command), JsonProperty("MsSubCommand")]
+        public uint m_nMsSubCommand;
+
+        [MessageDistributor(MessageType.Command), JsonProperty("XmlData")]
+        public string m_strXmlData = "";
+
         public byte[] m_btMsBinaryData;
+
+        public MediaServerConfig()
+        {
+            m_nDataType = DATA_TYPE.CTRL_MS_CONFIG;
+        }
     }
 
     /// <summary>
@@ -83,5 +111,59 @@ namespace CommonLib.Control
     public class BookmarkEvtSession : BaseCommand
     {
         public List<uint> m_lstSessID = new List<uint>();
+    }
+
+    /// <summary>
+    /// DDNS registration of the gateway (m_nActivate 1 turns it on) and its result (m_nStatus,
+    /// an HTTP status).
+    /// </summary>
+    [Serializable]
+    public class DdnsRegister : BaseCommand
+    {
+        public int m_nStatus;
+        public string m_strDdnsID = "";
+        public string m_strAddress = "";
+        public ushort m_nPort;
+        public uint m_nActivate;
+    }
+
+    [Serializable]
+    public class DdnsTest : BaseCommand
+    {
+        public bool m_bStatus;
+        public string m_strDdnsID = "";
+        public string m_strAddress = "";
+        public ushort m_nPort;
+    }
+
+    /// <summary>
+    /// The sessions that take the analytics metadata of one stream.
+    /// </summary>
+    [Serializable]
+    public class VAMMetaInfo : BaseCommand
+    {
+        public uint m_nMediaID;
+        public List<uint> m_lstSessID = new List<uint>();
+    }
+
+    /// <summary>
+    /// Time of the frame analytics metadata goes with.
+    /// </summary>
+    [Serializable]
+    public class VAMMetaSync : BaseCommand
+    {
+        public uint m_nMediaID;
+        public DateTime m_tRecTime;
+        public uint m_nTimeStamp;
+    }
+
+    /// <summary>
+    /// The camera and profile an RTSP client asks for.
+    /// </summary>
+    [Serializable]
+    public class RtspInfo : BaseCommand
+    {
+        public Guid cameraUuid = Guid.Empty;
+        public uint videoUID;
     }
 }

@@ -14,11 +14,24 @@ namespace CommonLib.Control
     /// One stream profile of a camera and the codec settings it offers.
     /// </summary>
     [Serializable]
-    public class VideoProfileInfo
+    public class VideoProfileInfo : BaseCommand
     {
+        /// <summary>
+        /// Capability bits of a profile; a disabled profile carries CAPABILITY_CHANNEL_DISABLE
+        /// (PROFILE_STATUS.DISABLED).
+        /// </summary>
+        [Flags]
+        public enum VIDEO_CAPABILITY : uint
+        {
+            NONE = 0,
+            CAPABILITY_CHANNEL_DISABLE = 0x01,
+            CAPABILITY_FULLHD3 = 0x02,
+            CAPABILITY_NOT_CONFIGURABLE = 0x04,
+        }
+
         public uint m_nProfile;
         public Guid m_nCamUuid = Guid.Empty;
-        public uint Capability;
+        public VIDEO_CAPABILITY Capability;
         public VideoInfo m_VideoGetInfo = new VideoInfo();
         public uint m_nResolutionCap;
         public uint m_nFrameRateCap;
@@ -31,12 +44,35 @@ namespace CommonLib.Control
     }
 
     [Serializable]
-    public class VideoInfo
+    public class VideoInfo : BaseCommand
     {
         public uint m_nProfile;
         public uint m_nCodecCount;
-        public uint m_nCurrentCodecID;
+        /// <summary>
+        /// 1-based position of the codec in use in m_lstCodecInfo.
+        /// </summary>
+        public int m_nCurrentCodecID;
         public List<CodecInfo> m_lstCodecInfo = new List<CodecInfo>();
+
+        /// <summary>
+        /// Copy with its own codec list; the codec objects are shared.
+        /// </summary>
+        public VideoInfo Copy()
+        {
+            VideoInfo info = (VideoInfo)this.MemberwiseClone();
+            info.m_lstCodecInfo = new List<CodecInfo>(m_lstCodecInfo);
+            return info;
+        }
+    }
+
+    /// <summary>
+    /// The video profiles of some cameras.
+    /// </summary>
+    [Serializable]
+    public class VideoProfile : BaseCommand
+    {
+        public List<Guid> m_lstUuid = new List<Guid>();
+        public List<VideoProfileInfo> m_lstProfile = new List<VideoProfileInfo>();
     }
 
     [Serializable]
@@ -74,7 +110,7 @@ namespace CommonLib.Control
         public uint m_ProfileMode;
         public uint m_nSensorResolutionWidth;
         public uint m_nSensorResolutionHeight;
-        public uint m_nCropMode;
+        public int m_nCropMode;
         public uint m_nCropX;
         public uint m_nCropY;
         public uint m_nCropWidth;

@@ -9,6 +9,8 @@ namespace CommonLib.Channels.Entities
         VIDEO_ENCODE,
         PLAYBACK_VIDEO,
         TALK_RECV,
+        ET_TALK = TALK_RECV,
+        TALK = TALK_RECV,
     }
 
     /// <summary>

@@ -33,6 +33,8 @@ namespace DataManMS.Enumerations
         CMD_GET_MONITORING_INFO = 110, CMD_CAMERA_CONFIG_IMPORT = 111, CMD_CAMERA_CONFIG_EXPORT = 112, CMD_ALARM_OUT_SETUP = 114,
         // Numbers of their own, after the last one the gateway's copy names (115).
         CMD_NAS_CONNECTION_CHECK = 116, CMD_SYSTEM_LOAD = 117,
+        // The gateway's spelling of the object update (MediaServerConfig.m_nMsCommand).
+        VNPE_COMMAND_SET = CMD_UPDATE_OBJECT,
     }
 
     /// <summary>
@@ -48,6 +50,9 @@ namespace DataManMS.Enumerations
         CMD_MEDIA_LINK_SUB = 59,
         // The gateway's spelling of the logout reason.
         VNPE_DISCONNECT = CMD_SUB_DISCONNECT_OBJECT,
+        // Sub-commands of the gateway's media-server configuration (MediaServerConfig.m_nMsSubCommand).
+        VNPE_SUB_GET_DASH_SCHEDULE = 12, VNPE_SUB_COMMAND_SET_MS_CAMERA1 = 56, VNPE_SUB_COMMAND_SET_MS_SSL_CFG = 70,
+        VNPE_SUB_COMMAND_SET_INTERNAL_BITRATE_PROFILE = 71, VNPE_SUB_COMMAND_PTZ_DESPERADO = 72,
     }
 
     public enum VNPE_SEARCH_SUBCMD : byte { CALENDAR_SEARCH = 1, DAYTIME_SEARCH = 2, EVENT_SEARCH = 3 }
