@@ -3,7 +3,9 @@ using System.IO;
 using System.Threading;
 using CommonLib;
 using DataCenterLib;
+using CommonLib.IManager;
 using DllCsServerMan;
+using DllSystemMan;
 using LogLib;
 
 namespace MediaGateway
@@ -15,6 +17,7 @@ namespace MediaGateway
     public class Program
     {
         private MGDataCenter m_DataCenter = null;
+        private SystemMan m_SystemMan = null;
         private CsServerMan m_CsServerMan = null;
 
         public static int Main(string[] args)
@@ -54,8 +57,15 @@ namespace MediaGateway
             NetworkLib.Util.D_OutputDebugString = LogManager.OutputDebugString;
 
             m_DataCenter = new MGDataCenter();
+            m_SystemMan = new SystemMan(m_DataCenter);
             m_CsServerMan = new CsServerMan(m_DataCenter);
 
+            // Consoles' requests go to the hub; the hub reaches the console server through its
+            // PROXY_MAN input.
+            m_SystemMan.AcceptInput(m_CsServerMan.GetInputList()[0]);
+            m_CsServerMan.AcceptInput(m_SystemMan.GetInput(MAN_TYPE.PROXY_MAN));
+
+            m_SystemMan.StartService();
             m_CsServerMan.StartService();
 
             LogManager.OutputDebugString(LOG_TYPE.INFO, this, "[INFO] Media gateway running");
@@ -65,6 +75,10 @@ namespace MediaGateway
         {
             m_CsServerMan.StopService();
             LogManager.OutputDebugString(LOG_TYPE.INFO, this, "[INFO] Media gateway stopped");
+            // The hub's stop ends the process, so it goes last; its finalizer (which stops it
+            // again) must not run while the process ends.
+            GC.SuppressFinalize(m_SystemMan);
+            m_SystemMan.StopService();
         }
     }
 }

@@ -21,6 +21,9 @@ namespace MediaGateway.Tests
 
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MediaGateway.exe") + "\" \"" + strIni + "\"");
             psi.UseShellExecute = false;
+            psi.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = "registry";
             psi.RedirectStandardInput = true;
             psi.RedirectStandardOutput = true;
             ManualResetEvent evtRunning = new ManualResetEvent(false);

@@ -32,7 +32,15 @@ namespace CommonLib.IManager
         protected MAN_TYPE m_nDestManType = MAN_TYPE.NONE;
         protected BaseMan m_BaseMan = null;
 
-        public DeleRequest Request = null;
+        /// <summary>
+        /// Until a manager accepts the input, a request through it reaches nobody and gets -1.
+        /// </summary>
+        public DeleRequest Request = NotJoined;
+
+        private static int NotJoined(ref RequestObj ReqObj)
+        {
+            return -1;
+        }
 
         public MAN_TYPE ManType
         {
@@ -222,7 +230,7 @@ namespace CommonLib.IManager
         public virtual int RequestEx(ref RequestObj ReqObj, MAN_TYPE nDestManType)
         {
             IManInput input = GetInput(nDestManType);
-            if (input == null || input.Request == null)
+            if (input == null)
                 return -1;
 
             ReqObj.PushRequestor(m_nManType);
