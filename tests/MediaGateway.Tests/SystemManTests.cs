@@ -1,0 +1,39 @@
+using CommonLib;
+using CommonLib.Network;
+using Xunit;
+
+namespace MediaGateway.Tests
+{
+    /// <summary>
+    /// Requests of consoles that the console server hands to the hub, on the running gateway.
+    /// </summary>
+    public class SystemManTests
+    {
+        private static RES_CODE Ask(CsClient client, REQ_TYPE nCommand)
+        {
+            client.Send(CS_PACKET_TYPE.CS_PACKET_JSON, nCommand, SUB_REQ_TYPE.NONE, "[]");
+            CS_HEADER_PACKET header;
+            Assert.NotNull(client.Read(out header));
+            Assert.Equal((ushort)nCommand, header.nCommand);
+            return (RES_CODE)header.nResCode;
+        }
+
+        [Fact]
+        public void SecondLoginWhileOneIsActiveIsADuplicate()
+        {
+            using (GatewayProcess gateway = new GatewayProcess())
+            using (CsClient first = new CsClient(gateway.m_nPort))
+            using (CsClient second = new CsClient(gateway.m_nPort))
+            {
+                RES_CODE nRes;
+                first.LogIn("", out nRes);
+                second.LogIn("", out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, Ask(first, REQ_TYPE.CMD_LOGIN));
+                Assert.Equal(RES_CODE.LOGIN_USER_DUP, Ask(second, REQ_TYPE.CMD_LOGIN));
+                Assert.Equal(RES_CODE.RES_SUCCESS, Ask(first, REQ_TYPE.CMD_LOGOUT));
+                Assert.Equal(RES_CODE.RES_SUCCESS, Ask(second, REQ_TYPE.CMD_LOGIN));
+                Assert.Equal(0, gateway.Stop());
+            }
+        }
+    }
+}
