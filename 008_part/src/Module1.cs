@@ -8,6 +8,7 @@ using DataManMS.Enumerations;
 using DataManMS.Utility;
 using XmlLib;
 using DataManMSLib;
+using DataManMS;
 
 internal static unsafe partial class Module1
 {
@@ -1895,8 +1896,12 @@ internal static unsafe partial class Module1
 
     internal static unsafe uint ConfigCheckNasConnection(CDevice * e, xns_ms_config_tag* obj, ReqSeq* currentSeq, string xml)
     {
-        // Deserialization must succeed; pInfo is used without a null check. Always returns 0.
+        // Returns 5 when the XML is not a NASInfo (nothing is sent), otherwise 0.
         NASInfo pInfo = XMLSerializeManager.DeserializeObject<NASInfo>(xml);
+        if (pInfo == null)
+        {
+            return 5;
+        }
         VNP_NAS nasUnit = new VNP_NAS();
 
 

@@ -26,6 +26,14 @@ namespace XmlLib
         }
 
         /// <summary>
+        /// The XML of SerializeString as UTF-8 bytes (the form a native buffer of the device side takes).
+        /// </summary>
+        public static byte[] SerializeObject(object obj)
+        {
+            return Encoding.UTF8.GetBytes(SerializeString(obj));
+        }
+
+        /// <summary>
         /// Text that is null or not XML of a T gives default(T) (null for the message classes);
         /// the callers test the result for null.
         /// </summary>

@@ -9,7 +9,8 @@
 // (master, storage, media) once Certificate is set, and names those ports and the TLS setting in the
 // object list; streams metadata frames when Metadata is set; sends camera disconnect / reconnect,
 // alarm and motion events (ObjectStatus); answers the monitoring info (MonitoringXml), the network
-// drive check and the camera IP install.
+// drive check and the camera IP install. The NVR is object 9 and lists its cameras in activate order
+// (ACTIVATE_CAMERA), each camera naming its 1-based activate index.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,7 +29,7 @@ namespace VnpServer
     public class VnpStandIn : IDisposable
     {
         public const uint RES_OK = 0, RES_LOGIN_INVALID_ID = 0x1001, RES_LOGIN_INVALID_PASSWORD = 0x1002, RES_NOTCONNECT = 0x1008, RES_MEDIA_NO_SESSION = 0x1101;
-        public const uint NvrUid = 1;
+        public const uint NvrUid = 9;   // the media-server module looks the NVR up as object 9
 
         public string User = "admin";
         public string Password = "4321";
@@ -288,7 +289,8 @@ namespace VnpServer
                     new XAttribute("storage_control_ssl_port", StorageSslPort), new XAttribute("storage_media_ssl_port", MediaSslPort),
                     new XElement("ADDRESS", new XAttribute("address", _address.ToString())),
                     new XElement("NETWORK_INFO", new XAttribute("uid", NvrUid), new XAttribute("type", 42), new XAttribute("multicast_port", 0),
-                        new XAttribute("master_control_ssl_port", MasterSslPort))));
+                        new XAttribute("master_control_ssl_port", MasterSslPort)),
+                    CameraUids.Select(uid => new XElement("ACTIVATE_CAMERA", new XAttribute("camera_activate", uid)))));
             if (Certificate != null)
                 list.Add(new XElement("SSL_CONFIG", new XAttribute("uid", NvrUid), new XAttribute("type", 64), new XAttribute("use_ssl", 1),
                     new XAttribute("host_name", Certificate.GetNameInfo(X509NameType.SimpleName, false))));
@@ -311,7 +313,7 @@ namespace VnpServer
             lock (_names) name = _names[uid];
             return new XElement("CAMERA", new XAttribute("uid", uid), new XAttribute("type", 4), new XAttribute("event_type", eventType),
                 new XAttribute("parent_p_uid", NvrUid), new XAttribute("parent_l_uid", NvrUid), new XAttribute("name", name),
-                new XAttribute("oid", Oid(uid, 0)), new XAttribute("is_activated", 1));
+                new XAttribute("oid", Oid(uid, 0)), new XAttribute("is_activated", 1), new XAttribute("activate_index", uid - 10));
         }
 
         /// <summary>

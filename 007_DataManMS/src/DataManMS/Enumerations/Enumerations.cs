@@ -175,42 +175,60 @@ namespace DataManMS.Enumerations
     public enum INTEL_RAID_VIRTUAL_STATUS { }
 
     /// <summary>
-    /// Result codes DataManMS reports (numbered from 1; the gateway's device module switches on the numbers).
+    /// Result codes DataManMS reports. The gateway's device module (008 Module1.OnResponse) switches on
+    /// the numbers and groups them by handler: an X_OK / X_Failed pair shares one handler, so each code
+    /// carries the number of the group that answers it. Codes without a group of their own take the
+    /// numbers of the module's default case (the generic failure answer).
     /// </summary>
     public enum ResponseCode
     {
         Default = 0,
-        Connect_OK, Connect_Failed, Authenticate_OK, Authenticate_Failed, Disconnect_OK, Disconnect_Failed, ObjectList_OK,
-        ObjectList_Failed, DiskInfoList_OK, DiskInfoList_Failed, StorageServerAutoScan_OK, StorageServerAutoScan_Failed,
-        DeviceAutoScan_OK, DeviceAutoScan_Failed, DeviceIpInstall_OK, DeviceIpInstall_Failed, ConfigImport_OK,
-        ConfigImport_InProgress, ConfigImport_Failed, ConfigExport_OK, ConfigExport_InProgress, ConfigExport_Failed,
-        FirmwareUpgrade_OK, FirmwareUpgrade_InProgress, FirmwareUpgrade_Failed, SystemInitialization_OK,
-        SystemInitialization_Failed, LogSearch_OK, LogSearch_Failed, DeleteLogSearchResults_OK, DeleteLogSearchResults_Failed,
-        InternetTime_OK, InternetTime_Failed, CreateObject_OK, CreateObject_Failed, DeleteObject_OK, DeleteObject_Failed,
-        ChangeObject_OK, ChangeObject_Failed, ChangeVideoSettings_OK, ChangeVideoSettings_Failed, NTP_OK, NTP_Failed,
-        WindowsLogon_OK, WindowsLogon_Failed, TestEmail_OK, TestEmail_Failed, TestDDNS_OK, TestDDNS_Failed, TestFTPBackup_OK,
-        TestFTPBackup_Failed, CalculateManualBackupSize_OK, CalculateManualBackupSize_Failed, ManualBackup_OK,
-        ManualBackup_InProgress, ManualBackup_Canceled, ManualBackup_Failed, CancelManualBackup_OK, CancelManualBackup_Failed,
-        DeleteRecordingFiles_OK, DeleteRecordingFiles_Failed, AutoDiskDistribution_OK, AutoDiskDistribution_Failed,
-        DeviceConnection_OK, DeviceConnection_Failed, RestartDevice_OK, RestartDevice_Failed, GetSetupAuth_OK,
-        GetSetupAuth_Failed, GetABSSetupAuth_OK, Get_TimeZoneInformation_OK, Get_TimeZoneInformation_Failed, MediaInfo_OK,
-        MediaLink_OK, MediaOpen_OK, MediaOpen_Failed, MediaClose_OK, MediaClose_Failed, TimeSearch_OK, TimeSearch_Failed,
-        DaySearch_OK, DaySearch_Failed, EventSearch_OK, EventSearch_Failed, Get_IV_Rule_OK, Preset_OK, PTZ_OK, PTZ_Failed,
-        Recording_OK, Recording_Failed, MGConnected_OK, MGConnected_Failed, SSLConfig_OK, SSLConfig_Failed, GetSSLConfig_OK,
-        GetSSLConfig_Failed, RecExpHourInfo_OK, RecExpHourInfo_Failed, GetMonitoringInfo_OK, GetMonitoringInfo_Fail,
-        CheckNasConnection_OK, CheckNasConnection_Failed, AddArchivingSchedule_OK, AddArchivingSchedule_Failed,
-        UpdateArchivingSchedule_OK, UpdateArchivingSchedule_Failed, DeleteArchivingSchedule_OK, DeleteArchivingSchedule_Failed,
-        ChangeVaMappingList_OK, ChangeVaMappingList_Failed, CameraRequest_OK, CameraRequest_Failed,
+        Connect_OK = 1, Connect_Failed = 2, Authenticate_OK = 3, Authenticate_Failed = 4, Disconnect_OK = 5,
+        // Default case of the module.
+        Disconnect_Failed = 6, ObjectList_Failed = 7, StorageServerAutoScan_Failed = 8, EventSearch_Failed = 9,
+        Get_TimeZoneInformation_Failed = 10, MGConnected_Failed = 11, SSLConfig_Failed = 12,
+        ConfigImport_InProgress = 27,
+        ConfigImport_OK = 29, ConfigImport_Failed = 30, ConfigExport_OK = 31, ConfigExport_Failed = 32,
+        CreateObject_OK = 33, CreateObject_Failed = 34, DeleteObject_OK = 35, DeleteObject_Failed = 36,
+        ChangeObject_OK = 37, ChangeObject_Failed = 38, ChangeVideoSettings_OK = 39, ChangeVideoSettings_Failed = 40,
+        NTP_OK = 41, NTP_Failed = 42, InternetTime_OK = 43, InternetTime_Failed = 44,
+        MediaOpen_OK = 84, MediaOpen_Failed = 85, MediaClose_OK = 86, MediaClose_Failed = 88, TimeSearch_OK = 90,
+        ObjectList_OK = 94, Get_IV_Rule_OK = 98, Preset_OK = 99, SSLConfig_OK = 100, GetABSSetupAuth_OK = 101,
+        Get_TimeZoneInformation_OK = 105, MGConnected_OK = 106, TimeSearch_Failed = 107, DaySearch_OK = 109,
+        StorageServerAutoScan_OK = 119, ManualBackup_InProgress = 121, ManualBackup_Canceled = 123, DaySearch_Failed = 125,
+        MediaInfo_OK = 127, DeviceIpInstall_OK = 129, DeviceIpInstall_Failed = 130, DeviceAutoScan_OK = 131,
+        DeviceAutoScan_Failed = 132, MediaLink_OK = 133, RecExpHourInfo_OK = 139, RecExpHourInfo_Failed = 140,
+        GetMonitoringInfo_OK = 141, GetMonitoringInfo_Fail = 142, CheckNasConnection_OK = 143, CheckNasConnection_Failed = 144,
+        EventSearch_OK = 145, SystemInitialization_OK = 148, SystemInitialization_Failed = 149,
+        FirmwareUpgrade_OK = 152, FirmwareUpgrade_Failed = 153, FirmwareUpgrade_InProgress = 154, ConfigExport_InProgress = 155,
+        LogSearch_OK = 156, LogSearch_Failed = 157, DeleteLogSearchResults_OK = 158, DeleteLogSearchResults_Failed = 159,
+        WindowsLogon_OK = 160, WindowsLogon_Failed = 161, TestEmail_OK = 162, TestEmail_Failed = 163,
+        TestDDNS_OK = 164, TestDDNS_Failed = 165, TestFTPBackup_OK = 166, TestFTPBackup_Failed = 167,
+        CalculateManualBackupSize_OK = 168, CalculateManualBackupSize_Failed = 169, ManualBackup_OK = 170, ManualBackup_Failed = 171,
+        CancelManualBackup_OK = 172, CancelManualBackup_Failed = 173, DeleteRecordingFiles_OK = 174, DeleteRecordingFiles_Failed = 175,
+        AutoDiskDistribution_OK = 176, AutoDiskDistribution_Failed = 177, DeviceConnection_OK = 178, DeviceConnection_Failed = 179,
+        GetSetupAuth_OK = 180, GetSetupAuth_Failed = 181, PTZ_OK = 182, PTZ_Failed = 183, Recording_OK = 184, Recording_Failed = 185,
+        RestartDevice_OK = 186, RestartDevice_Failed = 187,
+        AddArchivingSchedule_OK = 188, AddArchivingSchedule_Failed = 189, UpdateArchivingSchedule_OK = 190,
+        UpdateArchivingSchedule_Failed = 191, DeleteArchivingSchedule_OK = 192, DeleteArchivingSchedule_Failed = 193,
+        ChangeVaMappingList_OK = 194, ChangeVaMappingList_Failed = 195, GetSSLConfig_OK = 196, GetSSLConfig_Failed = 197,
+        DiskInfoList_OK = 198, DiskInfoList_Failed = 199,
+        CameraRequest_OK = 220, CameraRequest_Failed = 221,
     }
 
+    /// <summary>
+    /// Event codes DataManMS raises, numbered as 008 Module1.OnEvent switches on them (15 and 30, the
+    /// link losses, are handled even before the module is initialized).
+    /// </summary>
     public enum EventCode
     {
         EC_INITIALIZE = 0,
-        ObjectEvent, VideoInfoChangeEvent, RecordDiskChangeEvent, SystemLogEvent, DiskFull, DiskFailure, InsufficientDiskSpace,
-        InvalidLicense, NTPStatusEvent, SetupAuthEvent, RAIDStatusInfo, RAIDStatusError, RAIDStatusRebuildFailed,
-        HttpPortChangeEvent, MediaInfoChangeEvent, MediaReadyEvent, MasterServerReconnectStart, MasterServerReconnectSuccess,
-        DeviceDisconnect, DiskAdded, DiskRemoved, MSServiceStart, MSServiceStop, NetworkConnectEvent, NetworkDisconnectEvent,
-        PowerFailEvent, ProfileChanged, RecordFail, SystemReset, SystemRestart, TimeChanged,
+        ObjectEvent = 4, VideoInfoChangeEvent = 5, RecordDiskChangeEvent = 6, HttpPortChangeEvent = 7, MediaInfoChangeEvent = 8,
+        DiskAdded = 9, DiskRemoved = 10, RecordFail = 11, TimeChanged = 12, MediaReadyEvent = 14, MasterServerReconnectStart = 15,
+        MasterServerReconnectSuccess = 18, SystemLogEvent = 20, InvalidLicense = 22, NTPStatusEvent = 24, DeviceDisconnect = 30,
+        MSServiceStart = 31, MSServiceStop = 32, PowerFailEvent = 33, SetupAuthEvent = 34, SystemReset = 35, SystemRestart = 36,
+        NetworkConnectEvent = 37, NetworkDisconnectEvent = 38, DiskFull = 39, DiskFailure = 40, InsufficientDiskSpace = 41,
+        RAIDStatusError = 42, RAIDStatusRebuildFailed = 43, RAIDStatusInfo = 44, ProfileChanged = 45,
     }
 
     public enum Description
