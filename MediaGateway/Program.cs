@@ -5,6 +5,7 @@ using CommonLib;
 using DataCenterLib;
 using CommonLib.IManager;
 using DllCsServerMan;
+using DllDeviceMan;
 using DllSystemMan;
 using LogLib;
 
@@ -19,6 +20,7 @@ namespace MediaGateway
         private MGDataCenter m_DataCenter = null;
         private SystemMan m_SystemMan = null;
         private CsServerMan m_CsServerMan = null;
+        private DeviceMan m_DeviceMan = null;
 
         public static int Main(string[] args)
         {
@@ -59,12 +61,20 @@ namespace MediaGateway
             m_DataCenter = new MGDataCenter();
             m_SystemMan = new SystemMan(m_DataCenter);
             m_CsServerMan = new CsServerMan(m_DataCenter);
+            m_DeviceMan = new DeviceMan(m_DataCenter, MAN_TYPE.DM_MAN);
 
             // Consoles' requests go to the hub; the hub reaches the console server through its
             // PROXY_MAN input.
             m_SystemMan.AcceptInput(m_CsServerMan.GetInputList()[0]);
             m_CsServerMan.AcceptInput(m_SystemMan.GetInput(MAN_TYPE.PROXY_MAN));
+            // The hub sends device work to DM_MAN; the device manager's events, frames and
+            // replies come back through the same link.
+            m_DeviceMan.AcceptInput(m_SystemMan.GetInput(MAN_TYPE.DM_MAN));
+            // The management server is one of the console server's clients: what the hub sends
+            // the management server's manager (SM_MAN: device events ...) goes to the consoles.
+            m_SystemMan.AcceptInput(new ManagementServerInput(m_CsServerMan));
 
+            m_DeviceMan.StartService();
             m_SystemMan.StartService();
             m_CsServerMan.StartService();
 
@@ -73,6 +83,7 @@ namespace MediaGateway
 
         public void Stop()
         {
+            m_DeviceMan.StopService();
             m_CsServerMan.StopService();
             LogManager.OutputDebugString(LOG_TYPE.INFO, this, "[INFO] Media gateway stopped");
             // The hub's stop ends the process, so it goes last; its finalizer (which stops it
@@ -80,5 +91,24 @@ namespace MediaGateway
             GC.SuppressFinalize(m_SystemMan);
             m_SystemMan.StopService();
         }
+    }
+
+    /// <summary>
+    /// The hub's link to the management server's manager (SM_MAN), which is not part of this
+    /// program: its events and replies go to the console server, where the management server is a
+    /// client.
+    /// </summary>
+    class ManagementServerInput : IManInput
+    {
+        public ManagementServerInput(BaseMan CsServerMan)
+        {
+            m_nManType = MAN_TYPE.SM_MAN;
+            m_nDestManType = MAN_TYPE.MG_MAN;
+            m_BaseMan = CsServerMan;
+        }
+
+        public override int OnResponse(RequestObj ResObj) { return m_BaseMan.OnResponse(ResObj); }
+        public override int OnEvent(EventObj EvtObj) { return m_BaseMan.OnEvent(EvtObj); }
+        public override int OnMedia(MediaObj MedObj) { return -1; }
     }
 }

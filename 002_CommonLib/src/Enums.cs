@@ -33,6 +33,7 @@ namespace CommonLib
         RECORDER = COMPONENT,
         UNIT = COMPONENT,
         UNIT_CHANNEL = CHANNEL,
+        DT_DEVICE_INFO = COMPONENT,
     }
 
     public enum CHANNEL_TYPE : uint
@@ -740,6 +741,7 @@ namespace CommonLib
         WS_PTZ = CMD_PTZ_CONTROL,
         WS_TALK_CONTROL = CMD_MEDIA_TALK,
         CMD_CAMERA_CONNECT = 2009,
+        REQ_DeviceAutoScan = CMD_CAMERA_AUTO_SCAN,
     }
 
     /// <summary>

@@ -81,6 +81,7 @@ namespace CommonLib
         UPDATE_TIME = 162,
         VIDEO_CHANNEL = 163,
         VIDEO_INFO = 164,
+        DEV_DISCOVERY_SCAN = REMOVE_CAMERA,
     }
 
     public enum RES_CODE : int

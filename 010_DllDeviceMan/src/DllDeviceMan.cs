@@ -7,6 +7,7 @@ using CommonLib.Control;
 using CommonLib.IManager;
 using DataCenterLib;
 using LogLib;
+using XnsSdk;
 
 namespace DllDeviceMan
 {
@@ -67,6 +68,63 @@ namespace DllDeviceMan
 			Debug.WriteLine("[ENTER] MediaMan::~MediaMan()");
 			Release();
 			Debug.WriteLine("[EXIT] MediaMan::~MediaMan()");
+		}
+
+		public override int AcceptInput(IManInput Input)
+		{
+			// The system's requests come in through this sink; events, media and replies go back
+			// through it to the manager that handed over the input.
+			ISystemInputSink pSink = new ISystemInputSink(this, m_nManType, Input.ManType);
+			AddInputSink(pSink);
+			pSink.AcceptInput(Input);
+			m_ISystemSink = pSink;
+
+			return IOT_SUCCESS;
+		}
+
+		public override int Request(ref RequestObj ReqObj)
+		{
+			switch (ReqObj.m_nCommand)
+			{
+				case REQ_TYPE.SERVICE_START:
+					return Req_ServiceStart(ReqObj);
+				case REQ_TYPE.SERVICE_STOP:
+					return Req_ServiceStop(ReqObj);
+				case REQ_TYPE.REQ_HEARTBEAT:
+					return Req_HeartBeat(ReqObj);
+				case REQ_TYPE.DELETE_OBJECT:
+					return Req_DeleteObject(ReqObj);
+				case REQ_TYPE.REQ_DeviceAutoScan:
+					return Req_DeviceAutoScan(ReqObj);
+				case REQ_TYPE.CONNECT:
+					return m_DevCenter.Req_DeviceConnect(ReqObj);
+				case REQ_TYPE.ADD_OBJECT:
+					// Only a device add or reconnect reaches the device; other adds are answered
+					// unchanged.
+					if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.DEVICE_ADD || ReqObj.m_nSubCommand == SUB_REQ_TYPE.DEVICE_RECONNECT || ReqObj.m_nSubCommand == SUB_REQ_TYPE.CHANGE_DEVICE_ADDRESS)
+						return m_DevCenter.Req_DeviceConnect(ReqObj);
+					return OnResponseEx(ReqObj);
+				case REQ_TYPE.DEVICE_DISCONNECT:
+					return m_DevCenter.Req_DeviceDisConnect(ReqObj);
+				case REQ_TYPE.MEDIA_OPEN:
+					return m_DevCenter.Req_MediaOpen(ReqObj);
+				case REQ_TYPE.MEDIA_CLOSE:
+					return m_DevCenter.Req_MediaClose(ReqObj);
+				case REQ_TYPE.PTZ_CTRL:
+					return m_DevCenter.Req_PtzControl(ReqObj);
+				case REQ_TYPE.CMD_DEVICE_RECORD_START:
+				case REQ_TYPE.CMD_DEVICE_RECORD_STOP:
+					return m_DevCenter.Req_DeviceRecord(ReqObj);
+				case REQ_TYPE.CMD_SEARCH_OPEN:
+					return m_DevCenter.Req_SearchOpen(ReqObj);
+				case REQ_TYPE.CMD_SEARCH_CLOSE:
+					return m_DevCenter.Req_SearchClose(ReqObj);
+				case REQ_TYPE.CMD_TIMELIST_OPEN:
+					return m_DevCenter.Req_TimeList(ReqObj);
+				default:
+					// Commands the devices do not take are not answered.
+					return IOT_ERROR_InvalidParameter;
+			}
 		}
 
 		public override int OnResponse(RequestObj ResObj)

@@ -1,0 +1,686 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using CommonLib;
+using CommonLib.Channels;
+using CommonLib.Control;
+using DataCenterLib;
+using LogLib;
+using XnsSdk;
+
+namespace DllDeviceMan
+{
+    ///<summary>
+    /// DeviceCenter is the core of DeviceMan: it holds one DeviceSession per connected device and
+    /// carries the system's requests to the devices through the camera SDK (xns_*). The SDK answers
+    /// each request later through the response callback with the request's id (XnsReqData keeps the
+    /// waiting RequestObj); its video and event callbacks become MediaObj and EventObj for the
+    /// system. A device's cameras are registered in the data center when it connects, each one
+    /// under the device with its channel number as OID.
+    ///</summary>
+    public class DeviceCenter
+    {
+        private const int XNS_TIMEOUT = 3000;
+
+        private MGDataCenter m_DataCenter;
+        private DeviceMan m_DevMan;
+        private MediaCenter m_MedCen;
+
+        private Dictionary<Guid, DeviceSession> m_dicDevSess = new Dictionary<Guid, DeviceSession>();
+        private Dictionary<uint, XnsReqData> m_dicReqData = new Dictionary<uint, XnsReqData>();
+        // agent media id -> the SDK's media handle of the stream
+        private Dictionary<uint, uint> m_dicMediaHandle = new Dictionary<uint, uint>();
+        private int m_nSeqID = 0;
+
+        // The SDK holds pointers to these; they must live as long as the SDK calls them.
+        private Dele_OnResponse m_DeleOnResponse;
+        private Dele_OnEvent m_DeleOnEvent;
+        private Dele_OnVideo m_DeleOnVideo;
+        private Dele_OnLog m_DeleOnLog;
+
+        public unsafe DeviceCenter(MGDataCenter dc, DeviceMan DevMan)
+        {
+            m_DataCenter = dc;
+            m_DevMan = DevMan;
+            m_MedCen = new MediaCenter(DevMan, this, dc);
+
+            m_DeleOnResponse = new Dele_OnResponse(OnXnsResponse);
+            m_DeleOnEvent = new Dele_OnEvent(OnXnsEvent);
+            m_DeleOnVideo = new Dele_OnVideo(OnXnsVideo);
+            m_DeleOnLog = new Dele_OnLog(OnXnsLog);
+            Xns.xns_initialize(Marshal.GetFunctionPointerForDelegate(m_DeleOnResponse), Marshal.GetFunctionPointerForDelegate(m_DeleOnEvent),
+                               Marshal.GetFunctionPointerForDelegate(m_DeleOnVideo), Marshal.GetFunctionPointerForDelegate(m_DeleOnLog), XNS_TIMEOUT);
+        }
+
+        public uint GetNextSeqID()
+        {
+            return (uint)Interlocked.Increment(ref m_nSeqID);
+        }
+
+        public void Release()
+        {
+            DeleteAllDeviceSession();
+            m_MedCen.Release();
+        }
+
+        /// <summary>
+        /// Turns the delivery of device events on or off, for the device whose SDK handle is
+        /// nCnxID, or for every device when it is 0.
+        /// </summary>
+        public void Req_CallbackEvent(bool bOn, int nCnxID)
+        {
+            foreach (DeviceSession pSess in GetDeviceSessionList())
+            {
+                if (nCnxID == 0 || pSess.m_nCnxID == (uint)nCnxID)
+                    pSess.m_bEventOn = bOn;
+            }
+        }
+
+        public void DeleteAllDeviceSession()
+        {
+            foreach (DeviceSession pSess in GetDeviceSessionList())
+            {
+                Xns.xns_disconnect(pSess.m_nCnxID);
+                pSess.Dispose();
+            }
+            lock (m_dicDevSess)
+            {
+                m_dicDevSess.Clear();
+            }
+            lock (m_dicMediaHandle)
+            {
+                m_dicMediaHandle.Clear();
+            }
+            m_MedCen.DeleteAllMediaSession();
+        }
+
+        #region Requests
+
+        /// <summary>
+        /// Connects the device (item 0) at its control address. The reply, once the device has
+        /// answered, carries the device and its cameras; a device that does not answer is answered
+        /// with ERR_NOTCONNECT.
+        /// </summary>
+        public int Req_DeviceConnect(RequestObj ReqObj)
+        {
+            BaseComponent pDevice = ReqObj.m_lstData.Count > 0 ? ReqObj.m_lstData[0] as BaseComponent : null;
+            if (pDevice == null)
+            {
+                ReqObj.m_nResCode = RES_CODE.INVALID_DATA;
+                return m_DevMan.OnResponseEx(ReqObj);
+            }
+
+            // A device connected before is connected anew.
+            DeviceSession pOld = RemoveDeviceSession(pDevice.Uuid);
+            if (pOld != null)
+                CloseDeviceSession(pOld);
+
+            string strAddress;
+            ushort nPort;
+            pDevice.NetInfo.GetAddress(ADDRESS_TYPE.DEVICE_CONTROL, out strAddress, out nPort);
+            string strPassword = pDevice.NetInfo.m_arrAdditionalPassword[0] ?? "";
+
+            uint nSeqID = AddReqData(Xns.XNS_CMD_CONNECT, ReqObj);
+            uint hDevice = Xns.xns_connect(nSeqID, strAddress, nPort, "admin", strPassword);
+            DeviceSession pSess = new DeviceSession(hDevice, m_MedCen, pDevice.Uuid, strAddress, nPort);
+            lock (m_dicDevSess)
+            {
+                m_dicDevSess[pDevice.Uuid] = pSess;
+            }
+            LogManager.OutputDebugString(LOG_TYPE.INFO, this, string.Format("[REQ] Req_DeviceConnect UUID({0}) {1}:{2} CNX({3})", pDevice.Uuid, strAddress, nPort, hDevice));
+            return 0;
+        }
+
+        /// <summary>
+        /// Disconnects the device (item 0) and closes its streams; a delete also takes the device
+        /// and its cameras out of the data center. Answered at once.
+        /// </summary>
+        public int Req_DeviceDisConnect(RequestObj ReqObj)
+        {
+            if (ReqObj.m_lstData.Count == 0)
+                return -1;
+
+            Guid DeviceUuid = ReqObj.m_lstData[0].Uuid;
+            DeviceSession pSess = RemoveDeviceSession(DeviceUuid);
+            if (pSess != null)
+                CloseDeviceSession(pSess);
+
+            if (ReqObj.m_nCommand == REQ_TYPE.DELETE_OBJECT)
+            {
+                m_DataCenter.DeleteObjectStatusByParant(DeviceUuid);
+                m_DataCenter.DeleteChannelWithSubChannels(DeviceUuid);
+            }
+
+            ReqObj.m_nResCode = pSess != null ? RES_CODE.RES_SUCCESS : RES_CODE.TARGET_NOT_EXIST;
+            return m_DevMan.OnResponseEx(ReqObj);
+        }
+
+        /// <summary>
+        /// A camera found by a scan and registered before (item 0) is taken out again.
+        /// </summary>
+        public int Req_CameraDelete(RequestObj ReqObj)
+        {
+            Guid CameraUuid = ReqObj.m_lstData[0].Uuid;
+            foreach (MediaSession pMedia in m_MedCen.GetMediaSessionList(CameraUuid))
+                m_MedCen.CloseMediaSession(pMedia.m_nMediaID);
+            m_DataCenter.DeleteChannelWithEntity(CameraUuid);
+            return m_DevMan.OnResponseEx(ReqObj);
+        }
+
+        /// <summary>
+        /// Sends the discovery datagram (to DeviceScanAddress:DeviceScanPort) and reports the
+        /// devices that answer within m_nScanWaitTime tenths of a second to the system as found
+        /// devices (DATA_UPDATE / UPDATE_MEDIA_STATE, m_nParam2 Discovery), one DeviceIpInstall each.
+        /// </summary>
+        public void Req_DeviceAutoScan(RequestObj ReqObj)
+        {
+            DeviceIpScan scan = ReqObj.m_lstData.Count > 0 ? ReqObj.m_lstData[0] as DeviceIpScan : null;
+            uint nWait = scan != null ? scan.m_nScanWaitTime : 10;
+            string strAddress = SystemConfig.GetValue("DeviceScanAddress", "255.255.255.255");
+            int nPort = int.Parse(SystemConfig.GetValue("DeviceScanPort", "4602"));
+
+            EventObj EvtObj = new EventObj(EVENT_TYPE.DATA_UPDATE, SUB_EVENT_TYPE.UPDATE_MEDIA_STATE);
+            EvtObj.m_nParam2 = (int)EDataTransType.Discovery;
+            foreach (string strFound in Xns.xns_search_device(strAddress, nPort, (int)nWait * 100))
+            {
+                DeviceIpInstall found = new DeviceIpInstall();
+                found.m_strDeviceName = Xns.Field(strFound, "name") ?? "";
+                found.m_strModelName = Xns.Field(strFound, "model") ?? "";
+                found.m_strMacAddress = Xns.Field(strFound, "mac") ?? "";
+                found.m_strIPAddress = Xns.Field(strFound, "ip") ?? "";
+                ushort.TryParse(Xns.Field(strFound, "port"), out found.m_nPort);
+                EvtObj.m_lstData.Add(found);
+            }
+            LogManager.OutputDebugString(LOG_TYPE.INFO, this, string.Format("[INFO] Req_DeviceAutoScan : {0} device(s) found", EvtObj.m_lstData.Count));
+            m_DevMan.OnEvent(EvtObj);
+        }
+
+        /// <summary>
+        /// Opens the camera's stream (MediaReq, item 0) at its device; answered when the device has.
+        /// </summary>
+        public int Req_MediaOpen(RequestObj ReqObj)
+        {
+            MediaReq MedReq = (MediaReq)ReqObj.m_lstData[0];
+            uint nChannel;
+            DeviceSession pSess = GetCameraDevice(MedReq.Uuid, out nChannel);
+            if (pSess == null)
+            {
+                ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
+                return m_DevMan.OnResponseEx(ReqObj);
+            }
+            return Send(ReqObj, Xns.XNS_CMD_OPEN_MEDIA, nSeqID => Xns.xns_open_media(nSeqID, pSess.m_nCnxID, nChannel, MedReq.m_nProfile));
+        }
+
+        /// <summary>
+        /// Stops the stream of the agent media id at the device.
+        /// </summary>
+        public int Req_MediaClose(RequestObj ReqObj)
+        {
+            MediaReq MedReq = (MediaReq)ReqObj.m_lstData[0];
+            uint hMedia;
+            m_MedCen.DeleteMediaSession(MedReq.m_nAgentMID);
+            lock (m_dicMediaHandle)
+            {
+                if (m_dicMediaHandle.TryGetValue(MedReq.m_nAgentMID, out hMedia))
+                    m_dicMediaHandle.Remove(MedReq.m_nAgentMID);
+            }
+            if (hMedia == 0)
+            {
+                ReqObj.m_nResCode = RES_CODE.TARGET_NOT_EXIST;
+                return m_DevMan.OnResponseEx(ReqObj);
+            }
+            return Send(ReqObj, Xns.XNS_CMD_CLOSE_MEDIA, nSeqID => Xns.xns_close_media(nSeqID, hMedia));
+        }
+
+        /// <summary>
+        /// Sends the PTZ command (PtzCtrl) to the camera: "command action x y z speed".
+        /// </summary>
+        public int Req_PtzControl(RequestObj ReqObj)
+        {
+            PtzCtrl ptz = (PtzCtrl)ReqObj.m_lstData[0];
+            uint nChannel;
+            DeviceSession pSess = GetCameraDevice(ptz.Uuid, out nChannel);
+            if (pSess == null)
+            {
+                ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
+                return m_DevMan.OnResponseEx(ReqObj);
+            }
+            string strCommand = string.Format("{0} {1} {2} {3} {4} {5}", ptz.m_nCommand, ptz.m_nAction, ptz.m_nX, ptz.m_nY, ptz.m_nZ, ptz.m_nSpeed);
+            return Send(ReqObj, Xns.XNS_CMD_PTZ, nSeqID => Xns.xns_ptz(nSeqID, pSess.m_nCnxID, nChannel, strCommand));
+        }
+
+        /// <summary>
+        /// Starts or stops recording on the camera (MediaCtrl).
+        /// </summary>
+        public int Req_DeviceRecord(RequestObj ReqObj)
+        {
+            MediaCtrl Ctrl = (MediaCtrl)ReqObj.m_lstData[0];
+            uint nChannel;
+            DeviceSession pSess = GetCameraDevice(Ctrl.Uuid, out nChannel);
+            if (pSess == null)
+            {
+                ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
+                return m_DevMan.OnResponseEx(ReqObj);
+            }
+            bool bStart = ReqObj.m_nCommand == REQ_TYPE.CMD_DEVICE_RECORD_START;
+            return Send(ReqObj, Xns.XNS_CMD_RECORD, nSeqID => Xns.xns_record(nSeqID, pSess.m_nCnxID, nChannel, bStart));
+        }
+
+        /// <summary>
+        /// Opens a search session on the device (SearchAuthority; its Uuid is the device) for the
+        /// requesting session; the reply carries the device's search handle in m_nCnxID2.
+        /// </summary>
+        public int Req_SearchOpen(RequestObj ReqObj)
+        {
+            SearchAuthority SearchAU = (SearchAuthority)ReqObj.m_lstData[0];
+            DeviceSession pSess = GetDeviceSession(SearchAU.Uuid);
+            if (pSess == null)
+            {
+                ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
+                return m_DevMan.OnResponseEx(ReqObj);
+            }
+            return Send(ReqObj, Xns.XNS_CMD_SEARCH_OPEN, nSeqID => Xns.xns_search_open(nSeqID, pSess.m_nCnxID));
+        }
+
+        /// <summary>
+        /// Closes the requesting session's search session on the device.
+        /// </summary>
+        public int Req_SearchClose(RequestObj ReqObj)
+        {
+            SearchAuthority SearchAU = (SearchAuthority)ReqObj.m_lstData[0];
+            DeviceSession pSess = GetDeviceSession(SearchAU.Uuid);
+            SearchToken token = pSess != null ? pSess.GetSearchTokenBySessID(ReqObj.m_nSessID) : null;
+            if (token == null)
+            {
+                ReqObj.m_nResCode = RES_CODE.TARGET_NOT_EXIST;
+                return m_DevMan.OnResponseEx(ReqObj);
+            }
+            pSess.DeleteSearchToken(token.m_nCnxID);
+            return Send(ReqObj, Xns.XNS_CMD_SEARCH_CLOSE, nSeqID => Xns.xns_search_close(nSeqID, pSess.m_nCnxID, token.m_nCnxID));
+        }
+
+        /// <summary>
+        /// Asks the device for the recordings of the SearchTime's first camera between its start
+        /// and end (UTC); the reply lists them in m_lstRecData.
+        /// </summary>
+        public int Req_TimeList(RequestObj ReqObj)
+        {
+            SearchTime st = (SearchTime)ReqObj.m_lstData[0];
+            uint nChannel;
+            DeviceSession pSess = st.m_lstCamUuid.Count > 0 ? GetCameraDevice(st.m_lstCamUuid[0], out nChannel) : GetCameraDevice(st.Uuid, out nChannel);
+            if (pSess == null)
+            {
+                ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
+                return m_DevMan.OnResponseEx(ReqObj);
+            }
+            DateTime tFrom = ToDateTime(st.m_tStart), tTo = ToDateTime(st.m_tEnd);
+            return Send(ReqObj, Xns.XNS_CMD_TIMELIST, nSeqID => Xns.xns_timelist(nSeqID, pSess.m_nCnxID, nChannel, tFrom, tTo));
+        }
+
+        #endregion
+
+        #region SDK callbacks
+
+        private unsafe int OnXnsResponse(xns_request_tag* request)
+        {
+            XnsReqData ReqData;
+            lock (m_dicReqData)
+            {
+                if (!m_dicReqData.TryGetValue(request->nRequestID, out ReqData))
+                    return 0;
+                m_dicReqData.Remove(request->nRequestID);
+            }
+            RequestObj ReqObj = ReqData.m_ReqObj;
+            string strText = request->nDataSize > 0 ? new string(request->pData, 0, request->nDataSize, Encoding.ASCII) : "";
+            bool bOK = request->nResult == Xns.XNS_OK;
+            try
+            {
+                switch (ReqData.m_nXnsCmd)
+                {
+                    case Xns.XNS_CMD_CONNECT:
+                        return Res_DeviceConnect(ReqObj, request->hDevice, bOK, strText);
+                    case Xns.XNS_CMD_OPEN_MEDIA:
+                        if (bOK)
+                        {
+                            MediaReq MedReq = (MediaReq)ReqObj.m_lstData[0];
+                            m_MedCen.AddMediaSession(MedReq, request->nParam);
+                            lock (m_dicMediaHandle)
+                            {
+                                m_dicMediaHandle[MedReq.m_nAgentMID] = request->nParam;
+                            }
+                        }
+                        break;
+                    case Xns.XNS_CMD_SEARCH_OPEN:
+                        if (bOK)
+                        {
+                            SearchAuthority SearchAU = (SearchAuthority)ReqObj.m_lstData[0];
+                            DeviceSession pSess = GetDeviceSession(SearchAU.Uuid);
+                            if (pSess != null)
+                                pSess.AddSearchToken(new SearchToken(request->nParam, ReqObj.m_nSessID));
+                            SearchAU.m_nCnxID2 = request->nParam;
+                        }
+                        break;
+                    case Xns.XNS_CMD_TIMELIST:
+                        if (bOK)
+                        {
+                            SearchTime st = (SearchTime)ReqObj.m_lstData[0];
+                            Guid CamUuid = st.m_lstCamUuid.Count > 0 ? st.m_lstCamUuid[0] : st.Uuid;
+                            st.m_lstRecData.Clear();
+                            foreach (string strRec in strText.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                            {
+                                // channel,start,end (UTC)
+                                string[] rec = strRec.Split(',');
+                                SearchTime.Record record = new SearchTime.Record();
+                                record.m_CamUuid = CamUuid;
+                                record.m_nRecType = RECORD_TYPE.RECORD_TYPE_MANUAL;
+                                record.m_tStart = ToSystemTime(DateTime.Parse(rec[1]));
+                                record.m_tEnd = ToSystemTime(DateTime.Parse(rec[2]));
+                                st.m_lstRecData.Add(record);
+                            }
+                        }
+                        break;
+                }
+                ReqObj.m_nResCode = bOK ? RES_CODE.RES_SUCCESS : request->nResult == Xns.XNS_ERR_DEVICE ? RES_CODE.RES_FAILED : RES_CODE.ERR_NOTCONNECT;
+                return m_DevMan.OnResponseEx(ReqObj);
+            }
+            catch (Exception e)
+            {
+                LogManager.OutputDebugString(LOG_TYPE.ERROR, this, string.Format("[EXCEPTION] OnXnsResponse : {0}\n{1}", e.Message, e.StackTrace));
+                return -1;
+            }
+        }
+
+        /// <summary>
+        /// The device has answered the connect: on success its cameras (one per channel, those
+        /// registered before are kept) are registered connected and the system is told
+        /// (DEVICE_CONNECTED) after the reply.
+        /// </summary>
+        private int Res_DeviceConnect(RequestObj ReqObj, uint hDevice, bool bOK, string strText)
+        {
+            BaseComponent pDevice = (BaseComponent)ReqObj.m_lstData[0];
+            if (!bOK)
+            {
+                DeviceSession pSess = GetDeviceSession(pDevice.Uuid);
+                if (pSess != null && pSess.m_nCnxID == hDevice)
+                    RemoveDeviceSession(pDevice.Uuid);
+                pDevice.Status = ENTITY_STATUS.NO_STATUS;
+                ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
+                LogManager.OutputDebugString(LOG_TYPE.ERROR, this, string.Format("[RES] Res_DeviceConnect UUID({0}) : the device does not answer", pDevice.Uuid));
+                return m_DevMan.OnResponseEx(ReqObj);
+            }
+
+            pDevice.NetInfo.m_strMacAddress = Xns.Field(strText, "mac") ?? "";
+            pDevice.NetInfo.m_strModelName = Xns.Field(strText, "model") ?? "";
+            pDevice.m_TimeZone = new TimeZoneInfo2(FindTimeZone(Xns.Field(strText, "tz")));
+            pDevice.Status = ENTITY_STATUS.CONNECTED;
+            BaseUnit pUnit = pDevice;
+            if (m_DataCenter.GetChannel(pDevice.Uuid) == null)
+                m_DataCenter.AddChannel(ref pUnit);
+            else
+                m_DataCenter.UpdateChannel(pUnit);
+
+            ReqObj.m_lstData.RemoveRange(1, ReqObj.m_lstData.Count - 1);
+            uint nChannels = uint.Parse(Xns.Field(strText, "channels") ?? "0");
+            for (uint nChannel = 1; nChannel <= nChannels; nChannel++)
+            {
+                BaseUnit pCamera = m_DataCenter.GetChannel(nChannel.ToString(), pDevice.Uuid);
+                if (pCamera == null)
+                {
+                    pCamera = new CameraEx(Guid.NewGuid(), pDevice.Uuid);
+                    pCamera.Name = string.Format("{0} CH{1}", pDevice.Name, nChannel);
+                    pCamera.m_lstTempParam[TEMP_PARAM_KEY.OID] = nChannel.ToString();
+                    m_DataCenter.AddChannel(ref pCamera);
+                }
+                pCamera.Status |= ENTITY_STATUS.CONNECTED;
+                pCamera.Disable = false;
+                m_DataCenter.UpdateChannel(pCamera);
+                ReqObj.m_lstData.Add(pCamera);
+            }
+
+            DeviceSession pDevSess = GetDeviceSession(pDevice.Uuid);
+            if (pDevSess != null)
+                pDevSess.m_bEventOn = true;
+
+            ReqObj.m_nResCode = RES_CODE.RES_SUCCESS;
+            LogManager.OutputDebugString(LOG_TYPE.INFO, this, string.Format("[RES] Res_DeviceConnect UUID({0}) : {1} camera(s)", pDevice.Uuid, nChannels));
+            EventObj EvtObj = new EventObj(EVENT_TYPE.DEVICE_CONNECTED);
+            EvtObj.m_Uuid = pDevice.Uuid;
+            EvtObj.m_lstData = new List<BaseObj>(ReqObj.m_lstData);
+            int ret = m_DevMan.OnResponseEx(ReqObj);
+            m_DevMan.OnEvent(EvtObj);
+            return ret;
+        }
+
+        private unsafe int OnXnsEvent(xns_event_tag* eventInfo)
+        {
+            DeviceSession pSess = GetDeviceSessionByCnxID(eventInfo->hDevice);
+            if (pSess == null)
+                return 0;
+
+            if (eventInfo->nEventType == Xns.XNS_EVENT_DISCONNECTED)
+            {
+                // The link dropped: the device is told disconnected and its streams are gone.
+                RemoveDeviceSession(pSess.m_Uuid);
+                CloseDeviceSession(pSess);
+                BaseUnit pDevice = m_DataCenter.GetChannel(pSess.m_Uuid);
+                if (pDevice == null)
+                    return 0;
+                pDevice.Status = ENTITY_STATUS.NO_STATUS;
+                EventObj DisEvt = new EventObj(EVENT_TYPE.DEVICE_DISCONNECTED);
+                DisEvt.m_Uuid = pDevice.Uuid;
+                DisEvt.m_lstData.Add(pDevice);
+                return m_DevMan.OnEvent(DisEvt);
+            }
+
+            if (!pSess.m_bEventOn)
+                return 0;
+            BaseUnit pCamera = m_DataCenter.GetChannel(eventInfo->nChannel.ToString(), pSess.m_Uuid);
+            if (pCamera == null)
+                return 0;
+
+            EventObj EvtObj = new EventObj();
+            switch (eventInfo->nEventType)
+            {
+                case Xns.XNS_EVENT_MOTION:
+                    EvtObj.m_nCommand = EVENT_TYPE.VIDEO_MOTION;
+                    break;
+                case Xns.XNS_EVENT_ALARM_IN:
+                    EvtObj.m_nCommand = EVENT_TYPE.ALARM_IN;
+                    break;
+                case Xns.XNS_EVENT_VIDEO_LOSS:
+                    EvtObj.m_nCommand = eventInfo->nStatus != 0 ? EVENT_TYPE.VIDEO_LOSS : EVENT_TYPE.DEVICE_DETECT_NO_VIDEO_RELEASE;
+                    break;
+                default:
+                    return 0;
+            }
+            // Motion and alarm-in end without an event of their own.
+            if (eventInfo->nStatus == 0 && eventInfo->nEventType != Xns.XNS_EVENT_VIDEO_LOSS)
+                return 0;
+            EvtObj.m_Uuid = pCamera.Uuid;
+            EvtObj.m_ParentUuid = pSess.m_Uuid;
+            EvtObj.m_nParam = (int)eventInfo->nChannel;
+            EvtObj.m_tDeviceEvent = eventInfo->tTime;
+            return m_DevMan.OnEvent(EvtObj);
+        }
+
+        /// <summary>
+        /// A frame of a live stream: checked for its sequence and handed to the system as the
+        /// agent's media.
+        /// </summary>
+        private unsafe int OnXnsVideo(uint handle, xns_video_header2_tag* videoHeader)
+        {
+            MediaSession pMedia = m_MedCen.GetMediaSession(handle, STREAM_TYPE.ST_REALTIME);
+            if (pMedia == null)
+                return 0;
+            if (!pMedia.IsValidFrameSequence(videoHeader->nFrameType, videoHeader->nGOPSize, videoHeader->nPGroupCount, videoHeader->nSequence))
+            {
+                m_MedCen.m_nVideoSkipCnt++;
+                return 0;
+            }
+            m_MedCen.m_nVideoCnt++;
+
+            VideoFrame frame = new VideoFrame();
+            frame.m_btFrame = new byte[videoHeader->nDataSize];
+            Marshal.Copy((IntPtr)videoHeader->pData, frame.m_btFrame, 0, videoHeader->nDataSize);
+            frame.m_nCodecType = videoHeader->nCodecType == Xns.XNS_CODEC_JPEG ? CODEC_TYPE.MJPEG : CODEC_TYPE.H264;
+            frame.m_nFrameType = videoHeader->nFrameType == Xns.XNS_FRAME_I ? FRAME_TYPE.FRAME_TYPE_I : FRAME_TYPE.FRAME_TYPE_P;
+            frame.m_nWidth = videoHeader->nWidth;
+            frame.m_nHeight = videoHeader->nHeight;
+            frame.m_nSequence = ++pMedia.m_nVideoSequence;
+            frame.m_nTimeStamp = videoHeader->nTimeStamp;
+            frame.m_tRecTime = ToSystemTime(TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, pMedia.m_TzInfo.GetTimeZoneInfo()));
+            pMedia.m_nFrameWidth = videoHeader->nWidth;
+            pMedia.m_nFrameHeight = videoHeader->nHeight;
+
+            MediaObj MedObj = new MediaObj();
+            MedObj.m_Uuid = pMedia.m_Uuid;
+            MedObj.m_nMediaID = pMedia.m_nMediaID;
+            MedObj.m_nStreamType = pMedia.m_nStreamType;
+            MedObj.m_lstFrame.Add(frame);
+            return m_DevMan.OnMedia(MedObj);
+        }
+
+        private unsafe int OnXnsLog(uint level, sbyte* category, sbyte* message)
+        {
+            LogManager.OutputDebugString(LOG_TYPE.INFO, this, string.Format("[XNS] {0} : {1}", new string(category), new string(message)));
+            return 0;
+        }
+
+        #endregion
+
+        #region Helpers
+
+        private uint AddReqData(uint nXnsCmd, RequestObj ReqObj)
+        {
+            XnsReqData ReqData = new XnsReqData();
+            ReqData.m_nSeqID = GetNextSeqID();
+            ReqData.m_nXnsCmd = nXnsCmd;
+            ReqData.m_ReqObj = ReqObj;
+            lock (m_dicReqData)
+            {
+                m_dicReqData[ReqData.m_nSeqID] = ReqData;
+            }
+            return ReqData.m_nSeqID;
+        }
+
+        /// <summary>
+        /// Sends an SDK request under a new request id; one that cannot be sent is answered with
+        /// ERR_NOTCONNECT at once.
+        /// </summary>
+        private int Send(RequestObj ReqObj, uint nXnsCmd, Func<uint, int> Call)
+        {
+            uint nSeqID = AddReqData(nXnsCmd, ReqObj);
+            if (Call(nSeqID) == Xns.XNS_OK)
+                return 0;
+            lock (m_dicReqData)
+            {
+                m_dicReqData.Remove(nSeqID);
+            }
+            ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
+            return m_DevMan.OnResponseEx(ReqObj);
+        }
+
+        private List<DeviceSession> GetDeviceSessionList()
+        {
+            lock (m_dicDevSess)
+            {
+                return new List<DeviceSession>(m_dicDevSess.Values);
+            }
+        }
+
+        private DeviceSession GetDeviceSession(Guid DeviceUuid)
+        {
+            DeviceSession pSess;
+            lock (m_dicDevSess)
+            {
+                m_dicDevSess.TryGetValue(DeviceUuid, out pSess);
+            }
+            return pSess;
+        }
+
+        private DeviceSession GetDeviceSessionByCnxID(uint nCnxID)
+        {
+            return GetDeviceSessionList().Find(s => s.m_nCnxID == nCnxID);
+        }
+
+        private DeviceSession RemoveDeviceSession(Guid DeviceUuid)
+        {
+            DeviceSession pSess;
+            lock (m_dicDevSess)
+            {
+                if (m_dicDevSess.TryGetValue(DeviceUuid, out pSess))
+                    m_dicDevSess.Remove(DeviceUuid);
+            }
+            return pSess;
+        }
+
+        /// <summary>
+        /// Ends the SDK link of a session that has left the table and forgets its streams.
+        /// </summary>
+        private void CloseDeviceSession(DeviceSession pSess)
+        {
+            Xns.xns_disconnect(pSess.m_nCnxID);
+            List<BaseUnit> lstChannel = new List<BaseUnit>();
+            m_DataCenter.GetSubChannels(pSess.m_Uuid, ref lstChannel);
+            foreach (BaseUnit pChannel in lstChannel)
+            {
+                foreach (MediaSession pMedia in m_MedCen.GetMediaSessionList(pChannel.Uuid))
+                {
+                    m_MedCen.DeleteMediaSession(pMedia.m_nMediaID);
+                    lock (m_dicMediaHandle)
+                    {
+                        m_dicMediaHandle.Remove(pMedia.m_nMediaID);
+                    }
+                }
+            }
+            pSess.Dispose();
+        }
+
+        /// <summary>
+        /// The connected device a camera belongs to, and the camera's channel on it; null when the
+        /// camera or its device is not known or not connected.
+        /// </summary>
+        private DeviceSession GetCameraDevice(Guid CameraUuid, out uint nChannel)
+        {
+            nChannel = 0;
+            BaseUnit pCamera = m_DataCenter.GetChannel(CameraUuid);
+            string strOID;
+            if (pCamera == null || !pCamera.m_lstTempParam.TryGetValue(TEMP_PARAM_KEY.OID, out strOID) || !uint.TryParse(strOID, out nChannel))
+                return null;
+            return GetDeviceSession(pCamera.ParentUuid);
+        }
+
+        private static TimeZoneInfo FindTimeZone(string strID)
+        {
+            try
+            {
+                return strID == null || strID == "UTC" ? TimeZoneInfo.Utc : TimeZoneInfo.FindSystemTimeZoneById(strID);
+            }
+            catch (TimeZoneNotFoundException)
+            {
+                return TimeZoneInfo.Utc;
+            }
+        }
+
+        private static DateTime ToDateTime(SYSTEM_TIME t)
+        {
+            return new DateTime(t.wYear, t.wMonth, t.wDay, t.wHour, t.wMinute, t.wSecond, DateTimeKind.Utc);
+        }
+
+        private static SYSTEM_TIME ToSystemTime(DateTime t)
+        {
+            SYSTEM_TIME st = new SYSTEM_TIME();
+            st.wYear = (ushort)t.Year;
+            st.wMonth = (ushort)t.Month;
+            st.wDay = (ushort)t.Day;
+            st.wHour = (ushort)t.Hour;
+            st.wMinute = (ushort)t.Minute;
+            st.wSecond = (ushort)t.Second;
+            return st;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,267 @@
+// Stand-in (not the product): a network video recorder with a few cameras, as the camera SDK
+// stand-in (stubs/XnsSdk) reaches it. TCP control link, one text line per message
+// ("<id> <COMMAND> args" in, "REPLY <id> <code> <text>" / "EVENT <ch> <type> <on>" /
+// "FRAME <stream> <seq> <width> <height> <bytes>" + JPEG out); it answers LOGIN with its channels,
+// streams JPEG frames drawn with System.Drawing on OPEN until CLOSE, takes PTZ, keeps the recordings
+// made between RECORD START and STOP and lists them on TIMELIST, raises events on request, and
+// answers discovery datagrams ("XNS-DISCOVER") on its UDP port.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace CameraDevice
+{
+    public class Device : IDisposable
+    {
+        public string Name = "NVR";
+        public string Model = "SIM-NVR4";
+        public string MacAddress = "02:00:00:00:10:01";
+        public int Channels = 4;
+        public int FrameInterval = 200;
+        /// <summary>
+        /// Commands received, one line each ("PTZ 1 LEFT" ...), for whoever drives the device.
+        /// </summary>
+        public List<string> Received = new List<string>();
+        /// <summary>
+        /// When each discovery datagram came.
+        /// </summary>
+        public List<DateTime> Probes = new List<DateTime>();
+        public int Port { get { return ((IPEndPoint)m_Listener.LocalEndpoint).Port; } }
+
+        private TcpListener m_Listener;
+        private UdpClient m_Discovery;
+        private List<Client> m_lstClient = new List<Client>();
+        private Dictionary<int, DateTime> m_dicRecording = new Dictionary<int, DateTime>();
+        private List<string> m_lstRecord = new List<string>();
+        private int m_nNextStream = 0;
+        private volatile bool m_bRun = true;
+
+        class Client
+        {
+            public TcpClient m_Tcp;
+            public Stream m_Stream;
+            public Dictionary<int, int> m_dicStream = new Dictionary<int, int>();   // stream -> channel
+        }
+
+        public void Start(int nPort, int nDiscoveryPort = 0)
+        {
+            m_Listener = new TcpListener(IPAddress.Loopback, nPort);
+            m_Listener.Start();
+            new Thread(AcceptLoop) { IsBackground = true }.Start();
+            new Thread(FrameLoop) { IsBackground = true }.Start();
+            if (nDiscoveryPort != 0)
+            {
+                m_Discovery = new UdpClient(new IPEndPoint(IPAddress.Loopback, nDiscoveryPort));
+                new Thread(DiscoveryLoop) { IsBackground = true }.Start();
+            }
+        }
+
+        /// <summary>
+        /// Number of streams open on all links.
+        /// </summary>
+        public int OpenStreams
+        {
+            get { lock (m_lstClient) { int n = 0; foreach (Client c in m_lstClient) n += c.m_dicStream.Count; return n; } }
+        }
+
+        /// <summary>
+        /// Sends an event (MOTION, ALARM_IN, VIDEO_LOSS) of a channel to every logged-in link.
+        /// </summary>
+        public void RaiseEvent(int nChannel, string strType, bool bOn = true)
+        {
+            Broadcast(string.Format("EVENT {0} {1} {2}", nChannel, strType, bOn ? 1 : 0));
+        }
+
+        private void Broadcast(string strLine)
+        {
+            foreach (Client c in ClientList())
+                Send(c, strLine, null);
+        }
+
+        private Client[] ClientList()
+        {
+            lock (m_lstClient) return m_lstClient.ToArray();
+        }
+
+        private void AcceptLoop()
+        {
+            while (m_bRun)
+            {
+                TcpClient tcp;
+                try { tcp = m_Listener.AcceptTcpClient(); }
+                catch (Exception) { return; }
+                Client c = new Client { m_Tcp = tcp, m_Stream = tcp.GetStream() };
+                new Thread(() => ReadLoop(c)) { IsBackground = true }.Start();
+            }
+        }
+
+        private void ReadLoop(Client c)
+        {
+            StreamReader reader = new StreamReader(c.m_Stream, Encoding.ASCII);
+            try
+            {
+                string strLine;
+                while ((strLine = reader.ReadLine()) != null)
+                {
+                    string[] arg = strLine.Split(' ');
+                    if (arg.Length < 2)
+                        continue;
+                    string strCmd = string.Join(" ", arg, 1, arg.Length - 1);
+                    lock (Received) Received.Add(strCmd);
+                    Send(c, "REPLY " + arg[0] + " " + Handle(c, arg), null);
+                }
+            }
+            catch (Exception) { }
+            lock (m_lstClient) m_lstClient.Remove(c);
+            c.m_Tcp.Close();
+        }
+
+        /// <summary>
+        /// Does one command; the reply's code (0 done) and text.
+        /// </summary>
+        private string Handle(Client c, string[] arg)
+        {
+            int nChannel = arg.Length > 2 ? ParseInt(arg[2]) : 0;
+            bool bChannel = nChannel >= 1 && nChannel <= Channels;
+            switch (arg[1])
+            {
+                case "LOGIN":
+                    lock (m_lstClient) m_lstClient.Add(c);
+                    return string.Format("0 name={0};model={1};mac={2};channels={3};tz=UTC", Name, Model, MacAddress, Channels);
+                case "OPEN":
+                    if (!bChannel) return "2 no such channel";
+                    int nStream = Interlocked.Increment(ref m_nNextStream);
+                    lock (m_lstClient) c.m_dicStream[nStream] = nChannel;
+                    return "0 " + nStream;
+                case "CLOSE":
+                    lock (m_lstClient) return c.m_dicStream.Remove(nChannel) ? "0" : "2 no such stream";
+                case "PTZ":
+                    return bChannel ? "0" : "2 no such channel";
+                case "RECORD":
+                    if (!bChannel) return "2 no such channel";
+                    lock (m_dicRecording)
+                    {
+                        DateTime tStart;
+                        if (arg[3] == "START")
+                            m_dicRecording[nChannel] = DateTime.UtcNow;
+                        else if (m_dicRecording.TryGetValue(nChannel, out tStart))
+                        {
+                            m_dicRecording.Remove(nChannel);
+                            m_lstRecord.Add(string.Format("{0},{1},{2}", nChannel, tStart.ToString("s"), DateTime.UtcNow.ToString("s")));
+                        }
+                    }
+                    return "0";
+                case "SEARCH":
+                    return "0 " + Interlocked.Increment(ref m_nNextStream);
+                case "SEARCHCLOSE":
+                    return "0";
+                case "TIMELIST":
+                    // TIMELIST <channel> <from> <to>: the recordings of the channel that overlap.
+                    DateTime tFrom = DateTime.Parse(arg[3]), tTo = DateTime.Parse(arg[4]);
+                    List<string> lstFound = new List<string>();
+                    lock (m_dicRecording)
+                        foreach (string strRec in m_lstRecord)
+                        {
+                            string[] rec = strRec.Split(',');
+                            if (ParseInt(rec[0]) == nChannel && DateTime.Parse(rec[1]) <= tTo && DateTime.Parse(rec[2]) >= tFrom)
+                                lstFound.Add(strRec);
+                        }
+                    return "0 " + string.Join(";", lstFound.ToArray());
+                default:
+                    return "1 unknown command";
+            }
+        }
+
+        private static int ParseInt(string s)
+        {
+            int n;
+            return int.TryParse(s, out n) ? n : -1;
+        }
+
+        private void FrameLoop()
+        {
+            uint nSeq = 0;
+            while (m_bRun)
+            {
+                Thread.Sleep(FrameInterval);
+                nSeq++;
+                foreach (Client c in ClientList())
+                {
+                    KeyValuePair<int, int>[] streams;
+                    lock (m_lstClient) streams = new List<KeyValuePair<int, int>>(c.m_dicStream).ToArray();
+                    foreach (KeyValuePair<int, int> s in streams)
+                    {
+                        byte[] btJpeg = DrawFrame(s.Value, nSeq);
+                        Send(c, string.Format("FRAME {0} {1} 320 240 {2}", s.Key, nSeq, btJpeg.Length), btJpeg);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// A 320x240 JPEG picture naming the channel, the frame and the time.
+        /// </summary>
+        public byte[] DrawFrame(int nChannel, uint nSeq)
+        {
+            using (Bitmap bmp = new Bitmap(320, 240))
+            using (Graphics g = Graphics.FromImage(bmp))
+            using (Font font = new Font(FontFamily.GenericSansSerif, 14))
+            using (MemoryStream ms = new MemoryStream())
+            {
+                g.Clear(Color.FromArgb(40, 40 + 40 * nChannel % 200, 90));
+                g.FillEllipse(Brushes.Orange, (int)(nSeq * 8 % 300), 150, 20, 20);
+                g.DrawString(string.Format("{0} CH{1}\nframe {2}\n{3:HH:mm:ss.fff}", Name, nChannel, nSeq, DateTime.Now), font, Brushes.White, 10, 10);
+                bmp.Save(ms, ImageFormat.Jpeg);
+                return ms.ToArray();
+            }
+        }
+
+        private void Send(Client c, string strLine, byte[] btData)
+        {
+            byte[] btLine = Encoding.ASCII.GetBytes(strLine + "\n");
+            try
+            {
+                lock (c)
+                {
+                    c.m_Stream.Write(btLine, 0, btLine.Length);
+                    if (btData != null)
+                        c.m_Stream.Write(btData, 0, btData.Length);
+                }
+            }
+            catch (Exception) { }
+        }
+
+        private void DiscoveryLoop()
+        {
+            while (m_bRun)
+            {
+                try
+                {
+                    IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
+                    byte[] btProbe = m_Discovery.Receive(ref from);
+                    if (Encoding.ASCII.GetString(btProbe) != "XNS-DISCOVER")
+                        continue;
+                    lock (Probes) Probes.Add(DateTime.UtcNow);
+                    byte[] btAnswer = Encoding.ASCII.GetBytes(string.Format("XNS-DEVICE name={0};model={1};mac={2};ip=127.0.0.1;port={3};channels={4}", Name, Model, MacAddress, Port, Channels));
+                    m_Discovery.Send(btAnswer, btAnswer.Length, from);
+                }
+                catch (Exception) { if (!m_bRun) return; }
+            }
+        }
+
+        public void Dispose()
+        {
+            m_bRun = false;
+            m_Listener.Stop();
+            if (m_Discovery != null) m_Discovery.Close();
+            foreach (Client c in ClientList())
+                c.m_Tcp.Close();
+        }
+    }
+}

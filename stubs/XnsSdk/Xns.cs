@@ -1,0 +1,407 @@
+// Stand-in (not the product): the camera/NVR SDK DeviceMan (010) is written against, a native
+// library with xns_* structs and C callbacks. Only the calls DeviceCenter makes are here. Callbacks
+// are given as function pointers, as to the native library; replies to requests come back through
+// the response callback with the caller's request id. It speaks to a device over TCP in the text
+// protocol of the recorder stand-in (stubs/CameraDevice) and finds devices by a UDP datagram.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+
+namespace XnsSdk
+{
+    [StructLayout(LayoutKind.Sequential)]
+    public unsafe struct xns_request_tag
+    {
+        public uint nRequestID;
+        public uint hDevice;
+        public uint nCommand;
+        public int nResult;
+        /// <summary>
+        /// Number the reply carries: channel count (connect), media handle (open), search handle.
+        /// </summary>
+        public uint nParam;
+        public int nDataSize;
+        /// <summary>
+        /// Text of the reply (ASCII, nDataSize bytes, not terminated).
+        /// </summary>
+        public sbyte* pData;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct xns_event_tag
+    {
+        public uint hDevice;
+        public uint nChannel;
+        public uint nEventType;
+        public uint nStatus;
+        public long tTime;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public unsafe struct xns_video_header2_tag
+    {
+        public uint nCodecType;
+        public ushort nFrameType;
+        public ushort nGOPSize;
+        public ushort nPGroupCount;
+        public ushort nWidth;
+        public ushort nHeight;
+        public uint nSequence;
+        public uint nTimeStamp;
+        public int nDataSize;
+        public byte* pData;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public unsafe struct xns_audio_header2_tag
+    {
+        public uint nCodecType;
+        public uint nSampleRate;
+        public uint nTimeStamp;
+        public int nDataSize;
+        public byte* pData;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public unsafe struct xns_metadata_header_tag
+    {
+        public uint nTimeStamp;
+        public int nDataSize;
+        public byte* pData;
+    }
+
+    public static class Xns
+    {
+        public const int XNS_OK = 0;
+        public const int XNS_ERR_DEVICE = 1;
+        public const int XNS_ERR_CONNECT = 100;
+        public const int XNS_ERR_TIMEOUT = 101;
+
+        public const uint XNS_CMD_CONNECT = 1, XNS_CMD_OPEN_MEDIA = 2, XNS_CMD_CLOSE_MEDIA = 3, XNS_CMD_PTZ = 4,
+                          XNS_CMD_RECORD = 5, XNS_CMD_SEARCH_OPEN = 6, XNS_CMD_SEARCH_CLOSE = 7, XNS_CMD_TIMELIST = 8;
+
+        public const uint XNS_EVENT_MOTION = 1, XNS_EVENT_ALARM_IN = 2, XNS_EVENT_VIDEO_LOSS = 3, XNS_EVENT_DISCONNECTED = 4;
+        public const uint XNS_CODEC_JPEG = 3;
+        public const ushort XNS_FRAME_I = 1;
+
+        private unsafe delegate int OnResponse(xns_request_tag* request);
+        private unsafe delegate int OnEvent(xns_event_tag* eventInfo);
+        private unsafe delegate int OnVideo(uint handle, xns_video_header2_tag* videoHeader);
+        private unsafe delegate int OnLog(uint level, sbyte* category, sbyte* message);
+
+        private static OnResponse m_OnResponse;
+        private static OnEvent m_OnEvent;
+        private static OnVideo m_OnVideo;
+        private static OnLog m_OnLog;
+        private static int m_nTimeout = 3000;
+        private static uint m_nNextDevice = 0;
+        private static Dictionary<uint, Link> m_dicLink = new Dictionary<uint, Link>();
+
+        class Pending
+        {
+            public uint m_nRequestID, m_nCommand;
+            public int m_nTick;
+        }
+
+        class Link
+        {
+            public uint m_hDevice;
+            public TcpClient m_Tcp;
+            public Stream m_Stream;
+            public List<Pending> m_lstPending = new List<Pending>();
+            public volatile bool m_bClosed;
+        }
+
+        /// <summary>
+        /// Takes the callbacks (function pointers); nTimeout (ms) bounds a connect and each reply.
+        /// </summary>
+        public static int xns_initialize(IntPtr onResponse, IntPtr onEvent, IntPtr onVideo, IntPtr onLog, int nTimeout)
+        {
+            m_OnResponse = Callback<OnResponse>(onResponse);
+            m_OnEvent = Callback<OnEvent>(onEvent);
+            m_OnVideo = Callback<OnVideo>(onVideo);
+            m_OnLog = Callback<OnLog>(onLog);
+            m_nTimeout = nTimeout;
+            return XNS_OK;
+        }
+
+        /// <summary>
+        /// The callback behind a function pointer. Mono hands back the caller's own delegate for a
+        /// pointer made from one, which is then bound to this library's delegate type.
+        /// </summary>
+        private static T Callback<T>(IntPtr pCallback) where T : class
+        {
+            Delegate callback = Marshal.GetDelegateForFunctionPointer(pCallback, typeof(T));
+            return callback as T ?? (T)(object)Delegate.CreateDelegate(typeof(T), callback.Target, callback.Method);
+        }
+
+        /// <summary>
+        /// Connects and logs in; returns the device handle at once, the result comes as a
+        /// XNS_CMD_CONNECT response (nParam: channels, data: "name=..;model=..;mac=..;channels=..;tz=..").
+        /// </summary>
+        public static uint xns_connect(uint nRequestID, string strAddress, int nPort, string strUser, string strPassword)
+        {
+            Link link = new Link();
+            lock (m_dicLink)
+            {
+                link.m_hDevice = ++m_nNextDevice;
+                m_dicLink[link.m_hDevice] = link;
+            }
+            new Thread(() =>
+            {
+                try
+                {
+                    link.m_Tcp = new TcpClient();
+                    if (!link.m_Tcp.ConnectAsync(strAddress, nPort).Wait(m_nTimeout))
+                        throw new TimeoutException();
+                    link.m_Stream = link.m_Tcp.GetStream();
+                }
+                catch (Exception e)
+                {
+                    Log(2, "connect " + strAddress + ":" + nPort + ": " + e.Message);
+                    Close(link);
+                    Respond(link.m_hDevice, nRequestID, XNS_CMD_CONNECT, XNS_ERR_CONNECT, 0, "");
+                    return;
+                }
+                new Thread(() => ReadLoop(link)) { IsBackground = true }.Start();
+                Send(link, nRequestID, XNS_CMD_CONNECT, "LOGIN " + strUser + " " + strPassword);
+            }) { IsBackground = true }.Start();
+            return link.m_hDevice;
+        }
+
+        public static int xns_disconnect(uint hDevice)
+        {
+            Link link = GetLink(hDevice);
+            if (link == null)
+                return XNS_ERR_DEVICE;
+            Close(link);
+            return XNS_OK;
+        }
+
+        /// <summary>
+        /// Opens a live stream; the response's nParam is the media handle the video callback names.
+        /// </summary>
+        public static int xns_open_media(uint nRequestID, uint hDevice, uint nChannel, uint nProfile)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_OPEN_MEDIA, "OPEN " + nChannel + " " + nProfile);
+        }
+
+        public static int xns_close_media(uint nRequestID, uint hMedia)
+        {
+            return Request(hMedia >> 16, nRequestID, XNS_CMD_CLOSE_MEDIA, "CLOSE " + (hMedia & 0xFFFF));
+        }
+
+        public static int xns_ptz(uint nRequestID, uint hDevice, uint nChannel, string strCommand)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_PTZ, "PTZ " + nChannel + " " + strCommand);
+        }
+
+        public static int xns_record(uint nRequestID, uint hDevice, uint nChannel, bool bStart)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_RECORD, "RECORD " + nChannel + (bStart ? " START" : " STOP"));
+        }
+
+        /// <summary>
+        /// Opens a search session on the device; nParam of the response is its handle.
+        /// </summary>
+        public static int xns_search_open(uint nRequestID, uint hDevice)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_SEARCH_OPEN, "SEARCH");
+        }
+
+        public static int xns_search_close(uint nRequestID, uint hDevice, uint hSearch)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_SEARCH_CLOSE, "SEARCHCLOSE " + hSearch);
+        }
+
+        /// <summary>
+        /// Recordings of a channel between two UTC times; data: "channel,start,end;..." (ISO times).
+        /// </summary>
+        public static int xns_timelist(uint nRequestID, uint hDevice, uint nChannel, DateTime tFrom, DateTime tTo)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_TIMELIST, "TIMELIST " + nChannel + " " + tFrom.ToString("s") + " " + tTo.ToString("s"));
+        }
+
+        /// <summary>
+        /// Sends the discovery datagram to strAddress:nPort and collects the answers for nWait ms;
+        /// one "name=..;model=..;mac=..;ip=..;port=..;channels=.." per device found.
+        /// </summary>
+        public static string[] xns_search_device(string strAddress, int nPort, int nWait)
+        {
+            List<string> lstFound = new List<string>();
+            using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Any, 0)))
+            {
+                udp.EnableBroadcast = true;
+                byte[] btProbe = Encoding.ASCII.GetBytes("XNS-DISCOVER");
+                udp.Send(btProbe, btProbe.Length, new IPEndPoint(IPAddress.Parse(strAddress), nPort));
+                DateTime tEnd = DateTime.UtcNow.AddMilliseconds(nWait);
+                while (DateTime.UtcNow < tEnd)
+                {
+                    udp.Client.ReceiveTimeout = Math.Max(1, (int)(tEnd - DateTime.UtcNow).TotalMilliseconds);
+                    try
+                    {
+                        IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
+                        string strAnswer = Encoding.ASCII.GetString(udp.Receive(ref from));
+                        if (strAnswer.StartsWith("XNS-DEVICE ") && !lstFound.Contains(strAnswer.Substring(11)))
+                            lstFound.Add(strAnswer.Substring(11));
+                    }
+                    catch (SocketException) { }
+                }
+            }
+            return lstFound.ToArray();
+        }
+
+        private static Link GetLink(uint hDevice)
+        {
+            Link link;
+            lock (m_dicLink) m_dicLink.TryGetValue(hDevice, out link);
+            return link;
+        }
+
+        private static int Request(uint hDevice, uint nRequestID, uint nCommand, string strLine)
+        {
+            Link link = GetLink(hDevice);
+            if (link == null || link.m_Stream == null || link.m_bClosed)
+                return XNS_ERR_DEVICE;
+            Send(link, nRequestID, nCommand, strLine);
+            return XNS_OK;
+        }
+
+        private static void Send(Link link, uint nRequestID, uint nCommand, string strLine)
+        {
+            lock (link.m_lstPending)
+                link.m_lstPending.Add(new Pending { m_nRequestID = nRequestID, m_nCommand = nCommand, m_nTick = Environment.TickCount });
+            byte[] btLine = Encoding.ASCII.GetBytes(nRequestID + " " + strLine + "\n");
+            try
+            {
+                lock (link) link.m_Stream.Write(btLine, 0, btLine.Length);
+            }
+            catch (Exception) { }
+            // A reply that does not come within the timeout is answered with XNS_ERR_TIMEOUT.
+            Timer timer = null;
+            timer = new Timer(_ => { timer.Dispose(); Complete(link, nRequestID, XNS_ERR_TIMEOUT, ""); }, null, m_nTimeout, Timeout.Infinite);
+        }
+
+        private static void Complete(Link link, uint nRequestID, int nResult, string strText)
+        {
+            Pending pending;
+            lock (link.m_lstPending)
+            {
+                pending = link.m_lstPending.Find(p => p.m_nRequestID == nRequestID);
+                if (pending == null)
+                    return;
+                link.m_lstPending.Remove(pending);
+            }
+            uint nParam = 0;
+            if (nResult == XNS_OK && pending.m_nCommand == XNS_CMD_CONNECT)
+                nParam = uint.Parse(Field(strText, "channels") ?? "0");
+            else if (nResult == XNS_OK && (pending.m_nCommand == XNS_CMD_OPEN_MEDIA || pending.m_nCommand == XNS_CMD_SEARCH_OPEN))
+                nParam = (link.m_hDevice << 16) | uint.Parse(strText);
+            if (nResult != XNS_OK && pending.m_nCommand == XNS_CMD_CONNECT)
+                Close(link);
+            Respond(link.m_hDevice, nRequestID, pending.m_nCommand, nResult, nParam, strText);
+        }
+
+        /// <summary>
+        /// Value of "key=value" in a ';'-separated text, or null.
+        /// </summary>
+        public static string Field(string strText, string strKey)
+        {
+            foreach (string strPair in strText.Split(';'))
+                if (strPair.StartsWith(strKey + "="))
+                    return strPair.Substring(strKey.Length + 1);
+            return null;
+        }
+
+        private static unsafe void Respond(uint hDevice, uint nRequestID, uint nCommand, int nResult, uint nParam, string strText)
+        {
+            byte[] btText = Encoding.ASCII.GetBytes(strText);
+            fixed (byte* pText = btText.Length == 0 ? new byte[1] : btText)
+            {
+                xns_request_tag request = new xns_request_tag { nRequestID = nRequestID, hDevice = hDevice, nCommand = nCommand, nResult = nResult, nParam = nParam, nDataSize = btText.Length, pData = (sbyte*)pText };
+                m_OnResponse(&request);
+            }
+        }
+
+        private static unsafe void Log(uint nLevel, string strMessage)
+        {
+            byte[] btCategory = Encoding.ASCII.GetBytes("xns\0"), btMessage = Encoding.ASCII.GetBytes(strMessage + "\0");
+            fixed (byte* pCategory = btCategory, pMessage = btMessage)
+                m_OnLog(nLevel, (sbyte*)pCategory, (sbyte*)pMessage);
+        }
+
+        private static void Close(Link link)
+        {
+            link.m_bClosed = true;
+            lock (m_dicLink) m_dicLink.Remove(link.m_hDevice);
+            if (link.m_Tcp != null)
+                link.m_Tcp.Close();
+        }
+
+        private static unsafe void ReadLoop(Link link)
+        {
+            try
+            {
+                string strLine;
+                while ((strLine = ReadLine(link.m_Stream)) != null)
+                {
+                    string[] arg = strLine.Split(new char[] { ' ' }, 4);
+                    if (arg[0] == "REPLY")
+                    {
+                        Complete(link, uint.Parse(arg[1]), int.Parse(arg[2]) == 0 ? XNS_OK : XNS_ERR_DEVICE, arg.Length > 3 ? arg[3] : "");
+                    }
+                    else if (arg[0] == "EVENT")
+                    {
+                        xns_event_tag evt = new xns_event_tag { hDevice = link.m_hDevice, nChannel = uint.Parse(arg[1]), nStatus = uint.Parse(arg[3]), tTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
+                        evt.nEventType = arg[2] == "MOTION" ? XNS_EVENT_MOTION : arg[2] == "ALARM_IN" ? XNS_EVENT_ALARM_IN : XNS_EVENT_VIDEO_LOSS;
+                        m_OnEvent(&evt);
+                    }
+                    else if (arg[0] == "FRAME")
+                    {
+                        // FRAME <stream> <seq> <width> <height> <bytes>, then the JPEG picture.
+                        string[] f = strLine.Split(' ');
+                        byte[] btData = new byte[int.Parse(f[5])];
+                        for (int nRead = 0, n; nRead < btData.Length; nRead += n)
+                            if ((n = link.m_Stream.Read(btData, nRead, btData.Length - nRead)) <= 0)
+                                throw new EndOfStreamException();
+                        fixed (byte* pData = btData)
+                        {
+                            xns_video_header2_tag header = new xns_video_header2_tag { nCodecType = XNS_CODEC_JPEG, nFrameType = XNS_FRAME_I, nGOPSize = 1, nWidth = ushort.Parse(f[3]), nHeight = ushort.Parse(f[4]), nSequence = uint.Parse(f[2]), nTimeStamp = (uint)Environment.TickCount, nDataSize = btData.Length, pData = pData };
+                            m_OnVideo((link.m_hDevice << 16) | uint.Parse(f[1]), &header);
+                        }
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                if (!link.m_bClosed)
+                    Log(2, "link " + link.m_hDevice + ": " + e.Message);
+            }
+            if (!link.m_bClosed)
+            {
+                // The device went away: every request still open fails.
+                Close(link);
+                Pending[] lstPending;
+                lock (link.m_lstPending) lstPending = link.m_lstPending.ToArray();
+                foreach (Pending p in lstPending)
+                    Complete(link, p.m_nRequestID, XNS_ERR_CONNECT, "");
+                xns_event_tag evt = new xns_event_tag { hDevice = link.m_hDevice, nEventType = XNS_EVENT_DISCONNECTED, tTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
+                m_OnEvent(&evt);
+            }
+        }
+
+        private static string ReadLine(Stream stream)
+        {
+            StringBuilder sb = new StringBuilder();
+            int b;
+            while ((b = stream.ReadByte()) >= 0 && b != '\n')
+                sb.Append((char)b);
+            return b < 0 && sb.Length == 0 ? null : sb.ToString();
+        }
+    }
+}

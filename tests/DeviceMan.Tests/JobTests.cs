@@ -1,0 +1,181 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using CommonLib;
+using CommonLib.Network;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DeviceMan.Tests
+{
+    /// <summary>
+    /// The jobs of the device manager: a console of the running gateway drives the recorder
+    /// stand-in through the hub and DeviceMan.
+    /// </summary>
+    public class JobTests
+    {
+        private static JArray Connect(Gateway gw, Console console, Guid device)
+        {
+            RES_CODE nRes;
+            string strReply = console.Ask(REQ_TYPE.CMD_DEVICE_CONNECT, SUB_REQ_TYPE.REGISTER, Gateway.DeviceJson(device, gw.m_Device.Port), out nRes);
+            Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+            return JArray.Parse(strReply);
+        }
+
+        private static string MediaReq(string strCamera, uint nMediaID = 0)
+        {
+            return "[{\"TypeName\":\"MediaReq\",\"Uuid\":\"" + strCamera + "\",\"StreamType\":1,\"Profile\":1,\"ProtocolType\":0,\"MediaID\":" + nMediaID + "}]";
+        }
+
+        private static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++)
+                Thread.Sleep(100);
+        }
+
+        [Fact]
+        public void DeviceAddStoresItsCamerasAndASilentDeviceFails()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                Guid device = Guid.NewGuid();
+                JArray reply = Connect(gw, console, device);
+                Assert.Equal(5, reply.Count);
+                Assert.All(reply.Skip(1), cam => Assert.Equal(device.ToString(), (string)cam["ParentUuid"]));
+                WaitFor(() => gw.Log.Contains("[CMD(DEVICE_CONNECTED/NONE),UUID(" + device));
+                Assert.Contains("[CMD(DEVICE_CONNECTED/NONE),UUID(" + device, gw.Log);
+
+                // A device that takes the connection but never answers.
+                TcpListener silent = new TcpListener(System.Net.IPAddress.Loopback, 0);
+                silent.Start();
+                RES_CODE nRes;
+                console.Ask(REQ_TYPE.CMD_DEVICE_CONNECT, SUB_REQ_TYPE.REGISTER, Gateway.DeviceJson(Guid.NewGuid(), ((System.Net.IPEndPoint)silent.LocalEndpoint).Port), out nRes);
+                Assert.Equal(RES_CODE.ERR_NOTCONNECT, nRes);
+                silent.Stop();
+            }
+        }
+
+        [Fact]
+        public void DisconnectAndDeleteTakeTheDeviceAway()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                RES_CODE nRes;
+                Guid device = Guid.NewGuid();
+                console.OpenMediaSession(gw.m_nPort);
+                string strCamera = (string)Connect(gw, console, device)[1]["Uuid"];
+                console.Ask(REQ_TYPE.CMD_DEVICE_DISCONNECT, SUB_REQ_TYPE.DEVICE_RECONNECT, "[{\"TypeName\":\"BaseComponent\",\"Uuid\":\"" + device + "\"}]", out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+                console.Ask(REQ_TYPE.MEDIA_OPEN, SUB_REQ_TYPE.NONE, MediaReq(strCamera), out nRes);
+                Assert.Equal(RES_CODE.RC_ENTITY_NOT_FOUND, nRes);
+
+                strCamera = (string)Connect(gw, console, device)[1]["Uuid"];
+                console.Send(REQ_TYPE.CMD_DELETE_OBJECT, SUB_REQ_TYPE.DEVICE_DELETE, "[{\"TypeName\":\"BaseComponent\",\"Uuid\":\"" + device + "\"}]");
+                WaitFor(() => gw.m_Device.Received.Count(c => c.StartsWith("LOGIN")) == 2 && gw.Log.Contains("DELETE"));
+                Thread.Sleep(500);
+                console.Ask(REQ_TYPE.MEDIA_OPEN, SUB_REQ_TYPE.NONE, MediaReq(strCamera), out nRes);
+                Assert.Equal(RES_CODE.RC_ENTITY_NOT_FOUND, nRes);
+            }
+        }
+
+        [Fact]
+        public void LiveVideoReachesTwoConsolesFromOneDeviceStream()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console first = new Console(gw.m_nPort))
+            using (Console second = new Console(gw.m_nPort))
+            {
+                string strCamera = (string)Connect(gw, first, Guid.NewGuid())[2]["Uuid"];
+                RES_CODE nRes;
+                uint[] mediaID = new uint[2];
+                int i = 0;
+                foreach (Console console in new[] { first, second })
+                {
+                    console.OpenMediaSession(gw.m_nPort);
+                    mediaID[i++] = (uint)JArray.Parse(console.Ask(REQ_TYPE.MEDIA_OPEN, SUB_REQ_TYPE.NONE, MediaReq(strCamera), out nRes))[0]["MediaID"];
+                    CS_MEDIA_HEADER_PACKET_EX media;
+                    byte[] btFrame = console.ReadFrame(out media);
+                    Assert.NotNull(btFrame);
+                    Assert.Equal(strCamera, media.uuid.ToString());
+                    Assert.Equal(CODEC_TYPE.MJPEG, media.nCodecType);
+                    using (Image picture = Image.FromStream(new MemoryStream(btFrame)))
+                        Assert.Equal(320, picture.Width);
+                }
+                Assert.Equal(1, gw.m_Device.OpenStreams);
+
+                first.Ask(REQ_TYPE.MEDIA_CLOSE, SUB_REQ_TYPE.NONE, MediaReq(strCamera, mediaID[0]), out nRes);
+                Assert.Equal(1, gw.m_Device.OpenStreams);
+                second.Ask(REQ_TYPE.MEDIA_CLOSE, SUB_REQ_TYPE.NONE, MediaReq(strCamera, mediaID[1]), out nRes);
+                WaitFor(() => gw.m_Device.OpenStreams == 0);
+                Assert.Equal(0, gw.m_Device.OpenStreams);
+            }
+        }
+
+        [Fact]
+        public void PtzRecordingAndSearchesReachTheDevice()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                Guid device = Guid.NewGuid();
+                string strCamera = (string)Connect(gw, console, device)[1]["Uuid"];
+                RES_CODE nRes;
+                console.Ask(REQ_TYPE.CMD_PTZ_CONTROL, SUB_REQ_TYPE.NONE, "[{\"TypeName\":\"PtzCtrl\",\"Uuid\":\"" + strCamera + "\",\"Command\":6,\"X\":-5}]", out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+                Assert.Contains(gw.m_Device.Received, c => c.StartsWith("PTZ 1 PTZ"));
+
+                string strCtrl = "[{\"TypeName\":\"MediaCtrl\",\"Uuid\":\"" + strCamera + "\"}]";
+                console.Ask(REQ_TYPE.CMD_DEVICE_RECORD_START, SUB_REQ_TYPE.NONE, strCtrl, out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+                Thread.Sleep(1100);
+                console.Ask(REQ_TYPE.CMD_DEVICE_RECORD_STOP, SUB_REQ_TYPE.NONE, strCtrl, out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+
+                JArray search = JArray.Parse(console.Ask(REQ_TYPE.CMD_SEARCH_OPEN, SUB_REQ_TYPE.NONE, "[{\"TypeName\":\"SearchAuthority\",\"Uuid\":\"" + device + "\"}]", out nRes));
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+                DateTime t = DateTime.UtcNow;
+                string strTime = "{{\"wYear\":{0},\"wMonth\":{1},\"wDay\":{2},\"wHour\":{3}}}";
+                JArray list = JArray.Parse(console.Ask(REQ_TYPE.CMD_TIMELIST_OPEN, SUB_REQ_TYPE.NONE, "[{\"TypeName\":\"SearchTime\",\"Uuid\":\"" + device + "\",\"CamUuidList\":[\"" + strCamera + "\"],\"StartTime\":" +
+                    string.Format(strTime, t.AddHours(-1).Year, t.AddHours(-1).Month, t.AddHours(-1).Day, t.AddHours(-1).Hour) + ",\"EndTime\":" + string.Format(strTime, t.AddHours(1).Year, t.AddHours(1).Month, t.AddHours(1).Day, t.AddHours(1).Hour) + "}]", out nRes));
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+                Assert.Contains(gw.m_Device.Received, c => c.StartsWith("TIMELIST 1 "));
+                Assert.Single(list[0]["RecDataList"]);
+            }
+        }
+
+        [Fact]
+        public void VideoLossReachesTheConsoles()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                Connect(gw, console, Guid.NewGuid());
+                gw.m_Device.RaiseEvent(2, "VIDEO_LOSS");
+                RES_CODE nRes;
+                Assert.NotNull(console.Wait(h => h.nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)EVENT_TYPE.VIDEO_LOSS, out nRes));
+            }
+        }
+
+        [Fact]
+        public void AutoScanRunsThreeTimesFourSecondsApartAndReportsTheDevice()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                console.Send(REQ_TYPE.CMD_CAMERA_AUTO_SCAN, SUB_REQ_TYPE.NONE, "[{\"TypeName\":\"DeviceIpScan\",\"ScanWaitTime\":3}]");
+                WaitFor(() => gw.m_Device.Probes.Count == 3);
+                Thread.Sleep(1500);
+                Assert.Equal(3, gw.m_Device.Probes.Count);
+                Assert.InRange((gw.m_Device.Probes[2] - gw.m_Device.Probes[1]).TotalSeconds, 3.9, 6);
+                Assert.Equal(3, gw.Log.Split('\n').Count(l => l.Contains("Req_DeviceAutoScan : 1 device(s) found")));
+            }
+        }
+    }
+}
