@@ -57,22 +57,20 @@ namespace MediaGateway
             if (strLogFile != "")
                 LogManager.LogFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(strConfig)), strLogFile);
             NetworkLib.Util.D_OutputDebugString = LogManager.OutputDebugString;
+            GlobalValue.MediaGatewayUuid = new Guid(SystemConfig.GetValue("MediaGatewayUuid", Guid.Empty.ToString()));
 
             m_DataCenter = new MGDataCenter();
             m_SystemMan = new SystemMan(m_DataCenter);
             m_CsServerMan = new CsServerMan(m_DataCenter);
             m_DeviceMan = new DeviceMan(m_DataCenter, MAN_TYPE.DM_MAN);
 
-            // Consoles' requests go to the hub; the hub reaches the console server through its
-            // PROXY_MAN input.
+            // Consoles' requests go to the hub; the hub reaches the console server (where the
+            // consoles and the management server are clients: PROXY_MAN, SM_MAN) through its input.
             m_SystemMan.AcceptInput(m_CsServerMan.GetInputList()[0]);
             m_CsServerMan.AcceptInput(m_SystemMan.GetInput(MAN_TYPE.PROXY_MAN));
             // The hub sends device work to DM_MAN; the device manager's events, frames and
             // replies come back through the same link.
             m_DeviceMan.AcceptInput(m_SystemMan.GetInput(MAN_TYPE.DM_MAN));
-            // The management server is one of the console server's clients: what the hub sends
-            // the management server's manager (SM_MAN: device events ...) goes to the consoles.
-            m_SystemMan.AcceptInput(new ManagementServerInput(m_CsServerMan));
 
             m_DeviceMan.StartService();
             m_SystemMan.StartService();
@@ -91,24 +89,5 @@ namespace MediaGateway
             GC.SuppressFinalize(m_SystemMan);
             m_SystemMan.StopService();
         }
-    }
-
-    /// <summary>
-    /// The hub's link to the management server's manager (SM_MAN), which is not part of this
-    /// program: its events and replies go to the console server, where the management server is a
-    /// client.
-    /// </summary>
-    class ManagementServerInput : IManInput
-    {
-        public ManagementServerInput(BaseMan CsServerMan)
-        {
-            m_nManType = MAN_TYPE.SM_MAN;
-            m_nDestManType = MAN_TYPE.MG_MAN;
-            m_BaseMan = CsServerMan;
-        }
-
-        public override int OnResponse(RequestObj ResObj) { return m_BaseMan.OnResponse(ResObj); }
-        public override int OnEvent(EventObj EvtObj) { return m_BaseMan.OnEvent(EvtObj); }
-        public override int OnMedia(MediaObj MedObj) { return -1; }
     }
 }

@@ -1014,6 +1014,7 @@ namespace DllCsServerMan
             {
                 ManagementServer tmpInfoManagementServer = (ManagementServer)ReqObj.m_lstData[0];
                 m_MgmtUuid = tmpInfoManagementServer.Uuid;
+                GlobalValue.ManagementServerUuid = m_MgmtUuid;
                 bool bRestart = false;
 
                 m_AutoSearchServer.SmOid = m_MgmtUuid.ToString();
@@ -1051,6 +1052,7 @@ namespace DllCsServerMan
             if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.OBJECT_MANAGEMENT_SERVER)
             {
                 m_MgmtUuid = Guid.Empty;
+                GlobalValue.ManagementServerUuid = Guid.Empty;
                 m_AutoSearchServer.SmOid = "";
 
                 return (int)RES_CODE.SUCCESS;
@@ -1072,6 +1074,7 @@ namespace DllCsServerMan
                     {
                         ManagementServer tmpInfoManagementServer = (ManagementServer)ReqObj.m_lstData[0];
                         m_MgmtUuid = tmpInfoManagementServer.Uuid;
+                        GlobalValue.ManagementServerUuid = m_MgmtUuid;
                         bool bRestart = false;
 
                         m_AutoSearchServer.SmOid = m_MgmtUuid.ToString();

@@ -43,13 +43,6 @@ namespace ConsoleClient
                 if ((RES_CODE)reply.nResCode != RES_CODE.RES_SUCCESS)
                     return 2;
 
-                if (lstArg.Count > 2)
-                {
-                    REQ_TYPE nCommand = (REQ_TYPE)Enum.Parse(typeof(REQ_TYPE), lstArg[2]);
-                    SUB_REQ_TYPE nSub = lstArg.Count > 3 ? (SUB_REQ_TYPE)Enum.Parse(typeof(SUB_REQ_TYPE), lstArg[3]) : SUB_REQ_TYPE.NONE;
-                    Send(stream, CS_PACKET_TYPE.CS_PACKET_JSON, nCommand, nSub, 2, lstArg.Count > 4 ? lstArg[4] : "[]");
-                }
-
                 TcpClient media = null;
                 if (strMedia != null)
                 {
@@ -68,6 +61,13 @@ namespace ConsoleClient
                     media.GetStream().Write(btPacket, 0, btPacket.Length);
                     NetworkStream mediaStream = media.GetStream();
                     new Thread(() => { CS_HEADER_PACKET h; while (ReadRaw(mediaStream, out h, "media") != null) { } }) { IsBackground = true }.Start();
+                }
+
+                if (lstArg.Count > 2)
+                {
+                    REQ_TYPE nCommand = (REQ_TYPE)Enum.Parse(typeof(REQ_TYPE), lstArg[2]);
+                    SUB_REQ_TYPE nSub = lstArg.Count > 3 ? (SUB_REQ_TYPE)Enum.Parse(typeof(SUB_REQ_TYPE), lstArg[3]) : SUB_REQ_TYPE.NONE;
+                    Send(stream, CS_PACKET_TYPE.CS_PACKET_JSON, nCommand, nSub, 2, lstArg.Count > 4 ? lstArg[4] : "[]");
                 }
 
                 control.ReceiveTimeout = nWait * 1000;

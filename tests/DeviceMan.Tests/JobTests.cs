@@ -43,13 +43,16 @@ namespace DeviceMan.Tests
         {
             using (Gateway gw = new Gateway())
             using (Console console = new Console(gw.m_nPort))
+            using (Console watcher = new Console(gw.m_nPort))
             {
                 Guid device = Guid.NewGuid();
                 JArray reply = Connect(gw, console, device);
                 Assert.Equal(5, reply.Count);
                 Assert.All(reply.Skip(1), cam => Assert.Equal(device.ToString(), (string)cam["ParentUuid"]));
-                WaitFor(() => gw.Log.Contains("[CMD(DEVICE_CONNECTED/NONE),UUID(" + device));
-                Assert.Contains("[CMD(DEVICE_CONNECTED/NONE),UUID(" + device, gw.Log);
+                // The other console is told that the device connected.
+                RES_CODE nEvt;
+                string strEvent = watcher.Wait(h => h.nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)EVENT_TYPE.DEVICE_CONNECTED, out nEvt);
+                Assert.Contains(device.ToString(), strEvent);
 
                 // A device that takes the connection but never answers.
                 TcpListener silent = new TcpListener(System.Net.IPAddress.Loopback, 0);

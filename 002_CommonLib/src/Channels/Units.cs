@@ -21,10 +21,10 @@ namespace CommonLib.Channels
     }
 
     /// <summary>
-    /// A channel (camera ...): it owns entities, listed by uuid with their type.
+    /// A channel (camera ...): a component that is also a channel of its device.
     /// </summary>
     [Serializable]
-    public class BaseChannel : BaseUnit
+    public class BaseChannel : BaseComponent
     {
         public CHANNEL_SUB_TYPE ChannelSubType = CHANNEL_SUB_TYPE.NONE;
 
@@ -43,7 +43,10 @@ namespace CommonLib.Channels
     {
         public NetworkInfo NetInfo = new NetworkInfo();
 
-        public TimeZoneInfo2 m_TimeZone = null;
+        /// <summary>
+        /// The unit's time zone; UTC until the device tells its own.
+        /// </summary>
+        public TimeZoneInfo2 m_TimeZone = new TimeZoneInfo2(TimeZoneInfo.Utc);
 
         public BaseComponent(Guid uuid, Guid parent_uuid, CommonLib.CHANNEL_TYPE nChannelType)
             : base(uuid, parent_uuid, nChannelType)
@@ -69,7 +72,6 @@ namespace CommonLib.Channels
         public string m_strShortCut = "";
         public uint m_nLensType = 0;
         public uint m_nPtzCap = 0;
-        public NetworkInfo NetInfo = new NetworkInfo();
         public string SetupURI = "";
         public List<MaskRect> m_ltMask = new List<MaskRect>();
 

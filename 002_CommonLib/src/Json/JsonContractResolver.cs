@@ -71,9 +71,10 @@ namespace CommonLib.Json
             if (strTypeName == null || !m_lstType.TryGetValue(strTypeName, out type))
                 throw new JsonSerializationException("Unknown TypeName: " + strTypeName);
 
-            // Made through its shortest constructor with empty arguments, so its fields start as
+            // Made through its shortest constructor of plain values, given empty ones, so its fields start as
             // the class sets them; the JSON then fills them in.
-            ConstructorInfo ctor = type.GetConstructors().OrderBy(c => c.GetParameters().Length).First();
+            ConstructorInfo ctor = type.GetConstructors().Where(c => c.GetParameters().All(p => p.ParameterType.IsValueType))
+                                       .OrderBy(c => c.GetParameters().Length).First();
             object obj = ctor.Invoke(ctor.GetParameters().Select(p => p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray());
             serializer.Populate(jo.CreateReader(), obj);
             return obj;
