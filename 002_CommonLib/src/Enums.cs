@@ -313,6 +313,11 @@ namespace CommonLib
         ST_REALTIME = VIDEO,
         ST_RELATE_RT = PLAYBACK,
         ST_THUMBNAIL = 28,
+        STREAM_TYPE_LIVE = VIDEO,
+        STREAM_TYPE_MEDIA = PLAYBACK,
+        STREAM_TYPE_VIDEO = VIDEO,
+        STREAM_TYPE_PLAYBACK = PLAYBACK,
+        STREAM_TYPE_SNAPSHOT_PLAYBACK = 60,
     }
 
     public enum SERVICE_STATUS : uint
@@ -744,6 +749,13 @@ namespace CommonLib
         WS_TALK_CONTROL = CMD_MEDIA_TALK,
         CMD_CAMERA_CONNECT = 2009,
         REQ_DeviceAutoScan = CMD_CAMERA_AUTO_SCAN,
+        MC_REQ_MEDIAOPEN = MEDIA_OPEN,
+        MC_REQ_MEDIACLOSE = MEDIA_CLOSE,
+        MC_REQ_MEDIACONT = CMD_MEDIA_CONTROL,
+        DC_REQ_GET = CMD_GET_OBJECT,
+        DC_CM_RTSP_AUTHORITY_GET = CMD_GET_RTSP_AUTHORITY,
+        DC_CM_CHECK_RTSPINFO = CMD_UPDATE_RTSP_INFO,
+        DC_CM_AUTHORITY_GET = CMD_SEARCH_OPEN,
     }
 
     /// <summary>
@@ -904,6 +916,7 @@ namespace CommonLib
         INIT_SETTING = 0x400,
         SET = 0x800,
         SVR_VIDEOINFO_REQUEST = 0x1000,
+        DEV_CAP_LISTEN = 0x10000000,
     }
 
     public enum CODEC_TYPE : uint
@@ -931,7 +944,6 @@ namespace CommonLib
         CODEC_TYPE_MJPEG = MJPEG,
         CODEC_ULAW_PCM = G711_ULAW,
         CODEC_TYPE_ULAW = G711_ULAW,
-        CODEC_G711U = G711_ULAW,
         CODEC_ALAW_PCM = G711_ALAW,
         CODEC_TYPE_ALAW = G711_ALAW,
         CODEC_TYPE_G711A = G711_ALAW,
@@ -953,6 +965,30 @@ namespace CommonLib
         MPEG_1 = 45,
         VIDEO_JPEG_MPEG4 = 46,
         VIDEO_MPEG4 = 47,
+        CODEC_G711U = 60,
+        CODEC_AAC = AAC,
+        CODEC_ADPCM = 61,
+        CODEC_AMR = 62,
+        CODEC_MPEG2 = 63,
+        CODEC_DLAW_PCM = 64,
+        CODEC_G726_8B16K = 65,
+        CODEC_G726_8B24K = 66,
+        CODEC_G726_8B32K = 67,
+        CODEC_G726_8B40K = 68,
+        CODEC_G722_8B64K = 69,
+        CODEC_DADPCM = 70,
+        CODEC_TYPE_OAAC = 71,
+        CODEC_TYPE_EAC4 = 72,
+        CODEC_TYPE_EAC3 = 73,
+        CODEC_TYPE_AC3 = AC3,
+        CODEC_TYPE_G726_32 = G726_32,
+        CODEC_TYPE_G726_40 = G726_40,
+        CODEC_TYPE_G726_24 = G726_24,
+        CODEC_TYPE_G726_16 = G726_16,
+        CODEC_TYPE_G723 = 74,
+        CODEC_TYPE_G722 = G722,
+        CODEC_TYPE_G729 = 75,
+        CODEC_TYPE_ADPCM = 76,
     }
 
     public enum MEDIA_TYPE : uint
@@ -1049,6 +1085,7 @@ namespace CommonLib
         TRANSCODER_PROFILE_LOW = 2,
         TRANSCODER_PROFILE_MID = 3,
         TRANSCODER_PROFILE_NULL = NONE,
+        TRANSCODER_PROFILE_NONE = NONE,
     }
 
     public enum MEDIA_PROTOCOL_TYPE : uint
@@ -1070,6 +1107,8 @@ namespace CommonLib
         MPT_TCP = TCP,
         MPT_UDP = UDP,
         MPT_UDP_MULTICAST = UDP_MULTICAST,
+        MEDIA_PROTOCOL_RTSPONTCP = TCP,
+        MEDIA_PROTOCOL_RTSPONUDP = UDP,
     }
 
     public enum CAMERA_VIEW_MODE : byte
@@ -1106,6 +1145,10 @@ namespace CommonLib
         RESUME = 11,
         START = 12,
         STOP = 13,
+        PLAY = 40,
+        SET = 41,
+        LISTEN_START = 42,
+        LISTEN_STOP = 43,
     }
 
     public enum PTZ_COMMAND : uint

@@ -82,6 +82,9 @@ namespace CommonLib
         VIDEO_CHANNEL = 163,
         VIDEO_INFO = 164,
         DEV_DISCOVERY_SCAN = REMOVE_CAMERA,
+        SREQ_GET_INFO = 300,
+        DC_CM_SEARCH_AUTH = 301,
+        DC_CM_RELEASE_AUTH = 302,
     }
 
     public enum RES_CODE : int
@@ -122,6 +125,7 @@ namespace CommonLib
         RES_VALUE_INVALID_DATA = 31,
         TARGET_NOT_EXIST = 32,
         UNIT_NOT_FOUND = 33,
+        FAIL_PROTOCOL_INVALID_MULTIPASSWORD = 60,
     }
 
     public enum RESULT : int

@@ -9,6 +9,7 @@ using System.Runtime.InteropServices;
 using System.Reflection;
 
 using CommonLib;
+using IManager = CommonLib.IManager;
 using NetworkLib;
 using RTPLib;
 using LogLib;

@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 
 using CommonLib;
+using IManager = CommonLib.IManager;
 using NetworkLib;
 using LogLib;
 

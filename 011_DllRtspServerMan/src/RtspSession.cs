@@ -8,6 +8,7 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using CommonLib;
+using IManager = CommonLib.IManager;
 using CommonLib.IManager;
 
 using CommonLib.Control;

@@ -78,3 +78,20 @@ namespace CommonLib.Control
         public string m_strPassword = "";
     }
 }
+
+namespace CommonLib.Control
+{
+    /// <summary>
+    /// An RTSP client's digest answer, to be checked against the users' credentials.
+    /// </summary>
+    [Serializable]
+    public class RtspAuthority : BaseCommand
+    {
+        public string command = "";
+        public string nonce = "";
+        public string uri = "";
+        public string realm = "";
+        public string username = "";
+        public string response = "";
+    }
+}

@@ -11,6 +11,8 @@ namespace CommonLib.Channels.Entities
         TALK_RECV,
         ET_TALK = TALK_RECV,
         TALK = TALK_RECV,
+        LiveVideo = VIDEO_ENCODE,
+        PlaybackVideo = PLAYBACK_VIDEO,
     }
 
     /// <summary>
@@ -76,6 +78,21 @@ namespace CommonLib.Channels.Entities
 
         public TalkEntity(Guid uuid, Guid parent_uuid)
             : base(uuid, parent_uuid, ENTITY_TYPE.TALK_RECV)
+        {
+        }
+    }
+}
+
+namespace CommonLib.Channels.Entities
+{
+    /// <summary>
+    /// The live video a channel gives.
+    /// </summary>
+    [Serializable]
+    public class LiveVideoEntity : BaseVideoEntity
+    {
+        public LiveVideoEntity(Guid uuid, Guid parent_uuid)
+            : base(uuid, parent_uuid, ENTITY_TYPE.VIDEO_ENCODE)
         {
         }
     }
