@@ -19,7 +19,7 @@ namespace DeviceMan.Tests
     /// </summary>
     public class JobTests
     {
-        private static JArray Connect(Gateway gw, Console console, Guid device)
+        internal static JArray Connect(Gateway gw, Console console, Guid device)
         {
             RES_CODE nRes;
             string strReply = console.Ask(REQ_TYPE.CMD_DEVICE_CONNECT, SUB_REQ_TYPE.REGISTER, Gateway.DeviceJson(device, gw.m_Device.Port), out nRes);
@@ -27,7 +27,7 @@ namespace DeviceMan.Tests
             return JArray.Parse(strReply);
         }
 
-        private static string MediaReq(string strCamera, uint nMediaID = 0)
+        internal static string MediaReq(string strCamera, uint nMediaID = 0)
         {
             return "[{\"TypeName\":\"MediaReq\",\"Uuid\":\"" + strCamera + "\",\"StreamType\":1,\"Profile\":1,\"ProtocolType\":0,\"MediaID\":" + nMediaID + "}]";
         }

@@ -1,0 +1,68 @@
+using System;
+using System.Threading;
+using CommonLib;
+using CommonLib.Network;
+using Xunit;
+
+namespace DeviceMan.Tests
+{
+    /// <summary>
+    /// Jobs of the hub (SystemMan) that need the device side: a console of the running gateway,
+    /// the recorder stand-in behind it.
+    /// </summary>
+    public class HubJobTests
+    {
+        /// <summary>
+        /// The management server registered and stored, a camera's motion reaches the consoles
+        /// once per its event discard duration.
+        /// </summary>
+        [Fact]
+        public void MotionReachesConsolesOncePerDiscardDuration()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            using (Console watcher = new Console(gw.m_nPort))
+            {
+                RES_CODE nRes;
+                Guid sm = Guid.NewGuid();
+                console.Ask(REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.FORCE_ADD_OBJECT,
+                            "[{\"TypeName\":\"ManagementServer\",\"Uuid\":\"" + sm + "\",\"m_nEventDiscardDuration\":3}]", out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+                console.Send(REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.OBJECT_MANAGEMENT_SERVER, "[{\"TypeName\":\"ManagementServer\",\"Uuid\":\"" + sm + "\"}]");
+                JobTests.Connect(gw, console, Guid.NewGuid());
+
+                Func<bool> motion = () => watcher.Wait(h => h.nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)EVENT_TYPE.VIDEO_MOTION, out nRes, 1500) != null;
+                gw.m_Device.RaiseEvent(1, "MOTION");
+                Assert.True(motion());
+                gw.m_Device.RaiseEvent(1, "MOTION");
+                Assert.False(motion());
+                Thread.Sleep(1500);
+                gw.m_Device.RaiseEvent(1, "MOTION");
+                Assert.True(motion());
+            }
+        }
+
+        /// <summary>
+        /// With the dongle's answer (no key) the transcoder licence is off: a transcoded open is
+        /// answered NOT_AVAILABLE_TRANSCODER, and the stream still opens at the device.
+        /// </summary>
+        [Fact]
+        public void TranscodedOpenWithoutLicenceStillOpensTheStream()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                RES_CODE nRes;
+                console.OpenMediaSession(gw.m_nPort);
+                string strCamera = (string)JobTests.Connect(gw, console, Guid.NewGuid())[1]["Uuid"];
+                console.Send(REQ_TYPE.CMD_UPDATE_LICENSE, SUB_REQ_TYPE.NONE, "[{\"TypeName\":\"MediaGateway\",\"Uuid\":\"" + Guid.NewGuid() + "\",\"Name\":\"MG\"}]");
+
+                console.Send(REQ_TYPE.MEDIA_OPEN, SUB_REQ_TYPE.NONE, JobTests.MediaReq(strCamera).Replace("\"MediaID\"", "\"TranscoderProfile\":1,\"MediaID\""));
+                Assert.NotNull(console.Wait(h => h.nCommand == (ushort)REQ_TYPE.MEDIA_OPEN && h.nResCode == (ushort)RES_CODE.NOT_AVAILABLE_TRANSCODER, out nRes));
+                for (int i = 0; i < 50 && gw.m_Device.OpenStreams == 0; i++)
+                    Thread.Sleep(100);
+                Assert.Equal(1, gw.m_Device.OpenStreams);
+            }
+        }
+    }
+}
