@@ -60,7 +60,12 @@ namespace ConsoleClient
                     byte[] btPacket = CS_HEADER_PACKET.Binary_StructuresToBytes(header, btLogin);
                     media.GetStream().Write(btPacket, 0, btPacket.Length);
                     NetworkStream mediaStream = media.GetStream();
-                    new Thread(() => { CS_HEADER_PACKET h; while (ReadRaw(mediaStream, out h, "media") != null) { } }) { IsBackground = true }.Start();
+                    new Thread(() =>
+                    {
+                        CS_HEADER_PACKET h;
+                        try { while (ReadRaw(mediaStream, out h, "media") != null) { } }
+                        catch (IOException) { }
+                    }) { IsBackground = true }.Start();
                 }
 
                 if (lstArg.Count > 2)
