@@ -1,7 +1,9 @@
 using System;
+using System.Text;
 using System.Threading;
 using CommonLib;
 using CommonLib.Network;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace DeviceMan.Tests
@@ -62,6 +64,38 @@ namespace DeviceMan.Tests
                 for (int i = 0; i < 50 && gw.m_Device.OpenStreams == 0; i++)
                     Thread.Sleep(100);
                 Assert.Equal(1, gw.m_Device.OpenStreams);
+            }
+        }
+
+        /// <summary>
+        /// Objects added by a console are stored, forced or answered at once while the device
+        /// side is told; a gateway's channels come back in one reply, its configuration in
+        /// batches of 100.
+        /// </summary>
+        [Fact]
+        public void AddedObjectsComeBackWholeAndInBatchesOf100()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                RES_CODE nRes;
+                string strGateway = "{\"TypeName\":\"MediaGateway\",\"Uuid\":\"" + Guid.NewGuid() + "\",\"Name\":\"MG\"}";
+                Guid gateway = (Guid)JObject.Parse(strGateway)["Uuid"];
+                StringBuilder sbObjects = new StringBuilder("[" + strGateway);
+                for (int i = 0; i < 149; i++)
+                    sbObjects.Append(",{\"TypeName\":\"Camera\",\"Uuid\":\"" + Guid.NewGuid() + "\",\"ParentUuid\":\"" + gateway + "\"}");
+                console.Ask(REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.FORCE_ADD_OBJECT, sbObjects + "]", out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+
+                string strCamera = "[{\"TypeName\":\"Camera\",\"Uuid\":\"" + Guid.NewGuid() + "\",\"ParentUuid\":\"" + gateway + "\"}]";
+                console.Ask(REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.NONE, strCamera, out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+
+                Assert.Equal(151, JArray.Parse(console.Ask(REQ_TYPE.CMD_GET_OBJECT, SUB_REQ_TYPE.SUB_REQ_GW_CHANNELS, "[" + strGateway + "]", out nRes)).Count);
+                Assert.Equal(100, JArray.Parse(console.Ask(REQ_TYPE.CMD_GET_OBJECT, SUB_REQ_TYPE.SUB_REQ_GET_CFG_INITILIZE, "[" + strGateway + "]", out nRes)).Count);
+                Assert.Equal(RES_CODE.RES_MORE_INFO, nRes);
+                Assert.Equal(51, JArray.Parse(console.Wait(h => h.nCommand == (ushort)REQ_TYPE.CMD_GET_OBJECT, out nRes)).Count);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
             }
         }
     }
