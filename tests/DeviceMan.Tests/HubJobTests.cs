@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using CommonLib;
@@ -96,6 +97,32 @@ namespace DeviceMan.Tests
                 Assert.Equal(RES_CODE.RES_MORE_INFO, nRes);
                 Assert.Equal(51, JArray.Parse(console.Wait(h => h.nCommand == (ushort)REQ_TYPE.CMD_GET_OBJECT, out nRes)).Count);
                 Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+            }
+        }
+
+        /// <summary>
+        /// A preset tour set by SET_PRESET_IN_GROUP goes to the next preset every N seconds and
+        /// stops on another PTZ command for the camera.
+        /// </summary>
+        [Fact]
+        public void PresetTourGoesRoundUntilAnotherPtzCommand()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                RES_CODE nRes;
+                string strCamera = (string)JobTests.Connect(gw, console, Guid.NewGuid())[1]["Uuid"];
+                console.Ask(REQ_TYPE.CMD_PTZ_CONTROL, SUB_REQ_TYPE.NONE, "[{\"TypeName\":\"PtzCtrl\",\"Uuid\":\"" + strCamera + "\",\"Command\":2,\"Action\":8}," +
+                            "{\"TypeName\":\"PresetGroupCtrl\",\"m_CamUuid\":\"" + strCamera + "\",\"m_lstPresetIdx\":[3,5],\"m_nPresetDuration\":1}]", out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+                Func<int> gotos = () => { lock (gw.m_Device.Received) return gw.m_Device.Received.Count(c => c.Contains("GOTO_PRESET")); };
+                Thread.Sleep(2500);
+                Assert.InRange(gotos(), 2, 4);
+
+                console.Ask(REQ_TYPE.CMD_PTZ_CONTROL, SUB_REQ_TYPE.NONE, "[{\"TypeName\":\"PtzCtrl\",\"Uuid\":\"" + strCamera + "\",\"Command\":6,\"X\":-5}]", out nRes);
+                int nGotos = gotos();
+                Thread.Sleep(2500);
+                Assert.Equal(nGotos, gotos());
             }
         }
     }
