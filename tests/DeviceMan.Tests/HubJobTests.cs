@@ -17,7 +17,7 @@ namespace DeviceMan.Tests
     {
         /// <summary>
         /// The management server registered and stored, a camera's motion reaches the consoles
-        /// once per its event discard duration.
+        /// once per its event discard duration, and not while the camera is under PTZ.
         /// </summary>
         [Fact]
         public void MotionReachesConsolesOncePerDiscardDuration()
@@ -32,7 +32,7 @@ namespace DeviceMan.Tests
                             "[{\"TypeName\":\"ManagementServer\",\"Uuid\":\"" + sm + "\",\"m_nEventDiscardDuration\":3}]", out nRes);
                 Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
                 console.Send(REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.OBJECT_MANAGEMENT_SERVER, "[{\"TypeName\":\"ManagementServer\",\"Uuid\":\"" + sm + "\"}]");
-                JobTests.Connect(gw, console, Guid.NewGuid());
+                string strCamera = (string)JobTests.Connect(gw, console, Guid.NewGuid())[1]["Uuid"];
 
                 Func<bool> motion = () => watcher.Wait(h => h.nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)EVENT_TYPE.VIDEO_MOTION, out nRes, 1500) != null;
                 gw.m_Device.RaiseEvent(1, "MOTION");
@@ -42,6 +42,12 @@ namespace DeviceMan.Tests
                 Thread.Sleep(1500);
                 gw.m_Device.RaiseEvent(1, "MOTION");
                 Assert.True(motion());
+
+                // Under PTZ the camera's motion is dropped.
+                console.Ask(REQ_TYPE.CMD_PTZ_CONTROL, SUB_REQ_TYPE.NONE, "[{\"TypeName\":\"PtzCtrl\",\"Uuid\":\"" + strCamera + "\",\"Command\":6,\"X\":-5}]", out nRes);
+                Thread.Sleep(1500);
+                gw.m_Device.RaiseEvent(1, "MOTION");
+                Assert.False(motion());
             }
         }
 
