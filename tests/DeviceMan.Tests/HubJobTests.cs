@@ -131,5 +131,18 @@ namespace DeviceMan.Tests
                 Assert.Equal(nGotos, gotos());
             }
         }
+
+        [Fact]
+        public void MediaOpenForAnUnknownCameraIsRefused()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                RES_CODE nRes;
+                console.OpenMediaSession(gw.m_nPort);
+                console.Ask(REQ_TYPE.MEDIA_OPEN, SUB_REQ_TYPE.NONE, JobTests.MediaReq(Guid.NewGuid().ToString()), out nRes);
+                Assert.Equal(RES_CODE.RC_ENTITY_NOT_FOUND, nRes);
+            }
+        }
     }
 }
