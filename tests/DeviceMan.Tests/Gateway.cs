@@ -25,14 +25,15 @@ namespace DeviceMan.Tests
         public Device m_Device = new Device();
         private ManualResetEvent m_evtRunning = new ManualResetEvent(false);
 
-        public Gateway()
+        /// <param name="strSettings">more lines of the gateway's settings</param>
+        public Gateway(string strSettings = "")
         {
             m_strDir = Path.Combine(Path.GetTempPath(), "mg-dm-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(m_strDir);
             m_nPort = FreePort();
             int nScanPort = FreePort();
             m_Device.Start(0, nScanPort);
-            File.WriteAllText(Path.Combine(m_strDir, "gw.ini"), string.Format("LogFile=gw.log\nMGPort={0}\nSSLPort={1}\nDeviceScanAddress=127.0.0.1\nDeviceScanPort={2}\n", m_nPort, FreePort(), nScanPort));
+            File.WriteAllText(Path.Combine(m_strDir, "gw.ini"), string.Format("LogFile=gw.log\nMGPort={0}\nSSLPort={1}\nDeviceScanAddress=127.0.0.1\nDeviceScanPort={2}\n", m_nPort, FreePort(), nScanPort) + strSettings);
 
             ProcessStartInfo psi = new ProcessStartInfo("mono", "MediaGateway.exe \"" + Path.Combine(m_strDir, "gw.ini") + "\"");
             psi.UseShellExecute = false;

@@ -144,5 +144,30 @@ namespace DeviceMan.Tests
                 Assert.Equal(RES_CODE.RC_ENTITY_NOT_FOUND, nRes);
             }
         }
+
+        /// <summary>
+        /// A realtime stream silent for longer than MEDIA_REOPEN_TIMEOUT seconds is closed and
+        /// opened again at the device by the media check (first run 10 s after the start).
+        /// </summary>
+        [Fact]
+        public void ASilentStreamIsReopened()
+        {
+            using (Gateway gw = new Gateway("MEDIA_REOPEN_TIMEOUT=1\n"))
+            using (Console console = new Console(gw.m_nPort))
+            {
+                RES_CODE nRes;
+                console.OpenMediaSession(gw.m_nPort);
+                string strCamera = (string)JobTests.Connect(gw, console, Guid.NewGuid())[1]["Uuid"];
+                console.Ask(REQ_TYPE.MEDIA_OPEN, SUB_REQ_TYPE.NONE, JobTests.MediaReq(strCamera), out nRes);
+                CS_MEDIA_HEADER_PACKET_EX media;
+                Assert.NotNull(console.ReadFrame(out media));
+                gw.m_Device.FrameInterval = 60000;
+
+                Func<int> opens = () => { lock (gw.m_Device.Received) return gw.m_Device.Received.Count(c => c.StartsWith("OPEN")); };
+                for (int i = 0; i < 150 && opens() < 2; i++)
+                    Thread.Sleep(100);
+                Assert.Equal(2, opens());
+            }
+        }
     }
 }
