@@ -77,7 +77,7 @@ namespace DeviceMan.Tests
         /// <summary>
         /// Objects added by a console are stored, forced or answered at once while the device
         /// side is told; a gateway's channels come back in one reply, its configuration in
-        /// batches of 100.
+        /// batches of 100; a stored camera is updated, a delete of an unknown object is refused.
         /// </summary>
         [Fact]
         public void AddedObjectsComeBackWholeAndInBatchesOf100()
@@ -103,6 +103,14 @@ namespace DeviceMan.Tests
                 Assert.Equal(RES_CODE.RES_MORE_INFO, nRes);
                 Assert.Equal(51, JArray.Parse(console.Wait(h => h.nCommand == (ushort)REQ_TYPE.CMD_GET_OBJECT, out nRes)).Count);
                 Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+
+                JObject camera = (JObject)JobTests.Connect(gw, console, Guid.NewGuid())[1];
+                camera["Name"] = "Gate";
+                console.Ask(REQ_TYPE.CMD_UPDATE_OBJECT, SUB_REQ_TYPE.NONE, new JArray(camera).ToString(), out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+
+                console.Ask(REQ_TYPE.CMD_DELETE_OBJECT, SUB_REQ_TYPE.NONE, "[" + strGateway.Replace(gateway.ToString(), Guid.NewGuid().ToString()) + "]", out nRes);
+                Assert.Equal(RES_CODE.TARGET_NOT_EXIST, nRes);
             }
         }
 

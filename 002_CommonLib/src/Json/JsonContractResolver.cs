@@ -42,13 +42,49 @@ namespace CommonLib.Json
     }
 
     /// <summary>
-    /// Reads a list of BaseObj: each object is made as the CommonLib class its TypeName names.
+    /// Reads a list of BaseObj: each object is made as the class its TypeName names.
     /// </summary>
     public class JsonObjectConverter : JsonConverter
     {
         private static Dictionary<string, Type> m_lstType = typeof(BaseObj).Assembly.GetTypes()
             .Where(t => typeof(BaseObj).IsAssignableFrom(t) && !t.IsAbstract && !t.IsNested)
             .GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
+
+        private static Dictionary<string, Type> m_lstFound = new Dictionary<string, Type>();
+
+        /// <summary>
+        /// The class a TypeName names: CommonLib's, else one of the assemblies loaded beside it;
+        /// a loaded class that goes under its base's name (DataCenterLib's CameraEx as "Camera")
+        /// is made in the base's place. Null when none.
+        /// </summary>
+        private static Type FindType(string strTypeName)
+        {
+            Type type;
+            lock (m_lstFound)
+                if (m_lstFound.TryGetValue(strTypeName, out type))
+                    return type;
+            m_lstType.TryGetValue(strTypeName, out type);
+            foreach (Type t in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && a != typeof(BaseObj).Assembly).SelectMany(ExportedTypes))
+            {
+                if (!typeof(BaseObj).IsAssignableFrom(t) || t.IsAbstract || t.IsNested)
+                    continue;
+                if ((t.BaseType == type && t.GetProperty("TypeName").DeclaringType == t) || (type == null && t.Name == strTypeName))
+                {
+                    type = t;
+                    break;
+                }
+            }
+            if (type != null)
+                lock (m_lstFound)
+                    m_lstFound[strTypeName] = type;
+            return type;
+        }
+
+        private static Type[] ExportedTypes(Assembly assembly)
+        {
+            try { return assembly.GetExportedTypes(); }
+            catch (Exception) { return new Type[0]; }
+        }
 
         public override bool CanConvert(Type objectType)
         {
@@ -68,7 +104,7 @@ namespace CommonLib.Json
             JObject jo = JObject.Load(reader);
             Type type;
             string strTypeName = (string)jo["TypeName"];
-            if (strTypeName == null || !m_lstType.TryGetValue(strTypeName, out type))
+            if (strTypeName == null || (type = FindType(strTypeName)) == null)
                 throw new JsonSerializationException("Unknown TypeName: " + strTypeName);
 
             // Made through its shortest constructor of plain values, given empty ones, so its fields start as
