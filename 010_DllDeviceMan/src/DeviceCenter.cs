@@ -7,6 +7,7 @@ using CommonLib;
 using CommonLib.Channels;
 using CommonLib.Control;
 using DataCenterLib;
+using DataManMSLib;
 using LogLib;
 using XnsSdk;
 
@@ -20,7 +21,7 @@ namespace DllDeviceMan
     /// system. A device's cameras are registered in the data center when it connects, each one
     /// under the device with its channel number as OID.
     ///</summary>
-    public class DeviceCenter
+    public partial class DeviceCenter
     {
         private const int XNS_TIMEOUT = 3000;
 
@@ -52,6 +53,7 @@ namespace DllDeviceMan
             m_DeleOnLog = new Dele_OnLog(OnXnsLog);
             Xns.xns_initialize(Marshal.GetFunctionPointerForDelegate(m_DeleOnResponse), Marshal.GetFunctionPointerForDelegate(m_DeleOnEvent),
                                Marshal.GetFunctionPointerForDelegate(m_DeleOnVideo), Marshal.GetFunctionPointerForDelegate(m_DeleOnLog), XNS_TIMEOUT);
+            InitMediaServer();
         }
 
         public uint GetNextSeqID()
@@ -82,7 +84,10 @@ namespace DllDeviceMan
         {
             foreach (DeviceSession pSess in GetDeviceSessionList())
             {
-                Xns.xns_disconnect(pSess.m_nCnxID);
+                if (pSess is MsDeviceSession)
+                    CloseMsDeviceSession((MsDeviceSession)pSess);
+                else
+                    Xns.xns_disconnect(pSess.m_nCnxID);
                 pSess.Dispose();
             }
             lock (m_dicDevSess)
@@ -121,6 +126,8 @@ namespace DllDeviceMan
             ushort nPort;
             pDevice.NetInfo.GetAddress(ADDRESS_TYPE.DEVICE_CONTROL, out strAddress, out nPort);
             string strPassword = pDevice.NetInfo.m_arrAdditionalPassword[0] ?? "";
+            if (IsMediaServer(pDevice))
+                return Req_MsDeviceConnect(ReqObj, pDevice, strAddress, nPort, strPassword);
 
             uint nSeqID = AddReqData(Xns.XNS_CMD_CONNECT, ReqObj);
             uint hDevice = Xns.xns_connect(nSeqID, strAddress, nPort, "admin", strPassword);
@@ -204,6 +211,10 @@ namespace DllDeviceMan
         {
             MediaReq MedReq = (MediaReq)ReqObj.m_lstData[0];
             uint nChannel;
+            string strOID;
+            MsDeviceSession pMsSess = GetMsCameraDevice(MedReq.Uuid, out strOID);
+            if (pMsSess != null)
+                return Req_MsMediaOpen(ReqObj, pMsSess, strOID);
             DeviceSession pSess = GetCameraDevice(MedReq.Uuid, out nChannel);
             if (pSess == null)
             {
@@ -220,6 +231,9 @@ namespace DllDeviceMan
         {
             MediaReq MedReq = (MediaReq)ReqObj.m_lstData[0];
             uint hMedia;
+            MediaSession pMedia = m_MedCen.GetMediaSession(MedReq.m_nAgentMID);
+            string strOID;
+            MsDeviceSession pMsSess = pMedia != null ? GetMsCameraDevice(pMedia.m_Uuid, out strOID) : null;
             m_MedCen.DeleteMediaSession(MedReq.m_nAgentMID);
             lock (m_dicMediaHandle)
             {
@@ -229,6 +243,12 @@ namespace DllDeviceMan
             if (hMedia == 0)
             {
                 ReqObj.m_nResCode = RES_CODE.TARGET_NOT_EXIST;
+                return m_DevMan.OnResponseEx(ReqObj);
+            }
+            if (pMsSess != null)
+            {
+                DataManager.DM.RequestMediaClose((int)pMsSess.m_nCnxID, hMedia, DataManager.DM.Sequence);
+                ReqObj.m_nResCode = RES_CODE.RES_SUCCESS;
                 return m_DevMan.OnResponseEx(ReqObj);
             }
             return Send(ReqObj, Xns.XNS_CMD_CLOSE_MEDIA, nSeqID => Xns.xns_close_media(nSeqID, hMedia));
@@ -621,7 +641,10 @@ namespace DllDeviceMan
         /// </summary>
         private void CloseDeviceSession(DeviceSession pSess)
         {
-            Xns.xns_disconnect(pSess.m_nCnxID);
+            if (pSess is MsDeviceSession)
+                CloseMsDeviceSession((MsDeviceSession)pSess);
+            else
+                Xns.xns_disconnect(pSess.m_nCnxID);
             List<BaseUnit> lstChannel = new List<BaseUnit>();
             m_DataCenter.GetSubChannels(pSess.m_Uuid, ref lstChannel);
             foreach (BaseUnit pChannel in lstChannel)
@@ -650,6 +673,19 @@ namespace DllDeviceMan
             if (pCamera == null || !pCamera.m_lstTempParam.TryGetValue(TEMP_PARAM_KEY.OID, out strOID) || !uint.TryParse(strOID, out nChannel))
                 return null;
             return GetDeviceSession(pCamera.ParentUuid);
+        }
+
+        /// <summary>
+        /// The connected media server a camera belongs to, and the camera's OID on it; null for a
+        /// camera of another device.
+        /// </summary>
+        private MsDeviceSession GetMsCameraDevice(Guid CameraUuid, out string strOID)
+        {
+            strOID = null;
+            BaseUnit pCamera = m_DataCenter.GetChannel(CameraUuid);
+            if (pCamera == null || !pCamera.m_lstTempParam.TryGetValue(TEMP_PARAM_KEY.OID, out strOID))
+                return null;
+            return GetDeviceSession(pCamera.ParentUuid) as MsDeviceSession;
         }
 
         private static TimeZoneInfo FindTimeZone(string strID)

@@ -121,6 +121,8 @@ namespace DllDeviceMan
 					return m_DevCenter.Req_SearchClose(ReqObj);
 				case REQ_TYPE.CMD_TIMELIST_OPEN:
 					return m_DevCenter.Req_TimeList(ReqObj);
+				case REQ_TYPE.CMD_MEDIA_SERVER_CONFIG:
+					return m_DevCenter.Req_MediaServerConfig(ReqObj);
 				default:
 					// Commands the devices do not take are not answered.
 					return IOT_ERROR_InvalidParameter;
