@@ -6,6 +6,7 @@ using DataCenterLib;
 using CommonLib.IManager;
 using DllCsServerMan;
 using DllDeviceMan;
+using DllRtspServerMan;
 using DllSystemMan;
 using LogLib;
 
@@ -21,6 +22,7 @@ namespace MediaGateway
         private SystemMan m_SystemMan = null;
         private CsServerMan m_CsServerMan = null;
         private DeviceMan m_DeviceMan = null;
+        private RtspServerMan m_RtspServerMan = null;
 
         public static int Main(string[] args)
         {
@@ -63,6 +65,7 @@ namespace MediaGateway
             m_SystemMan = new SystemMan(m_DataCenter);
             m_CsServerMan = new CsServerMan(m_DataCenter);
             m_DeviceMan = new DeviceMan(m_DataCenter, MAN_TYPE.DM_MAN);
+            m_RtspServerMan = new RtspServerMan(m_DataCenter);
 
             // Consoles' requests go to the hub; the hub reaches the console server (where the
             // consoles and the management server are clients: PROXY_MAN, SM_MAN) through its input.
@@ -71,16 +74,20 @@ namespace MediaGateway
             // The hub sends device work to DM_MAN; the device manager's events, frames and
             // replies come back through the same link.
             m_DeviceMan.AcceptInput(m_SystemMan.GetInput(MAN_TYPE.DM_MAN));
+            // RTSP clients' requests go to the hub (as MD_MAN); replies, events and frames come back.
+            m_SystemMan.AcceptInput(m_RtspServerMan.GetInput(MAN_TYPE.MAN_SYSTEM));
 
             m_DeviceMan.StartService();
             m_SystemMan.StartService();
             m_CsServerMan.StartService();
+            m_RtspServerMan.StartService();
 
             LogManager.OutputDebugString(LOG_TYPE.INFO, this, "[INFO] Media gateway running");
         }
 
         public void Stop()
         {
+            m_RtspServerMan.StopService();
             m_DeviceMan.StopService();
             m_CsServerMan.StopService();
             LogManager.OutputDebugString(LOG_TYPE.INFO, this, "[INFO] Media gateway stopped");

@@ -90,7 +90,7 @@ namespace DllRtspServerMan
         static RtpUdpSession()
         {
             String root = Assembly.GetExecutingAssembly().Location;
-            int nIndex = root.LastIndexOf("\\");
+            int nIndex = root.LastIndexOf(Path.DirectorySeparatorChar);
             String binPath = root.Remove(nIndex);
             try
             {

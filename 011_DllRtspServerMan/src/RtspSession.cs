@@ -796,8 +796,8 @@ namespace DllRtspServerMan
         static RtspSession()
         {
             string currentFilePath = Assembly.GetExecutingAssembly().Location;
-            // Cuts the path at the last backslash, which gives the assembly's directory.
-            string exeDirectory = currentFilePath.Remove(currentFilePath.LastIndexOf("\\"));
+            // Cuts the path at the last directory separator, which gives the assembly's directory.
+            string exeDirectory = currentFilePath.Remove(currentFilePath.LastIndexOf(Path.DirectorySeparatorChar));
             {
                 try
                 {
