@@ -17,7 +17,8 @@ namespace DeviceMan.Tests
     {
         /// <summary>
         /// The management server registered and stored, a camera's motion reaches the consoles
-        /// once per its event discard duration, and not while the camera is under PTZ.
+        /// once per its event discard duration, alarm-in apart from it, and motion not while the camera
+        /// is under PTZ.
         /// </summary>
         [Fact]
         public void MotionReachesConsolesOncePerDiscardDuration()
@@ -37,6 +38,9 @@ namespace DeviceMan.Tests
                 Func<bool> motion = () => watcher.Wait(h => h.nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)EVENT_TYPE.VIDEO_MOTION, out nRes, 1500) != null;
                 gw.m_Device.RaiseEvent(1, "MOTION");
                 Assert.True(motion());
+                // Alarm-in is counted apart from motion.
+                gw.m_Device.RaiseEvent(1, "ALARM_IN");
+                Assert.NotNull(watcher.Wait(h => h.nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)EVENT_TYPE.ALARM_IN, out nRes, 1500));
                 gw.m_Device.RaiseEvent(1, "MOTION");
                 Assert.False(motion());
                 Thread.Sleep(1500);
