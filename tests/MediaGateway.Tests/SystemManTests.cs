@@ -19,7 +19,7 @@ namespace MediaGateway.Tests
         }
 
         [Fact]
-        public void SecondLoginWhileOneIsActiveIsADuplicate()
+        public void LoginHeartbeatAndLogoutGoThroughTheHubAndASecondLoginIsADuplicate()
         {
             using (GatewayProcess gateway = new GatewayProcess())
             using (CsClient first = new CsClient(gateway.m_nPort))
@@ -30,6 +30,11 @@ namespace MediaGateway.Tests
                 second.LogIn("", out nRes);
                 Assert.Equal(RES_CODE.RES_SUCCESS, Ask(first, REQ_TYPE.CMD_LOGIN));
                 Assert.Equal(RES_CODE.LOGIN_USER_DUP, Ask(second, REQ_TYPE.CMD_LOGIN));
+                // A heartbeat of a type other than 0 goes through the hub and is answered.
+                first.Send(CS_PACKET_TYPE.CS_PACKET_JSON, REQ_TYPE.REQ_HEARTBEAT, SUB_REQ_TYPE.NONE, "[{\"TypeName\":\"HeartBeat\",\"HeartbeatType\":1}]");
+                CS_HEADER_PACKET header;
+                Assert.NotNull(first.Read(out header));
+                Assert.Equal((ushort)REQ_TYPE.REQ_HEARTBEAT, header.nCommand);
                 Assert.Equal(RES_CODE.RES_SUCCESS, Ask(first, REQ_TYPE.CMD_LOGOUT));
                 Assert.Equal(RES_CODE.RES_SUCCESS, Ask(second, REQ_TYPE.CMD_LOGIN));
                 Assert.Equal(0, gateway.Stop());
