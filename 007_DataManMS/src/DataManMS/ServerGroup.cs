@@ -519,7 +519,7 @@ namespace DataManMS
                             }
                             #endregion
 
-                            this.StorageConnect(nvr.uid, Utility.ObjectByteArrayConverter.ByteArrayToString(nvr.address), nvr.storage_control_port, nvr.storage_control_ssl_port, nvr.storage_media_port, nvr.storage_media_ssl_port, multicast_port, this._sslInfo);
+                            this.StorageConnect(nvr.uid, ObjectByteArrayConverter.ByteArrayToString(nvr.address), nvr.storage_control_port, nvr.storage_control_ssl_port, nvr.storage_media_port, nvr.storage_media_ssl_port, multicast_port, this._sslInfo);
                             NiwDebug.WriteLine(string.Format("OnResponseFromMasterServer - StorageConnect(SSL Use = {0})", this._sslInfo.use_ssl));
                             break;
                         }
@@ -540,10 +540,10 @@ namespace DataManMS
                     var changeDeletedObjects = e.Data as List<VNP_BASE_UNIT>;
                     // If the logged-in user's password changed, it is copied to both servers and
                     // to _password so later reconnects authenticate with the new value.
-                    var user = changeDeletedObjects.Find(item => item.type == (byte)VNPE_TYPE.OBJECT_TYPE_USER && Utility.ObjectByteArrayConverter.ByteArrayToString(item.name) == this._userID) as VNP_USER;
+                    var user = changeDeletedObjects.Find(item => item.type == (byte)VNPE_TYPE.OBJECT_TYPE_USER && ObjectByteArrayConverter.ByteArrayToString(item.name) == this._userID) as VNP_USER;
                     if (user != null)
                     {
-                        var chagedUserPassword = Utility.ObjectByteArrayConverter.ByteArrayToString(user.password);
+                        var chagedUserPassword = ObjectByteArrayConverter.ByteArrayToString(user.password);
                         if (chagedUserPassword != this._password)
                         {
                             this.masterServer.Password = chagedUserPassword;
@@ -1404,7 +1404,7 @@ namespace DataManMS
         public string GetVersion()
         {
             System.DateTime t = DataManMS.Information.DataManInfo.RetrieveLinkerTimestamp();
-            return string.Format("{0}_v1.36_{1:00}{2:00}{3:00}", DataManMS.Utility.ObjectByteArrayConverter.ByteArrayToString(this.masterServer.GetNVR().model), t.Year, t.Month, t.Day);
+            return string.Format("{0}_v1.36_{1:00}{2:00}{3:00}", ObjectByteArrayConverter.ByteArrayToString(this.masterServer.GetNVR().model), t.Year, t.Month, t.Day);
         }
 
         /// <summary>

@@ -1,3 +1,5 @@
-// DataManMS speaks the same VNP protocol as DataMan, its older client: the password coding is
-// DataMan's.
+// DataManMS speaks the same VNP protocol as DataMan, its older client: the password coding and the
+// byte/struct conversions are DataMan's.
 global using Encrypt = DataMan.Utility.Encrypt;
+global using ObjectByteArrayConverter = DataMan.Utility.ObjectByteArrayConverter;
+global using static DataMan.Utility.ObjectByteArrayConverter;
