@@ -282,8 +282,7 @@ namespace DataCenterLib
             // read.
             if(unit != null)
             {
-                // Assumes the unit is a BaseChannel; a component unit would make this cast throw.
-                foreach(Guid entityUuid in ((Channel.BaseChannel)unit).m_lstEntity.Keys)
+                foreach(Guid entityUuid in unit.m_lstEntity.Keys)
                 {
                     DeleteEntity(entityUuid);
                 }

@@ -115,6 +115,10 @@ namespace DeviceMan.Tests
 
                 console.Ask(REQ_TYPE.CMD_DELETE_OBJECT, SUB_REQ_TYPE.NONE, "[" + strGateway.Replace(gateway.ToString(), Guid.NewGuid().ToString()) + "]", out nRes);
                 Assert.Equal(RES_CODE.TARGET_NOT_EXIST, nRes);
+                console.Ask(REQ_TYPE.CMD_DELETE_OBJECT, SUB_REQ_TYPE.NONE, "[" + strGateway + "]", out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+                console.Ask(REQ_TYPE.CMD_DELETE_OBJECT, SUB_REQ_TYPE.NONE, "[" + strGateway + "]", out nRes);
+                Assert.Equal(RES_CODE.TARGET_NOT_EXIST, nRes);
             }
         }
 
