@@ -22,6 +22,7 @@ namespace CommonLib
 
         public Dictionary<Guid, CommonLib.Channels.Entities.ENTITY_TYPE> m_lstEntity = new Dictionary<Guid, CommonLib.Channels.Entities.ENTITY_TYPE>();
 
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command), Newtonsoft.Json.JsonProperty("Name")]
         public string Name = "";
 
         public string Name2 = "";

@@ -112,6 +112,7 @@ namespace DeviceMan.Tests
                 camera["Name"] = "Gate";
                 console.Ask(REQ_TYPE.CMD_UPDATE_OBJECT, SUB_REQ_TYPE.NONE, new JArray(camera).ToString(), out nRes);
                 Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+                Assert.Contains("\"Gate\"", console.Ask(REQ_TYPE.CMD_GET_OBJECT, SUB_REQ_TYPE.SUB_REQ_GW_CHANNELS, "[" + strGateway + "]", out nRes));
 
                 console.Ask(REQ_TYPE.CMD_DELETE_OBJECT, SUB_REQ_TYPE.NONE, "[" + strGateway.Replace(gateway.ToString(), Guid.NewGuid().ToString()) + "]", out nRes);
                 Assert.Equal(RES_CODE.TARGET_NOT_EXIST, nRes);
