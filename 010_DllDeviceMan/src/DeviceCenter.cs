@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading;
 using CommonLib;
 using CommonLib.Channels;
+using CommonLib.Channels.Entities;
 using CommonLib.Control;
 using DataCenterLib;
 using DataManMSLib;
@@ -339,6 +340,42 @@ namespace DllDeviceMan
             return Send(ReqObj, Xns.XNS_CMD_TIMELIST, nSeqID => Xns.xns_timelist(nSeqID, pSess.m_nCnxID, nChannel, tFrom, tTo));
         }
 
+        /// <summary>
+        /// Starts or stops talk (MediaTalkCtrl, item 0: START or STOP) on the camera of its first
+        /// entry; answered when the device has.
+        /// </summary>
+        public int Req_TalkControl(RequestObj ReqObj)
+        {
+            MediaTalkCtrl Ctrl = (MediaTalkCtrl)ReqObj.m_lstData[0];
+            uint nChannel;
+            DeviceSession pSess = GetCameraDevice(Ctrl.m_lstEntry[0].m_Uuid, out nChannel);
+            if (pSess == null)
+            {
+                ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
+                return m_DevMan.OnResponseEx(ReqObj);
+            }
+            bool bStart = Ctrl.m_nControl == MEDIA_CONTROL.START;
+            return Send(ReqObj, Xns.XNS_CMD_TALK, nSeqID => Xns.xns_talk(nSeqID, pSess.m_nCnxID, nChannel, bStart));
+        }
+
+        /// <summary>
+        /// Passes a talk frame (MediaTalkCtrl, item 0: the G.711 bytes) to the camera of its first
+        /// entry; not answered.
+        /// </summary>
+        public unsafe int Req_TalkData(RequestObj ReqObj)
+        {
+            MediaTalkCtrl Ctrl = (MediaTalkCtrl)ReqObj.m_lstData[0];
+            uint nChannel;
+            DeviceSession pSess = GetCameraDevice(Ctrl.m_lstEntry[0].m_Uuid, out nChannel);
+            if (pSess == null || Ctrl.m_btFrameData == null || Ctrl.m_btFrameData.Length == 0)
+                return -1;
+            fixed (byte* pData = Ctrl.m_btFrameData)
+            {
+                xns_audio_header2_tag header = new xns_audio_header2_tag { nCodecType = Xns.XNS_CODEC_G711U, nSampleRate = 8000, nTimeStamp = (uint)Environment.TickCount, nDataSize = Ctrl.m_btFrameData.Length, pData = pData };
+                return Xns.xns_send_audio(pSess.m_nCnxID, nChannel, &header);
+            }
+        }
+
         #endregion
 
         #region SDK callbacks
@@ -443,6 +480,7 @@ namespace DllDeviceMan
 
             ReqObj.m_lstData.RemoveRange(1, ReqObj.m_lstData.Count - 1);
             uint nChannels = uint.Parse(Xns.Field(strText, "channels") ?? "0");
+            string[] arrTalk = (Xns.Field(strText, "talk") ?? "").Split(',');
             for (uint nChannel = 1; nChannel <= nChannels; nChannel++)
             {
                 BaseUnit pCamera = m_DataCenter.GetChannel(nChannel.ToString(), pDevice.Uuid);
@@ -456,6 +494,12 @@ namespace DllDeviceMan
                 pCamera.Status |= ENTITY_STATUS.CONNECTED;
                 pCamera.Disable = false;
                 m_DataCenter.UpdateChannel(pCamera);
+                // A camera the device can talk to gets its talk entity (G.711 u-law, 8 kHz).
+                if (Array.IndexOf(arrTalk, nChannel.ToString()) >= 0 && !pCamera.m_lstEntity.ContainsValue(ENTITY_TYPE.TALK))
+                {
+                    BaseEntity pTalk = new TalkEntity(Guid.NewGuid(), pCamera.Uuid) { m_nCodec = CODEC_TYPE.G711_ULAW, m_nSampleRate = 8000, m_nBitsPerSample = 16, m_nChannel = 1, m_nFrameSize = 320 };
+                    m_DataCenter.AddEntity(ref pTalk);
+                }
                 ReqObj.m_lstData.Add(pCamera);
             }
 
@@ -512,11 +556,17 @@ namespace DllDeviceMan
                 case Xns.XNS_EVENT_VIDEO_LOSS:
                     EvtObj.m_nCommand = eventInfo->nStatus != 0 ? EVENT_TYPE.VIDEO_LOSS : EVENT_TYPE.DEVICE_DETECT_NO_VIDEO_RELEASE;
                     break;
+                case Xns.XNS_EVENT_ALARM_OUT:
+                    EvtObj.m_nCommand = eventInfo->nStatus != 0 ? EVENT_TYPE.ALARM_OUT : EVENT_TYPE.ALARM_OUT_OFF;
+                    break;
+                case Xns.XNS_EVENT_RECORD:
+                    EvtObj.m_nCommand = eventInfo->nStatus != 0 ? EVENT_TYPE.DEVICE_RECORD : EVENT_TYPE.DEVICE_RECORD_STOP;
+                    break;
                 default:
                     return 0;
             }
             // Motion and alarm-in end without an event of their own.
-            if (eventInfo->nStatus == 0 && eventInfo->nEventType != Xns.XNS_EVENT_VIDEO_LOSS)
+            if (eventInfo->nStatus == 0 && (eventInfo->nEventType == Xns.XNS_EVENT_MOTION || eventInfo->nEventType == Xns.XNS_EVENT_ALARM_IN))
                 return 0;
             EvtObj.m_Uuid = pCamera.Uuid;
             EvtObj.m_ParentUuid = pSess.m_Uuid;

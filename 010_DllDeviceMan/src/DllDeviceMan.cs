@@ -123,6 +123,13 @@ namespace DllDeviceMan
 					return m_DevCenter.Req_TimeList(ReqObj);
 				case REQ_TYPE.CMD_MEDIA_SERVER_CONFIG:
 					return m_DevCenter.Req_MediaServerConfig(ReqObj);
+				case REQ_TYPE.WS_TALK_CONTROL:
+					// The hub's talk start/stop carries m_nParam 1; other talk requests are not taken.
+					if (ReqObj.m_nParam == 1)
+						return m_DevCenter.Req_TalkControl(ReqObj);
+					return IOT_ERROR_InvalidParameter;
+				case REQ_TYPE.MP_TALK_DATA:
+					return m_DevCenter.Req_TalkData(ReqObj);
 				default:
 					// Commands the devices do not take are not answered.
 					return IOT_ERROR_InvalidParameter;

@@ -3,8 +3,10 @@
 // ("<id> <COMMAND> args" in, "REPLY <id> <code> <text>" / "EVENT <ch> <type> <on>" /
 // "FRAME <stream> <seq> <width> <height> <bytes>" + JPEG out); it answers LOGIN with its channels,
 // streams JPEG frames drawn with System.Drawing on OPEN until CLOSE, takes PTZ, keeps the recordings
-// made between RECORD START and STOP and lists them on TIMELIST, raises events on request, and
-// answers discovery datagrams ("XNS-DISCOVER") on its UDP port.
+// made between RECORD START and STOP and lists them on TIMELIST (a RECORD event as each starts and
+// stops), keeps the talk audio ("<id> AUDIO <ch> <codec> <base64>", not answered) a channel gets
+// between TALK START and STOP, raises events on request, and answers discovery datagrams
+// ("XNS-DISCOVER") on its UDP port.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -25,6 +27,15 @@ namespace CameraDevice
         public int Channels = 4;
         public int FrameInterval = 200;
         /// <summary>
+        /// Channels that can talk (audio out), as LOGIN tells them.
+        /// </summary>
+        public string TalkChannels = "1";
+        /// <summary>
+        /// Talk audio received per channel, frame after frame; TalkReceived is told of each frame.
+        /// </summary>
+        public Dictionary<int, List<byte[]>> Talk = new Dictionary<int, List<byte[]>>();
+        public event Action<int, byte[]> TalkReceived;
+        /// <summary>
         /// Commands received, one line each ("PTZ 1 LEFT" ...), for whoever drives the device.
         /// </summary>
         public List<string> Received = new List<string>();
@@ -40,6 +51,7 @@ namespace CameraDevice
         private Dictionary<int, DateTime> m_dicRecording = new Dictionary<int, DateTime>();
         private List<string> m_lstRecord = new List<string>();
         private int m_nNextStream = 0;
+        private HashSet<int> m_setTalk = new HashSet<int>();
         private volatile bool m_bRun = true;
 
         class Client
@@ -71,7 +83,8 @@ namespace CameraDevice
         }
 
         /// <summary>
-        /// Sends an event (MOTION, ALARM_IN, VIDEO_LOSS) of a channel to every logged-in link.
+        /// Sends an event (MOTION, ALARM_IN, ALARM_OUT, VIDEO_LOSS, RECORD) of a channel to every
+        /// logged-in link.
         /// </summary>
         public void RaiseEvent(int nChannel, string strType, bool bOn = true)
         {
@@ -112,6 +125,11 @@ namespace CameraDevice
                     string[] arg = strLine.Split(' ');
                     if (arg.Length < 2)
                         continue;
+                    if (arg[1] == "AUDIO" && arg.Length > 4)
+                    {
+                        OnAudio(ParseInt(arg[2]), Convert.FromBase64String(arg[4]));
+                        continue;
+                    }
                     string strCmd = string.Join(" ", arg, 1, arg.Length - 1);
                     lock (Received) Received.Add(strCmd);
                     Send(c, "REPLY " + arg[0] + " " + Handle(c, arg), null);
@@ -133,7 +151,7 @@ namespace CameraDevice
             {
                 case "LOGIN":
                     lock (m_lstClient) m_lstClient.Add(c);
-                    return string.Format("0 name={0};model={1};mac={2};channels={3};tz=UTC", Name, Model, MacAddress, Channels);
+                    return string.Format("0 name={0};model={1};mac={2};channels={3};tz=UTC;talk={4}", Name, Model, MacAddress, Channels, TalkChannels);
                 case "OPEN":
                     if (!bChannel) return "2 no such channel";
                     int nStream = Interlocked.Increment(ref m_nNextStream);
@@ -145,9 +163,11 @@ namespace CameraDevice
                     return bChannel ? "0" : "2 no such channel";
                 case "RECORD":
                     if (!bChannel) return "2 no such channel";
+                    bool bRecording;
                     lock (m_dicRecording)
                     {
                         DateTime tStart;
+                        bRecording = m_dicRecording.ContainsKey(nChannel);
                         if (arg[3] == "START")
                             m_dicRecording[nChannel] = DateTime.UtcNow;
                         else if (m_dicRecording.TryGetValue(nChannel, out tStart))
@@ -155,6 +175,17 @@ namespace CameraDevice
                             m_dicRecording.Remove(nChannel);
                             m_lstRecord.Add(string.Format("{0},{1},{2}", nChannel, tStart.ToString("s"), DateTime.UtcNow.ToString("s")));
                         }
+                    }
+                    if (bRecording != (arg[3] == "START"))
+                        RaiseEvent(nChannel, "RECORD", !bRecording);
+                    return "0";
+                case "TALK":
+                    // TALK <channel> START|STOP, on a channel that can talk.
+                    if (Array.IndexOf(TalkChannels.Split(','), arg[2]) < 0) return "2 no talk on channel";
+                    lock (m_setTalk)
+                    {
+                        if (arg[3] == "START") m_setTalk.Add(nChannel);
+                        else m_setTalk.Remove(nChannel);
                     }
                     return "0";
                 case "SEARCH":
@@ -176,6 +207,24 @@ namespace CameraDevice
                 default:
                     return "1 unknown command";
             }
+        }
+
+        /// <summary>
+        /// A talk frame of a channel: kept while the channel's talk is started, else dropped.
+        /// </summary>
+        private void OnAudio(int nChannel, byte[] btFrame)
+        {
+            lock (m_setTalk)
+                if (!m_setTalk.Contains(nChannel))
+                    return;
+            lock (Talk)
+            {
+                if (!Talk.ContainsKey(nChannel))
+                    Talk[nChannel] = new List<byte[]>();
+                Talk[nChannel].Add(btFrame);
+            }
+            if (TalkReceived != null)
+                TalkReceived(nChannel, btFrame);
         }
 
         private static int ParseInt(string s)

@@ -1,6 +1,7 @@
 // Stand-in (not the product): console host of the recorder stand-in (CameraDevice.cs).
 // Usage: CameraDevice [port (4600)] [channels (4)] [discovery UDP port (4602), 0: none]
-// stdin: "motion <ch>", "alarm <ch>", "loss <ch>" raise that event; "quit" ends it.
+// stdin: "motion <ch>", "alarm <ch>", "alarmout <ch>", "loss <ch>" raise that event; "quit" ends it.
+// Each talk frame received is printed as "talk <ch> <bytes>".
 using System;
 
 namespace CameraDevice
@@ -13,12 +14,13 @@ namespace CameraDevice
             {
                 if (args.Length > 1) device.Channels = int.Parse(args[1]);
                 device.Start(args.Length > 0 ? int.Parse(args[0]) : 4600, args.Length > 2 ? int.Parse(args[2]) : 4602);
+                device.TalkReceived += (ch, bt) => Console.WriteLine("talk {0} {1}", ch, bt.Length);
                 Console.WriteLine("Recorder stand-in on 127.0.0.1:{0}, {1} cameras", device.Port, device.Channels);
                 string strLine;
                 while ((strLine = Console.ReadLine()) != null && strLine != "quit")
                 {
                     string[] arg = strLine.Split(' ');
-                    string strType = arg[0] == "motion" ? "MOTION" : arg[0] == "alarm" ? "ALARM_IN" : arg[0] == "loss" ? "VIDEO_LOSS" : null;
+                    string strType = arg[0] == "motion" ? "MOTION" : arg[0] == "alarm" ? "ALARM_IN" : arg[0] == "alarmout" ? "ALARM_OUT" : arg[0] == "loss" ? "VIDEO_LOSS" : null;
                     if (strType != null && arg.Length > 1)
                         device.RaiseEvent(int.Parse(arg[1]), strType);
                 }

@@ -87,6 +87,9 @@ namespace XnsSdk
 
         public const uint XNS_EVENT_MOTION = 1, XNS_EVENT_ALARM_IN = 2, XNS_EVENT_VIDEO_LOSS = 3, XNS_EVENT_DISCONNECTED = 4;
         public const uint XNS_CODEC_JPEG = 3;
+        public const uint XNS_CMD_TALK = 20;
+        public const uint XNS_EVENT_ALARM_OUT = 10, XNS_EVENT_RECORD = 11;
+        public const uint XNS_CODEC_G711U = 7;
         public const ushort XNS_FRAME_I = 1;
 
         private unsafe delegate int OnResponse(xns_request_tag* request);
@@ -142,7 +145,7 @@ namespace XnsSdk
 
         /// <summary>
         /// Connects and logs in; returns the device handle at once, the result comes as a
-        /// XNS_CMD_CONNECT response (nParam: channels, data: "name=..;model=..;mac=..;channels=..;tz=..").
+        /// XNS_CMD_CONNECT response (nParam: channels, data: "name=..;model=..;mac=..;channels=..;tz=..;talk=..").
         /// </summary>
         public static uint xns_connect(uint nRequestID, string strAddress, int nPort, string strUser, string strPassword)
         {
@@ -225,6 +228,37 @@ namespace XnsSdk
         public static int xns_timelist(uint nRequestID, uint hDevice, uint nChannel, DateTime tFrom, DateTime tTo)
         {
             return Request(hDevice, nRequestID, XNS_CMD_TIMELIST, "TIMELIST " + nChannel + " " + tFrom.ToString("s") + " " + tTo.ToString("s"));
+        }
+
+        /// <summary>
+        /// Starts or stops talk (audio to the device) on a channel that can talk (the connect
+        /// reply's "talk=1,2,..").
+        /// </summary>
+        public static int xns_talk(uint nRequestID, uint hDevice, uint nChannel, bool bStart)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_TALK, "TALK " + nChannel + (bStart ? " START" : " STOP"));
+        }
+
+        /// <summary>
+        /// Sends one talk frame to a channel; not answered.
+        /// </summary>
+        public static unsafe int xns_send_audio(uint hDevice, uint nChannel, xns_audio_header2_tag* audioHeader)
+        {
+            Link link = GetLink(hDevice);
+            if (link == null || link.m_Stream == null || link.m_bClosed)
+                return XNS_ERR_DEVICE;
+            byte[] btData = new byte[audioHeader->nDataSize];
+            Marshal.Copy((IntPtr)audioHeader->pData, btData, 0, btData.Length);
+            byte[] btLine = Encoding.ASCII.GetBytes("0 AUDIO " + nChannel + " " + audioHeader->nCodecType + " " + Convert.ToBase64String(btData) + "\n");
+            try
+            {
+                lock (link) link.m_Stream.Write(btLine, 0, btLine.Length);
+            }
+            catch (Exception)
+            {
+                return XNS_ERR_CONNECT;
+            }
+            return XNS_OK;
         }
 
         /// <summary>
@@ -358,7 +392,7 @@ namespace XnsSdk
                     else if (arg[0] == "EVENT")
                     {
                         xns_event_tag evt = new xns_event_tag { hDevice = link.m_hDevice, nChannel = uint.Parse(arg[1]), nStatus = uint.Parse(arg[3]), tTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
-                        evt.nEventType = arg[2] == "MOTION" ? XNS_EVENT_MOTION : arg[2] == "ALARM_IN" ? XNS_EVENT_ALARM_IN : XNS_EVENT_VIDEO_LOSS;
+                        evt.nEventType = arg[2] == "MOTION" ? XNS_EVENT_MOTION : arg[2] == "ALARM_IN" ? XNS_EVENT_ALARM_IN : arg[2] == "ALARM_OUT" ? XNS_EVENT_ALARM_OUT : arg[2] == "RECORD" ? XNS_EVENT_RECORD : XNS_EVENT_VIDEO_LOSS;
                         m_OnEvent(&evt);
                     }
                     else if (arg[0] == "FRAME")

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -141,6 +142,59 @@ namespace DeviceMan.Tests
                 int nGotos = gotos();
                 Thread.Sleep(2500);
                 Assert.Equal(nGotos, gotos());
+            }
+        }
+
+        /// <summary>
+        /// A camera's alarm out and the start of its recording reach the consoles.
+        /// </summary>
+        [Fact]
+        public void AlarmOutAndRecordingReachConsoles()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                RES_CODE nRes;
+                string strCamera = (string)JobTests.Connect(gw, console, Guid.NewGuid())[1]["Uuid"];
+                Func<EVENT_TYPE, string> evt = t => console.Wait(h => h.nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)t, out nRes, 3000);
+                gw.m_Device.RaiseEvent(1, "ALARM_OUT");
+                Assert.NotNull(evt(EVENT_TYPE.ALARM_OUT));
+                Assert.Contains(strCamera, evt(EVENT_TYPE.GET_NOTIFY));
+                console.Send(REQ_TYPE.CMD_DEVICE_RECORD_START, SUB_REQ_TYPE.NONE, "[{\"TypeName\":\"MediaCtrl\",\"Uuid\":\"" + strCamera + "\"}]");
+                Assert.NotNull(evt(EVENT_TYPE.DEVICE_RECORD));
+            }
+        }
+
+        /// <summary>
+        /// A talk action on a camera the device can talk to sends the Talk folder's WAV of the
+        /// talk index to the device as G.711 u-law, one byte a sample.
+        /// </summary>
+        [Fact]
+        public void TalkActionSendsTheWavToTheDeviceAsG711()
+        {
+            // Half a second of 16-bit PCM at 8 kHz, every sample 4096 (u-law 0xAF).
+            string strTalk = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Talk");
+            Directory.CreateDirectory(strTalk);
+            using (BinaryWriter w = new BinaryWriter(File.Create(Path.Combine(strTalk, "0_1_test.wav"))))
+            {
+                w.Write(Encoding.ASCII.GetBytes("RIFF"));
+                w.Write(36 + 8000);
+                w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
+                w.Write(Encoding.ASCII.GetBytes("data"));
+                w.Write(8000);
+                for (int i = 0; i < 4000; i++)
+                    w.Write((short)4096);
+            }
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                string strCamera = (string)JobTests.Connect(gw, console, Guid.NewGuid())[1]["Uuid"];
+                console.Send(REQ_TYPE.CMD_TALK_ACTION, SUB_REQ_TYPE.NONE, "[{\"TypeName\":\"TalkInfo\",\"CameraUuid\":\"" + strCamera + "\",\"Index\":0}]");
+                Func<byte[]> talk = () => { lock (gw.m_Device.Talk) return gw.m_Device.Talk.ContainsKey(1) ? gw.m_Device.Talk[1].SelectMany(f => f).ToArray() : new byte[0]; };
+                for (int i = 0; i < 50 && talk().Length < 4000; i++)
+                    Thread.Sleep(100);
+                Assert.Equal(Enumerable.Repeat((byte)0xAF, 4000), talk());
             }
         }
 
