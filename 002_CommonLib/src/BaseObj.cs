@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using Newtonsoft.Json;
 
 namespace CommonLib
@@ -46,6 +48,20 @@ namespace CommonLib
         {
             get { return m_ParentUuid; }
             set { m_ParentUuid = value; }
+        }
+
+        /// <summary>
+        /// A deep copy: the object and all it holds, through binary serialization.
+        /// </summary>
+        public BaseObj Copy()
+        {
+            using (MemoryStream stream = new MemoryStream())
+            {
+                BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Serialize(stream, this);
+                stream.Position = 0;
+                return (BaseObj)formatter.Deserialize(stream);
+            }
         }
 
         [JsonIgnore]

@@ -66,6 +66,13 @@ namespace CommonLib
         RECORDING_SERVER = RECORDER,
         SENSOR = 12295,
         VS_CAMERA = CAMERA,
+        SITE = 12296,
+        TRANSACTION_SERVER = 0x1004,
+        STORAGE = 12297,
+        CAM = CAMERA,
+        DEVICE = RECORDER,
+        CHANNEL_MAREC = RECORDER,
+        GRANTED = 12298,
     }
 
     public enum RECORDER_TYPE : uint
@@ -80,6 +87,22 @@ namespace CommonLib
         VMS_MEDIASERVER = 13,
         SVR_RTSP = 20,
         RECORDER_TYPE_ONVIF = 21,
+        DEFAULT = NONE,
+        MEDIA_SERVER = MediaServer,
+        RECORDER_EXT = 30,
+        UTIMACO = 31,
+    }
+
+    public enum RECORDER_SUBTYPE : uint
+    {
+        NONE = 0,
+        RECORDER_SUBTYPE_PSIA,
+    }
+
+    public enum SCREEN_MODE : uint
+    {
+        NORMAL = 0,
+        VIDEOWALL,
     }
 
     /// <summary>
@@ -756,6 +779,21 @@ namespace CommonLib
         DC_CM_RTSP_AUTHORITY_GET = CMD_GET_RTSP_AUTHORITY,
         DC_CM_CHECK_RTSPINFO = CMD_UPDATE_RTSP_INFO,
         DC_CM_AUTHORITY_GET = CMD_SEARCH_OPEN,
+        // The configuration tool's requests to the management server (its own numbers).
+        GET_OBJECT = CMD_GET_OBJECT,
+        CONFIG_COMMON = 5001,
+        EDIT_UNITS,
+        EDIT_UNITS_PWD,
+        SITE_TABLE_UPDATE,
+        DDNS_CONTROL,
+        PASS_MEDIA_SERVER_CONFIG,
+        READER_CHANGE,
+        READER_CONTROL_RES,
+        REQ_SET_DEVICE_INFO,
+        SCHEDULE_CONTROL,
+        RESP_RECIEVE_UNITS,
+        RESP_RECIEVE_UNITS_IMPORT,
+        RESP_RECIEVE_UNITS_UPDATE,
     }
 
     /// <summary>
@@ -905,6 +943,7 @@ namespace CommonLib
         STATUS_NO_VIDEO = 0x100,
         STATUS_RECORDING = 0x200,
         STATUS_RELAY_ON = 0x400,
+        DELETED = 0x800,
     }
 
     [Flags]
@@ -1056,6 +1095,11 @@ namespace CommonLib
         FEDERATION_REQUEST,
         GIS_SERVER,
         LDAP_SERVER,
+        USERGROUP,
+        LAYOUT,
+        UNIT,
+        SITE_TABLE,
+        LAYOUT_TABLE,
     }
 
     public enum SCHEDULE_CYCLE_TYPE : uint
@@ -1121,6 +1165,28 @@ namespace CommonLib
     /// <summary>
     /// Fixed values of the gateway: default ports of the console link and of discovery.
     /// </summary>
+    public enum SCH_CMD : uint
+    {
+        PRIOR_DEV = 1,
+    }
+
+    public enum SUB_DDNS_CMD : uint
+    {
+        REQ_DDNS_SEARCH_MG_CONNECT = 1,
+    }
+
+    public enum SUB_PACKET_PASS_FOR_MS_CONFIG : uint
+    {
+        REQ_PACKET_PASS_FOR_MS_CONFIG = 1,
+    }
+
+    public enum SUB_SITE_TABLE_CMD : uint
+    {
+        EDIT_TO_BE_GRANTED = 1,
+        ADD_TO_ROOT_SITE,
+        EDIT_TO_ADMIN_USER_GROUP,
+    }
+
     public static class DEF_VALUE
     {
         public const int DEFAULT_REMOTE_PORT = 4510;
@@ -1132,6 +1198,15 @@ namespace CommonLib
         /// Name of the certificate file the gateway's TLS ports use, in the gateway's folder.
         /// </summary>
         public const string CERTIFICATION_FILENAME = "MediaGateway.pfx";
+
+        /// <summary>
+        /// Fixed uuids of the configuration: this system, its root site, the admin user group and
+        /// the top of the layout tree.
+        /// </summary>
+        public static readonly Guid LOCAL_SYSTEM_GUID = Guid.Empty;
+        public static readonly Guid DEFAULT_SITE_UID = new Guid("00000000-0000-0000-0000-000000000001");
+        public static readonly Guid DEFAULT_USER_GROUP_UID = new Guid("00000000-0000-0000-0000-000000000002");
+        public static readonly Guid DEFAULT_MGMT_UID = new Guid("00000000-0000-0000-0000-000000000003");
     }
 
     public enum MEDIA_CONTROL : uint

@@ -28,6 +28,15 @@ namespace CommonLib
 
         public string m_strModelName = "";
 
+        public string m_strModelType = "";
+
+        /// <summary>
+        /// Login the device is reached with.
+        /// </summary>
+        public string m_strID = "";
+
+        public string m_strPassword = "";
+
         public void SetAddress(ADDRESS_TYPE nType, string strAddress, ushort nPort)
         {
             m_lstAddress[nType] = strAddress;
@@ -44,6 +53,26 @@ namespace CommonLib
             if (!m_lstPort.TryGetValue(nType, out nPort))
                 nPort = 0;
             return m_lstAddress.ContainsKey(nType);
+        }
+
+        /// <summary>
+        /// Address of that type; "" when the unit has none.
+        /// </summary>
+        public string GetAddress(ADDRESS_TYPE nType)
+        {
+            string strAddress;
+            ushort nPort;
+            GetAddress(nType, out strAddress, out nPort);
+            return strAddress;
+        }
+
+        /// <summary>
+        /// Port of that type; 0 when the unit has none.
+        /// </summary>
+        public ushort GetPort(ADDRESS_TYPE nType)
+        {
+            ushort nPort;
+            return m_lstPort.TryGetValue(nType, out nPort) ? nPort : (ushort)0;
         }
 
         /// <summary>

@@ -116,6 +116,7 @@ namespace CommonLib
     {
         public const CHANNEL_TYPE CAMERA = CHANNEL_TYPE.CAMERA;
         public const CHANNEL_TYPE CHANNEL_DEVMAX = CHANNEL_TYPE.RECORDER;
+        public const CHANNEL_TYPE STORAGE = CHANNEL_TYPE.STORAGE;
     }
 
     /// <summary>
@@ -126,6 +127,11 @@ namespace CommonLib
         public byte[] GetByte(string strText)
         {
             return Convert.FromBase64String(strText);
+        }
+
+        public byte[] EncryptPW(string strText)
+        {
+            return System.Text.Encoding.UTF8.GetBytes(strText);
         }
 
         public string DecryptPW(byte[] btData)

@@ -18,6 +18,9 @@ namespace LogLib
         SUB_LOG_SOCK_CLOSE,
         EXCEPTION,
         SLT_ABNORMAL,
+        NONE,
+        DEBUG,
+        CALCTIME_DEBUG,
     }
 
     /// <summary>
@@ -103,6 +106,16 @@ namespace LogLib
         public static void OutputDebugString(LOG_LEVEL nLevel, object Sender, string strMessage)
         {
             Write(nLevel.ToString(), Sender, strMessage);
+        }
+
+        public static void OutputDebugString(LOG_LEVEL nLevel, object Sender, string strMessage, SUB_LOG_TYPE nSubType)
+        {
+            Write(nLevel + "/" + nSubType, Sender, strMessage);
+        }
+
+        public static void OutputDebugString(object Sender, string strMessage)
+        {
+            Write(LOG_LEVEL.DEBUG.ToString(), Sender, strMessage);
         }
 
         public static void OutputDebugString(int nLevel, object Sender, string strMessage, DEBUG_LOG_TYPE nDebugType)

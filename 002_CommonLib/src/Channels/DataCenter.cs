@@ -62,6 +62,28 @@ namespace CommonLib.Channels
                 return m_lstConfig.TryGetValue(uuid, out config) && config.ConfigType == CONFIGURATION_TYPE.FEDERATION_SITE ? config : null;
         }
 
+        public List<BaseConfig> GetConfigList(CONFIGURATION_TYPE nType)
+        {
+            lock (m_lstConfig)
+                return m_lstConfig.Values.Where(config => config.ConfigType == nType).ToList();
+        }
+
+        /// <summary>
+        /// The site table of that owner (the default site or a user group); null when there is none.
+        /// </summary>
+        public SiteTable GetSiteTable(Guid owner)
+        {
+            return (SiteTable)GetConfigList(CONFIGURATION_TYPE.SITE_TABLE).Find(table => table.ParentUuid == owner);
+        }
+
+        /// <summary>
+        /// The layouts of that user group; null when there are none.
+        /// </summary>
+        public LayoutTable GetLayoutList(Guid owner)
+        {
+            return (LayoutTable)GetConfigList(CONFIGURATION_TYPE.LAYOUT_TABLE).Find(table => table.ParentUuid == owner);
+        }
+
         /// <summary>
         /// Adds the unit, or replaces the one stored under its uuid.
         /// </summary>

@@ -44,6 +44,11 @@ namespace CommonLib.Channels
         public NetworkInfo NetInfo = new NetworkInfo();
 
         /// <summary>
+        /// The system (federation member) the component belongs to.
+        /// </summary>
+        public Guid SystemUuid = DEF_VALUE.LOCAL_SYSTEM_GUID;
+
+        /// <summary>
         /// The unit's time zone; UTC until the device tells its own.
         /// </summary>
         public TimeZoneInfo2 m_TimeZone = new TimeZoneInfo2(TimeZoneInfo.Utc);
@@ -104,6 +109,15 @@ namespace CommonLib.Channels
     public class Recorder : BaseComponent
     {
         public RECORDER_TYPE RecorderType;
+
+        public RECORDER_SUBTYPE RecorderSubType = RECORDER_SUBTYPE.NONE;
+
+        public string m_Vendor = "";
+
+        /// <summary>
+        /// False when the recorder's channels may not be set up from the tool.
+        /// </summary>
+        public bool Configurable = true;
 
         /// <summary>
         /// The recorder's capability bits as a number (media server capabilities included).

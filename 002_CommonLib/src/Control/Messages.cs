@@ -77,6 +77,16 @@ namespace CommonLib.Control
     [Serializable]
     public class MediaServerConfig : BaseCommand
     {
+        public enum MSCommand : uint
+        {
+            GET_SYSTEM_SETTING = 5,
+        }
+
+        public enum MSSubCommand : uint
+        {
+            MEDIA_GET_SYSTEM_CONFIGURATION = 30,
+        }
+
         [MessageDistributor(MessageType.Command), JsonProperty("MsCommand")]
         public uint m_nMsCommand;
 
@@ -133,7 +143,7 @@ namespace CommonLib.Control
         public bool m_bStatus;
         public string m_strDdnsID = "";
         public string m_strAddress = "";
-        public ushort m_nPort;
+        public uint m_nPort;
     }
 
     /// <summary>

@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
-using CustomerControlLib.PropertyClasses;
-using TSManager;
-using Common;
 
 namespace ConfigurationManager.View
 {

@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using CommonCustomControlLib;
-using CustomerControlLib.PropertyClasses;
-using TSManager;
 
 namespace ConfigurationManager.View
 {

@@ -1,6 +1,4 @@
-using ConfigurationManager.SubWindow;
 using ConfigurationManager.ViewModel;
-using DBDataInfoSet;
 
 namespace ConfigurationManager.View
 {

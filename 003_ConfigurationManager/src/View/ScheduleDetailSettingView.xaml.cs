@@ -1,10 +1,6 @@
 using System.Windows;
-using CustomMessageBox;
-using CustomMessageBoxWindow;
-using DBDataInfoSet;
 using CommonLib;
 using ConfigurationManager.ViewModel;
-using ConfigurationManager.SubWindow;
 
 namespace ConfigurationManager.View
 {

@@ -10,12 +10,9 @@ using ConfigurationManager.Infrastructure;
 using ConfigurationManager.Interface;
 using ConfigurationManager.Model;
 using CommonLib.Channels;
-using System.Data.SqlTypes;
-using ConfigurationManager.Resource;
-using ConfigurationManager.View.Find;
 using LogLib;
 using CommonLib;
-using Microsoft.Practices.Unity;
+using Unity;
 public enum SortMethod : int
 {
     ByName = 0,

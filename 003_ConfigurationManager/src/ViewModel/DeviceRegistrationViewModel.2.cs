@@ -12,13 +12,8 @@ namespace ConfigurationManager.ViewModel
     using System.Threading;
     using System.Windows.Threading;
     using LogLib;
-    using CommonLib.Pmsg;
     using ConfigurationManager.Interface;
-    using ScheduleBackupCommonLib.Log;
-    using CommonLib.PacketDBMan;
     using System.Collections.ObjectModel;
-    using ScheduleBackupCommonLib;
-    using CustomTreeView.Model;
 
     public partial class DeviceRegistrationViewModel : ConfigViewModel
     {
@@ -33,17 +28,17 @@ namespace ConfigurationManager.ViewModel
                                                     typeof(Sensor), typeof(Relay), typeof(Epos)};
 
             // Only gateways and transaction servers of the local system become tree roots.
-            this.Devices = CMCommUtil.SortUnitListAsUnitModels(message.Payload, new EnhancedTreeViewItem(), types,
+            this.Devices = CMCommUtil.SortUnitListAsUnitModels((IEnumerable<BaseObj>)message.Payload, new EnhancedTreeViewItem(), types,
                                             f => (f.UnitType == typeof(MediaGateway) || f.UnitType == typeof(TransactionServer))
                                                 && ((f.BaseUnit as BaseComponent).SystemUuid == DEF_VALUE.LOCAL_SYSTEM_GUID));
             CMCommUtil.GetLinearUnitModelsFromRootUnitModels(Devices, ref linearDevices);
 
             // The root site and admin group are picked by their fixed default UIDs. If either is
             // absent, the field keeps its previous value.
-            List<BaseObj> siteList = (from BaseObj e in message.Payload
+            List<BaseObj> siteList = (from BaseObj e in (IEnumerable<BaseObj>)message.Payload
                                       where e.GetType() == typeof(Site) && ((BaseUnit)e).Uuid == DEF_VALUE.DEFAULT_SITE_UID
                                       select e).ToList();
-            List<BaseObj> userGroupList = (from BaseObj e in message.Payload
+            List<BaseObj> userGroupList = (from BaseObj e in (IEnumerable<BaseObj>)message.Payload
                                            where e.GetType() == typeof(UserGroup) && ((BaseConfig)e).Uuid == DEF_VALUE.DEFAULT_USER_GROUP_UID
                                            select e).ToList();
 
@@ -237,7 +232,7 @@ namespace ConfigurationManager.ViewModel
                 // The request is sent only for media-server recorders with status bit 0 set.
                 // Example: Status 3 sends, Status 2 does not.
                 if ((selectedUnit.BaseUnit as CommonLib.Channels.Recorder).RecorderType == RECORDER_TYPE.MEDIA_SERVER
-                    && ((selectedUnit.BaseUnit as CommonLib.Channels.Recorder).Status & 1) == 1)
+                    && ((uint)(selectedUnit.BaseUnit as CommonLib.Channels.Recorder).Status & 1) == 1)
                 {
                     MediaServerConfig config = new MediaServerConfig();
                     config.Uuid = selectedUnit.UID;
@@ -518,7 +513,7 @@ namespace ConfigurationManager.ViewModel
                     {
                         // The child is matched by UID only and unregistered from
                         // variableDeviceViewModel before it leaves the tree.
-                        UnitModel remove = parentModel.Children.FirstOrDefault(editDevice => editDevice.UID == rootModel.UID);
+                        UnitModel remove = (UnitModel)parentModel.Children.FirstOrDefault(editDevice => editDevice.UID == rootModel.UID);
                         variableDeviceViewModel.Remove(remove.UID.ToString(), (Device)remove.BaseUnit, list);
                         parentModel.Children.Remove(remove);
                     }

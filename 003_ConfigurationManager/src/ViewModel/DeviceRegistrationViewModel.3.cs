@@ -13,17 +13,15 @@ namespace ConfigurationManager.ViewModel
     using CommonLib;
     using CommonLib.Channels;
     using CommonLib.Control;
-    using CommonLib.Interfaces;
 
     using ConfigurationManager.Infrastructure;
     using ConfigurationManager.Infrastructure.Localization;
-    using ConfigurationManager.Infrastructure.Network;
     using ConfigurationManager.Interface;
     using ConfigurationManager.Model;
 
     using LogLib;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using System.Security.Cryptography;
     using System.Text;

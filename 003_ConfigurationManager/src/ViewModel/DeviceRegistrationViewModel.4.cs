@@ -5,13 +5,11 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Interactivity;
 using CommonLib;
 using CommonLib.Channels;
 using ConfigurationManager.Infrastructure;
 using ConfigurationManager.Interface;
 using ConfigurationManager.Model;
-using ConfigurationManager.Windiw;
 
 #endregion
 

@@ -2,7 +2,7 @@ using ConfigurationManager.Interface;
 using ConfigurationManager.Infrastructure;
 using ConfigurationManager.Model;
 using ConfigurationManager.View;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using CommonLib.Channels;
@@ -10,8 +10,6 @@ using CommonLib;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Linq;
-using XScreenCtrl;
-using CommonCustomControlLib.CustomControl;
 using System.Collections.Concurrent;
 
 namespace ConfigurationManager.ViewModel

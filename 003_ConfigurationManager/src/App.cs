@@ -1,0 +1,68 @@
+// A unit of the device tree, as the device page names it.
+global using Device = CommonLib.BaseUnit;
+using System;
+using System.Windows;
+using ConfigurationManager.Interface;
+using ConfigurationManager.Services;
+using ConfigurationManager.ViewModel;
+using Unity;
+
+namespace ConfigurationManager
+{
+    /// <summary>
+    /// The configuration tool: its services in a Unity container, and the tool-wide options.
+    /// </summary>
+    public class App : Application
+    {
+        private static IUnityContainer m_Container;
+        private static bool m_bUseDeviceName = false;
+
+        public static IUnityContainer GetContainer()
+        {
+            return m_Container;
+        }
+
+        /// <summary>
+        /// Recorders and cameras are shown under their device's name (the server's option).
+        /// </summary>
+        public static bool GetUseDeviceName()
+        {
+            return m_bUseDeviceName;
+        }
+
+        public static void SetUseDeviceName(bool bUse)
+        {
+            m_bUseDeviceName = bUse;
+        }
+
+        /// <summary>
+        /// Registers the services over the server.
+        /// </summary>
+        public static IUnityContainer CreateContainer(ConfigServer.ConfigServer server)
+        {
+            m_Container = new UnityContainer();
+            MessengerService messenger = new MessengerService();
+            m_Container.RegisterInstance<IMessengerService>(messenger);
+            m_Container.RegisterInstance<IConfigurationMan>(new ConfigurationMan(server, messenger));
+            m_Container.RegisterInstance<IDialogService>(new DialogService());
+            return m_Container;
+        }
+
+        /// <summary>
+        /// Starts the tool on the device page and asks the server for its units.
+        /// </summary>
+        [STAThread]
+        public static void Main()
+        {
+            App app = new App();
+            IUnityContainer container = CreateContainer(new ConfigServer.ConfigServer());
+            DeviceRegistrationViewModel page = new DeviceRegistrationViewModel(container.Resolve<IConfigurationMan>(),
+                container.Resolve<IMessengerService>(), container.Resolve<IDialogService>());
+            page.StartService();
+            ((ConfigurationMan)container.Resolve<IConfigurationMan>()).Start();
+            app.Run(new Window { Title = "Configuration Manager", DataContext = page, Content = page });
+            page.StopService();
+            page.Dispose();
+        }
+    }
+}
