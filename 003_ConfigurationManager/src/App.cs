@@ -10,9 +10,10 @@ using Unity;
 namespace ConfigurationManager
 {
     /// <summary>
-    /// The configuration tool: its services in a Unity container, and the tool-wide options.
+    /// The configuration tool: its services in a Unity container, and the tool-wide options. It
+    /// holds no WPF type, so the view models' logic also runs where WPF does not.
     /// </summary>
-    public class App : Application
+    public class App
     {
         private static IUnityContainer m_Container;
         private static bool m_bUseDeviceName = false;
@@ -49,18 +50,17 @@ namespace ConfigurationManager
         }
 
         /// <summary>
-        /// Starts the tool on the device page and asks the server for its units.
+        /// Starts the tool (a WPF application) on the device page and asks the server for its units.
         /// </summary>
         [STAThread]
         public static void Main()
         {
-            App app = new App();
             IUnityContainer container = CreateContainer(new ConfigServer.ConfigServer());
             DeviceRegistrationViewModel page = new DeviceRegistrationViewModel(container.Resolve<IConfigurationMan>(),
                 container.Resolve<IMessengerService>(), container.Resolve<IDialogService>());
             page.StartService();
             ((ConfigurationMan)container.Resolve<IConfigurationMan>()).Start();
-            app.Run(new Window { Title = "Configuration Manager", DataContext = page, Content = page });
+            new Application().Run(new Window { Title = "Configuration Manager", DataContext = page, Content = page });
             page.StopService();
             page.Dispose();
         }

@@ -169,7 +169,8 @@ namespace ConfigurationManager.ViewModel
     }
 
     /// <summary>
-    /// The find window over a tree: each search selects the next node whose name holds the text.
+    /// The find window over a tree: each search selects (as the owner page's SelectedUnit) the
+    /// next node whose name holds the text.
     /// </summary>
     public class FindObjectViewModel : ObservableObject
     {
@@ -192,8 +193,8 @@ namespace ConfigurationManager.ViewModel
         {
             var nodes = units.SelectMany(Walk).Where(u => u.Name != null && u.Name.Contains(SearchText ?? "")).ToList();
             Found = nodes.Count == 0 ? null : nodes[(nodes.IndexOf(Found) + 1) % nodes.Count];
-            if (Found != null && owner is DeviceRegistrationViewModel)
-                ((DeviceRegistrationViewModel)owner).SelectedUnit = Found;
+            if (Found != null)
+                owner?.GetType().GetProperty("SelectedUnit")?.SetValue(owner, Found);
             RaisePropertyChanged("Found");
         }
 
