@@ -56,8 +56,7 @@ namespace ConfigurationManager
         public static void Main()
         {
             IUnityContainer container = CreateContainer(new ConfigServer.ConfigServer());
-            DeviceRegistrationViewModel page = new DeviceRegistrationViewModel(container.Resolve<IConfigurationMan>(),
-                container.Resolve<IMessengerService>(), container.Resolve<IDialogService>());
+            DeviceRegistrationViewModel page = DeviceRegistrationViewModel.Instance;
             page.StartService();
             ((ConfigurationMan)container.Resolve<IConfigurationMan>()).Start();
             new Application().Run(new Window { Title = "Configuration Manager", DataContext = page, Content = page });

@@ -2,9 +2,13 @@
 // this repository, and its request kinds (unit edits, site tables, tool options) are not the
 // gateway's. It keeps the registered units and configuration records, answers the tool's
 // requests in process and tells every connected tool of units added, deleted and updated.
+// Objects cross it as copies and replies come on its own thread, in order, as they would over a
+// wire (the tool's pages expect them off the UI thread).
 using System;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Linq;
+using System.Threading;
 using CommonLib;
 using CommonLib.Channels;
 
@@ -13,6 +17,16 @@ namespace ConfigServer
     public class ConfigServer
     {
         private readonly DataCenter m_Store = new DataCenter();
+        private readonly BlockingCollection<RequestObj> m_Outbox = new BlockingCollection<RequestObj>();
+
+        public ConfigServer()
+        {
+            new Thread(() =>
+            {
+                foreach (RequestObj res in m_Outbox.GetConsumingEnumerable())
+                    OnResponse?.Invoke(res);
+            }) { IsBackground = true }.Start();
+        }
 
         /// <summary>
         /// Replies to requests and the notices of changed units (ADD_OBJECT, DELETE_OBJECT,
@@ -31,7 +45,7 @@ namespace ConfigServer
         public void AddObjects(List<BaseObj> lstObj)
         {
             foreach (BaseObj obj in lstObj)
-                Store(obj);
+                Store(obj.Copy());
             Notify(REQ_TYPE.ADD_OBJECT, lstObj);
         }
 
@@ -50,6 +64,8 @@ namespace ConfigServer
 
         public void Request(RequestObj req)
         {
+            req = req.Copy();
+            req.m_lstData = req.m_lstData.Select(obj => obj.Copy()).ToList();
             RequestObj res = req.Copy();
             res.m_nResCode = RES_CODE.CMD_SUCCESS;
             switch (req.m_nCommand)
@@ -71,7 +87,8 @@ namespace ConfigServer
                     res.m_nResCode = RES_CODE.ERR_NOT_SUPPORT_PROTOCOL;
                     break;
             }
-            OnResponse?.Invoke(res);
+            res.m_lstData = res.m_lstData.Select(obj => obj.Copy()).ToList();
+            m_Outbox.Add(res);
             if (res.m_nResCode == RES_CODE.CMD_SUCCESS && req.m_nCommand != REQ_TYPE.GET_OBJECT && req.m_nCommand != REQ_TYPE.CONFIG_COMMON
                 && req.m_nCommand != REQ_TYPE.SITE_TABLE_UPDATE)
                 Notify(REQ_TYPE.UPDATE_OBJECT, req.m_lstData);
@@ -107,7 +124,7 @@ namespace ConfigServer
 
         private void Notify(REQ_TYPE nCommand, List<BaseObj> lstObj)
         {
-            OnResponse?.Invoke(new RequestObj(nCommand) { m_lstData = lstObj });
+            m_Outbox.Add(new RequestObj(nCommand) { m_lstData = lstObj.Select(obj => obj.Copy()).ToList() });
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading;
 using CommonLib;
 using CommonLib.Channels;
 using ConfigurationManager.Infrastructure;
@@ -48,16 +49,19 @@ public class ConfigurationManagerTests
         messenger.Messenger.Register<Message>("DeleteUnitList", m => deleted = ((IEnumerable<BaseObj>)m.Payload).ToList());
 
         configMan.Start();
+        Assert.True(SpinWait.SpinUntil(() => devices != null, 5000));
         UnitModel root = Assert.IsType<MediaGatewayModel>(Assert.Single(devices));
         UnitModel recNode = (UnitModel)Assert.Single(root.Children);
         Assert.Equal(rec, recNode.UID);
         Assert.Equal(cam1, Assert.Single(recNode.Children).UID);
 
         server.AddObjects(new List<BaseObj> { new Camera(cam2, rec) });
+        Assert.True(SpinWait.SpinUntil(() => recNode.Children.Count == 2, 5000));
         Assert.Equal(new[] { cam1, cam2 }, recNode.Children.Select(c => c.UID));
         Assert.Equal(rec, configMan.GetUnitWithUID(cam2).ParentUuid);
 
         server.DeleteUnits(new List<Guid> { rec });
+        Assert.True(SpinWait.SpinUntil(() => deleted != null, 5000));
         Assert.Equal(new[] { cam2, cam1, rec }.OrderBy(g => g), deleted.Select(d => d.Uuid).OrderBy(g => g));
         Assert.Null(configMan.GetUnitWithUID(cam1));
     }

@@ -133,6 +133,8 @@ namespace ConfigurationManager.Model
             copy.OrderingNumber = OrderingNumber;
             copy.Parent = Parent;
             copy.Children = Children;
+            if (this is MediaGatewayModel)
+                ((MediaGatewayModel)copy).IsCheckedDDNS = ((MediaGatewayModel)this).IsCheckedDDNS;
             return copy;
         }
 

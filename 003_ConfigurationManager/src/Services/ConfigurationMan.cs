@@ -20,6 +20,7 @@ namespace ConfigurationManager.Services
         private readonly IMessengerService m_Messenger;
         private readonly DataCenter m_DataCenter = DataCenter.GetInstance();
         private readonly Dictionary<Guid, List<ObjectList>> m_lstMsObject = new Dictionary<Guid, List<ObjectList>>();
+        private bool m_bListed = false;
 
         public ConfigurationMan(ConfigServer.ConfigServer server, IMessengerService messenger)
         {
@@ -96,6 +97,7 @@ namespace ConfigurationManager.Services
             {
                 case REQ_TYPE.GET_OBJECT:
                     Store(res.m_lstData);
+                    m_bListed = true;
                     m_Messenger.Messenger.Send("GetUnitList", res.m_lstData);
                     break;
                 case REQ_TYPE.ADD_OBJECT:
@@ -112,8 +114,12 @@ namespace ConfigurationManager.Services
                     m_Messenger.Messenger.Send("DeleteUnitList", res.m_lstData);
                     break;
                 case REQ_TYPE.CONFIG_COMMON:
+                    // A change of the option renames the shown trees; before the unit list
+                    // there is none, and the names are made under the option.
+                    bool bChanged = App.GetUseDeviceName() != (res.m_nParam != 0);
                     App.SetUseDeviceName(res.m_nParam != 0);
-                    m_Messenger.Messenger.Send("UseDevicesName", res.m_nParam != 0);
+                    if (bChanged && m_bListed)
+                        m_Messenger.Messenger.Send("UseDevicesName", res.m_nParam != 0);
                     break;
                 case REQ_TYPE.PASS_MEDIA_SERVER_CONFIG:
                     OnMediaServerConfig(res);

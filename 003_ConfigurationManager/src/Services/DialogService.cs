@@ -7,21 +7,25 @@ using ConfigurationManager.ViewModel;
 namespace ConfigurationManager.Services
 {
     /// <summary>
-    /// Shows a view model in a window over its owner's window: message boxes in MessageBoxView,
-    /// any other (the find window) as the content of a plain window.
+    /// Shows a view model in its window (message boxes, the find window, the rename popup) over
+    /// its owner's window; any other as the content of a plain window. Pages call it from the
+    /// server's thread too, so windows are made on the UI thread.
     /// </summary>
     public class DialogService : IDialogService
     {
         public bool? ShowDialog(object owner, object viewModel)
         {
-            return MakeWindow(owner, viewModel).ShowDialog();
+            return Application.Current.Dispatcher.Invoke(() => MakeWindow(owner, viewModel).ShowDialog());
         }
 
         public Window ShowWindow(object owner, object viewModel)
         {
-            Window window = MakeWindow(owner, viewModel);
-            window.Show();
-            return window;
+            return Application.Current.Dispatcher.Invoke(() =>
+            {
+                Window window = MakeWindow(owner, viewModel);
+                window.Show();
+                return window;
+            });
         }
 
         /// <summary>
@@ -29,12 +33,15 @@ namespace ConfigurationManager.Services
         /// </summary>
         public FrameworkElement GetViewFromViewModel(object viewModel)
         {
-            return Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.DataContext == viewModel);
+            return Application.Current.Dispatcher.Invoke(() => Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w.DataContext == viewModel));
         }
 
         private Window MakeWindow(object owner, object viewModel)
         {
-            Window window = viewModel is OneBtnMessageViewModel ? new MessageBoxView() : new Window { Content = viewModel };
+            Window window = viewModel is OneBtnMessageViewModel ? new MessageBoxView()
+                          : viewModel is FindObjectViewModel ? new FindObjectView()
+                          : viewModel is RenameCamerasPopUpViewModel ? new RenameCamerasPopUpView()
+                          : new Window { Content = viewModel };
             window.DataContext = viewModel;
             window.Owner = GetViewFromViewModel(owner) as Window;
             return window;

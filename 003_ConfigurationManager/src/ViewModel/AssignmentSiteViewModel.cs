@@ -303,9 +303,8 @@ namespace ConfigurationManager.ViewModel
                 {
                     // When federation info exists for the local system, the local federation node
                     // becomes the root and the default site is placed beneath it. Otherwise the
-                    // default site is the root. FirstOrDefault(...).Unit requires that such an
-                    // entry exists.
-                    BaseConfig federationSite = siteInfoModelsToList.FirstOrDefault(x => x.UID == CommonLib.DEF_VALUE.LOCAL_SYSTEM_GUID).Unit;
+                    // default site is the root.
+                    BaseConfig federationSite = siteInfoModelsToList.FirstOrDefault(x => x.UID == CommonLib.DEF_VALUE.LOCAL_SYSTEM_GUID)?.Unit;
                     if(federationSite!= null)
                     {
                         IEnumerable<UnitModel> fedSite = siteModels.Where(s => s.Unit.GetType() == typeof(FederationSiteInfo));

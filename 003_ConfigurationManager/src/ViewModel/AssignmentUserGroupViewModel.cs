@@ -141,9 +141,7 @@ namespace ConfigurationManager.ViewModel
             set
             {
                 cameraSiteListDictionary = value;
-                // The notified name does not match the property name, so bindings to
-                // CameraSiteDictionary are not refreshed by this setter.
-                RaisePropertyChanged("CameraUserGroupDictionary");
+                RaisePropertyChanged("CameraSiteDictionary");
             }
         }
 

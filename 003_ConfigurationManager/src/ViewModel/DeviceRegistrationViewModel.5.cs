@@ -41,6 +41,22 @@ namespace ConfigurationManager.ViewModel
         }
 
         /// <summary>
+        /// The rename button (IsVisibleRenameCamerasButton): opens the rename popup, whose OK
+        /// sends "RenameCameras".
+        /// </summary>
+        public ICommand PopRenameCamerasCommand
+        {
+            get { return new RelayCommand(PopRenameCamerasExecute); }
+        }
+
+        private void PopRenameCamerasExecute()
+        {
+            if (RenameSetupPopup == null)
+                RenameSetupPopup = new RenameCamerasPopUpViewModel();
+            dialog.ShowDialog(this, RenameSetupPopup);
+        }
+
+        /// <summary>
         /// Units the server changed: their nodes show them (the name the option gives).
         /// </summary>
         private void OnUpdateUnitList(Message message)

@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace ConfigurationManager.View
+{
+    public partial class FindObjectView : Window
+    {
+        public FindObjectView()
+        {
+            InitializeComponent();
+        }
+    }
+}
