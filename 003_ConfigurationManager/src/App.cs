@@ -2,6 +2,7 @@
 global using Device = CommonLib.BaseUnit;
 using System;
 using System.Windows;
+using System.Windows.Threading;
 using ConfigurationManager.Interface;
 using ConfigurationManager.Services;
 using ConfigurationManager.ViewModel;
@@ -37,14 +38,15 @@ namespace ConfigurationManager
         }
 
         /// <summary>
-        /// Registers the services over the server.
+        /// Registers the services over the server; its replies are handed to the pages on the
+        /// dispatcher's thread.
         /// </summary>
-        public static IUnityContainer CreateContainer(ConfigServer.ConfigServer server)
+        public static IUnityContainer CreateContainer(ConfigServer.ConfigServer server, Dispatcher dispatcher)
         {
             m_Container = new UnityContainer();
             MessengerService messenger = new MessengerService();
             m_Container.RegisterInstance<IMessengerService>(messenger);
-            m_Container.RegisterInstance<IConfigurationMan>(new ConfigurationMan(server, messenger));
+            m_Container.RegisterInstance<IConfigurationMan>(new ConfigurationMan(server, messenger, dispatcher));
             m_Container.RegisterInstance<IDialogService>(new DialogService());
             return m_Container;
         }
@@ -55,7 +57,7 @@ namespace ConfigurationManager
         [STAThread]
         public static void Main()
         {
-            IUnityContainer container = CreateContainer(new ConfigServer.ConfigServer());
+            IUnityContainer container = CreateContainer(new ConfigServer.ConfigServer(), Dispatcher.CurrentDispatcher);
             DeviceRegistrationViewModel page = DeviceRegistrationViewModel.Instance;
             page.StartService();
             ((ConfigurationMan)container.Resolve<IConfigurationMan>()).Start();

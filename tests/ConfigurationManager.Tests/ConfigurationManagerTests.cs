@@ -42,6 +42,8 @@ public class ConfigurationManagerTests
         messenger.Messenger.Register<Message>("AddUnitList", m =>
         {
             var added = ((IEnumerable<BaseObj>)m.Payload).ToList();
+            if (!(added[0] is Camera))
+                return;
             UnitModel recorder = linear[((Camera)added[0]).ParentUuid][0];
             CMCommUtil.SortUnitListAsUnitModels(added, recorder, Types, s => s.UID == recorder.UID, null, p => p.UID, false);
         });

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Threading;
 using CommonLib;
 using CommonLib.Channels;
 using CommonLib.Control;
@@ -12,7 +13,8 @@ namespace ConfigurationManager.Services
     /// <summary>
     /// The tool's client of the management server (stubs/ConfigServer here): requests go to the
     /// server; the units it lists are kept in the tool's DataCenter and handed to the pages as
-    /// messenger topics, with every other reply as "OnResponse".
+    /// messenger topics, with every other reply as "OnResponse", on the UI thread's dispatcher
+    /// when one is given (the pages change their bound trees and open dialogs in their handlers).
     /// </summary>
     public class ConfigurationMan : IConfigurationMan
     {
@@ -20,13 +22,21 @@ namespace ConfigurationManager.Services
         private readonly IMessengerService m_Messenger;
         private readonly DataCenter m_DataCenter = DataCenter.GetInstance();
         private readonly Dictionary<Guid, List<ObjectList>> m_lstMsObject = new Dictionary<Guid, List<ObjectList>>();
+        private readonly Dispatcher m_Dispatcher;
         private bool m_bListed = false;
 
-        public ConfigurationMan(ConfigServer.ConfigServer server, IMessengerService messenger)
+        public ConfigurationMan(ConfigServer.ConfigServer server, IMessengerService messenger, Dispatcher dispatcher = null)
         {
             m_Server = server;
             m_Messenger = messenger;
-            m_Server.OnResponse += OnServerResponse;
+            m_Dispatcher = dispatcher;
+            m_Server.OnResponse += res =>
+            {
+                if (m_Dispatcher == null)
+                    OnServerResponse(res);
+                else
+                    m_Dispatcher.BeginInvoke(new Action(() => OnServerResponse(res)));
+            };
         }
 
         /// <summary>

@@ -8,8 +8,8 @@ namespace ConfigurationManager.Services
 {
     /// <summary>
     /// Shows a view model in its window (message boxes, the find window, the rename popup) over
-    /// its owner's window; any other as the content of a plain window. Pages call it from the
-    /// server's thread too, so windows are made on the UI thread.
+    /// its owner's window; any other as the content of a plain window. Windows are made on the UI
+    /// thread, whichever thread asks.
     /// </summary>
     public class DialogService : IDialogService
     {
