@@ -3,7 +3,7 @@
 // gateway's. It keeps the registered units and configuration records, answers the tool's
 // requests in process and tells every connected tool of units added, deleted and updated.
 // Objects cross it as copies and replies come on its own thread, in order, as they would over a
-// wire (the tool's pages expect them off the UI thread).
+// wire (the tool hands them to its pages on its UI thread).
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;

@@ -94,6 +94,11 @@ public class ConfigurationManagerTests
         Assert.Equal(cam1, Assert.Single(root.Children[1].Children).UID);
         Assert.Equal(cam2, Assert.Single(Assert.Single(root.Children[0].Children).Children).UID);
         Assert.Equal(new[] { rec }, tree.GetDeviceIDList().Distinct());
+
+        // With federation shown but no federation entry of this system, the default site is the root.
+        var fedTree = new AssignmentSiteViewModel { ShowfederationInfo = true };
+        fedTree.SetUnits(units);
+        Assert.Equal(new[] { sub, rec }, Assert.Single(fedTree.RootUnits).Children.Select(c => c.UID));
     }
 
     [Fact]
