@@ -10,12 +10,9 @@ using ConfigurationManager.Infrastructure;
 using ConfigurationManager.Interface;
 using ConfigurationManager.Model;
 using CommonLib.Channels;
-using System.Data.SqlTypes;
-using ConfigurationManager.Resource;
-using ConfigurationManager.View.Find;
 using LogLib;
 using CommonLib;
-using Microsoft.Practices.Unity;
+using Unity;
 public enum SortMethod : int
 {
     ByName = 0,
@@ -144,9 +141,7 @@ namespace ConfigurationManager.ViewModel
             set
             {
                 cameraSiteListDictionary = value;
-                // The notified name does not match the property name, so bindings to
-                // CameraSiteDictionary are not refreshed by this setter.
-                RaisePropertyChanged("CameraUserGroupDictionary");
+                RaisePropertyChanged("CameraSiteDictionary");
             }
         }
 
