@@ -206,6 +206,7 @@ namespace DllDeviceMan
 
         /// <summary>
         /// Opens the camera's stream (MediaReq, item 0) at its device; answered when the device has.
+        /// A playback opens the recordings of its time range (m_lstTime[0], UTC).
         /// </summary>
         public int Req_MediaOpen(RequestObj ReqObj)
         {
@@ -220,6 +221,11 @@ namespace DllDeviceMan
             {
                 ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
                 return m_DevMan.OnResponseEx(ReqObj);
+            }
+            if (MedReq.m_nStreamType == STREAM_TYPE.MED_PLAYBACK && MedReq.m_lstTime.Count > 0)
+            {
+                DateTime tFrom = ToDateTime(MedReq.m_lstTime[0].m_tStart), tTo = ToDateTime(MedReq.m_lstTime[0].m_tEnd);
+                return Send(ReqObj, Xns.XNS_CMD_OPEN_MEDIA, nSeqID => Xns.xns_open_playback(nSeqID, pSess.m_nCnxID, nChannel, tFrom, tTo));
             }
             return Send(ReqObj, Xns.XNS_CMD_OPEN_MEDIA, nSeqID => Xns.xns_open_media(nSeqID, pSess.m_nCnxID, nChannel, MedReq.m_nProfile));
         }
@@ -370,6 +376,9 @@ namespace DllDeviceMan
                             {
                                 m_dicMediaHandle[MedReq.m_nAgentMID] = request->nParam;
                             }
+                            // A playback's requester stamps the recording times in the device's time zone.
+                            if (MedReq.m_nStreamType == STREAM_TYPE.MED_PLAYBACK)
+                                ReqObj.m_lstData.Add(m_DataCenter.GetChannel(MedReq.ParentUuid));
                         }
                         break;
                     case Xns.XNS_CMD_SEARCH_OPEN:
@@ -455,6 +464,9 @@ namespace DllDeviceMan
                 }
                 pCamera.Status |= ENTITY_STATUS.CONNECTED;
                 pCamera.Disable = false;
+                // The device streams its channels in one codec at its frame rate: profile 1.
+                if (pCamera is CameraEx && Xns.Field(strText, "codec") != null)
+                    ((CameraEx)pCamera).SetVideoProfileInfo(1, new VideoProfileInfo { m_nProfile = 1, m_nVideoCodec = Xns.Field(strText, "codec") == "JPEG" ? CODEC_TYPE.MJPEG : CODEC_TYPE.H264, m_nFrameRateCap = 1000 * uint.Parse(Xns.Field(strText, "fps") ?? "0") });
                 m_DataCenter.UpdateChannel(pCamera);
                 ReqObj.m_lstData.Add(pCamera);
             }
@@ -526,12 +538,12 @@ namespace DllDeviceMan
         }
 
         /// <summary>
-        /// A frame of a live stream: checked for its sequence and handed to the system as the
-        /// agent's media.
+        /// A frame of a live or playback stream: checked for its sequence and handed to the system
+        /// as the agent's media of that stream type (a recorded frame with its recording time).
         /// </summary>
         private unsafe int OnXnsVideo(uint handle, xns_video_header2_tag* videoHeader)
         {
-            MediaSession pMedia = m_MedCen.GetMediaSession(handle, STREAM_TYPE.ST_REALTIME);
+            MediaSession pMedia = m_MedCen.GetMediaSession(handle, STREAM_TYPE.ST_REALTIME) ?? m_MedCen.GetMediaSession(handle, STREAM_TYPE.MED_PLAYBACK);
             if (pMedia == null)
                 return 0;
             if (!pMedia.IsValidFrameSequence(videoHeader->nFrameType, videoHeader->nGOPSize, videoHeader->nPGroupCount, videoHeader->nSequence))
@@ -550,7 +562,8 @@ namespace DllDeviceMan
             frame.m_nHeight = videoHeader->nHeight;
             frame.m_nSequence = ++pMedia.m_nVideoSequence;
             frame.m_nTimeStamp = videoHeader->nTimeStamp;
-            frame.m_tRecTime = ToSystemTime(TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, pMedia.m_TzInfo.GetTimeZoneInfo()));
+            DateTime tFrame = videoHeader->tRecTime != 0 ? DateTimeOffset.FromUnixTimeMilliseconds(videoHeader->tRecTime).UtcDateTime : DateTime.UtcNow;
+            frame.m_tRecTime = ToSystemTime(TimeZoneInfo.ConvertTimeFromUtc(tFrame, pMedia.m_TzInfo.GetTimeZoneInfo()));
             pMedia.m_nFrameWidth = videoHeader->nWidth;
             pMedia.m_nFrameHeight = videoHeader->nHeight;
 

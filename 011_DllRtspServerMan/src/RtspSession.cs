@@ -1540,7 +1540,7 @@ namespace DllRtspServerMan
                 // control and end-time checks compare against these stored values.
                 MediaReq.TimeInfo info = new MediaReq.TimeInfo();
                 info.m_tStart = rtspRequest.m_tStartTime;
-                info.m_tEnd = rtspRequest.m_tStartTime;
+                info.m_tEnd = rtspRequest.m_tEndTime;
                 mreq.m_lstTime.Add(info);
                 rtspReq.m_tStartTime = rtspRequest.m_tStartTime;
                 rtspReq.m_tEndTime = rtspRequest.m_tEndTime;

@@ -1,10 +1,12 @@
 // Stand-in (not the product): a network video recorder with a few cameras, as the camera SDK
 // stand-in (stubs/XnsSdk) reaches it. TCP control link, one text line per message
 // ("<id> <COMMAND> args" in, "REPLY <id> <code> <text>" / "EVENT <ch> <type> <on>" /
-// "FRAME <stream> <seq> <width> <height> <bytes>" + JPEG out); it answers LOGIN with its channels,
-// streams JPEG frames drawn with System.Drawing on OPEN until CLOSE, takes PTZ, keeps the recordings
-// made between RECORD START and STOP and lists them on TIMELIST, raises events on request, and
-// answers discovery datagrams ("XNS-DISCOVER") on its UDP port.
+// "FRAME <stream> <seq> <width> <height> <bytes> [<recording time>]" + JPEG out); it answers LOGIN
+// with its channels and their codec, streams JPEG frames drawn with System.Drawing on OPEN until
+// CLOSE, takes PTZ, keeps the recordings made between RECORD START and STOP (with the frames drawn
+// for the channel meanwhile) and lists them on TIMELIST, streams a recording's frames of a time
+// range back on PLAYBACK, raises events on request, and answers discovery datagrams
+// ("XNS-DISCOVER") on its UDP port.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -39,6 +41,8 @@ namespace CameraDevice
         private List<Client> m_lstClient = new List<Client>();
         private Dictionary<int, DateTime> m_dicRecording = new Dictionary<int, DateTime>();
         private List<string> m_lstRecord = new List<string>();
+        // channel -> the frames drawn while it recorded (UTC time, JPEG), oldest first
+        private Dictionary<int, List<KeyValuePair<DateTime, byte[]>>> m_dicRecFrame = new Dictionary<int, List<KeyValuePair<DateTime, byte[]>>>();
         private int m_nNextStream = 0;
         private volatile bool m_bRun = true;
 
@@ -47,6 +51,7 @@ namespace CameraDevice
             public TcpClient m_Tcp;
             public Stream m_Stream;
             public Dictionary<int, int> m_dicStream = new Dictionary<int, int>();   // stream -> channel
+            public HashSet<int> m_setPlayback = new HashSet<int>();                 // playback streams
         }
 
         public void Start(int nPort, int nDiscoveryPort = 0)
@@ -67,7 +72,7 @@ namespace CameraDevice
         /// </summary>
         public int OpenStreams
         {
-            get { lock (m_lstClient) { int n = 0; foreach (Client c in m_lstClient) n += c.m_dicStream.Count; return n; } }
+            get { lock (m_lstClient) { int n = 0; foreach (Client c in m_lstClient) n += c.m_dicStream.Count + c.m_setPlayback.Count; return n; } }
         }
 
         /// <summary>
@@ -133,14 +138,24 @@ namespace CameraDevice
             {
                 case "LOGIN":
                     lock (m_lstClient) m_lstClient.Add(c);
-                    return string.Format("0 name={0};model={1};mac={2};channels={3};tz=UTC", Name, Model, MacAddress, Channels);
+                    return string.Format("0 name={0};model={1};mac={2};channels={3};tz=UTC;codec=JPEG;fps={4}", Name, Model, MacAddress, Channels, 1000 / FrameInterval);
                 case "OPEN":
                     if (!bChannel) return "2 no such channel";
                     int nStream = Interlocked.Increment(ref m_nNextStream);
                     lock (m_lstClient) c.m_dicStream[nStream] = nChannel;
                     return "0 " + nStream;
                 case "CLOSE":
-                    lock (m_lstClient) return c.m_dicStream.Remove(nChannel) ? "0" : "2 no such stream";
+                    lock (m_lstClient) return c.m_dicStream.Remove(nChannel) || c.m_setPlayback.Remove(nChannel) ? "0" : "2 no such stream";
+                case "PLAYBACK":
+                    // PLAYBACK <channel> <from> <to>: the recorded frames of the channel in the range.
+                    List<KeyValuePair<DateTime, byte[]>> lstFrame;
+                    lock (m_dicRecording)
+                        lstFrame = m_dicRecFrame.ContainsKey(nChannel) ? m_dicRecFrame[nChannel].FindAll(f => f.Key >= DateTime.Parse(arg[3]) && f.Key <= DateTime.Parse(arg[4])) : null;
+                    if (lstFrame == null || lstFrame.Count == 0) return "2 no recording";
+                    int nPlayback = Interlocked.Increment(ref m_nNextStream);
+                    lock (m_lstClient) c.m_setPlayback.Add(nPlayback);
+                    new Thread(() => Playback(c, nPlayback, lstFrame)) { IsBackground = true }.Start();
+                    return "0 " + nPlayback;
                 case "PTZ":
                     return bChannel ? "0" : "2 no such channel";
                 case "RECORD":
@@ -191,16 +206,43 @@ namespace CameraDevice
             {
                 Thread.Sleep(FrameInterval);
                 nSeq++;
+                // One picture per channel and tick, for its live streams and its recording.
+                Dictionary<int, byte[]> dicFrame = new Dictionary<int, byte[]>();
+                lock (m_dicRecording)
+                    foreach (int nChannel in m_dicRecording.Keys)
+                    {
+                        if (!m_dicRecFrame.ContainsKey(nChannel))
+                            m_dicRecFrame[nChannel] = new List<KeyValuePair<DateTime, byte[]>>();
+                        m_dicRecFrame[nChannel].Add(new KeyValuePair<DateTime, byte[]>(DateTime.UtcNow, dicFrame[nChannel] = DrawFrame(nChannel, nSeq)));
+                    }
                 foreach (Client c in ClientList())
                 {
                     KeyValuePair<int, int>[] streams;
                     lock (m_lstClient) streams = new List<KeyValuePair<int, int>>(c.m_dicStream).ToArray();
                     foreach (KeyValuePair<int, int> s in streams)
                     {
-                        byte[] btJpeg = DrawFrame(s.Value, nSeq);
+                        byte[] btJpeg;
+                        if (!dicFrame.TryGetValue(s.Value, out btJpeg))
+                            btJpeg = dicFrame[s.Value] = DrawFrame(s.Value, nSeq);
                         Send(c, string.Format("FRAME {0} {1} 320 240 {2}", s.Key, nSeq, btJpeg.Length), btJpeg);
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Sends the recorded frames of a playback stream as they were recorded, until the last one
+        /// or until the stream is closed.
+        /// </summary>
+        private void Playback(Client c, int nStream, List<KeyValuePair<DateTime, byte[]>> lstFrame)
+        {
+            for (int i = 0; i < lstFrame.Count; i++)
+            {
+                Thread.Sleep(i == 0 ? FrameInterval : (int)(lstFrame[i].Key - lstFrame[i - 1].Key).TotalMilliseconds);
+                lock (m_lstClient)
+                    if (!c.m_setPlayback.Contains(nStream))
+                        return;
+                Send(c, string.Format("FRAME {0} {1} 320 240 {2} {3:yyyy-MM-dd'T'HH:mm:ss.fff}", nStream, i + 1, lstFrame[i].Value.Length, lstFrame[i].Key), lstFrame[i].Value);
             }
         }
 

@@ -55,6 +55,10 @@ namespace XnsSdk
         public uint nTimeStamp;
         public int nDataSize;
         public byte* pData;
+        /// <summary>
+        /// Recording time of a recorded (playback) frame, ms since 1970-01-01 UTC; 0 for live.
+        /// </summary>
+        public long tRecTime;
     }
 
     [StructLayout(LayoutKind.Sequential)]
@@ -189,6 +193,16 @@ namespace XnsSdk
         public static int xns_open_media(uint nRequestID, uint hDevice, uint nChannel, uint nProfile)
         {
             return Request(hDevice, nRequestID, XNS_CMD_OPEN_MEDIA, "OPEN " + nChannel + " " + nProfile);
+        }
+
+        /// <summary>
+        /// Opens a playback of a channel's recordings between two UTC times; answered as a
+        /// XNS_CMD_OPEN_MEDIA response whose nParam is the media handle the video callback names
+        /// (its frames carry their recording time).
+        /// </summary>
+        public static int xns_open_playback(uint nRequestID, uint hDevice, uint nChannel, DateTime tFrom, DateTime tTo)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_OPEN_MEDIA, "PLAYBACK " + nChannel + " " + tFrom.ToString("s") + " " + tTo.ToString("s"));
         }
 
         public static int xns_close_media(uint nRequestID, uint hMedia)
@@ -363,7 +377,7 @@ namespace XnsSdk
                     }
                     else if (arg[0] == "FRAME")
                     {
-                        // FRAME <stream> <seq> <width> <height> <bytes>, then the JPEG picture.
+                        // FRAME <stream> <seq> <width> <height> <bytes> [<recording time>], then the JPEG picture.
                         string[] f = strLine.Split(' ');
                         byte[] btData = new byte[int.Parse(f[5])];
                         for (int nRead = 0, n; nRead < btData.Length; nRead += n)
@@ -372,6 +386,8 @@ namespace XnsSdk
                         fixed (byte* pData = btData)
                         {
                             xns_video_header2_tag header = new xns_video_header2_tag { nCodecType = XNS_CODEC_JPEG, nFrameType = XNS_FRAME_I, nGOPSize = 1, nWidth = ushort.Parse(f[3]), nHeight = ushort.Parse(f[4]), nSequence = uint.Parse(f[2]), nTimeStamp = (uint)Environment.TickCount, nDataSize = btData.Length, pData = pData };
+                            if (f.Length > 6)
+                                header.tRecTime = new DateTimeOffset(DateTime.Parse(f[6], null, System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal)).ToUnixTimeMilliseconds();
                             m_OnVideo((link.m_hDevice << 16) | uint.Parse(f[1]), &header);
                         }
                     }

@@ -33,6 +33,7 @@ namespace RtspServer.Tests
     {
         public Device m_Device = new Device();
         public int m_nRtspPort = FreePort();
+        public int m_nPort = FreePort();
         public string m_strCamera;
         public string m_strDir = Path.Combine(Path.GetTempPath(), "mg-rtsp-" + Guid.NewGuid().ToString("N"));
         Process m_Process;
@@ -41,19 +42,27 @@ namespace RtspServer.Tests
         {
             Directory.CreateDirectory(m_strDir);
             m_Device.Start(0);
-            int nPort = FreePort();
-            File.WriteAllText(Path.Combine(m_strDir, "gw.ini"), string.Format("LogFile=gw.log\nMGPort={0}\nSSLPort={1}\nRtspPort={2}\nRtspUser=admin\nRtspPassword=secret\nRtpUdpPort={3}\n", nPort, FreePort(), m_nRtspPort, FreePort()));
+            File.WriteAllText(Path.Combine(m_strDir, "gw.ini"), string.Format("LogFile=gw.log\nMGPort={0}\nSSLPort={1}\nRtspPort={2}\nRtspUser=admin\nRtspPassword=secret\nRtpUdpPort={3}\n", m_nPort, FreePort(), m_nRtspPort, FreePort()));
             m_Process = Start("mono", "MediaGateway.exe \"" + Path.Combine(m_strDir, "gw.ini") + "\"");
             ManualResetEvent evtRunning = new ManualResetEvent(false);
             m_Process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("Media gateway running")) evtRunning.Set(); };
             m_Process.BeginOutputReadLine();
             Assert.True(evtRunning.WaitOne(20000), "the gateway did not start");
 
-            Process console = Start("mono", string.Format("ConsoleClient.exe 127.0.0.1 {0} CMD_DEVICE_CONNECT REGISTER [{{\\\"TypeName\\\":\\\"BaseComponent\\\",\\\"Uuid\\\":\\\"{1}\\\",\\\"NetInfo\\\":{{\\\"m_lstAddress\\\":{{\\\"DEVICE_CONTROL\\\":\\\"127.0.0.1\\\"}},\\\"m_lstPort\\\":{{\\\"DEVICE_CONTROL\\\":{2}}}}}}}]", nPort, Guid.NewGuid(), m_Device.Port));
-            string strOut = console.StandardOutput.ReadToEnd();
-            console.WaitForExit(20000);
+            string strOut = Console(string.Format("CMD_DEVICE_CONNECT REGISTER [{{\\\"TypeName\\\":\\\"BaseComponent\\\",\\\"Uuid\\\":\\\"{0}\\\",\\\"NetInfo\\\":{{\\\"m_lstAddress\\\":{{\\\"DEVICE_CONTROL\\\":\\\"127.0.0.1\\\"}},\\\"m_lstPort\\\":{{\\\"DEVICE_CONTROL\\\":{1}}}}}}}]", Guid.NewGuid(), m_Device.Port));
             m_strCamera = Regex.Match(strOut, "\"Camera\",\\s*\"Uuid\": \"([0-9a-f-]+)\"").Groups[1].Value;
             Assert.NotEqual("", m_strCamera);
+        }
+
+        /// <summary>
+        /// What the console stand-in prints for one request (its arguments after host and port).
+        /// </summary>
+        public string Console(string strArgs)
+        {
+            Process console = Start("mono", "ConsoleClient.exe 127.0.0.1 " + m_nPort + " " + strArgs);
+            string strOut = console.StandardOutput.ReadToEnd();
+            console.WaitForExit(20000);
+            return strOut;
         }
 
         public static Process Start(string strFile, string strArgs)

@@ -50,6 +50,9 @@ namespace RtspServer.Tests
                 string strSdp = client.Ask("DESCRIBE", strUrl, "", "secret");
                 Assert.StartsWith("RTSP/1.0 200", strSdp);
                 Assert.Contains("m=video 40848 RTP/AVP 26\r\nb=AS:10240\r\na=rtpmap:26 JPEG/90000\r\na=control:" + strUrl + "/0", strSdp);
+                // The device named its codec and frame rate at login: no other video track.
+                Assert.Contains("a=framerate:5\r\n", strSdp);
+                Assert.DoesNotContain("H26", strSdp);
                 Assert.StartsWith("RTSP/1.0 404", client.Ask("DESCRIBE", gw.Url("live/" + Guid.NewGuid() + "/1")));
             }
         }
@@ -99,6 +102,22 @@ namespace RtspServer.Tests
                 lock (gw.m_Device.Received)
                     Assert.Contains("SEARCH", gw.m_Device.Received);
             }
+        }
+
+        [FfprobeFact]
+        public void PlaybackOfARecordedRangeDecodesTheRecordedFrames()
+        {
+            string strCtrl = "[{\\\"TypeName\\\":\\\"MediaCtrl\\\",\\\"Uuid\\\":\\\"" + gw.m_strCamera + "\\\"}]";
+            gw.Console("--wait 1 CMD_DEVICE_RECORD_START NONE " + strCtrl);
+            DateTime tStart = DateTime.UtcNow;
+            System.Threading.Thread.Sleep(3000);
+            gw.Console("--wait 1 CMD_DEVICE_RECORD_STOP NONE " + strCtrl);
+            string strRange = tStart.ToString("yyyyMMdd'T'HHmmss") + "Z-" + tStart.AddSeconds(3).ToString("yyyyMMdd'T'HHmmss") + "Z";
+            // The playback SDP lists every codec and the 3 s range ends before ffprobe's 5 s analysis would.
+            Assert.Equal(new[] { "frame,320,240", "frame,320,240", "frame,320,240" }, Ffprobe("-probesize 32 -rtsp_transport tcp \"" + gw.Url("playback/" + gw.m_strCamera + "/1/" + strRange, true) + "\""));
+            lock (gw.m_Device.Received)
+                Assert.Contains(gw.m_Device.Received, c => c.StartsWith("PLAYBACK 1 " + tStart.ToString("s")));
+            Assert.True(gw.StreamsClosed());
         }
 
         /// <summary>
