@@ -148,10 +148,10 @@ namespace DeviceMan.Tests
         /// <summary>
         /// Logs the media session in on the next port, as the console's live video session.
         /// </summary>
-        public void OpenMediaSession(int nPort)
+        public void OpenMediaSession(int nPort, STREAM_TYPE nType = STREAM_TYPE.VIDEO)
         {
             m_Media = new TcpClient("127.0.0.1", nPort + 1);
-            CS_LOGIN_PACKET login = new CS_LOGIN_PACKET { strProtocolVersion = "1.60.00", strID = "", strPassword = "", nSessType = STREAM_TYPE.VIDEO, nParentSessID = m_nSessID };
+            CS_LOGIN_PACKET login = new CS_LOGIN_PACKET { strProtocolVersion = "1.60.00", strID = "", strPassword = "", nSessType = nType, nParentSessID = m_nSessID };
             byte[] btLogin = CS_HEADER_PACKET.StructureToBytes(login);
             CS_HEADER_PACKET header = new CS_HEADER_PACKET();
             header.SetHeader(0, CS_PACKET_TYPE.CS_PACKET_LEGACY_BINARY, null, btLogin.Length);

@@ -154,6 +154,24 @@ namespace DeviceMan.Tests
         }
 
         [Fact]
+        public void PlaybackOfARangeWithoutRecordingIsRefused()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                // A console takes playback on its backup media session.
+                console.OpenMediaSession(gw.m_nPort, STREAM_TYPE.BACKUP);
+                string strCamera = (string)Connect(gw, console, Guid.NewGuid())[1]["Uuid"];
+                RES_CODE nRes;
+                string strTime = "{\"wYear\":2026,\"wMonth\":1,\"wDay\":1,\"wHour\":1,\"wMinute\":";
+                console.Ask(REQ_TYPE.MEDIA_OPEN, SUB_REQ_TYPE.NONE, MediaReq(strCamera).Replace("\"StreamType\":1", "\"StreamType\":4,\"TimeList\":[{\"StartTime\":" + strTime + "0},\"EndTime\":" + strTime + "1}}]"), out nRes);
+                Assert.Equal(RES_CODE.RES_FAILED, nRes);
+                Assert.Contains(gw.m_Device.Received, c => c == "PLAYBACK 1 2026-01-01T01:00:00 2026-01-01T01:01:00");
+                Assert.Equal(0, gw.m_Device.OpenStreams);
+            }
+        }
+
+        [Fact]
         public void VideoLossReachesTheConsoles()
         {
             using (Gateway gw = new Gateway())
