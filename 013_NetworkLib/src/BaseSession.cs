@@ -1035,7 +1035,9 @@ namespace NetworkLib
                         
             if (!m_bConnected || m_Sock == null)
             {
-                m_SendEvent.Set();
+                // A session closed while this write was under way has disposed the event.
+                if (m_SendEvent != null)
+                    m_SendEvent.Set();
                 return; 
             }
 
