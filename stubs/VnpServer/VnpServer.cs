@@ -8,8 +8,8 @@
 // For the DataManMS client (media servers) it also: listens with TLS on a second port of each server
 // (master, storage, media) once Certificate is set, and names those ports and the TLS setting in the
 // object list; streams metadata frames when Metadata is set; sends camera disconnect / reconnect,
-// alarm and motion events (ObjectStatus); answers the monitoring info (MonitoringXml), the network
-// drive check and the camera IP install. The NVR is object 9 and lists its cameras in activate order
+// alarm and motion events (ObjectStatus) and events of the server itself (ServerEvent); answers the
+// monitoring info (MonitoringXml), the network drive check, the camera IP install and auto scan. The NVR is object 9 and lists its cameras in activate order
 // (ACTIVATE_CAMERA), each camera naming its 1-based activate index.
 using System;
 using System.Collections.Generic;
@@ -63,6 +63,7 @@ namespace VnpServer
             public TcpClient Tcp;
             public Stream Stream;
             public readonly object Gate = new object();
+            public volatile bool Silent;    // requests are read and left unanswered
             public void Send(byte[] bytes) { try { Wire.Write(Stream, Gate, bytes); } catch (Exception) { Tcp.Close(); } }
             public void Send(VnpCommand c) { Send(c.ToBytes()); }
         }
@@ -136,6 +137,19 @@ namespace VnpServer
         }
 
         /// <summary>
+        /// Leaves every master link open but silent (nothing more is sent on it), as a master that hangs;
+        /// links made afterwards are answered.
+        /// </summary>
+        public void SilenceMasterClients()
+        {
+            lock (_masterClients)
+            {
+                foreach (Client c in _masterClients) c.Silent = true;
+                _masterClients.Clear();
+            }
+        }
+
+        /// <summary>
         /// Closes every master link, as a master that went away.
         /// </summary>
         public void DropMasterClients()
@@ -168,6 +182,17 @@ namespace VnpServer
             obj.SetAttributeValue("status", status);
             obj.SetAttributeValue("event_type", 9);
             byte[] evt = Wire.Event(13, sub, detail, new XElement("OBJECT_LIST", obj));
+            lock (_masterClients)
+                foreach (Client c in _masterClients) c.Send(evt);
+        }
+
+        /// <summary>
+        /// Sends an event of the server itself (e.g. 27 service start, 28 service stop, 31 network
+        /// disconnect) with the time it happened to every logged-in master client.
+        /// </summary>
+        public void ServerEvent(byte eventId)
+        {
+            byte[] evt = Wire.Event(eventId, 0, new XElement("EVENT", new XAttribute("event_datetime", Now())));
             lock (_masterClients)
                 foreach (Client c in _masterClients) c.Send(evt);
         }
@@ -232,6 +257,8 @@ namespace VnpServer
             VnpCommand request;
             while ((request = VnpCommand.Read(client.Stream)) != null)
             {
+                if (client.Silent)
+                    continue;
                 switch (request.Command)
                 {
                     case 1: // login
@@ -265,6 +292,10 @@ namespace VnpServer
                         client.Send(request.Reply(loggedIn && nas != null ? RES_OK : RES_NOTCONNECT, nas == null ? null : new XElement("OBJECT_LIST",
                             new XElement("NAS", new XAttribute("uid", 500), new XAttribute("type", 39), new XAttribute("parent_p_uid", NvrUid),
                                 new XAttribute("disk_name", (string)nas.Attribute("disk_name") ?? ""), new XAttribute("nas_path", (string)nas.Attribute("nas_path") ?? ""), new XAttribute("status", 1)))));
+                        break;
+                    case 31: // camera auto scan (sub 4): the scan of scan_wait_time seconds is started
+                        XElement scan = request.Xml;
+                        client.Send(request.Reply(loggedIn && scan != null && (int?)scan.Attribute("scan_wait_time") != null ? RES_OK : RES_NOTCONNECT, null));
                         break;
                     case 32: // camera IP install
                         client.Send(request.Reply(loggedIn && request.Xml != null && (string)request.Xml.Attribute("ip_addr") != null ? RES_OK : RES_NOTCONNECT, null));

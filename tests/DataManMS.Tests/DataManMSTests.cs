@@ -149,9 +149,16 @@ public class DataManMSTests
         Close(5, s);
     }
 
-    [Fact(Skip = "the 35 s receive timeout is fixed in MasterControlSession.OnTimer (no setting); a bounded run would take over 50 s")]
+    [Fact]
     public void SilentLinkIsDroppedAndReconnected()
     {
+        VnpStandIn s = Ready(9);
+        DateTime silent = DateTime.Now;
+        s.SilenceMasterClients();
+        Wait(9, e => e.EventCode == EventCode.MasterServerReconnectStart, 50000);
+        Assert.True(DateTime.Now - silent > TimeSpan.FromSeconds(29));     // 35 s after the last reply (one 5 s heartbeat before)
+        Wait(9, e => e.EventCode == EventCode.MasterServerReconnectSuccess, 20000);
+        Close(9, s);
     }
 
     [Fact]

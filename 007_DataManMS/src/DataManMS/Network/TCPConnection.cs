@@ -843,6 +843,10 @@ namespace DataManMS.Network
 				backupWaiter.WaitOne();
 			}
 
+			// The link this receive reads; once a reconnect has replaced it, its end is not reported
+			// (nor the new link closed).
+			Socket socket = _socket;
+			SslStream sslStream = m_SslStream;
 			try
 			{
 				int bytesRecv = 0;
@@ -879,6 +883,8 @@ namespace DataManMS.Network
 				if (bytesRecv == 0)
 				{
 					SolralixDebug.WriteLine("bytesRecv == 0");
+					if (socket != _socket || sslStream != m_SslStream)
+						return;
 					if (m_bUseSSL)
 					{
 						if (m_SslStream != null)
@@ -1002,6 +1008,8 @@ namespace DataManMS.Network
 			catch (Exception e)
 			{
 				SolralixDebug.WriteLine(String.Format("[EXCEPTION] TCPConnection::OnThreadReceive [{0}:{1}] : {2}", m_strAddress, GetConnectPort(), e));
+				if (socket != _socket || sslStream != m_SslStream)
+					return;
 
 				_packet = null;
 				if (m_bUseSSL)
