@@ -502,6 +502,24 @@ internal static unsafe partial class Module1
 
     #endregion
 
+    #region Configuration
+
+    /// <summary>
+    /// Camera auto scan of the media server (command 31): the XML is an AutoScan. Returns 5 when it
+    /// is not one or the request could not go out (nothing is sent), otherwise 0; nq answers it.
+    /// </summary>
+    internal static unsafe uint ConfigDeviceAutoScan(CDevice* e, xns_ms_config_tag* obj, ReqSeq* currentSeq, string xml)
+    {
+        AutoScan autoScan = XMLSerializeManager.DeserializeObject<AutoScan>(xml);
+        if (autoScan == null || !DataManager.DM.RequestDeviceAutoScan(ConnectionId(e), autoScan.ScanWaitTime, *((ushort*)currentSeq)))
+        {
+            return 5;
+        }
+        return 0;
+    }
+
+    #endregion
+
     #region Media
 
     /// <summary>

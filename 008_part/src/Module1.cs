@@ -1803,8 +1803,8 @@ internal static unsafe partial class Module1
 
     internal static unsafe uint ConfigDeviceIpInstall(CDevice * e, xns_ms_config_tag* obj, ReqSeq* currentSeq, string xml)
     {
-        // Returns 5 only when the request is rejected. Undeserializable XML still returns 0
-        // without sending anything.
+        // Returns 5 when the request is rejected or the XML is not a MsDeviceIpInstall (nothing is
+        // sent), otherwise 0.
         uint nRes;
 
         nRes = 0;
@@ -1883,6 +1883,10 @@ internal static unsafe partial class Module1
             {
                 nRes = 5;
             }
+        }
+        else
+        {
+            nRes = 5;
         }
 
         return nRes;

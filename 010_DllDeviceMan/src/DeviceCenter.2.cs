@@ -24,6 +24,7 @@ namespace DllDeviceMan
         public CDevice* m_pDevice;
         public RequestObj m_ConnectReq;
         public bool m_bConnected;
+        public bool m_bReconnect;       // the link was lost after the connection was answered
         public string m_strObjectList;
 
         public MsDeviceSession(uint nCnxID, MediaCenter MedCen, Guid uuid, string strAddress, int nPort)
@@ -54,6 +55,7 @@ namespace DllDeviceMan
             DataManager.DM.Event += (g, e) => { MsDeviceSession s = GetMsSession((uint)g); if (s != null) Module1.OnEvent(s.m_pDevice, e); };
             DataManager.DM.Response += (g, e) => { MsDeviceSession s = GetMsSession((uint)g); if (s != null) Module1.OnResponse(s.m_pDevice, e); };
             DataManager.DM.Video += (id, m) => { MsDeviceSession s = GetMsMediaSession(id); return s != null ? Module1.OnVideo(s.m_pDevice, id, m) : -1; };
+            DataManager.DM.Metadata += (id, m) => { MsDeviceSession s = GetMsMediaSession(id); return s != null ? Module1.OnMetadata(s.m_pDevice, id, m) : -1; };
         }
 
         /// <summary>
@@ -92,6 +94,9 @@ namespace DllDeviceMan
             uint nRes = 5;
             switch ((VNPE_COMMAND_ID)Config.m_nMsCommand)
             {
+                case VNPE_COMMAND_ID.CMD_AUTO_SCAN:
+                    nRes = Module1.ConfigDeviceAutoScan(pSess.m_pDevice, null, pSeq, Config.m_strXmlData);
+                    break;
                 case VNPE_COMMAND_ID.CMD_IP_INSTALL:
                     nRes = Module1.ConfigDeviceIpInstall(pSess.m_pDevice, null, pSeq, Config.m_strXmlData);
                     break;
@@ -153,7 +158,10 @@ namespace DllDeviceMan
                             return;
                         }
                         pSess.m_bConnected = true;
-                        Res_MsDeviceConnect(pSess, true);
+                        if (pSess.m_bReconnect && pSess.m_ConnectReq == null)
+                            Res_MsReconnect(pSess);
+                        else
+                            Res_MsDeviceConnect(pSess, true);
                         break;
                     case MS_OUTPUT.OBJECT_LIST:
                         pSess.m_strObjectList = o.m_strXml;
@@ -164,6 +172,7 @@ namespace DllDeviceMan
                         BaseUnit pDevice = m_DataCenter.GetChannel(pSess.m_Uuid);
                         if (pDevice == null || pSess.m_ConnectReq != null)
                             return;
+                        pSess.m_bReconnect = true;
                         pDevice.Status = ENTITY_STATUS.NO_STATUS;
                         EventObj DisEvt = new EventObj(EVENT_TYPE.DEVICE_DISCONNECTED);
                         DisEvt.m_Uuid = pDevice.Uuid;
@@ -204,6 +213,24 @@ namespace DllDeviceMan
                         MedObj.m_lstFrame.Add(frame);
                         m_DevMan.OnMedia(MedObj);
                         break;
+                    case MS_OUTPUT.METADATA:
+                        // As native metadata of the camera; the hub hands it on with the camera's next frame.
+                        MediaSession pMetaMedia = m_MedCen.GetMediaSession(o.m_nMediaID, STREAM_TYPE.ST_REALTIME);
+                        int nMetaHeader = Marshal.SizeOf(typeof(MEDIA_METADATA_HEADER));
+                        if (pMetaMedia == null || o.m_btFrame == null || o.m_btFrame.Length <= nMetaHeader)
+                            return;
+                        MetaFrame meta = new MetaFrame();
+                        meta.m_nMetaType = METADATA_TYPE.MTT_NATIVE;
+                        meta.m_btFrame = new byte[o.m_btFrame.Length - nMetaHeader];
+                        Array.Copy(o.m_btFrame, nMetaHeader, meta.m_btFrame, 0, meta.m_btFrame.Length);
+                        meta.m_nTimeStamp = (uint)Environment.TickCount;
+                        MediaObj MetaObj = new MediaObj();
+                        MetaObj.m_Uuid = pMetaMedia.m_Uuid;
+                        MetaObj.m_nMediaID = pMetaMedia.m_nMediaID;
+                        MetaObj.m_nStreamType = pMetaMedia.m_nStreamType;
+                        MetaObj.m_lstFrame.Add(meta);
+                        m_DevMan.OnMedia(MetaObj);
+                        break;
                 }
             }
             catch (Exception e)
@@ -238,6 +265,42 @@ namespace DllDeviceMan
                 return;
             }
 
+            ReqObj.m_lstData.RemoveRange(1, ReqObj.m_lstData.Count - 1);
+            StoreMsDevice(pSess, pDevice, ReqObj.m_lstData);
+
+            ReqObj.m_nResCode = RES_CODE.RES_SUCCESS;
+            LogManager.OutputDebugString(LOG_TYPE.INFO, this, string.Format("[RES] Res_MsDeviceConnect UUID({0}) : {1} camera(s)", pDevice.Uuid, ReqObj.m_lstData.Count - 1));
+            EventObj EvtObj = new EventObj(EVENT_TYPE.DEVICE_CONNECTED);
+            EvtObj.m_Uuid = pDevice.Uuid;
+            EvtObj.m_lstData = new List<BaseObj>(ReqObj.m_lstData);
+            m_DevMan.OnResponseEx(ReqObj);
+            m_DevMan.OnEvent(EvtObj);
+        }
+
+        /// <summary>
+        /// The link of a connected media server is back (DataManMS reconnected it): the device is
+        /// connected again and told as at its connection, with its cameras.
+        /// </summary>
+        private void Res_MsReconnect(MsDeviceSession pSess)
+        {
+            BaseComponent pDevice = m_DataCenter.GetChannel(pSess.m_Uuid) as BaseComponent;
+            if (pDevice == null || pSess.m_strObjectList == null)
+                return;
+            pSess.m_bReconnect = false;
+            EventObj EvtObj = new EventObj(EVENT_TYPE.DEVICE_CONNECTED);
+            EvtObj.m_Uuid = pDevice.Uuid;
+            EvtObj.m_lstData.Add(pDevice);
+            StoreMsDevice(pSess, pDevice, EvtObj.m_lstData);
+            LogManager.OutputDebugString(LOG_TYPE.INFO, this, string.Format("[EVT] Res_MsReconnect UUID({0}) : {1} camera(s)", pDevice.Uuid, EvtObj.m_lstData.Count - 1));
+            m_DevMan.OnEvent(EvtObj);
+        }
+
+        /// <summary>
+        /// Marks the device connected in the data center and its cameras (one per MsCamera of the
+        /// object list, the OID as the list gives it, those registered before kept), added to lstData.
+        /// </summary>
+        private void StoreMsDevice(MsDeviceSession pSess, BaseComponent pDevice, List<BaseObj> lstData)
+        {
             pDevice.Status = ENTITY_STATUS.CONNECTED;
             BaseUnit pUnit = pDevice;
             if (m_DataCenter.GetChannel(pDevice.Uuid) == null)
@@ -245,7 +308,6 @@ namespace DllDeviceMan
             else
                 m_DataCenter.UpdateChannel(pUnit);
 
-            ReqObj.m_lstData.RemoveRange(1, ReqObj.m_lstData.Count - 1);
             ObjectList list = XMLSerializeManager.DeserializeObject<ObjectList>(pSess.m_strObjectList);
             foreach (DataManMS.MsCamera msCamera in list.MsCamera ?? new DataManMS.MsCamera[0])
             {
@@ -260,44 +322,58 @@ namespace DllDeviceMan
                 pCamera.Status |= ENTITY_STATUS.CONNECTED;
                 pCamera.Disable = false;
                 m_DataCenter.UpdateChannel(pCamera);
-                ReqObj.m_lstData.Add(pCamera);
+                lstData.Add(pCamera);
             }
             pSess.m_bEventOn = true;
-
-            ReqObj.m_nResCode = RES_CODE.RES_SUCCESS;
-            LogManager.OutputDebugString(LOG_TYPE.INFO, this, string.Format("[RES] Res_MsDeviceConnect UUID({0}) : {1} camera(s)", pDevice.Uuid, ReqObj.m_lstData.Count - 1));
-            EventObj EvtObj = new EventObj(EVENT_TYPE.DEVICE_CONNECTED);
-            EvtObj.m_Uuid = pDevice.Uuid;
-            EvtObj.m_lstData = new List<BaseObj>(ReqObj.m_lstData);
-            m_DevMan.OnResponseEx(ReqObj);
-            m_DevMan.OnEvent(EvtObj);
         }
 
         /// <summary>
-        /// A camera event of the server as OnXnsEvent gives it: motion (a camera whose event kind, the
-        /// low word of MakeMsCamera's EventStatus, is 1) and an alarm in turned on (object type 06,
-        /// sub-index 1, of the camera at the same activate index). Their ends and other events are not
-        /// passed on.
+        /// An event of the server as OnXnsEvent gives it. Of a camera (object event): its link lost or
+        /// back (bit 1 of MakeMsCamera's status against the stored camera) as video loss or its release
+        /// with the camera, motion (a camera whose event kind, the low word of EventStatus, is 1) and an
+        /// alarm in turned on (object type 06, sub-index 1, of the camera at the same activate index);
+        /// their ends are not passed on. Of the server itself (any other event code):
+        /// RES_MEDIA_SERVER_STATE with the device, the EventCode as its parameter.
         /// </summary>
         private void Evt_MsObject(MsDeviceSession pSess, MsOutput o)
         {
-            if (!pSess.m_bEventOn || o.m_strOID == null || o.m_strOID.Length != 20)
+            if (!pSess.m_bEventOn || o.m_strOID == null)
                 return;
             EventObj EvtObj = new EventObj();
+            EvtObj.m_ParentUuid = pSess.m_Uuid;
+            EvtObj.m_tDeviceEvent = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            if (o.m_nCode != (int)EventCode.ObjectEvent && o.m_nCode != (int)EventCode.ProfileChanged)
+            {
+                BaseUnit pDevice = m_DataCenter.GetChannel(pSess.m_Uuid);
+                if (pDevice == null)
+                    return;
+                EvtObj.m_nCommand = EVENT_TYPE.RES_MEDIA_SERVER_STATE;
+                EvtObj.m_Uuid = pDevice.Uuid;
+                EvtObj.m_nParam = o.m_nCode;
+                EvtObj.m_lstData.Add(pDevice);
+                m_DevMan.OnEvent(EvtObj);
+                return;
+            }
             string strOID = o.m_strOID;
-            if (strOID.StartsWith("04") && (o.m_nEventStatus & 0xFFFF) == 1)
+            BaseUnit pCamera = strOID.Length == 20 ? m_DataCenter.GetChannel("04" + strOID.Substring(2, 16) + "00", pSess.m_Uuid) : null;
+            if (pCamera == null)
+                return;
+            bool bConnected = (o.m_nStatus & 1) != 0;
+            if (strOID.StartsWith("04") && o.m_nCode == (int)EventCode.ObjectEvent && bConnected != ((pCamera.Status & ENTITY_STATUS.CONNECTED) != 0))
+            {
+                pCamera.Status = bConnected ? pCamera.Status | ENTITY_STATUS.CONNECTED : pCamera.Status & ~ENTITY_STATUS.CONNECTED;
+                m_DataCenter.UpdateChannel(pCamera);
+                EvtObj.m_nCommand = bConnected ? EVENT_TYPE.DEVICE_DETECT_NO_VIDEO_RELEASE : EVENT_TYPE.VIDEO_LOSS;
+                EvtObj.m_lstData.Add(pCamera);
+            }
+            else if (strOID.StartsWith("04") && (o.m_nEventStatus & 0xFFFF) == 1)
                 EvtObj.m_nCommand = EVENT_TYPE.VIDEO_MOTION;
             else if (strOID.StartsWith("06") && o.m_nStatus != 0)
                 EvtObj.m_nCommand = EVENT_TYPE.ALARM_IN;
             else
                 return;
-            BaseUnit pCamera = m_DataCenter.GetChannel("04" + strOID.Substring(2, 16) + "00", pSess.m_Uuid);
-            if (pCamera == null)
-                return;
             EvtObj.m_Uuid = pCamera.Uuid;
-            EvtObj.m_ParentUuid = pSess.m_Uuid;
             EvtObj.m_nParam = Convert.ToInt32(strOID.Substring(16, 2), 16);
-            EvtObj.m_tDeviceEvent = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             m_DevMan.OnEvent(EvtObj);
         }
 

@@ -195,6 +195,9 @@ public unsafe class MediaServerModuleTests
         MsOutput nas = Wait(106, o => o.m_nKind == MS_OUTPUT.RESPONSE && o.m_nSeqID == 503);
         Assert.Equal(0u, nas.m_nResult);
         Assert.Equal(@"\\nas\rec", XMLSerializeManager.DeserializeObject<NASInfo>(nas.m_strXml).NASPath);
+
+        Assert.Equal(0u, Module1.ConfigDeviceAutoScan(d, null, Slot(d, 504), XMLSerializeManager.SerializeString(new AutoScan { ScanWaitTime = 5 })));
+        Assert.Equal((int)ResponseCode.DeviceAutoScan_OK, Wait(106, o => o.m_nKind == MS_OUTPUT.RESPONSE && o.m_nSeqID == 504).m_nCode);
         Close(106, s);
     }
 
@@ -204,10 +207,11 @@ public unsafe class MediaServerModuleTests
         VnpStandIn s = Server();
         CDevice* d = Connect(107, s);
         Assert.Equal(5u, Module1.ConfigCheckNasConnection(d, null, Slot(d, 601), "<NASInfo><RetryTime>soon"));
-        Assert.Equal(0u, Module1.ConfigDeviceIpInstall(d, null, Slot(d, 602), "not xml"));
+        Assert.Equal(5u, Module1.ConfigDeviceIpInstall(d, null, Slot(d, 602), "not xml"));
+        Assert.Equal(5u, Module1.ConfigDeviceAutoScan(d, null, Slot(d, 604), "<AutoScan><ScanWaitTime>soon"));
         Module1.ConfigGetMonitoringInfo(d, null, Slot(d, 603), null);
         Wait(107, o => o.m_nKind == MS_OUTPUT.RESPONSE && o.m_nSeqID == 603);
-        Assert.DoesNotContain(Out, o => o.m_nCnxID == 107 && (o.m_nSeqID == 601 || o.m_nSeqID == 602));
+        Assert.DoesNotContain(Out, o => o.m_nCnxID == 107 && (o.m_nSeqID == 601 || o.m_nSeqID == 602 || o.m_nSeqID == 604));
         Close(107, s);
     }
 }

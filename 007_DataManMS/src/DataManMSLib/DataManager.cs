@@ -212,6 +212,18 @@ namespace DataManMSLib
             return serverGroup != null && serverGroup.RequestMaster(VNPE_COMMAND_ID.CMD_IP_INSTALL, VNPE_SUB_COMMAND_ID.CMD_SUB_CAMERA_INFO, XMLHelperEx.ObjToXml(deviceIpInstall, "DEVICE_IPINSTALL").XmlToArray(), seq);
         }
 
+        /// <summary>
+        /// Has the master server scan its network for cameras for scanWaitTime seconds; false when not
+        /// connected.
+        /// </summary>
+        public bool RequestDeviceAutoScan(int serverGroupID, uint scanWaitTime, ushort seq)
+        {
+            ServerGroup serverGroup = Find(serverGroupID);
+            XMLHelper xml = new XMLHelper("AUTO_SCAN");
+            xml.SetAttribute("scan_wait_time", scanWaitTime);
+            return serverGroup != null && serverGroup.RequestMaster(VNPE_COMMAND_ID.CMD_AUTO_SCAN, VNPE_SUB_COMMAND_ID.CMD_SUB_CAMERA_INFO, xml.XmlToArray(), seq);
+        }
+
         public void RequestGetMonitoringInfo(int serverGroupID, ushort seq)
         {
             ServerGroup serverGroup = Find(serverGroupID);
