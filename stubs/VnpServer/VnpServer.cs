@@ -293,9 +293,9 @@ namespace VnpServer
                             new XElement("NAS", new XAttribute("uid", 500), new XAttribute("type", 39), new XAttribute("parent_p_uid", NvrUid),
                                 new XAttribute("disk_name", (string)nas.Attribute("disk_name") ?? ""), new XAttribute("nas_path", (string)nas.Attribute("nas_path") ?? ""), new XAttribute("status", 1)))));
                         break;
-                    case 31: // camera auto scan (sub 4): the scan of scan_wait_time seconds is started
-                        XElement scan = request.Xml;
-                        client.Send(request.Reply(loggedIn && scan != null && (int?)scan.Attribute("scan_wait_time") != null ? RES_OK : RES_NOTCONNECT, null));
+                    case 31: // auto scan; of cameras (sub 4): the scan of scan_waittime seconds is started
+                        XElement scan = request.Sub == 4 ? request.Xml : null;
+                        client.Send(request.Reply(loggedIn && (request.Sub != 4 || (scan != null && (int?)scan.Attribute("scan_waittime") != null)) ? RES_OK : RES_NOTCONNECT, null));
                         break;
                     case 32: // camera IP install
                         client.Send(request.Reply(loggedIn && request.Xml != null && (string)request.Xml.Attribute("ip_addr") != null ? RES_OK : RES_NOTCONNECT, null));

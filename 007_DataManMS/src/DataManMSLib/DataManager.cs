@@ -219,8 +219,8 @@ namespace DataManMSLib
         public bool RequestDeviceAutoScan(int serverGroupID, uint scanWaitTime, ushort seq)
         {
             ServerGroup serverGroup = Find(serverGroupID);
-            XMLHelper xml = new XMLHelper("AUTO_SCAN");
-            xml.SetAttribute("scan_wait_time", scanWaitTime);
+            XMLHelper xml = new XMLHelper("DEVICE_SCAN");
+            xml.SetAttribute("scan_waittime", scanWaitTime);
             return serverGroup != null && serverGroup.RequestMaster(VNPE_COMMAND_ID.CMD_AUTO_SCAN, VNPE_SUB_COMMAND_ID.CMD_SUB_CAMERA_INFO, xml.XmlToArray(), seq);
         }
 
