@@ -256,7 +256,10 @@ namespace DataManMS
                 this.storageServer.Audio += this.OnAudio;
                 this.storageServer.Metadata += this.OnMetadata;
             }
-            
+            // An object list asked for again while the storage links are up leaves them as they are.
+            else if (this.storageServer.IsConnected)
+                return;
+
             this.storageServer.Connect(address, controlPort, controlSSLPort, mediaPort, mediaSSLPort, sslInfo, _userID, _password);
 
         }

@@ -215,16 +215,17 @@ namespace DataManMS
 
             // Disconnecting any instance stops the shared statistics timer for all instances. The
             // next constructor creates it again.
-            if (timer != null)
+            // Taken from the field at once, so two sessions disconnecting together stop it only once.
+            Timer stopped = Interlocked.Exchange(ref timer, null);
+            if (stopped != null)
             {
                 // Dispose(WaitHandle) signals once any running OnTimer callback has finished. The
                 // wait ensures nothing logs after the timer is nulled.
                 WaitHandle waitHandle = new AutoResetEvent(false);
-                timer.Change(-1, -1);
-                timer.Dispose(waitHandle);
+                stopped.Change(-1, -1);
+                stopped.Dispose(waitHandle);
                 waitHandle.WaitOne(-1, false);
                 waitHandle.Close();
-                timer = null;
             }
 
         }
