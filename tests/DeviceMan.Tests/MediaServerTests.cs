@@ -116,24 +116,24 @@ namespace DeviceMan.Tests
                 JArray reply = Register(console, ms, device);
                 RES_CODE nRes;
                 CS_HEADER_PACKET evt = new CS_HEADER_PACKET();
-                Func<EVENT_TYPE, string> wait = t => console.Wait(h => (evt = h).nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)t, out nRes, 15000);
+                Func<EVENT_TYPE, int, string> wait = (t, ms) => console.Wait(h => (evt = h).nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)t, out nRes, ms);
 
                 // Camera 1 lost: the console gets its video loss; back and lost again: again.
                 ms.ObjectStatus(11, 5, 0, 0);
-                Assert.Contains((string)reply[1]["Uuid"], wait(EVENT_TYPE.VIDEO_LOSS));
+                Assert.Contains((string)reply[1]["Uuid"], wait(EVENT_TYPE.VIDEO_LOSS, 15000));
                 Assert.Equal(1, evt.nParam);
                 ms.ObjectStatus(11, 11, 0, 1);
                 ms.ObjectStatus(11, 5, 0, 0);
-                Assert.Contains((string)reply[1]["Uuid"], wait(EVENT_TYPE.VIDEO_LOSS));
+                Assert.Contains((string)reply[1]["Uuid"], wait(EVENT_TYPE.VIDEO_LOSS, 15000));
 
                 // An event of the server itself (its service stopped) with the device.
                 ms.ServerEvent(28);
-                for (string strBody = wait(EVENT_TYPE.RES_MEDIA_SERVER_STATE); evt.nParam != (int)EventCode.MSServiceStop; strBody = wait(EVENT_TYPE.RES_MEDIA_SERVER_STATE))
+                for (string strBody = wait(EVENT_TYPE.RES_MEDIA_SERVER_STATE, 15000); evt.nParam != (int)EventCode.MSServiceStop; strBody = wait(EVENT_TYPE.RES_MEDIA_SERVER_STATE, 15000))
                     Assert.Contains(device.ToString(), strBody);
 
-                // The master link lost and made again by DataManMS: the device is told connected again.
+                // The master link lost and made again by DataManMS (it retries every 10 s): the device is told connected again.
                 ms.DropMasterClients();
-                Assert.Contains(device.ToString(), wait(EVENT_TYPE.DEVICE_CONNECTED));
+                Assert.Contains(device.ToString(), wait(EVENT_TYPE.DEVICE_CONNECTED, 40000));
             }
         }
     }
