@@ -392,7 +392,7 @@ namespace DllSystemMan
 			
 			foreach (BaseObj Data in EvtObj.m_lstData)
 			{
-				if (Data.DataType == DATA_TYPE.CHANNEL)
+				if (Data.DataType == DATA_TYPE.COMPONENT)
 				{
 					Component = (BaseComponent)Data;
 				}
