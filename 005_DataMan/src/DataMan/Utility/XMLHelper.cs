@@ -130,6 +130,22 @@ namespace DataMan.Utility
         }
 
         /// <summary>
+        /// The name of this element.
+        /// </summary>
+        public string GetRootElementName()
+        {
+            return _node == null ? "" : _node.Name;
+        }
+
+        /// <summary>
+        /// This element as text (for the log).
+        /// </summary>
+        public string XmlDoc
+        {
+            get { return _node == null ? "" : _node.OuterXml; }
+        }
+
+        /// <summary>
         /// The attribute of this element, or "" when it has none of that name.
         /// </summary>
         public string GetAttribute(string name)
@@ -163,10 +179,10 @@ namespace DataMan.Utility
         /// <summary>
         /// The child elements of this element (the objects of a list).
         /// </summary>
-        public IEnumerable<XMLHelper> GetAllXmls()
+        public List<XMLHelper> GetAllXmls()
         {
             if (_node == null)
-                return new XMLHelper[0];
+                return new List<XMLHelper>();
             return _node.ChildNodes.OfType<XmlElement>().Select(element => new XMLHelper(_doc, element)).ToList();
         }
 
@@ -200,6 +216,8 @@ namespace DataMan.Utility
                     field.SetValue(obj, text);
                 else if (text.Length > 0 && type.IsEnum)
                     field.SetValue(obj, Enum.ToObject(type, long.Parse(text, CultureInfo.InvariantCulture)));
+                else if (text.Length > 0 && (type == typeof(float) || type == typeof(double)))
+                    field.SetValue(obj, Convert.ChangeType(double.Parse(text, CultureInfo.InvariantCulture), type, CultureInfo.InvariantCulture));
                 else if (text.Length > 0 && type.IsPrimitive)
                     field.SetValue(obj, Convert.ChangeType(long.Parse(text, CultureInfo.InvariantCulture), type, CultureInfo.InvariantCulture));
             }
@@ -221,7 +239,7 @@ namespace DataMan.Utility
             return xml;
         }
 
-        internal static void WriteFields(XMLHelper xml, object obj)
+        public static void WriteFields(XMLHelper xml, object obj)
         {
             if (obj == null)
                 return;

@@ -1,5 +1,7 @@
 // DataManMS speaks the same VNP protocol as DataMan, its older client: the password coding and the
-// byte/struct conversions are DataMan's.
+// byte/struct conversions and the XML bodies (XMLHelper) are DataMan's.
 global using Encrypt = DataMan.Utility.Encrypt;
 global using ObjectByteArrayConverter = DataMan.Utility.ObjectByteArrayConverter;
 global using static DataMan.Utility.ObjectByteArrayConverter;
+global using XMLHelper = DataMan.Utility.XMLHelper;
+global using XMLHelperEx = DataMan.Utility.XMLHelperEx;
