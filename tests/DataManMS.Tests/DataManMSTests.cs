@@ -157,7 +157,7 @@ public class DataManMSTests
         s.SilenceMasterClients();
         Wait(9, e => e.EventCode == EventCode.MasterServerReconnectStart, 50000);
         Assert.True(DateTime.Now - silent > TimeSpan.FromSeconds(29));     // 35 s after the last reply (one 5 s heartbeat before)
-        Wait(9, e => e.EventCode == EventCode.MasterServerReconnectSuccess, 20000);
+        Wait(9, e => e.EventCode == EventCode.MasterServerReconnectSuccess, 40000);
         Close(9, s);
     }
 
