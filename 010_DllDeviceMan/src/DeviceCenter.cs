@@ -490,6 +490,8 @@ namespace DllDeviceMan
             ReqObj.m_lstData.RemoveRange(1, ReqObj.m_lstData.Count - 1);
             uint nChannels = uint.Parse(Xns.Field(strText, "channels") ?? "0");
             string[] arrTalk = (Xns.Field(strText, "talk") ?? "").Split(',');
+            string strCodec = Xns.Field(strText, "codec");
+            uint nFrameRate = uint.Parse(Xns.Field(strText, "fps") ?? "0");
             for (uint nChannel = 1; nChannel <= nChannels; nChannel++)
             {
                 BaseUnit pCamera = m_DataCenter.GetChannel(nChannel.ToString(), pDevice.Uuid);
@@ -503,8 +505,8 @@ namespace DllDeviceMan
                 pCamera.Status |= ENTITY_STATUS.CONNECTED;
                 pCamera.Disable = false;
                 // The device streams its channels in one codec at its frame rate: profile 1.
-                if (pCamera is CameraEx && Xns.Field(strText, "codec") != null)
-                    ((CameraEx)pCamera).SetVideoProfileInfo(1, new VideoProfileInfo { m_nProfile = 1, m_nVideoCodec = Xns.Field(strText, "codec") == "JPEG" ? CODEC_TYPE.MJPEG : CODEC_TYPE.H264, m_nFrameRateCap = 1000 * uint.Parse(Xns.Field(strText, "fps") ?? "0") });
+                if (pCamera is CameraEx && strCodec != null)
+                    ((CameraEx)pCamera).SetVideoProfileInfo(1, new VideoProfileInfo { m_nProfile = 1, m_nVideoCodec = strCodec == "JPEG" ? CODEC_TYPE.MJPEG : CODEC_TYPE.H264, m_nFrameRateCap = 1000 * nFrameRate });
                 m_DataCenter.UpdateChannel(pCamera);
                 // A camera the device can talk to gets its talk entity (G.711 u-law, 8 kHz).
                 if (Array.IndexOf(arrTalk, nChannel.ToString()) >= 0 && !pCamera.m_lstEntity.ContainsValue(ENTITY_TYPE.TALK))
