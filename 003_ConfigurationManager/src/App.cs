@@ -1,10 +1,13 @@
 // A unit of the device tree, as the device page names it.
 global using Device = CommonLib.BaseUnit;
 using System;
+using System.IO;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Threading;
 using ConfigurationManager.Interface;
 using ConfigurationManager.Services;
+using ConfigurationManager.View;
 using ConfigurationManager.ViewModel;
 using Unity;
 
@@ -52,17 +55,41 @@ namespace ConfigurationManager
         }
 
         /// <summary>
-        /// Starts the tool (a WPF application) on the device page and asks the server for its units.
+        /// The management server's stand-in, holding the units and records of
+        /// ConfigServerUnits.txt beside the tool.
+        /// </summary>
+        public static ConfigServer.ConfigServer CreateServer()
+        {
+            ConfigServer.ConfigServer server = new ConfigServer.ConfigServer();
+            server.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ConfigServerUnits.txt"));
+            return server;
+        }
+
+        /// <summary>
+        /// Starts the tool (a WPF application): the device page and, beside it, the devices-to-sites
+        /// and sites-to-user-groups pages, each in its view; then asks the server for its units,
+        /// whose list fills every page.
         /// </summary>
         [STAThread]
         public static void Main()
         {
-            IUnityContainer container = CreateContainer(new ConfigServer.ConfigServer(), Dispatcher.CurrentDispatcher);
+            IUnityContainer container = CreateContainer(CreateServer(), Dispatcher.CurrentDispatcher);
+            IMessengerService messenger = container.Resolve<IMessengerService>();
             DeviceRegistrationViewModel page = DeviceRegistrationViewModel.Instance;
+            DeviceToSiteViewModel deviceToSite = new DeviceToSiteViewModel(messenger);
+            SiteToUserGroupViewModel siteToUserGroup = new SiteToUserGroupViewModel(messenger);
             page.StartService();
+            deviceToSite.StartService();
+            siteToUserGroup.StartService();
             ((ConfigurationMan)container.Resolve<IConfigurationMan>()).Start();
-            new Application().Run(new Window { Title = "Configuration Manager", DataContext = page, Content = page });
+            TabControl pages = new TabControl();
+            pages.Items.Add(new TabItem { Header = "Devices", Content = new DeviceRegistrationView { DataContext = page } });
+            pages.Items.Add(new TabItem { Header = "Devices to sites", Content = new AssignmentPageView { DataContext = deviceToSite } });
+            pages.Items.Add(new TabItem { Header = "Sites to user groups", Content = new AssignmentPageView { DataContext = siteToUserGroup } });
+            new Application().Run(new Window { Title = "Configuration Manager", DataContext = page, Content = pages });
             page.StopService();
+            deviceToSite.StopService();
+            siteToUserGroup.StopService();
             page.Dispose();
         }
     }

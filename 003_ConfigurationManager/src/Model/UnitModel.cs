@@ -94,6 +94,34 @@ namespace ConfigurationManager.Model
 
         public string NameWithoutIP { get; set; }
 
+        /// <summary>
+        /// The device's control address and port and its login, as an edit sends them ("" and 0
+        /// for a unit reached at no address).
+        /// </summary>
+        public string Address
+        {
+            get { return BaseUnit is BaseComponent ? ((BaseComponent)BaseUnit).NetInfo.GetAddress(ADDRESS_TYPE.DEVICE_CONTROL) : ""; }
+            set { ((BaseComponent)BaseUnit).NetInfo.SetAddress(ADDRESS_TYPE.DEVICE_CONTROL, value, Port); }
+        }
+
+        public ushort Port
+        {
+            get { return BaseUnit is BaseComponent ? ((BaseComponent)BaseUnit).NetInfo.GetPort(ADDRESS_TYPE.DEVICE_CONTROL) : (ushort)0; }
+            set { ((BaseComponent)BaseUnit).NetInfo.SetAddress(ADDRESS_TYPE.DEVICE_CONTROL, Address, value); }
+        }
+
+        public string LoginID
+        {
+            get { return BaseUnit is BaseComponent ? ((BaseComponent)BaseUnit).NetInfo.m_strID : ""; }
+            set { ((BaseComponent)BaseUnit).NetInfo.m_strID = value; }
+        }
+
+        public string Password
+        {
+            get { return BaseUnit is BaseComponent ? ((BaseComponent)BaseUnit).NetInfo.m_strPassword : ""; }
+            set { ((BaseComponent)BaseUnit).NetInfo.m_strPassword = value; }
+        }
+
         public DateTime CreateTime { get { return BaseUnit != null ? BaseUnit.CreateTime : DateTime.MinValue; } }
 
         public int OrderingNumber { get; set; }

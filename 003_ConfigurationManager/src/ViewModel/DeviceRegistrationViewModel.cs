@@ -25,8 +25,8 @@ namespace ConfigurationManager.ViewModel
         private DataCenter dataCenter;
 
         /// <summary>
-        /// Maps a parent's UUID to its child units. IsVisibleRenameCamerasButton reads a camera's
-        /// siblings from here.
+        /// Maps a UUID to the tree's nodes of that unit. IsVisibleRenameCamerasButton reads a
+        /// recorder's node, with its channels, from here.
         /// </summary>
         private ConcurrentDictionary<Guid, List<UnitModel>> linearDevices;
 
@@ -683,15 +683,14 @@ namespace ConfigurationManager.ViewModel
         {
             get
             {
-                // The button is shown only for a camera whose parent's entry in linearDevices is
-                // non-empty and whose first entry is not a storage channel. This reads
-                // linearDevices directly by ParentUuid, so an entry for that parent must already
-                // be present when a camera is selected.
-                if (selectedUnit != null && SelectedUnit.BaseUnit.ChannelType == ChannelType.CAMERA)
+                // The button is shown for a recorder whose node has channels, the first not a
+                // storage channel: the rename (RequestRenameCameras) renames a selected recorder
+                // and its channels. The recorder's node is read from linearDevices by its UID.
+                if (selectedUnit != null && SelectedUnit.BaseUnit.ChannelType == CHANNEL_TYPE.RECORDER)
                 {
                     // 현재 유닛의 형제들을 확인하여 리니어 장비에서 할당된 프로퍼티 정보를 확인한다.
-                    List<UnitModel> uList = linearDevices[SelectedUnit.ParentUuid];
-                    if (uList == null || uList.Count == 0 || uList[0].BaseUnit.ChannelType == ChannelType.STORAGE)
+                    List<UnitModel> uList = linearDevices[SelectedUnit.UID];
+                    if (uList == null || uList.Count == 0 || uList[0].Children.Count == 0 || ((UnitModel)uList[0].Children[0]).BaseUnit.ChannelType == ChannelType.STORAGE)
                         return false;
                     else
                         return true;

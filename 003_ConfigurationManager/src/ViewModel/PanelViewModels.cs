@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Timers;
@@ -238,28 +239,99 @@ namespace ConfigurationManager.ViewModel
     }
 
     /// <summary>
-    /// An assignment page (devices to sites, sites to user groups ...) with its two trees; a find
-    /// opens the find window over the tree it names.
+    /// An assignment page (devices to sites, sites to user groups ...) with its two trees, filled
+    /// from the server's unit list once started; a changed site table or site builds them again
+    /// from the register's units. A find puts the find box (FindViewModel, shown in the page) over
+    /// the tree it names: its search selects that tree's node.
     /// </summary>
     public class AssignmentPageViewModel : ConfigViewModel
     {
-        public AssignmentSiteViewModel SiteTree { get; set; }
-        public AssignmentUserGroupViewModel UserGroupTree { get; set; }
-        public FindObjectViewModel FindViewModel { get; private set; }
+        protected IMessengerService messenger;
+        private FindObjectViewModel findViewModel;
 
-        private void Find(ObservableCollection<EnhancedTreeViewItem> roots)
+        public AssignmentPageViewModel() { }
+
+        protected AssignmentPageViewModel(IMessengerService messenger)
         {
-            FindViewModel = new FindObjectViewModel(roots, this, null);
-            App.GetContainer().Resolve<IDialogService>().ShowWindow(this, FindViewModel);
+            this.messenger = messenger;
         }
 
-        public void FindObjectExcute() { Find(SiteTree.RootUnits); }
-        public void FindSiteObjectExcute() { Find(SiteTree.RootUnits); }
-        public void FindUserGroupObjectExcute() { Find(UserGroupTree.RootUnits); }
+        public AssignmentSiteViewModel SiteTree { get; set; }
+        public AssignmentUserGroupViewModel UserGroupTree { get; set; }
+
+        public FindObjectViewModel FindViewModel
+        {
+            get { return findViewModel; }
+            private set { findViewModel = value; RaisePropertyChanged("FindViewModel"); }
+        }
+
+        public override void StartService()
+        {
+            messenger.Messenger.Register<Message>("GetUnitList", OnGetUnitList);
+            messenger.Messenger.Register<Message>("UpdateUnitList", OnUpdateUnitList);
+        }
+
+        public override void StopService()
+        {
+            messenger.Messenger.DeRegister(this);
+        }
+
+        private void OnGetUnitList(Message message)
+        {
+            SetUnits((IEnumerable<BaseObj>)message.Payload);
+        }
+
+        private void OnUpdateUnitList(Message message)
+        {
+            IEnumerable<BaseObj> units = message.Payload;
+            if (units.Any(u => u is SiteTable || u is Site))
+                SetUnits(DataCenter.GetInstance().GetAllChannelList());
+            else
+            {
+                SiteTree?.UpdateUnitList(units);
+                UserGroupTree?.UpdateUnitList(units);
+            }
+        }
+
+        private void SetUnits(IEnumerable<BaseObj> units)
+        {
+            SiteTree?.SetUnits(units);
+            UserGroupTree?.SetUnits(units);
+        }
+
+        private void Find(object tree, ObservableCollection<EnhancedTreeViewItem> roots)
+        {
+            FindViewModel = new FindObjectViewModel(roots, tree, null);
+        }
+
+        public void FindObjectExcute() { Find(SiteTree, SiteTree.RootUnits); }
+        public void FindSiteObjectExcute() { Find(SiteTree, SiteTree.RootUnits); }
+        public void FindUserGroupObjectExcute() { Find(UserGroupTree, UserGroupTree.RootUnits); }
     }
 
-    public class DeviceToSiteViewModel : AssignmentPageViewModel { }
-    public class SiteToUserGroupViewModel : AssignmentPageViewModel { }
+    /// <summary>
+    /// Devices to sites: the site tree the devices' channels are granted in.
+    /// </summary>
+    public class DeviceToSiteViewModel : AssignmentPageViewModel
+    {
+        public DeviceToSiteViewModel(IMessengerService messenger) : base(messenger)
+        {
+            SiteTree = new AssignmentSiteViewModel(messenger) { baseViewModel = this };
+        }
+    }
+
+    /// <summary>
+    /// Sites to user groups: the site tree and the user groups' trees.
+    /// </summary>
+    public class SiteToUserGroupViewModel : AssignmentPageViewModel
+    {
+        public SiteToUserGroupViewModel(IMessengerService messenger) : base(messenger)
+        {
+            SiteTree = new AssignmentSiteViewModel(messenger) { baseViewModel = this };
+            UserGroupTree = new AssignmentUserGroupViewModel(messenger) { baseViewModel = this };
+        }
+    }
+
     public class LayoutToUserGroupViewModel : AssignmentPageViewModel { }
     public class PresetViewModel : AssignmentPageViewModel { }
     public class EditLayoutViewModel : AssignmentPageViewModel { }
