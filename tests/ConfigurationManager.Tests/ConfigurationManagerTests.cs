@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using CommonLib;
 using CommonLib.Channels;
+using ConfigurationManager;
 using ConfigurationManager.Infrastructure;
 using ConfigurationManager.Interface;
 using ConfigurationManager.Model;
@@ -21,14 +22,16 @@ public class ConfigurationManagerTests
     private static readonly List<Type> Types = new List<Type> { typeof(MediaGateway), typeof(TransactionServer), typeof(Recorder),
         typeof(Camera), typeof(Sensor), typeof(Relay), typeof(Epos) };
 
+    // A unit of the server's starting units (ConfigServerUnits.txt), by its number there.
+    private static Guid Id(string strId) => Guid.Parse(strId.PadLeft(32, '0'));
+
     [Fact]
     public void DeviceTree_BuiltFromServerList_UnitsAddedAndDeletedLive()
     {
-        var server = new ConfigServer.ConfigServer();
+        var server = App.CreateServer();
         var messenger = new MessengerService();
         var configMan = new ConfigurationMan(server, messenger);
-        Guid gw = Guid.NewGuid(), rec = Guid.NewGuid(), cam1 = Guid.NewGuid(), cam2 = Guid.NewGuid();
-        server.AddObjects(new List<BaseObj> { new MediaGateway(gw, Guid.Empty), new Recorder(rec, gw, RECORDER_TYPE.NVR), new Camera(cam1, rec) });
+        Guid rec = Id("20"), cam2 = Guid.NewGuid();
 
         ObservableCollection<EnhancedTreeViewItem> devices = null;
         var linear = new ConcurrentDictionary<Guid, List<UnitModel>>();
@@ -53,52 +56,83 @@ public class ConfigurationManagerTests
         configMan.Start();
         Assert.True(SpinWait.SpinUntil(() => devices != null, 5000));
         UnitModel root = Assert.IsType<MediaGatewayModel>(Assert.Single(devices));
-        UnitModel recNode = (UnitModel)Assert.Single(root.Children);
-        Assert.Equal(rec, recNode.UID);
-        Assert.Equal(cam1, Assert.Single(recNode.Children).UID);
+        Assert.Equal(Id("10"), root.UID);
+        Assert.Equal(new[] { rec, Id("30") }, root.Children.Select(c => c.UID));
+        UnitModel recNode = (UnitModel)root.Children[0];
+        Assert.Equal(new[] { Id("21"), Id("22"), Id("23") }, recNode.Children.Select(c => c.UID));
 
         server.AddObjects(new List<BaseObj> { new Camera(cam2, rec) });
-        Assert.True(SpinWait.SpinUntil(() => recNode.Children.Count == 2, 5000));
-        Assert.Equal(new[] { cam1, cam2 }, recNode.Children.Select(c => c.UID));
+        Assert.True(SpinWait.SpinUntil(() => recNode.Children.Count == 4, 5000));
+        Assert.Equal(cam2, recNode.Children[3].UID);
         Assert.Equal(rec, configMan.GetUnitWithUID(cam2).ParentUuid);
 
         server.DeleteUnits(new List<Guid> { rec });
         Assert.True(SpinWait.SpinUntil(() => deleted != null, 5000));
-        Assert.Equal(new[] { cam2, cam1, rec }.OrderBy(g => g), deleted.Select(d => d.Uuid).OrderBy(g => g));
-        Assert.Null(configMan.GetUnitWithUID(cam1));
+        Assert.Equal(new[] { cam2, Id("21"), Id("22"), Id("23"), rec }.OrderBy(g => g), deleted.Select(d => d.Uuid).OrderBy(g => g));
+        Assert.Null(configMan.GetUnitWithUID(Id("21")));
     }
 
     [Fact]
-    public void SiteTree_ChannelsGroupedByDeviceUnderTheirSites()
+    public void Edit_StoredBeforeItsAnswer_RecorderAtAnothersAddressRefused()
     {
-        DataCenter dc = DataCenter.GetInstance();
-        Guid rec = Guid.NewGuid(), cam1 = Guid.NewGuid(), cam2 = Guid.NewGuid(), sub = Guid.NewGuid();
-        var units = new List<BaseObj> { new Site(DEF_VALUE.DEFAULT_SITE_UID, Guid.Empty), new Site(sub, DEF_VALUE.DEFAULT_SITE_UID) { Name = "Lobby" },
-            new Camera(cam1, rec), new Camera(cam2, rec) };
-        BaseUnit recorder = new Recorder(rec, Guid.Empty, RECORDER_TYPE.NVR);
-        dc.AddChannel(ref recorder);
-        var table = new SiteTable(DEF_VALUE.DEFAULT_SITE_UID);
-        table.AddNode(DEF_VALUE.DEFAULT_SITE_UID, Guid.Empty, CHANNEL_TYPE.SITE);
-        table.AddNode(sub, DEF_VALUE.DEFAULT_SITE_UID, CHANNEL_TYPE.SITE);
-        table.AddNode(cam1, DEF_VALUE.DEFAULT_SITE_UID, CHANNEL_TYPE.CAMERA);
-        table.AddNode(cam2, sub, CHANNEL_TYPE.CAMERA);
-        lock (dc.m_lstConfig)
-            dc.m_lstConfig[table.Uuid] = table;
+        var messenger = new MessengerService();
+        var configMan = new ConfigurationMan(App.CreateServer(), messenger);
+        var answers = new BlockingCollection<RequestObj>();
+        messenger.Messenger.Register<Message>("OnResponse", m => answers.Add((RequestObj)m.Payload));
+        messenger.Messenger.Register<Message>("GetUnitList", m => answers.Add(new RequestObj(REQ_TYPE.GET_OBJECT)));
+        configMan.Start();
+        Assert.True(answers.TryTake(out _, 5000));
 
-        var tree = new AssignmentSiteViewModel();
-        tree.SetUnits(units);
+        // The device page's apply: the edited copy of the selected recorder; its answer reloads it.
+        var rec = (Recorder)configMan.GetUnitWithUID(Id("20")).Copy();
+        rec.Name = "Front NVR";
+        configMan.RequestCall(REQ_TYPE.EDIT_UNITS, SUB_REQ_TYPE.EDIT_DEVICE_INFO, new List<BaseObj> { rec });
+        Assert.True(answers.TryTake(out RequestObj answer, 5000));
+        Assert.Equal(RES_CODE.CMD_SUCCESS, answer.m_nResCode);
+        Assert.Equal("Front NVR", configMan.GetUnitWithUID(Id("20")).Name);
 
-        UnitModel root = (UnitModel)Assert.Single(tree.RootUnits);
+        var other = (Recorder)configMan.GetUnitWithUID(Id("30")).Copy();
+        other.NetInfo.SetAddress(ADDRESS_TYPE.DEVICE_CONTROL, "127.0.0.1", 5001);
+        configMan.RequestCall(REQ_TYPE.EDIT_UNITS, SUB_REQ_TYPE.EDIT_DEVICE_INFO, new List<BaseObj> { other });
+        Assert.True(answers.TryTake(out answer, 5000));
+        Assert.Equal(RES_CODE.ERR_DUPLICATE_ADDRESS, answer.m_nResCode);
+        Assert.Equal(5002, ((Recorder)configMan.GetUnitWithUID(Id("30"))).NetInfo.GetPort(ADDRESS_TYPE.DEVICE_CONTROL));
+    }
+
+    [Fact]
+    public void DeviceToSitePage_SiteTreeFromServerList_FindSelectsNode_SiteTableUpdateShown()
+    {
+        var messenger = new MessengerService();
+        var configMan = new ConfigurationMan(App.CreateServer(), messenger);
+        var page = new DeviceToSiteViewModel(messenger);
+        page.StartService();
+        configMan.Start();
+        Assert.True(SpinWait.SpinUntil(() => page.SiteTree.RootUnits != null, 5000));
+
+        // Channels grouped by device under their sites.
+        UnitModel root = (UnitModel)Assert.Single(page.SiteTree.RootUnits);
         Assert.Equal(DEF_VALUE.DEFAULT_SITE_UID, root.UID);
-        Assert.Equal(new[] { sub, rec }, root.Children.Select(c => c.UID));
-        Assert.Equal(cam1, Assert.Single(root.Children[1].Children).UID);
-        Assert.Equal(cam2, Assert.Single(Assert.Single(root.Children[0].Children).Children).UID);
-        Assert.Equal(new[] { rec }, tree.GetDeviceIDList().Distinct());
+        Assert.Equal(new[] { Id("40"), Id("41") }, root.Children.Select(c => c.UID));
+        UnitModel lobby = (UnitModel)root.Children[0];
+        Assert.Equal(new[] { Id("21"), Id("22") }, Assert.Single(lobby.Children).Children.Select(c => c.UID));
+
+        page.SiteTree.FindObjectExecute();
+        page.FindViewModel.SearchText = "Park";
+        page.FindViewModel.Find();
+        Assert.Same(root.Children[1], page.SiteTree.SelectedUnit);
+
+        // Camera 32 granted in the lobby: the tree is built again with it under its recorder there.
+        var grant = new SiteTableInfo { Uuid = DEF_VALUE.DEFAULT_SITE_UID, ParentNodeGuid = Id("40"), Operation = SiteTableInfo.OPERATION.EDIT };
+        grant.ChannelNodeList.Add(new SiteTableInfo.ChannelAssignInfo { ChannelNodeGuid = Id("32"), ChannelType = CHANNEL_TYPE.CAMERA });
+        configMan.RequestCall(REQ_TYPE.SITE_TABLE_UPDATE, (SUB_REQ_TYPE)SUB_SITE_TABLE_CMD.EDIT_TO_BE_GRANTED, new List<BaseObj> { grant });
+        Assert.True(SpinWait.SpinUntil(() => ((UnitModel)page.SiteTree.RootUnits[0]).Children[0].Children.Count == 2, 5000));
+        Assert.Equal(new[] { Id("32") }, page.SiteTree.RootUnits[0].Children[0].Children[1].Children.Select(c => c.UID));
+        Assert.Equal(Id("40"), DataCenter.GetInstance().GetSiteTable(DEF_VALUE.DEFAULT_SITE_UID).GetNode(Id("32")).m_LParentUuid);
 
         // With federation shown but no federation entry of this system, the default site is the root.
         var fedTree = new AssignmentSiteViewModel { ShowfederationInfo = true };
-        fedTree.SetUnits(units);
-        Assert.Equal(new[] { sub, rec }, Assert.Single(fedTree.RootUnits).Children.Select(c => c.UID));
+        fedTree.SetUnits(DataCenter.GetInstance().GetAllChannelList());
+        Assert.Equal(new[] { Id("40"), Id("41") }, Assert.Single(fedTree.RootUnits).Children.Select(c => c.UID));
     }
 
     [Fact]

@@ -287,16 +287,23 @@ namespace ConfigurationManager.ViewModel
             if (units.Any(u => u is SiteTable || u is Site))
                 SetUnits(DataCenter.GetInstance().GetAllChannelList());
             else
-            {
-                SiteTree?.UpdateUnitList(units);
-                UserGroupTree?.UpdateUnitList(units);
-            }
+                UpdateUnitList(units);
         }
 
-        private void SetUnits(IEnumerable<BaseObj> units)
+        /// <summary>
+        /// Fills the page's trees: the site tree (a page with more trees fills them too).
+        /// </summary>
+        protected virtual void SetUnits(IEnumerable<BaseObj> units)
         {
-            SiteTree?.SetUnits(units);
-            UserGroupTree?.SetUnits(units);
+            SiteTree.SetUnits(units);
+        }
+
+        /// <summary>
+        /// Shows the units' new names in the page's trees.
+        /// </summary>
+        protected virtual void UpdateUnitList(IEnumerable<BaseObj> units)
+        {
+            SiteTree.UpdateUnitList(units);
         }
 
         private void Find(object tree, ObservableCollection<EnhancedTreeViewItem> roots)
@@ -329,6 +336,18 @@ namespace ConfigurationManager.ViewModel
         {
             SiteTree = new AssignmentSiteViewModel(messenger) { baseViewModel = this };
             UserGroupTree = new AssignmentUserGroupViewModel(messenger) { baseViewModel = this };
+        }
+
+        protected override void SetUnits(IEnumerable<BaseObj> units)
+        {
+            base.SetUnits(units);
+            UserGroupTree.SetUnits(units);
+        }
+
+        protected override void UpdateUnitList(IEnumerable<BaseObj> units)
+        {
+            base.UpdateUnitList(units);
+            UserGroupTree.UpdateUnitList(units);
         }
     }
 
