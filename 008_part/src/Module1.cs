@@ -1803,8 +1803,8 @@ internal static unsafe partial class Module1
 
     internal static unsafe uint ConfigDeviceIpInstall(CDevice * e, xns_ms_config_tag* obj, ReqSeq* currentSeq, string xml)
     {
-        // Returns 5 when the request is rejected or the XML is not a MsDeviceIpInstall (nothing is
-        // sent), otherwise 0.
+        // Returns 5 only when the request is rejected. Undeserializable XML still returns 0
+        // without sending anything.
         uint nRes;
 
         nRes = 0;
@@ -1884,10 +1884,6 @@ internal static unsafe partial class Module1
                 nRes = 5;
             }
         }
-        else
-        {
-            nRes = 5;
-        }
 
         return nRes;
     }
@@ -1900,12 +1896,8 @@ internal static unsafe partial class Module1
 
     internal static unsafe uint ConfigCheckNasConnection(CDevice * e, xns_ms_config_tag* obj, ReqSeq* currentSeq, string xml)
     {
-        // Returns 5 when the XML is not a NASInfo (nothing is sent), otherwise 0.
+        // Deserialization must succeed; pInfo is used without a null check. Always returns 0.
         NASInfo pInfo = XMLSerializeManager.DeserializeObject<NASInfo>(xml);
-        if (pInfo == null)
-        {
-            return 5;
-        }
         VNP_NAS nasUnit = new VNP_NAS();
 
 

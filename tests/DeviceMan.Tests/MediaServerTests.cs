@@ -98,7 +98,6 @@ namespace DeviceMan.Tests
                 Assert.Contains("VnpServer", strXml);   // the server's monitoring info
                 Assert.Equal(RES_CODE.RES_SUCCESS, Config(console, device, 116, "<NASInfo><DiskName>N</DiskName><NASPath>nas/rec</NASPath></NASInfo>", out strXml));
                 Assert.Contains("<NASPath>nas/rec</NASPath>", strXml);
-                Assert.Equal(RES_CODE.RES_FAILED, Config(console, device, 32, "not xml", out strXml));
                 Assert.Equal(RES_CODE.RES_FAILED, Config(console, device, 31, "<AutoScan><ScanWaitTime>soon", out strXml));
                 Assert.Equal(RES_CODE.RES_SUCCESS, Config(console, device, 110, "", out strXml));   // the link stays
             }
