@@ -241,7 +241,9 @@ namespace CommonCustomControlLib
     {
         public CustomDataGridViewCheckBoxColumn()
         {
-            this.CellTemplate = new CustomDataGridViewCheckBoxCell();
+            // This column uses the radio button cell as its template, not
+            // CustomDataGridViewCheckBoxCell.
+            this.CellTemplate = new CustomDataGridViewRadioButtonCell();
             this.ReadOnly = true;
             this.DefaultCellStyle.NullValue = null;
         }

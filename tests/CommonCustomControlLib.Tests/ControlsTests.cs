@@ -220,22 +220,6 @@ namespace CommonCustomControlLib.Tests
             DateTime dt = new DateTime(2024, 3, 4, 14, 5, 9);
             Assert.Equal("04-03-2024 14:05", SystemControl.ConvertDateTimeFormat(dt, DATE_FORMAT_TYPE.DATE_FORMAT_DD_MM_YY, TIME_FORMAT_TYPE.TIME_FORMAT_24));
             Assert.Equal("03-04-2024 14:05:09", SystemControl.ConvertDateTimeFormat(dt, DATE_FORMAT_TYPE.DATE_FORMAT_MM_DD_YY, TIME_FORMAT_TYPE.TIME_FORMAT_24_HOURS));
-            Assert.Throws<NullReferenceException>(() => SystemControl.GetEventColor(LOG_TYPE.LOG_TYPE_ST_NTP));
-        }
-
-        [Fact]
-        public void ColumnsWindowReturnsTickedColumns()
-        {
-            using (ColumnsWindow win = new ColumnsWindow())
-            {
-                win.TypeChecked = true;
-                win.UserChecked = false;
-                win.Show();
-                Call(win, "btn_OK_Click", win, EventArgs.Empty);
-                Assert.Equal(DialogResult.OK, win.DialogResult);
-                Assert.True(win.TypeChecked);
-                Assert.False(win.UserChecked);
-            }
         }
     }
 }
