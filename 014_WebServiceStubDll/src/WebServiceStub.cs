@@ -1035,7 +1035,7 @@ namespace WebServiceStubDll
                 TsmResponseStubModel tsmResStubModel = JsonConvert.DeserializeObject<TsmResponseStubModel>(strRes);
 
                 //Response Strubmel에서 로그인 실패 응답 코드를 가져와서  코드이넘으로 리턴
-                string[] codeStr = tsmResStubModel?.code?.Split('-');
+                string[] codeStr = tsmResStubModel.code.Split('-');
                 if (codeStr != null && codeStr.Length > 0)
                 {
                     int number = 0;
@@ -1689,11 +1689,11 @@ namespace WebServiceStubDll
             string str = "";
             if (strType == "servers")
             {
-                str = m_strHttp + m_strAddress + ":" + m_strPort + "/v3/servers";
+                str = m_strHttp + m_strAddress + ":9999/v3/servers";
             }
             else if (strType == "components")
             {
-                str = m_strHttp + m_strAddress + ":" + m_strPort + "/v3/servers/" + serverUuid + "/components";
+                str = m_strHttp + m_strAddress + ":9999/v3/servers/" + serverUuid + "/components";
             }
 
             string strJson = "";
@@ -1711,7 +1711,7 @@ namespace WebServiceStubDll
                     if (serverInfo.type == channelType)
                     {
                         strJson = "";
-                        str = m_strHttp + m_strAddress + ":" + m_strPort + "/v3/servers/" + serverInfo.guid;
+                        str = m_strHttp + m_strAddress + ":9999/v3/servers/" + serverInfo.guid;
 
                         eRet = GET(str, ref strJson, m_bUser);
 

@@ -59,6 +59,10 @@ namespace WebServiceStubExample
                 }
             }
 
+            // the servers of type 1 by the v3 call, which asks port 9999 whatever port is set
+            List<ComponentStubModel> v3List = new List<ComponentStubModel>();
+            Console.WriteLine("GET_COMPONENTV3_LIST (port 9999) : " + stub.GET_COMPONENTV3_LIST(1, "servers", null, ref v3List) + ", " + v3List.Count + " servers of type 1");
+
             // 4. rename one channel and read it back
             if (firstChannel != null)
             {

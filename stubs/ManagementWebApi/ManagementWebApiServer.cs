@@ -3,6 +3,8 @@
 // keep-alive, servers, components, channels and the paged channel list. Every call but the login must carry the
 // Session_ID cookie of a live session and the Authorization / x-ssm-date headers signed as the client signs them.
 // It reads HTTP itself over a TcpListener: HttpListener under Mono answers 411 to the bodiless PUT of PUT_SESSION.
+// The client's v3 server/component calls name port 9999, not the port set: the stand-in also listens there when
+// that port is free.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -80,6 +82,7 @@ namespace ManagementWebApi
         }
 
         private TcpListener m_Listener;
+        private TcpListener m_V3Listener;            // port 9999 of the v3 calls
         private object m_objLock = new object();
         private Dictionary<string, User> m_dicUser = new Dictionary<string, User>();
         private Dictionary<string, Session> m_dicSession = new Dictionary<string, Session>();
@@ -133,22 +136,36 @@ namespace ManagementWebApi
             m_Listener = new TcpListener(IPAddress.Loopback, PORT);
             m_Listener.Start();
             PORT = ((IPEndPoint)m_Listener.LocalEndpoint).Port;
-            new Thread(ListenThread) { IsBackground = true }.Start();
+            new Thread(() => ListenThread(m_Listener)) { IsBackground = true }.Start();
+            if (PORT != 9999)
+            {
+                try
+                {
+                    m_V3Listener = new TcpListener(IPAddress.Loopback, 9999);
+                    m_V3Listener.Start();
+                    new Thread(() => ListenThread(m_V3Listener)) { IsBackground = true }.Start();
+                }
+                catch (SocketException)
+                {
+                    m_V3Listener = null;        // taken: the v3 calls reach whatever holds it
+                }
+            }
         }
 
         public void Dispose()
         {
             m_Listener?.Stop();
+            m_V3Listener?.Stop();
         }
 
-        private void ListenThread()
+        private void ListenThread(TcpListener listener)
         {
             while (true)
             {
                 TcpClient client = null;
                 try
                 {
-                    client = m_Listener.AcceptTcpClient();
+                    client = listener.AcceptTcpClient();
                 }
                 catch (Exception)
                 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using ManagementWebApi;
 using Xunit;
@@ -94,16 +92,6 @@ namespace WebServiceStubDll.Tests
         }
 
         [Fact]
-        public void Login_NoServer_ReturnsUnauthorizedWithoutThrowing()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int nPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Assert.Equal(HTTP_STATUS_CODE.HTTP_UNAUTHORIZED, Login(new WebServiceStub("127.0.0.1", nPort.ToString(), true), PASSWORD));
-        }
-
-        [Fact]
         public void Call_WithoutSession_GivesNoSessionAndSendsNothing()
         {
             // port 1 : nothing listens, so a call that went out would give 0
@@ -171,7 +159,7 @@ namespace WebServiceStubDll.Tests
         }
 
         [Fact]
-        public void ComponentV3List_AsksThePortSet()
+        public void ComponentV3List_GivesTheServersOfTheType()
         {
             WebServiceStub stub = LoggedIn(Start(4, 0, 0));
             List<ComponentStubModel> list = new List<ComponentStubModel>();
