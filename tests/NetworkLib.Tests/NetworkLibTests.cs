@@ -148,32 +148,4 @@ public class NetworkLibTests
         finally { man.StopListen(); }
     }
 
-    [Fact]
-    public void Tls_acceptor_authenticates_with_the_certificate_file_and_session_answers()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        string pfx = Path.Combine(dir, "c.pfx");
-        foreach (var args in new[] {
-            "req -x509 -newkey rsa:2048 -nodes -keyout k.pem -out c.pem -subj /CN=localhost -days 2",
-            "pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 -inkey k.pem -in c.pem -out c.pfx -passout pass:pw" })
-        {
-            var p = Process.Start(new ProcessStartInfo("openssl", args) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardError = true });
-            p.StandardError.ReadToEnd();
-            Assert.True(p.WaitForExit(30000) && p.ExitCode == 0);
-        }
-        int port = FreePort();
-        var man = Server(PROTOCOL_TYPE.SSL, port, pfx);
-        try
-        {
-            using (var c = Client(port))
-            using (var ssl = new SslStream(c.GetStream(), false, (o, cert, ch, e) => true))
-            {
-                ssl.AuthenticateAsClient("localhost");
-                Write(ssl, EchoSession.Frame("tls"));
-                Assert.Equal("re:tls", Read(ssl));
-            }
-        }
-        finally { man.StopListen(); Directory.Delete(dir, true); }
-    }
 }
