@@ -10,10 +10,6 @@ namespace CommonLib
 {
     public static class CommUtil
     {
-        /// <summary>
-        /// Writes the OID bytes as upper-case hex, two characters a byte, so byte n starts at
-        /// character 2n.
-        /// </summary>
         private static int m_nSeqID = 0;
 
         private static string m_strServiceName = "";
@@ -27,7 +23,8 @@ namespace CommonLib
         }
 
         /// <summary>
-        /// Names the service this process runs as (for its log lines).
+        /// Keeps the name of the service this process runs as (the hub sets "MG" at its start);
+        /// nothing reads it: the log lines are named by LogLib's manager and sub log types.
         /// </summary>
         public static void SetServiceName(string strName)
         {
@@ -51,6 +48,10 @@ namespace CommonLib
                 btOID[i] = Convert.ToByte(strOID.Substring(i * 2, 2), 16);
         }
 
+        /// <summary>
+        /// Writes the OID bytes as upper-case hex, two characters a byte, so byte n starts at
+        /// character 2n.
+        /// </summary>
         public static void ConvertbyteOIDTostrOID(ref string strOID, byte[] btOID)
         {
             StringBuilder sb = new StringBuilder(btOID.Length * 2);

@@ -10,13 +10,21 @@ namespace CommonLib
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public class SYSTEM_TIME
     {
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public int wYear;
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public int wMonth;
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public int wDay;
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public int wHour;
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public int wMinute;
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public int wSecond;
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public int wMilliseconds;
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public int bDST;
 
         public SYSTEM_TIME()

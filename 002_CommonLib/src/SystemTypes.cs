@@ -120,10 +120,14 @@ namespace CommonLib
     }
 
     /// <summary>
-    /// Keys that travel in messages: the text is sent base64-encoded.
+    /// Keys that travel in messages, in the scheme of the web API's password (WebServiceStub's
+    /// EncryptPassword): AES-128 CBC with a zero key, the UTF-8 text, a random IV before the cipher.
+    /// A cipher travelling as text is base64 (GetByte).
     /// </summary>
     public class StrongPW
     {
+        private static readonly byte[] m_btKey = new byte[16];
+
         public byte[] GetByte(string strText)
         {
             return Convert.FromBase64String(strText);
@@ -131,12 +135,27 @@ namespace CommonLib
 
         public byte[] EncryptPW(string strText)
         {
-            return System.Text.Encoding.UTF8.GetBytes(strText);
+            using (System.Security.Cryptography.RijndaelManaged aes = new System.Security.Cryptography.RijndaelManaged { Key = m_btKey })
+            {
+                aes.GenerateIV();
+                byte[] btText = System.Text.Encoding.UTF8.GetBytes(strText);
+                byte[] btCipher = aes.CreateEncryptor().TransformFinalBlock(btText, 0, btText.Length);
+                byte[] btData = new byte[aes.IV.Length + btCipher.Length];
+                Buffer.BlockCopy(aes.IV, 0, btData, 0, aes.IV.Length);
+                Buffer.BlockCopy(btCipher, 0, btData, aes.IV.Length, btCipher.Length);
+                return btData;
+            }
         }
 
         public string DecryptPW(byte[] btData)
         {
-            return System.Text.Encoding.UTF8.GetString(btData);
+            using (System.Security.Cryptography.RijndaelManaged aes = new System.Security.Cryptography.RijndaelManaged { Key = m_btKey })
+            {
+                byte[] btIV = new byte[16];
+                Buffer.BlockCopy(btData, 0, btIV, 0, btIV.Length);
+                aes.IV = btIV;
+                return System.Text.Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(btData, 16, btData.Length - 16));
+            }
         }
     }
 }

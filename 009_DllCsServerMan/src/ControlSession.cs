@@ -140,7 +140,7 @@ namespace DllCsServerMan
                         case REQ_TYPE.REQ_SAVE_USER_FORMAT_FILTER:
                         case REQ_TYPE.REQ_GET_LOG:
                         case REQ_TYPE.REQ_TALK_SESSION_START:
-                        case REQ_TYPE.REQ_TALK_SESSION_END:
+                     // case REQ_TYPE.REQ_TALK_SESSION_END:   (the same command as START: CMD_MEDIA_TALK)
                         case REQ_TYPE.REQ_PTZ_CONTROL:
                         case REQ_TYPE.REQ_IO_CONTROL:
                         case REQ_TYPE.REQ_SEARCH_PLAY:
@@ -430,6 +430,7 @@ namespace DllCsServerMan
 
                         case EVENT_TYPE.EVENT_OFFLINE_TIME_RULE_EVENT:
                         case EVENT_TYPE.EVENT_CONFIG_CHANGED:
+                        case EVENT_TYPE.CHANNEL_INFO_UPDATED:   // devices found by a scan, channels changed at connect
                             buffer = this.MakeEventPacket(EvtObj, MessageType.CSCommJsonPacket);
                             break;
 
@@ -535,7 +536,7 @@ namespace DllCsServerMan
                     break;
 
                 case REQ_TYPE.REQ_TALK_SESSION_START:
-                case REQ_TYPE.REQ_TALK_SESSION_END:
+             // case REQ_TYPE.REQ_TALK_SESSION_END:   (the same command as START: CMD_MEDIA_TALK)
                 {
                     byte[] destinationArray = new byte[0];
                     reqObj = this.MakeRequestObject(header, packet.Buffer, strJson, ref destinationArray);
@@ -703,7 +704,7 @@ namespace DllCsServerMan
             CommonLib.RequestObj obj2 = new CommonLib.RequestObj((REQ_TYPE) header.nCommand, (SUB_REQ_TYPE) header.nSubCommand);
             obj2.m_nSessID = base.m_nSessID;
             obj2.m_nSeqID = header.nSeqID;
-            if ((header.nCommand == 8) || (header.nCommand == 12))
+            if ((header.nCommand == 8) || (header.nCommand == 12) || (header.nCommand == (ushort)REQ_TYPE.CMD_MEDIA_TALK))
             {
                 obj2.m_nParam = header.nParam;
             }

@@ -22,6 +22,7 @@ namespace DllCsServerMan
         private NetServerMan m_ServerMan      = new NetServerMan();
         private Timer      m_MediaCheckTimer;
         private Guid m_MgmtUuid = Guid.Empty;
+        private uint m_nMgmtSessID;     // the control session the management server logged in with (its UUID)
 
         private string m_strMgOID;
 
@@ -506,6 +507,18 @@ namespace DllCsServerMan
 
         public int RequestEx(ref RequestObj ReqObj)
         {
+            // The hub's requests to the management server's names (MAN_SM, STATUS, DB_MAN, CONFIG_MAN ...)
+            // that this manager does not serve end at the management server's session, never back in the hub.
+            if (ReqObj.PeekLastManType() == MAN_TYPE.DATACENTER_SERVER)
+            {
+                MAN_TYPE nHub = MAN_TYPE.NONE;
+                ReqObj.PopRequestor(ref nHub);
+                ControlSession mgmtSession = (m_MgmtUuid == Guid.Empty) ? null : GetControlSession(m_nMgmtSessID);
+                LogManager.OutputDebugString(LOG_TYPE.COMM, this, string.Format("[INFO] CMD({0}/{1}) to the management server : {2}",
+                                             ReqObj.m_nCommand, ReqObj.m_nSubCommand, mgmtSession == null ? "not logged in" : "SessID(" + m_nMgmtSessID + ")"));
+                return (mgmtSession == null) ? Consts.ERR_NOTCONNECT : mgmtSession.OnResponse(ReqObj.Copy());
+            }
+
             IManInput Input = GetInput(MAN_TYPE.DATACENTER_SERVER);	// Get Input Pointer
 
             if (Input == null) return Consts.NOT_CONNECTED;
@@ -685,6 +698,8 @@ namespace DllCsServerMan
                     tmpInfoLogInMedia.m_bUseSSL = m_bUseSSL;
                     tmpInfoLogInMedia.m_nSSLPort = m_nSSLPort;
                     tmpInfoLogInMedia.m_strHostName = m_strSSLHostName;
+                    if (m_MgmtUuid != Guid.Empty)
+                        m_nMgmtSessID = session.nSessID;
 
                     (session as ControlSession).nSessType = tmpInfoLogInMedia.m_nSessType;
                     (session as ControlSession).nClientType = tmpInfoLogInMedia.m_nClientType;

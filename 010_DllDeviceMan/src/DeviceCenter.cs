@@ -262,7 +262,7 @@ namespace DllDeviceMan
         }
 
         /// <summary>
-        /// Sends the PTZ command (PtzCtrl) to the camera: "command action x y z speed".
+        /// Sends the PTZ command (PtzCtrl) to the camera: "command action x y z speed [preset]" (a preset tour's preset: m_lstItem[0]).
         /// </summary>
         public int Req_PtzControl(RequestObj ReqObj)
         {
@@ -274,7 +274,7 @@ namespace DllDeviceMan
                 ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
                 return m_DevMan.OnResponseEx(ReqObj);
             }
-            string strCommand = string.Format("{0} {1} {2} {3} {4} {5}", ptz.m_nCommand, ptz.m_nAction, ptz.m_nX, ptz.m_nY, ptz.m_nZ, ptz.m_nSpeed);
+            string strCommand = string.Format("{0} {1} {2} {3} {4} {5}{6}", ptz.m_nCommand, ptz.m_nAction, ptz.m_nX, ptz.m_nY, ptz.m_nZ, ptz.m_nSpeed, ptz.m_lstItem.Count > 0 ? " " + ptz.m_lstItem[0].m_nIndex : "");
             return Send(ReqObj, Xns.XNS_CMD_PTZ, nSeqID => Xns.xns_ptz(nSeqID, pSess.m_nCnxID, nChannel, strCommand));
         }
 

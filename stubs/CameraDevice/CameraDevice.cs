@@ -175,6 +175,8 @@ namespace CameraDevice
                     new Thread(() => Playback(c, nPlayback, lstFrame)) { IsBackground = true }.Start();
                     return "0 " + nPlayback;
                 case "PTZ":
+                    // PTZ <channel> <command> <action> <x> <y> <z> <speed> [<preset>]: printed as asked.
+                    if (bChannel) Console.WriteLine("ptz {0} {1}", nChannel, arg.Length > 9 ? "preset " + arg[9] : string.Join(" ", arg, 3, arg.Length - 3));
                     return bChannel ? "0" : "2 no such channel";
                 case "RECORD":
                     if (!bChannel) return "2 no such channel";

@@ -19,7 +19,7 @@ namespace ConsoleClient
         private static readonly int m_nHeaderSize = Marshal.SizeOf(typeof(CS_HEADER_PACKET));
 
         /// <summary>
-        /// ConsoleClient host port [--id ID] [--media VIDEO] [--wait seconds] [COMMAND [SUBCOMMAND] [json]]
+        /// ConsoleClient host port [--id ID] [--media VIDEO] [--wait seconds] [--param N] [COMMAND [SUBCOMMAND] [json]]
         /// </summary>
         public static int Main(string[] args)
         {
@@ -27,6 +27,7 @@ namespace ConsoleClient
             string strID = TakeOption(lstArg, "--id", "");
             string strMedia = TakeOption(lstArg, "--media", null);
             int nWait = int.Parse(TakeOption(lstArg, "--wait", "2"));
+            int nParam = int.Parse(TakeOption(lstArg, "--param", "0"));
             string strHost = lstArg[0];
             int nPort = int.Parse(lstArg[1]);
 
@@ -72,7 +73,7 @@ namespace ConsoleClient
                 {
                     REQ_TYPE nCommand = (REQ_TYPE)Enum.Parse(typeof(REQ_TYPE), lstArg[2]);
                     SUB_REQ_TYPE nSub = lstArg.Count > 3 ? (SUB_REQ_TYPE)Enum.Parse(typeof(SUB_REQ_TYPE), lstArg[3]) : SUB_REQ_TYPE.NONE;
-                    Send(stream, CS_PACKET_TYPE.CS_PACKET_JSON, nCommand, nSub, 2, lstArg.Count > 4 ? lstArg[4] : "[]");
+                    Send(stream, CS_PACKET_TYPE.CS_PACKET_JSON, nCommand, nSub, 2, lstArg.Count > 4 ? lstArg[4] : "[]", nParam);
                 }
 
                 control.ReceiveTimeout = nWait * 1000;
@@ -99,10 +100,11 @@ namespace ConsoleClient
             return strValue;
         }
 
-        private static void Send(Stream stream, CS_PACKET_TYPE nType, REQ_TYPE nCommand, SUB_REQ_TYPE nSub, uint nSeqID, string strJson)
+        private static void Send(Stream stream, CS_PACKET_TYPE nType, REQ_TYPE nCommand, SUB_REQ_TYPE nSub, uint nSeqID, string strJson, int nParam = 0)
         {
             RequestObj req = new RequestObj(nCommand, nSub);
             req.m_nSeqID = nSeqID;
+            req.m_nParam = nParam;
             byte[] btBody = Encoding.UTF8.GetBytes(strJson);
             CS_HEADER_PACKET header = new CS_HEADER_PACKET();
             header.SetHeader(0, nType, req, btBody.Length);

@@ -27,9 +27,13 @@ namespace CommonLib.Control
         [Serializable]
         public class KeyInfo
         {
+            [MessageDistributor(MessageType.Command)]
             public string strProductName = "";
+            [MessageDistributor(MessageType.Command)]
             public string strLicenseID = "";
+            [MessageDistributor(MessageType.Command)]
             public bool bActivation;
+            [MessageDistributor(MessageType.Command)]
             public string strSeverName = "";
         }
 
