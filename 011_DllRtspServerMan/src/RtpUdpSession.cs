@@ -53,6 +53,8 @@ namespace DllRtspServerMan
 
         private int m_nRtpPort = 0;
         private int m_nClientVideoRtpPort = 0;
+        // The client's RTP port of each video track it set up; a frame goes to its codec's track.
+        private Dictionary<uint, int> m_dicClientVideoRtpPort = new Dictionary<uint, int>();
         private int m_nClientAudioRtpPort = 0;
 
         private bool iFrame = false;
@@ -215,8 +217,6 @@ namespace DllRtspServerMan
                 #region Packtization to RTP
                 if (frame.nMediaType == MEDIA_TYPE.MEDIA_TYPE_VIDEO)
                         {
-					ep = new IPEndPoint(IPAddress.Parse(m_strAddress), m_nClientVideoRtpPort);
-
                     // Any video codec other than MJPEG, H.264 or H.265 is replaced by the notice
                     // JPEG, so the rest of the method only ever sees one of those three.
                     if (frame.m_nCodecType != CODEC_TYPE.CODEC_TYPE_MJPEG &&
@@ -314,6 +314,12 @@ namespace DllRtspServerMan
                             }
                         } 
                     }
+                    // The port of the frame's codec's track (the codec is final here); the last
+                    // video SETUP's port when that track was not set up.
+                    int nPort;
+                    TRACK_TYPE nTrack = frame.m_nCodecType == CODEC_TYPE.CODEC_TYPE_H264 ? TRACK_TYPE.VIDEO_H264 : frame.m_nCodecType == CODEC_TYPE.CODEC_TYPE_H265 ? TRACK_TYPE.VIDEO_H265 : TRACK_TYPE.VIDEO_JPEG;
+					ep = new IPEndPoint(IPAddress.Parse(m_strAddress), m_dicClientVideoRtpPort.TryGetValue((uint)nTrack, out nPort) ? nPort : m_nClientVideoRtpPort);
+
                      if (frame.m_nCodecType == CODEC_TYPE.CODEC_TYPE_H264)
                     {
                         m_nVideoCodec = CODEC_TYPE.CODEC_TYPE_H264;
@@ -754,6 +760,11 @@ namespace DllRtspServerMan
 				audioOff = true;
 			}
 		}
+
+        public void SetClientVideoRtpPorts(Dictionary<uint, int> dicPort)
+        {
+            m_dicClientVideoRtpPort = dicPort;
+        }
 
         /// <summary>
         /// Despite the parameter name, true enables dropping of non-key frames and the HD notice

@@ -95,6 +95,8 @@ namespace DllRtspServerMan
         private int m_nRtcpPort = 0;
         private int m_nClientVideoRtpPort = 0;
         private int m_nClientVideoRtcpPort = 0;
+        // The client's RTP port of each video track it set up (TRACK_TYPE -> port).
+        private Dictionary<uint, int> m_dicClientVideoRtpPort = new Dictionary<uint, int>();
         private int m_nClientAudioRtpPort = 0;
         private int m_nClientAudioRtcpPort = 0;
         private bool m_bRTPOnTcp = true;
@@ -350,6 +352,9 @@ namespace DllRtspServerMan
                     break;
 
                 case "TEARDOWN":
+                    // The stream ends at the device as on a disconnect; the connection stays.
+                    Req_MediaClose();
+                    ReplayGetParameter(rtspRequest);
                     break;
             }
         }
@@ -540,6 +545,7 @@ namespace DllRtspServerMan
                 {
                     m_nClientVideoRtpPort = rtspRequest.m_nClientRtpPort;
                     m_nClientVideoRtcpPort = rtspRequest.m_nClientRtcpPort;
+                    m_dicClientVideoRtpPort[nTrackID] = rtspRequest.m_nClientRtpPort;
                 }
             }
 
@@ -1530,6 +1536,7 @@ namespace DllRtspServerMan
                 mreq.D_OnMedia = m_RtpUdpSession.GetDeleOnMedia();
 
                 m_RtpUdpSession.SetAudioEnable(!this.audioOff);
+                m_RtpUdpSession.SetClientVideoRtpPorts(m_dicClientVideoRtpPort);
                 m_RtpUdpSession.SetLimitNonKeyFrame(this.m_bLimitNonKeyFrame);
             }
 

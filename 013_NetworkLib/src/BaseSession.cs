@@ -633,12 +633,16 @@ namespace NetworkLib
 
         /// <summary>
         /// Never throws. Whatever happens, the stream, socket and connected flag are reset in the
-        /// finally block. A joined multicast group is left first.
+        /// finally block. A joined multicast group is left first. A TCP send chain still running
+        /// (a reply queued right before Close) is waited for, at most 1 s, so it is written first.
         /// </summary>
         public void Close()
         {
             try
             {
+                if (m_bConnected && m_SendEvent != null && (m_nPtclType == PROTOCOL_TYPE.TCP || m_nPtclType == PROTOCOL_TYPE.TCP_SSL) && m_SendEvent.WaitOne(1000, false))
+                    m_SendEvent.Set();
+
                 if (m_bConnected && m_nPtclType == PROTOCOL_TYPE.UDP_MULTICAST)
                 {
                     DropMulticastMembership();
@@ -687,7 +691,10 @@ namespace NetworkLib
                     m_bNotifiedDisConnect = true;
 
                     Util.OutputDebugString(string.Format("[LOG] BaseSession::OnDisConnectedEx[IP({0}:{1}),ErrCode({2})]", m_strAddress, GetConnectPort(), nErrCode));
-                    this.OnDisConnected();
+                    // Runs on socket callbacks: what the subclass throws is logged, never left to
+                    // end the process.
+                    try { this.OnDisConnected(); }
+                    catch (Exception e) { Util.OutputDebugString("[EXCEPTION] BaseSession::OnDisConnected : " + e); }
                 }
 
             }
@@ -1008,6 +1015,8 @@ namespace NetworkLib
                         "[LOG] BaseSession::BeginSend[SID({0}),IP({1}:{2}),SocketException({3})] : {4}",
                         m_nSessID, m_strAddress, GetConnectPort(), se.ErrorCode, se.Message));
 
+                // The caller holds the gate: it is released first, so Close does not wait on it.
+                m_SendEvent.Set();
                 OnDisConnected((int)se.ErrorCode);
             }
             catch (Exception e)
@@ -1016,6 +1025,7 @@ namespace NetworkLib
                     "[EXCEPTION] BaseSession::BeginSend[SID({0}),IP({1}:{2}), {3}] : {4}",
                     m_nSessID, m_strAddress, GetConnectPort(), e.GetType(), e.Message));
 
+                m_SendEvent.Set();
                 this.OnDisConnected(-1);
             }
 
@@ -1087,7 +1097,7 @@ namespace NetworkLib
 
                         if (nRetBeginSend != 0)
                         {
-                            m_SendEvent.Set();
+                            EndSendChain();
                         }
                     }
                     else
@@ -1149,7 +1159,7 @@ namespace NetworkLib
 
                     if (nRetBeginSend != 0)
                     {
-                        m_SendEvent.Set();
+                        EndSendChain();
                     }
                 }
             }
@@ -1204,6 +1214,19 @@ namespace NetworkLib
                 this.OnDisConnected(-1);
                 return;
             }
+        }
+
+        /// <summary>
+        /// Ends a send chain: the gate is released, and taken back to send on when a packet was
+        /// queued meanwhile by a BeginSend that found the gate still held.
+        /// </summary>
+        private void EndSendChain()
+        {
+            do
+            {
+                m_SendEvent.Set();
+            }
+            while (m_SendQueue.Count > 0 && m_SendEvent.WaitOne(0, false) && this.BeginSend(0) != 0);
         }
 
         /// <summary>
@@ -1441,7 +1464,8 @@ namespace NetworkLib
         {
             if (m_bConnected)
             {
-                this.OnReceived((RecvPacket)state);
+                try { this.OnReceived((RecvPacket)state); }
+                catch (Exception e) { Util.OutputDebugString("[EXCEPTION] BaseSession::OnReceived : " + e); }
             }
         }
 

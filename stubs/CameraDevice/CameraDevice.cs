@@ -64,6 +64,7 @@ namespace CameraDevice
             public Stream m_Stream;
             public Dictionary<int, int> m_dicStream = new Dictionary<int, int>();   // stream -> channel
             public HashSet<int> m_setPlayback = new HashSet<int>();                 // playback streams
+            public HashSet<int> m_setSearch = new HashSet<int>();                   // open searches
         }
 
         public void Start(int nPort, int nDiscoveryPort = 0)
@@ -85,6 +86,14 @@ namespace CameraDevice
         public int OpenStreams
         {
             get { lock (m_lstClient) { int n = 0; foreach (Client c in m_lstClient) n += c.m_dicStream.Count + c.m_setPlayback.Count; return n; } }
+        }
+
+        /// <summary>
+        /// Number of searches open on all links.
+        /// </summary>
+        public int OpenSearches
+        {
+            get { lock (m_lstClient) { int n = 0; foreach (Client c in m_lstClient) n += c.m_setSearch.Count; return n; } }
         }
 
         /// <summary>
@@ -204,9 +213,12 @@ namespace CameraDevice
                     }
                     return "0";
                 case "SEARCH":
-                    return "0 " + Interlocked.Increment(ref m_nNextStream);
+                    int nSearch = Interlocked.Increment(ref m_nNextStream);
+                    lock (m_lstClient) c.m_setSearch.Add(nSearch);
+                    return "0 " + nSearch;
                 case "SEARCHCLOSE":
-                    return "0";
+                    // SEARCHCLOSE <search>: only a search this link opened and has not closed.
+                    lock (m_lstClient) return c.m_setSearch.Remove(nChannel) ? "0" : "2 no such search";
                 case "TIMELIST":
                     // TIMELIST <channel> <from> <to>: the recordings of the channel that overlap.
                     DateTime tFrom = DateTime.Parse(arg[3]), tTo = DateTime.Parse(arg[4]);

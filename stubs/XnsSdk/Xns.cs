@@ -231,9 +231,13 @@ namespace XnsSdk
             return Request(hDevice, nRequestID, XNS_CMD_SEARCH_OPEN, "SEARCH");
         }
 
+        /// <summary>
+        /// Closes the search whose handle xns_search_open's response gave (device in the high 16
+        /// bits, the device's search id in the low 16, as a media handle).
+        /// </summary>
         public static int xns_search_close(uint nRequestID, uint hDevice, uint hSearch)
         {
-            return Request(hDevice, nRequestID, XNS_CMD_SEARCH_CLOSE, "SEARCHCLOSE " + hSearch);
+            return Request(hDevice, nRequestID, XNS_CMD_SEARCH_CLOSE, "SEARCHCLOSE " + (hSearch & 0xFFFF));
         }
 
         /// <summary>
