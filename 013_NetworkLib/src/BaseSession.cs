@@ -634,15 +634,23 @@ namespace NetworkLib
         /// <summary>
         /// Never throws. Whatever happens, the stream, socket and connected flag are reset in the
         /// finally block. A joined multicast group is left first. A TCP send chain still running
-        /// (a reply queued right before Close) is waited for, at most 1 s, so it is written first.
+        /// (a reply queued right before Close) is waited for, at most 5 s as Send waits for the
+        /// gate, so it is written first.
         /// </summary>
         public void Close()
         {
             try
             {
-                if (m_bConnected && m_SendEvent != null && (m_nPtclType == PROTOCOL_TYPE.TCP || m_nPtclType == PROTOCOL_TYPE.TCP_SSL) && m_SendEvent.WaitOne(1000, false))
+                if (m_bConnected && m_SendEvent != null && (m_nPtclType == PROTOCOL_TYPE.TCP || m_nPtclType == PROTOCOL_TYPE.TCP_SSL) && m_SendEvent.WaitOne(5000, false))
                     m_SendEvent.Set();
+            }
+            catch (Exception e)
+            {
+                e.ToString();
+            }
 
+            try
+            {
                 if (m_bConnected && m_nPtclType == PROTOCOL_TYPE.UDP_MULTICAST)
                 {
                     DropMulticastMembership();

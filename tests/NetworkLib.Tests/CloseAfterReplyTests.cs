@@ -29,12 +29,14 @@ public class CloseAfterReplyTests
             for (int i = 0; i < 10; i++)
                 using (var c = new TcpClient("127.0.0.1", ((IPEndPoint)l.LocalEndpoint).Port) { ReceiveTimeout = 5000 })
                 {
-                    new RefuseSession(l.AcceptSocket()).OnAccepted();
+                    var s = new RefuseSession(l.AcceptSocket());
+                    s.OnAccepted();
                     byte[] btLogin = EchoSession.Frame("login"), bt = new byte[64];
                     c.GetStream().Write(btLogin, 0, btLogin.Length);
                     int n = 0;
                     for (int r; (r = c.GetStream().Read(bt, n, bt.Length - n)) > 0; n += r) { }
-                    Assert.Equal("refused", Encoding.UTF8.GetString(bt, 4, n - 4));
+                    Assert.Equal("refused", Encoding.UTF8.GetString(bt, 4, Math.Max(n - 4, 0)));
+                    GC.KeepAlive(s);   // the gateway's sessions are held by their register
                 }
         }
         finally { l.Stop(); }
