@@ -46,12 +46,16 @@ namespace CommonLib.Control
     [Serializable]
     public class VideoInfo : BaseCommand
     {
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public uint m_nProfile;
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public uint m_nCodecCount;
         /// <summary>
         /// 1-based position of the codec in use in m_lstCodecInfo.
         /// </summary>
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public int m_nCurrentCodecID;
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public List<CodecInfo> m_lstCodecInfo = new List<CodecInfo>();
 
         /// <summary>
@@ -78,7 +82,9 @@ namespace CommonLib.Control
     [Serializable]
     public class ResolutionInfo
     {
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public int m_nWidth;
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public int m_nHeight;
     }
 
@@ -88,8 +94,10 @@ namespace CommonLib.Control
     [Serializable]
     public class CodecInfo
     {
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public uint m_nCodecID;
         public uint m_ChangedType;
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public CODEC_TYPE m_CodecType;
         public uint m_nQualityCount;
         public uint m_nQualityValue;
@@ -99,7 +107,9 @@ namespace CommonLib.Control
         public uint m_nFrameRateValue;
         public uint m_nResolutionCount;
         public int m_nResolutionValue;
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public List<ushort> m_lstFrameRateInfo = new List<ushort>();
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public List<ResolutionInfo> m_lstResolutionInfo = new List<ResolutionInfo>();
         public uint m_nBitrateControlCount;
         public uint m_BitrateControlValue;
