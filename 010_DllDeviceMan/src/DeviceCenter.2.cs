@@ -329,10 +329,10 @@ namespace DllDeviceMan
 
         /// <summary>
         /// An event of the server as OnXnsEvent gives it. Of a camera (object event): its link lost or
-        /// back (bit 1 of MakeMsCamera's status against the stored camera) as video loss or its release
-        /// with the camera, motion (a camera whose event kind, the low word of EventStatus, is 1) and an
+        /// back (bit 1 of MakeMsCamera's status against the stored camera) as video loss or its release,
+        /// motion (a camera whose event kind, the low word of EventStatus, is 1) and an
         /// alarm in turned on (object type 06, sub-index 1, of the camera at the same activate index);
-        /// their ends are not passed on. Of the server itself (any other event code):
+        /// their ends are not passed on; each carries the camera. Of the server itself (any other event code):
         /// RES_MEDIA_SERVER_STATE with the device, the EventCode as its parameter.
         /// </summary>
         private void Evt_MsObject(MsDeviceSession pSess, MsOutput o)
@@ -364,7 +364,6 @@ namespace DllDeviceMan
                 pCamera.Status = bConnected ? pCamera.Status | ENTITY_STATUS.CONNECTED : pCamera.Status & ~ENTITY_STATUS.CONNECTED;
                 m_DataCenter.UpdateChannel(pCamera);
                 EvtObj.m_nCommand = bConnected ? EVENT_TYPE.DEVICE_DETECT_NO_VIDEO_RELEASE : EVENT_TYPE.VIDEO_LOSS;
-                EvtObj.m_lstData.Add(pCamera);
             }
             else if (strOID.StartsWith("04") && (o.m_nEventStatus & 0xFFFF) == 1)
                 EvtObj.m_nCommand = EVENT_TYPE.VIDEO_MOTION;
@@ -372,6 +371,8 @@ namespace DllDeviceMan
                 EvtObj.m_nCommand = EVENT_TYPE.ALARM_IN;
             else
                 return;
+            // The event names its camera as the hub's own events do: the unit in its data.
+            EvtObj.m_lstData.Add(pCamera);
             EvtObj.m_Uuid = pCamera.Uuid;
             EvtObj.m_nParam = Convert.ToInt32(strOID.Substring(16, 2), 16);
             m_DevMan.OnEvent(EvtObj);

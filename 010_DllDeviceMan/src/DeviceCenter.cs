@@ -347,8 +347,8 @@ namespace DllDeviceMan
         }
 
         /// <summary>
-        /// Starts or stops talk (MediaTalkCtrl, item 0: START or STOP) on the camera of its first
-        /// entry; answered when the device has.
+        /// Starts or stops talk (MediaTalkCtrl, item 0: START or MCTRL_TALK, else stop) on the camera
+        /// of its first entry; answered when the device has.
         /// </summary>
         public int Req_TalkControl(RequestObj ReqObj)
         {
@@ -360,7 +360,7 @@ namespace DllDeviceMan
                 ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
                 return m_DevMan.OnResponseEx(ReqObj);
             }
-            bool bStart = Ctrl.m_nControl == MEDIA_CONTROL.START;
+            bool bStart = Ctrl.m_nControl == MEDIA_CONTROL.START || Ctrl.m_nControl == MEDIA_CONTROL.MCTRL_TALK;
             return Send(ReqObj, Xns.XNS_CMD_TALK, nSeqID => Xns.xns_talk(nSeqID, pSess.m_nCnxID, nChannel, bStart));
         }
 
@@ -403,6 +403,12 @@ namespace DllDeviceMan
                 switch (ReqData.m_nXnsCmd)
                 {
                     case Xns.XNS_CMD_CONNECT:
+                        // A connection test ends its own link; it registers nothing.
+                        if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.RESP_TEST_DEV_CONNECTION)
+                        {
+                            Xns.xns_disconnect(request->hDevice);
+                            break;
+                        }
                         return Res_DeviceConnect(ReqObj, request->hDevice, bOK, strText);
                     case Xns.XNS_CMD_OPEN_MEDIA:
                         if (bOK)
@@ -446,6 +452,10 @@ namespace DllDeviceMan
                                 st.m_lstRecData.Add(record);
                             }
                         }
+                        break;
+                    default:
+                        if (bOK)
+                            Res_DeviceSetting(ReqObj, ReqData.m_nXnsCmd, request->nParam, strText);
                         break;
                 }
                 ReqObj.m_nResCode = bOK ? RES_CODE.RES_SUCCESS : request->nResult == Xns.XNS_ERR_DEVICE ? RES_CODE.RES_FAILED : RES_CODE.ERR_NOTCONNECT;
@@ -576,26 +586,55 @@ namespace DllDeviceMan
                 case Xns.XNS_EVENT_RECORD:
                     EvtObj.m_nCommand = eventInfo->nStatus != 0 ? EVENT_TYPE.DEVICE_RECORD : EVENT_TYPE.DEVICE_RECORD_STOP;
                     break;
+                case Xns.XNS_EVENT_DEFOCUS:
+                    EvtObj.m_nCommand = EVENT_TYPE.VIDEO_DEFOCUSED;
+                    break;
+                case Xns.XNS_EVENT_FOG:
+                    EvtObj.m_nCommand = EVENT_TYPE.FOG_DETECTED;
+                    break;
+                case Xns.XNS_EVENT_AUDIO:
+                    EvtObj.m_nCommand = EVENT_TYPE.AUDIO_DETECTED;
+                    break;
+                case Xns.XNS_EVENT_AUDIO_ANALYTICS:
+                    EvtObj.m_nCommand = EVENT_TYPE.AUDIO_ANALYTICS_OCCUR;
+                    break;
+                case Xns.XNS_EVENT_IV:
+                    EvtObj.m_nCommand = EVENT_TYPE.IV_DETECTED;
+                    break;
+                case Xns.XNS_EVENT_CAMERA:
+                    EvtObj.m_nCommand = eventInfo->nStatus != 0 ? EVENT_TYPE.CAMERA_ON : EVENT_TYPE.CAMERA_OFF;
+                    break;
+                case Xns.XNS_EVENT_CODEC:
+                    EvtObj.m_nCommand = EVENT_TYPE.MEDIA_CODEC_CHANGED;
+                    break;
+                case Xns.XNS_EVENT_PTZ_POSITION:
+                    EvtObj.m_nCommand = EVENT_TYPE.PTZ_POSITION;
+                    break;
+                case Xns.XNS_EVENT_PTZ_PRESET:
+                    EvtObj.m_nCommand = EVENT_TYPE.PTZ_PRESET;
+                    break;
                 default:
                     return 0;
             }
-            // Motion and alarm-in end without an event of their own.
-            if (eventInfo->nStatus == 0 && (eventInfo->nEventType == Xns.XNS_EVENT_MOTION || eventInfo->nEventType == Xns.XNS_EVENT_ALARM_IN))
+            // Motion, alarm-in and the detections end without an event of their own.
+            if (eventInfo->nStatus == 0 && (eventInfo->nEventType <= Xns.XNS_EVENT_ALARM_IN || (eventInfo->nEventType >= Xns.XNS_EVENT_DEFOCUS && eventInfo->nEventType <= Xns.XNS_EVENT_IV)))
                 return 0;
+            // The event names its camera as the hub's own events do: the unit in its data.
+            EvtObj.m_lstData.Add(pCamera);
             EvtObj.m_Uuid = pCamera.Uuid;
             EvtObj.m_ParentUuid = pSess.m_Uuid;
-            EvtObj.m_nParam = (int)eventInfo->nChannel;
+            EvtObj.m_nParam = eventInfo->nEventType == Xns.XNS_EVENT_PTZ_POSITION || eventInfo->nEventType == Xns.XNS_EVENT_PTZ_PRESET ? (int)eventInfo->nStatus : (int)eventInfo->nChannel;
             EvtObj.m_tDeviceEvent = eventInfo->tTime;
             return m_DevMan.OnEvent(EvtObj);
         }
 
         /// <summary>
-        /// A frame of a live or playback stream: checked for its sequence and handed to the system
+        /// A frame of a live, playback or DASH stream: checked for its sequence and handed to the system
         /// as the agent's media of that stream type (a recorded frame with its recording time).
         /// </summary>
         private unsafe int OnXnsVideo(uint handle, xns_video_header2_tag* videoHeader)
         {
-            MediaSession pMedia = m_MedCen.GetMediaSession(handle, STREAM_TYPE.ST_REALTIME) ?? m_MedCen.GetMediaSession(handle, STREAM_TYPE.MED_PLAYBACK);
+            MediaSession pMedia = m_MedCen.GetMediaSession(handle, STREAM_TYPE.ST_REALTIME) ?? m_MedCen.GetMediaSession(handle, STREAM_TYPE.MED_PLAYBACK) ?? m_MedCen.GetMediaSession(handle, STREAM_TYPE.MED_DASHER);
             if (pMedia == null)
                 return 0;
             if (!pMedia.IsValidFrameSequence(videoHeader->nFrameType, videoHeader->nGOPSize, videoHeader->nPGroupCount, videoHeader->nSequence))

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.ExceptionServices;
 using System.Threading;
@@ -35,6 +36,12 @@ namespace DllDeviceMan
 		private const int IOT_ERROR_NoMatchingMediaMan = 1077;
 		private const int IOT_ERROR_EXCEPTION = 65535;
 		private const int IOT_ERROR_InvalidParameter = -1;
+
+		private static readonly Dictionary<SUB_REQ_TYPE, SUB_REQ_TYPE> m_dicResSub = new Dictionary<SUB_REQ_TYPE, SUB_REQ_TYPE> {
+			{ SUB_REQ_TYPE.SUB_REQ_TYPE_MEDIA_INFO, SUB_REQ_TYPE.RESP_GET_VIDEO_CHANNEL_INFO }, { SUB_REQ_TYPE.REQ_GET_VIDEO_CHANNEL_INFO, SUB_REQ_TYPE.RESP_GET_VIDEO_CHANNEL_INFO },
+			{ SUB_REQ_TYPE.REQ_DISCONNECT_CAMERA, SUB_REQ_TYPE.RESP_DISCONNECT_CAMERA }, { SUB_REQ_TYPE.REQ_DISCONNECT_DEVICE, SUB_REQ_TYPE.RESP_DISCONNECT_DEVICE },
+			{ SUB_REQ_TYPE.REQ_GET_NETWORK_INFO, SUB_REQ_TYPE.RESP_GET_NETWORK_INFO }, { SUB_REQ_TYPE.REQ_TEST_NETWORK, SUB_REQ_TYPE.RESP_TEST_NETWORK },
+			{ SUB_REQ_TYPE.REQ_TEST_DEV_CONNECTION, SUB_REQ_TYPE.RESP_TEST_DEV_CONNECTION } };
 
 		private MGDataCenter m_DataCenter;
 		private IManInputSink m_ISystemSink;
@@ -124,12 +131,74 @@ namespace DllDeviceMan
 				case REQ_TYPE.CMD_MEDIA_SERVER_CONFIG:
 					return m_DevCenter.Req_MediaServerConfig(ReqObj);
 				case REQ_TYPE.WS_TALK_CONTROL:
-					// The hub's talk start/stop carries m_nParam 1; other talk requests are not taken.
-					if (ReqObj.m_nParam == 1)
-						return m_DevCenter.Req_TalkControl(ReqObj);
-					return IOT_ERROR_InvalidParameter;
+					// The hub's talk start/stop carries m_nParam 1, a console's talk status 0: both
+					// start or stop talk at the device, and the reply keeps m_nParam.
+					return m_DevCenter.Req_TalkControl(ReqObj);
 				case REQ_TYPE.MP_TALK_DATA:
 					return m_DevCenter.Req_TalkData(ReqObj);
+				case REQ_TYPE.CMD_CONFIG_EXPORT:
+				case REQ_TYPE.CMD_CONFIG_IMPORT:
+				case REQ_TYPE.CMD_SW_UPLOAD:
+				case REQ_TYPE.CMD_DELETE_CHANNEL_RECORD:
+				case REQ_TYPE.CMD_SET_MULTI_PASSWORD:
+				case REQ_TYPE.CMD_ALARM_MANUAL:
+					return m_DevCenter.Req_DeviceSetting(ReqObj);
+				case REQ_TYPE.CMD_TIMELIST_CLOSE:
+					// A time list holds nothing open at the device.
+					return OnResponseEx(ReqObj);
+				case REQ_TYPE.NVR_REQ_GET_PARAM:
+					return m_DevCenter.Req_VideoInfo(ReqObj);
+				case REQ_TYPE.CMD_CAMERA_CONNECT:
+				case REQ_TYPE.CMD_CAMERA_DISCONNECT:
+					return m_DevCenter.Req_CameraConnect(ReqObj);
+				case REQ_TYPE.CMD_GET_OBJECT:
+				case REQ_TYPE.CMD_UPDATE_OBJECT:
+					// The hub reads these replies under their RESP_ subs; other subs are refused.
+					SUB_REQ_TYPE nResSub;
+					if (!m_dicResSub.TryGetValue(ReqObj.m_nSubCommand, out nResSub))
+						goto case REQ_TYPE.CMD_RECORD_LIST;
+					ReqObj.m_nSubCommand = nResSub;
+					if (nResSub == SUB_REQ_TYPE.RESP_GET_VIDEO_CHANNEL_INFO)
+						return m_DevCenter.Req_VideoInfo(ReqObj);
+					if (nResSub == SUB_REQ_TYPE.RESP_DISCONNECT_CAMERA)
+						return m_DevCenter.Req_CameraConnect(ReqObj);
+					return m_DevCenter.Req_DeviceUpdate(ReqObj);
+				case REQ_TYPE.SET_MS_CONFIG:
+				case REQ_TYPE.UPDATE_MS_CONFIG:
+				case REQ_TYPE.COMMON_RECORDING_SERVER_CONFIG:
+					return m_DevCenter.Req_MediaServerConfig(ReqObj);
+				// Requests nothing gives the device side a behaviour for: refused as the hub refuses
+				// a request it cannot serve, so the caller is answered.
+				case REQ_TYPE.CMD_RECORD_LIST:
+				case REQ_TYPE.CMD_DEVICE_SETTING_GENERAL:
+				case REQ_TYPE.CMD_STORAGE_SETTING_GENERAL:
+				case REQ_TYPE.CMD_PLAY:
+				case REQ_TYPE.CMD_DSP_LOG_STATUS_RATE:
+				case REQ_TYPE.CMD_DSP_LOG_MODIFY:
+				case REQ_TYPE.CMD_DASHER_PLAY_OPEN:
+				case REQ_TYPE.CMD_DASHER_PLAY_CONTROL:
+				case REQ_TYPE.CMD_DASHER_PLAY_PAUSE_RESUME:
+				case REQ_TYPE.CMD_DASHER_PLAY_CLOSE:
+				case REQ_TYPE.CMD_DDNS_GET_STATUS:
+				case REQ_TYPE.CMD_DDNS_UPDATE_LIST:
+				case REQ_TYPE.CMD_DDNS_UPDATE_SERVER:
+				case REQ_TYPE.CMD_DDNS_NATPMP_GET_STATUS_LIST:
+				case REQ_TYPE.CMD_UPNP_NAT_FORWARD:
+				case REQ_TYPE.CMD_WEB_CONNECT_STATUS:
+				case REQ_TYPE.CMD_GET_SNMP:
+				case REQ_TYPE.CMD_DEFOG:
+				case REQ_TYPE.CMD_CAMERA_IP_INSTALL:
+				case REQ_TYPE.CMD_MEDIA_CONTROL:
+				case REQ_TYPE.CMD_METADATA_OPEN:
+				case REQ_TYPE.CMD_METADATA_CLOSE:
+				case REQ_TYPE.GET_CAPABILITY:
+				case REQ_TYPE.NVR_CTRLCMD_MM:
+				case REQ_TYPE.NVR_SYSTEMCTRLCMD:
+				case REQ_TYPE.REQ_SESSION:
+				case REQ_TYPE.RT_EVENT_REFRESH:
+				case REQ_TYPE.SET_DDNS_INFO:
+					ReqObj.m_nResCode = RES_CODE.BADREQUEST;
+					return OnResponseEx(ReqObj);
 				default:
 					// Commands the devices do not take are not answered.
 					return IOT_ERROR_InvalidParameter;

@@ -8,7 +8,12 @@
 // streams a recording's frames of a time range back on PLAYBACK, keeps the talk audio
 // ("<id> AUDIO <ch> <codec> <base64>", not answered) a channel gets between TALK START and STOP,
 // raises events on request, and answers discovery datagrams
-// ("XNS-DISCOVER") on its UDP port.
+// ("XNS-DISCOVER") on its UDP port. It keeps what a recorder keeps: its configuration (name,
+// passwords, alarm outputs on, cameras off), given out on CONFIGEXPORT and taken on CONFIGIMPORT;
+// its passwords (PASSWORD; LOGIN then needs the first); the firmware last received (UPGRADE);
+// its alarm outputs (ALARMOUT, with an ALARM_OUT event as one switches); its cameras on or off
+// (CAMERA; a camera off streams nothing). DELETEREC deletes a channel's recordings; VIDEOINFO and
+// NETINFO tell a channel's video settings and the device's address.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -46,6 +51,14 @@ namespace CameraDevice
         /// </summary>
         public List<DateTime> Probes = new List<DateTime>();
         public int Port { get { return ((IPEndPoint)m_Listener.LocalEndpoint).Port; } }
+        /// <summary>
+        /// Passwords (admin first); none set: any is taken.
+        /// </summary>
+        public string[] Passwords = new string[0];
+        public HashSet<int> AlarmOut = new HashSet<int>();
+        public HashSet<int> CameraOff = new HashSet<int>();
+        public string FirmwareName;
+        public byte[] Firmware;
 
         private TcpListener m_Listener;
         private UdpClient m_Discovery;
@@ -88,12 +101,21 @@ namespace CameraDevice
         }
 
         /// <summary>
-        /// Sends an event (MOTION, ALARM_IN, ALARM_OUT, VIDEO_LOSS, RECORD) of a channel to every
+        /// Sends an event (MOTION, ALARM_IN, ALARM_OUT, VIDEO_LOSS, RECORD, DEFOCUS, FOG, AUDIO,
+        /// AUDIO_ANALYTICS, IV, CAMERA, CODEC, PTZ_POSITION, PTZ_PRESET) of a channel to every
         /// logged-in link.
         /// </summary>
         public void RaiseEvent(int nChannel, string strType, bool bOn = true)
         {
-            Broadcast(string.Format("EVENT {0} {1} {2}", nChannel, strType, bOn ? 1 : 0));
+            RaiseEvent(nChannel, strType, bOn ? 1 : 0);
+        }
+
+        /// <summary>
+        /// An event with its status (1 on, 0 off, or a PTZ preset or position number).
+        /// </summary>
+        public void RaiseEvent(int nChannel, string strType, int nStatus)
+        {
+            Broadcast(string.Format("EVENT {0} {1} {2}", nChannel, strType, nStatus));
         }
 
         private void Broadcast(string strLine)
@@ -155,10 +177,11 @@ namespace CameraDevice
             switch (arg[1])
             {
                 case "LOGIN":
+                    if (Passwords.Length > 0 && (arg.Length < 4 || arg[3] != Passwords[0])) return "3 wrong password";
                     lock (m_lstClient) m_lstClient.Add(c);
                     return string.Format("0 name={0};model={1};mac={2};channels={3};tz=UTC;talk={4};codec=JPEG;fps={5}", Name, Model, MacAddress, Channels, TalkChannels, 1000 / FrameInterval);
                 case "OPEN":
-                    if (!bChannel) return "2 no such channel";
+                    if (!bChannel || CameraOff.Contains(nChannel)) return "2 no such channel";
                     int nStream = Interlocked.Increment(ref m_nNextStream);
                     lock (m_lstClient) c.m_dicStream[nStream] = nChannel;
                     return "0 " + nStream;
@@ -219,8 +242,75 @@ namespace CameraDevice
                                 lstFound.Add(strRec);
                         }
                     return "0 " + string.Join(";", lstFound.ToArray());
+                case "CONFIGEXPORT":
+                    return "0 " + Convert.ToBase64String(Encoding.UTF8.GetBytes(Config));
+                case "CONFIGIMPORT":
+                    Config = Encoding.UTF8.GetString(Convert.FromBase64String(arg[2]));
+                    return "0";
+                case "UPGRADE":
+                    // UPGRADE <file name> <base64>
+                    Firmware = Convert.FromBase64String(arg[3]);
+                    FirmwareName = arg[2];
+                    return "0 " + Firmware.Length;
+                case "DELETEREC":
+                    if (!bChannel) return "2 no such channel";
+                    lock (m_dicRecording)
+                    {
+                        m_dicRecFrame.Remove(nChannel);
+                        return "0 " + m_lstRecord.RemoveAll(r => ParseInt(r.Split(',')[0]) == nChannel);
+                    }
+                case "PASSWORD":
+                    if (arg.Length < 5) return "2 three passwords";
+                    Passwords = new string[] { arg[2], arg[3], arg[4] };
+                    return "0";
+                case "ALARMOUT":
+                    if (!bChannel) return "2 no such channel";
+                    bool bOn = arg[3] == "ON";
+                    lock (m_lstClient)
+                        if (!(bOn ? AlarmOut.Add(nChannel) : AlarmOut.Remove(nChannel)))
+                            return "0";
+                    RaiseEvent(nChannel, "ALARM_OUT", bOn);
+                    return "0";
+                case "VIDEOINFO":
+                    // One profile (1): the JPEG pictures FrameLoop draws.
+                    if (!bChannel || arg[3] != "1") return "2 no such profile";
+                    return string.Format("0 codec=JPEG;width=320;height=240;fps={0}", 1000 / FrameInterval);
+                case "CAMERA":
+                    if (!bChannel) return "2 no such channel";
+                    lock (m_lstClient)
+                    {
+                        if (arg[3] == "ON") CameraOff.Remove(nChannel);
+                        else if (CameraOff.Add(nChannel))
+                            foreach (Client cl in m_lstClient)
+                                foreach (int nOpen in new List<int>(cl.m_dicStream.Keys))
+                                    if (cl.m_dicStream[nOpen] == nChannel) cl.m_dicStream.Remove(nOpen);
+                    }
+                    return "0";
+                case "NETINFO":
+                    return string.Format("0 ip=127.0.0.1;port={0};mac={1}", Port, MacAddress);
                 default:
                     return "1 unknown command";
+            }
+        }
+
+        /// <summary>
+        /// The configuration as "name=..;passwords=a,b,c;alarmout=1,2;cameraoff=3" (set: each part
+        /// given is taken).
+        /// </summary>
+        public string Config
+        {
+            get { lock (m_lstClient) return string.Format("name={0};passwords={1};alarmout={2};cameraoff={3}", Name, string.Join(",", Passwords), string.Join(",", AlarmOut), string.Join(",", CameraOff)); }
+            set
+            {
+                foreach (string strPair in value.Split(';'))
+                {
+                    string[] kv = strPair.Split(new char[] { '=' }, 2);
+                    string[] lst = kv.Length > 1 && kv[1] != "" ? kv[1].Split(',') : new string[0];
+                    if (kv[0] == "name") Name = kv[1];
+                    else if (kv[0] == "passwords") Passwords = lst;
+                    else if (kv[0] == "alarmout") lock (m_lstClient) AlarmOut = new HashSet<int>(Array.ConvertAll(lst, ParseInt));
+                    else if (kv[0] == "cameraoff") lock (m_lstClient) CameraOff = new HashSet<int>(Array.ConvertAll(lst, ParseInt));
+                }
             }
         }
 

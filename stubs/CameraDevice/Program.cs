@@ -1,13 +1,22 @@
 // Stand-in (not the product): console host of the recorder stand-in (CameraDevice.cs).
 // Usage: CameraDevice [port (4600)] [channels (4)] [discovery UDP port (4602), 0: none]
-// stdin: "motion <ch>", "alarm <ch>", "alarmout <ch>", "loss <ch>" raise that event; "quit" ends it.
+// stdin: "motion <ch>", "alarm <ch>", "alarmout <ch>", "loss <ch>", "defocus <ch>", "fog <ch>",
+// "audio <ch>", "audioanalytics <ch>", "iv <ch>", "codec <ch>" raise that event; "cameraoff <ch>" /
+// "cameraon <ch>" tell the camera's state; "ptzpos <ch> <n>", "preset <ch> <n>" its PTZ position or
+// preset; "quit" ends it.
 // Each talk frame received is printed as "talk <ch> <bytes>".
 using System;
+using System.Collections.Generic;
 
 namespace CameraDevice
 {
     public static class Program
     {
+        static readonly Dictionary<string, string> m_dicEvent = new Dictionary<string, string> {
+            { "motion", "MOTION" }, { "alarm", "ALARM_IN" }, { "alarmout", "ALARM_OUT" }, { "loss", "VIDEO_LOSS" }, { "defocus", "DEFOCUS" },
+            { "fog", "FOG" }, { "audio", "AUDIO" }, { "audioanalytics", "AUDIO_ANALYTICS" }, { "iv", "IV" }, { "codec", "CODEC" },
+            { "cameraoff", "CAMERA" }, { "cameraon", "CAMERA" }, { "ptzpos", "PTZ_POSITION" }, { "preset", "PTZ_PRESET" } };
+
         public static int Main(string[] args)
         {
             using (Device device = new Device())
@@ -20,9 +29,9 @@ namespace CameraDevice
                 while ((strLine = Console.ReadLine()) != null && strLine != "quit")
                 {
                     string[] arg = strLine.Split(' ');
-                    string strType = arg[0] == "motion" ? "MOTION" : arg[0] == "alarm" ? "ALARM_IN" : arg[0] == "alarmout" ? "ALARM_OUT" : arg[0] == "loss" ? "VIDEO_LOSS" : null;
-                    if (strType != null && arg.Length > 1)
-                        device.RaiseEvent(int.Parse(arg[1]), strType);
+                    string strType;
+                    if (m_dicEvent.TryGetValue(arg[0], out strType) && arg.Length > 1)
+                        device.RaiseEvent(int.Parse(arg[1]), strType, arg[0] == "cameraoff" ? 0 : arg.Length > 2 ? int.Parse(arg[2]) : 1);
                 }
             }
             return 0;

@@ -95,6 +95,19 @@ namespace XnsSdk
         public const uint XNS_EVENT_ALARM_OUT = 10, XNS_EVENT_RECORD = 11;
         public const uint XNS_CODEC_G711U = 7;
         public const ushort XNS_FRAME_I = 1;
+        public const uint XNS_CMD_CONFIG_EXPORT = 21, XNS_CMD_CONFIG_IMPORT = 22, XNS_CMD_UPGRADE = 23, XNS_CMD_DELETE_RECORD = 24, XNS_CMD_PASSWORD = 25,
+                          XNS_CMD_ALARM_OUT = 26, XNS_CMD_VIDEO_INFO = 27, XNS_CMD_CAMERA = 28, XNS_CMD_NETWORK_INFO = 29;
+        /// <summary>
+        /// Events of a channel beside motion, alarms, loss and recording; nStatus 1 on, 0 off (camera:
+        /// 1 on, 0 off; PTZ: the preset or position number).
+        /// </summary>
+        public const uint XNS_EVENT_DEFOCUS = 12, XNS_EVENT_FOG = 13, XNS_EVENT_AUDIO = 14, XNS_EVENT_AUDIO_ANALYTICS = 15, XNS_EVENT_IV = 16,
+                          XNS_EVENT_CAMERA = 17, XNS_EVENT_CODEC = 18, XNS_EVENT_PTZ_POSITION = 19, XNS_EVENT_PTZ_PRESET = 20;
+        private static readonly Dictionary<string, uint> m_dicEvent = new Dictionary<string, uint> {
+            { "MOTION", XNS_EVENT_MOTION }, { "ALARM_IN", XNS_EVENT_ALARM_IN }, { "VIDEO_LOSS", XNS_EVENT_VIDEO_LOSS }, { "ALARM_OUT", XNS_EVENT_ALARM_OUT },
+            { "RECORD", XNS_EVENT_RECORD }, { "DEFOCUS", XNS_EVENT_DEFOCUS }, { "FOG", XNS_EVENT_FOG }, { "AUDIO", XNS_EVENT_AUDIO },
+            { "AUDIO_ANALYTICS", XNS_EVENT_AUDIO_ANALYTICS }, { "IV", XNS_EVENT_IV }, { "CAMERA", XNS_EVENT_CAMERA }, { "CODEC", XNS_EVENT_CODEC },
+            { "PTZ_POSITION", XNS_EVENT_PTZ_POSITION }, { "PTZ_PRESET", XNS_EVENT_PTZ_PRESET } };
 
         private unsafe delegate int OnResponse(xns_request_tag* request);
         private unsafe delegate int OnEvent(xns_event_tag* eventInfo);
@@ -254,6 +267,78 @@ namespace XnsSdk
         }
 
         /// <summary>
+        /// The device's configuration; the response's data is it as base64 text.
+        /// </summary>
+        public static int xns_config_export(uint nRequestID, uint hDevice)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_CONFIG_EXPORT, "CONFIGEXPORT");
+        }
+
+        /// <summary>
+        /// Gives the device a configuration exported before (its bytes).
+        /// </summary>
+        public static int xns_config_import(uint nRequestID, uint hDevice, byte[] btConfig)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_CONFIG_IMPORT, "CONFIGIMPORT " + Convert.ToBase64String(btConfig));
+        }
+
+        /// <summary>
+        /// Sends a firmware file to the device; the response's nParam is the bytes it took.
+        /// </summary>
+        public static int xns_upgrade(uint nRequestID, uint hDevice, string strName, byte[] btFirmware)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_UPGRADE, "UPGRADE " + strName.Replace(' ', '_') + " " + Convert.ToBase64String(btFirmware));
+        }
+
+        /// <summary>
+        /// Deletes the recordings of a channel; the response's nParam is how many went.
+        /// </summary>
+        public static int xns_delete_record(uint nRequestID, uint hDevice, uint nChannel)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_DELETE_RECORD, "DELETEREC " + nChannel);
+        }
+
+        /// <summary>
+        /// Sets the device's passwords (admin first); none may hold a space.
+        /// </summary>
+        public static int xns_set_password(uint nRequestID, uint hDevice, string[] arrPassword)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_PASSWORD, "PASSWORD " + string.Join(" ", arrPassword));
+        }
+
+        /// <summary>
+        /// Switches the alarm output of a channel on or off.
+        /// </summary>
+        public static int xns_alarm_out(uint nRequestID, uint hDevice, uint nChannel, bool bOn)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_ALARM_OUT, "ALARMOUT " + nChannel + (bOn ? " ON" : " OFF"));
+        }
+
+        /// <summary>
+        /// The video settings of a channel's profile; data: "codec=..;width=..;height=..;fps=..".
+        /// </summary>
+        public static int xns_video_info(uint nRequestID, uint hDevice, uint nChannel, uint nProfile)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_VIDEO_INFO, "VIDEOINFO " + nChannel + " " + nProfile);
+        }
+
+        /// <summary>
+        /// Connects (turns on) or disconnects a channel's camera at the device.
+        /// </summary>
+        public static int xns_camera(uint nRequestID, uint hDevice, uint nChannel, bool bOn)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_CAMERA, "CAMERA " + nChannel + (bOn ? " ON" : " OFF"));
+        }
+
+        /// <summary>
+        /// The device's network settings; data: "ip=..;port=..;mac=..".
+        /// </summary>
+        public static int xns_network_info(uint nRequestID, uint hDevice)
+        {
+            return Request(hDevice, nRequestID, XNS_CMD_NETWORK_INFO, "NETINFO");
+        }
+
+        /// <summary>
         /// Sends one talk frame to a channel; not answered.
         /// </summary>
         public static unsafe int xns_send_audio(uint hDevice, uint nChannel, xns_audio_header2_tag* audioHeader)
@@ -350,6 +435,8 @@ namespace XnsSdk
                 nParam = uint.Parse(Field(strText, "channels") ?? "0");
             else if (nResult == XNS_OK && (pending.m_nCommand == XNS_CMD_OPEN_MEDIA || pending.m_nCommand == XNS_CMD_SEARCH_OPEN))
                 nParam = (link.m_hDevice << 16) | uint.Parse(strText);
+            else if (nResult == XNS_OK && (pending.m_nCommand == XNS_CMD_UPGRADE || pending.m_nCommand == XNS_CMD_DELETE_RECORD))
+                nParam = uint.Parse(strText);
             if (nResult != XNS_OK && pending.m_nCommand == XNS_CMD_CONNECT)
                 Close(link);
             Respond(link.m_hDevice, nRequestID, pending.m_nCommand, nResult, nParam, strText);
@@ -406,8 +493,8 @@ namespace XnsSdk
                     else if (arg[0] == "EVENT")
                     {
                         xns_event_tag evt = new xns_event_tag { hDevice = link.m_hDevice, nChannel = uint.Parse(arg[1]), nStatus = uint.Parse(arg[3]), tTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
-                        evt.nEventType = arg[2] == "MOTION" ? XNS_EVENT_MOTION : arg[2] == "ALARM_IN" ? XNS_EVENT_ALARM_IN : arg[2] == "ALARM_OUT" ? XNS_EVENT_ALARM_OUT : arg[2] == "RECORD" ? XNS_EVENT_RECORD : XNS_EVENT_VIDEO_LOSS;
-                        m_OnEvent(&evt);
+                        if (m_dicEvent.TryGetValue(arg[2], out evt.nEventType))
+                            m_OnEvent(&evt);
                     }
                     else if (arg[0] == "FRAME")
                     {
