@@ -353,8 +353,8 @@ namespace DllDeviceMan
         public int Req_TalkControl(RequestObj ReqObj)
         {
             MediaTalkCtrl Ctrl = (MediaTalkCtrl)ReqObj.m_lstData[0];
-            uint nChannel;
-            DeviceSession pSess = GetCameraDevice(Ctrl.m_lstEntry[0].m_Uuid, out nChannel);
+            uint nChannel = 0;
+            DeviceSession pSess = Ctrl.m_lstEntry.Count > 0 ? GetCameraDevice(Ctrl.m_lstEntry[0].m_Uuid, out nChannel) : null;
             if (pSess == null)
             {
                 ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;

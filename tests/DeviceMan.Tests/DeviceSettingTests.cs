@@ -143,6 +143,20 @@ namespace DeviceMan.Tests
         }
 
         [Fact]
+        public void TalkStatusStartsTalkAtTheDevice()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                string strCamera = (string)JobTests.Connect(gw, console, Guid.NewGuid())[1]["Uuid"];
+                RES_CODE nRes;
+                console.Ask(REQ_TYPE.CMD_MEDIA_TALK, SUB_REQ_TYPE.NONE, "[{\"TypeName\":\"MediaTalkCtrl\",\"Control\":1,\"EntryList\":[{\"Uuid\":\"" + strCamera + "\"}]}]", out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+                Assert.Contains("TALK 1 START", gw.m_Device.Received);
+            }
+        }
+
+        [Fact]
         public void DashOpenWritesFramesUnderTheOutputFolder()
         {
             string strDir = Path.Combine(Path.GetTempPath(), "mg-dash-" + Guid.NewGuid().ToString("N"));
