@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using CommonLib;
 using CommonLib.Network;
 using Newtonsoft.Json.Linq;
+using VnpServer;
 using Xunit;
 
 namespace DeviceMan.Tests
@@ -209,6 +211,24 @@ namespace DeviceMan.Tests
                     Thread.Sleep(100);
                 Assert.Contains("CMD(VIDEO_DEFOCUSED/NONE),UUID(" + strCamera, gw.Log);
                 Assert.Contains("CMD(CAMERA_OFF/NONE),UUID(" + strCamera, gw.Log);
+            }
+        }
+
+        [Fact]
+        public void MediaServerMotionNamesItsCamera()
+        {
+            using (VnpStandIn ms = new VnpStandIn())
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                ms.Start(IPAddress.Loopback);
+                RES_CODE nRes;
+                JArray reply = JArray.Parse(console.Ask(REQ_TYPE.CMD_DEVICE_CONNECT, SUB_REQ_TYPE.REGISTER, "[{\"TypeName\":\"Recorder\",\"RecorderType\":" + (int)RECORDER_TYPE.MediaServer + ",\"Uuid\":\"" + Guid.NewGuid() + "\",\"NetInfo\":{\"m_lstAddress\":{\"DEVICE_CONTROL\":\"127.0.0.1\"},\"m_lstPort\":{\"DEVICE_CONTROL\":" + ms.MasterPort + "},\"m_arrAdditionalPassword\":[\"" + ms.Password + "\",null,null]}}]", out nRes, 30000));
+                Guid sm = Guid.NewGuid();
+                console.Ask(REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.FORCE_ADD_OBJECT, Item("ManagementServer", sm, ",\"m_nEventDiscardDuration\":3"), out nRes);
+                console.Send(REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.OBJECT_MANAGEMENT_SERVER, Item("ManagementServer", sm));
+                ms.ObjectStatus(12, 4, 2, 0x2001);
+                Assert.Contains((string)reply[2]["Uuid"], console.Wait(h => h.nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)EVENT_TYPE.VIDEO_MOTION, out nRes, 15000));
             }
         }
 
