@@ -193,7 +193,7 @@ namespace DllDeviceMan
                         break;
                     case MS_OUTPUT.VIDEO:
                         MediaSession pMedia = m_MedCen.GetMediaSession(o.m_nMediaID, STREAM_TYPE.ST_REALTIME);
-                        // The frame comes after its MEDIA_VIDEO_HEADER, which gives its size.
+                        // The frame comes after its MEDIA_VIDEO_HEADER, which gives its size, codec and recording time.
                         int nHeader = Marshal.SizeOf(typeof(MEDIA_VIDEO_HEADER));
                         if (pMedia == null || o.m_btFrame == null || o.m_btFrame.Length < nHeader)
                             return;
@@ -202,10 +202,12 @@ namespace DllDeviceMan
                         Array.Copy(o.m_btFrame, nHeader, frame.m_btFrame, 0, frame.m_btFrame.Length);
                         frame.m_nWidth = BitConverter.ToUInt16(o.m_btFrame, 4);
                         frame.m_nHeight = BitConverter.ToUInt16(o.m_btFrame, 6);
-                        frame.m_nCodecType = CODEC_TYPE.H264;
+                        // Module1 gives the header's codec as its flag; the server's codec 1 is H.264, others are not known here.
+                        frame.m_nCodecType = o.m_nCodecType == Module1.vnp2xns_CodecType(1) ? CODEC_TYPE.H264 : CODEC_TYPE.NONE;
                         frame.m_nFrameType = o.m_nFrameType == Module1.vnp2xns_FrameType(1) ? FRAME_TYPE.FRAME_TYPE_I : FRAME_TYPE.FRAME_TYPE_P;
                         frame.m_nSequence = ++pMedia.m_nVideoSequence;
-                        frame.m_tRecTime = ToSystemTime(TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, pMedia.m_TzInfo.GetTimeZoneInfo()));
+                        DateTime tFrame = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(BitConverter.ToInt64(o.m_btFrame, 12)).AddMilliseconds(BitConverter.ToUInt32(o.m_btFrame, 20));
+                        frame.m_tRecTime = ToSystemTime(TimeZoneInfo.ConvertTimeFromUtc(tFrame, pMedia.m_TzInfo.GetTimeZoneInfo()));
                         MediaObj MedObj = new MediaObj();
                         MedObj.m_Uuid = pMedia.m_Uuid;
                         MedObj.m_nMediaID = pMedia.m_nMediaID;
@@ -297,7 +299,8 @@ namespace DllDeviceMan
 
         /// <summary>
         /// Marks the device connected in the data center and its cameras (one per MsCamera of the
-        /// object list, the OID as the list gives it, those registered before kept), added to lstData.
+        /// object list, the OID as the list gives it, those registered before kept, connected as the
+        /// server reports them: bit 1 of MakeMsCamera's status), added to lstData.
         /// </summary>
         private void StoreMsDevice(MsDeviceSession pSess, BaseComponent pDevice, List<BaseObj> lstData)
         {
@@ -319,7 +322,7 @@ namespace DllDeviceMan
                     pCamera.m_lstTempParam[TEMP_PARAM_KEY.OID] = msCamera.OID;
                     m_DataCenter.AddChannel(ref pCamera);
                 }
-                pCamera.Status |= ENTITY_STATUS.CONNECTED;
+                pCamera.Status = (msCamera.MsUnit.Status & 1) != 0 ? pCamera.Status | ENTITY_STATUS.CONNECTED : pCamera.Status & ~ENTITY_STATUS.CONNECTED;
                 pCamera.Disable = false;
                 m_DataCenter.UpdateChannel(pCamera);
                 lstData.Add(pCamera);
@@ -332,7 +335,8 @@ namespace DllDeviceMan
         /// back (bit 1 of MakeMsCamera's status against the stored camera) as video loss or its release
         /// with the camera, motion (a camera whose event kind, the low word of EventStatus, is 1) and an
         /// alarm in turned on (object type 06, sub-index 1, of the camera at the same activate index);
-        /// their ends are not passed on. Of the server itself (any other event code):
+        /// their ends are not passed on; any other report of a camera (its update) as the server's
+        /// RES_MEDIA_SERVER_STATE with the camera. Of the server itself (any other event code):
         /// RES_MEDIA_SERVER_STATE with the device, the EventCode as its parameter.
         /// </summary>
         private void Evt_MsObject(MsDeviceSession pSess, MsOutput o)
@@ -370,10 +374,15 @@ namespace DllDeviceMan
                 EvtObj.m_nCommand = EVENT_TYPE.VIDEO_MOTION;
             else if (strOID.StartsWith("06") && o.m_nStatus != 0)
                 EvtObj.m_nCommand = EVENT_TYPE.ALARM_IN;
+            else if (strOID.StartsWith("04") && o.m_nCode == (int)EventCode.ObjectEvent)
+            {
+                EvtObj.m_nCommand = EVENT_TYPE.RES_MEDIA_SERVER_STATE;
+                EvtObj.m_lstData.Add(pCamera);
+            }
             else
                 return;
             EvtObj.m_Uuid = pCamera.Uuid;
-            EvtObj.m_nParam = Convert.ToInt32(strOID.Substring(16, 2), 16);
+            EvtObj.m_nParam = EvtObj.m_nCommand == EVENT_TYPE.RES_MEDIA_SERVER_STATE ? o.m_nCode : Convert.ToInt32(strOID.Substring(16, 2), 16);
             m_DevMan.OnEvent(EvtObj);
         }
 

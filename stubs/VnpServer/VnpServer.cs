@@ -9,8 +9,11 @@
 // (master, storage, media) once Certificate is set, and names those ports and the TLS setting in the
 // object list; streams metadata frames when Metadata is set; sends camera disconnect / reconnect,
 // alarm and motion events (ObjectStatus) and events of the server itself (ServerEvent); answers the
-// monitoring info (MonitoringXml), the network drive check, the camera IP install and auto scan. The NVR is object 9 and lists its cameras in activate order
-// (ACTIVATE_CAMERA), each camera naming its 1-based activate index.
+// monitoring info (this machine's CPU and memory use from /proc, or MonitoringXml when set), the
+// network drive check (the drive's status 1 when its path is a folder reached from here, else 0), the
+// camera IP install and auto scan. The NVR is object 9 and lists its cameras in activate order
+// (ACTIVATE_CAMERA), each camera naming its 1-based activate index and its status (bit 0x0001 link
+// up: 1 until an ObjectStatus gives another). Frames carry the codec (1, H.264) and recording time.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,7 +41,8 @@ namespace VnpServer
         public int Heartbeats;
         public bool Metadata;
         public X509Certificate2 Certificate;
-        public string MonitoringXml = "<MONITORING_SERVER_INFO cpu=\"12\" occurence_time=\"0\" total_memory=\"4096\" memory=\"1024\"><MONITORING_APP_INFO name=\"VnpServer\" cpu=\"3\" virtual_bytes=\"100\" working_set_private=\"50\" /></MONITORING_SERVER_INFO>";
+        public string MonitoringXml;     // when set, the monitoring answer as it is
+        public TimeSpan ClockOffset;     // how far the server's clock (its frames' recording time) is from this machine's
         public int MasterSslPort { get; private set; }
         public int StorageSslPort { get; private set; }
         public int MediaSslPort { get; private set; }
@@ -52,6 +56,7 @@ namespace VnpServer
         private readonly List<Client> _masterClients = new List<Client>();
         private readonly List<StorageClient> _storageClients = new List<StorageClient>();
         private readonly Dictionary<uint, string> _names = new Dictionary<uint, string>();
+        private readonly Dictionary<uint, int> _status = new Dictionary<uint, int>();
         private readonly Dictionary<uint, SortedDictionary<int, string>> _presets = new Dictionary<uint, SortedDictionary<int, string>>();
         private readonly List<int[]> _recordings = new List<int[]>();   // uid, start, end (0 = running), type
         private UdpClient _discovery;
@@ -73,7 +78,7 @@ namespace VnpServer
             public ushort Session;
             public Client LiveLink;
             public readonly Dictionary<uint, uint> Streams = new Dictionary<uint, uint>();   // media session -> camera
-            public ushort FrameSequence;
+            public readonly Dictionary<uint, ushort> FrameSequences = new Dictionary<uint, ushort>();   // media session -> its next frame
         }
 
         public IEnumerable<uint> CameraUids { get { return Enumerable.Range(0, CameraCount).Select(i => (uint)(11 + i)); } }
@@ -84,6 +89,7 @@ namespace VnpServer
             foreach (uint uid in CameraUids)
             {
                 _names[uid] = "Camera " + (uid - 10);
+                _status[uid] = 1;
                 _presets[uid] = new SortedDictionary<int, string> { { 1, "Gate" }, { 2, "Door" } };
                 int now = Now();
                 _recordings.Add(new[] { (int)uid, now - 3600, now - 60, 32 });
@@ -178,7 +184,13 @@ namespace VnpServer
         /// </summary>
         public void ObjectStatus(uint uid, byte sub, byte detail, int status)
         {
-            XElement obj = ObjectList().Elements().First(e => (uint)e.Attribute("uid") == uid && (string)e.Attribute("type") != "8");
+            XElement obj = ObjectList().Elements().FirstOrDefault(e => (uint)e.Attribute("uid") == uid && (string)e.Attribute("type") != "8");
+            if (obj == null)
+            {
+                Console.WriteLine("VnpServer: no object {0}", uid);
+                return;
+            }
+            lock (_names) _status[uid] = status;
             obj.SetAttributeValue("status", status);
             obj.SetAttributeValue("event_type", 9);
             byte[] evt = Wire.Event(13, sub, detail, new XElement("OBJECT_LIST", obj));
@@ -249,6 +261,31 @@ namespace VnpServer
             return (string)xml.Attribute("password") == Password ? RES_OK : RES_LOGIN_INVALID_PASSWORD;
         }
 
+        /// <summary>
+        /// This machine's figures as a server's monitoring info: CPU use in percent over 100 ms (of all CPUs,
+        /// and of this process), memory in MB (total and in use) from /proc, this process's memory in KB.
+        /// </summary>
+        private static XElement Monitoring()
+        {
+            Func<long[]> cpuTimes = () =>
+            {
+                long[] ticks = File.ReadLines("/proc/stat").First().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Take(8).Select(long.Parse).ToArray();
+                return new[] { ticks.Sum(), ticks[3] + ticks[4] };
+            };
+            System.Diagnostics.Process self = System.Diagnostics.Process.GetCurrentProcess();
+            long[] first = cpuTimes();
+            TimeSpan selfFirst = self.TotalProcessorTime;
+            Thread.Sleep(100);
+            long[] second = cpuTimes();
+            self.Refresh();
+            long total = Math.Max(1, second[0] - first[0]);
+            Dictionary<string, long> mem = File.ReadLines("/proc/meminfo").Select(l => l.Split(new[] { ' ', ':' }, StringSplitOptions.RemoveEmptyEntries)).ToDictionary(f => f[0], f => long.Parse(f[1]));
+            return new XElement("MONITORING_SERVER_INFO", new XAttribute("cpu", 100 * (total - (second[1] - first[1])) / total), new XAttribute("occurence_time", Now()),
+                new XAttribute("total_memory", mem["MemTotal"] / 1024), new XAttribute("memory", (mem["MemTotal"] - mem["MemAvailable"]) / 1024),
+                new XElement("MONITORING_APP_INFO", new XAttribute("name", "VnpServer"), new XAttribute("cpu", (int)((self.TotalProcessorTime - selfFirst).TotalMilliseconds * 100 / (100 * Environment.ProcessorCount))),
+                    new XAttribute("virtual_bytes", self.VirtualMemorySize64 / 1024), new XAttribute("working_set_private", self.WorkingSet64 / 1024)));
+        }
+
         #region Master
 
         private void ServeMaster(Client client)
@@ -285,13 +322,13 @@ namespace VnpServer
                         client.Send(request.Reply(loggedIn ? RES_OK : RES_NOTCONNECT, null));
                         break;
                     case 110: // monitoring info
-                        client.Send(loggedIn ? new VnpCommand { Command = 110, Session = request.Session, Sequence = request.Sequence, Body = Encoding.UTF8.GetBytes(MonitoringXml) } : request.Reply(RES_NOTCONNECT, null));
+                        client.Send(loggedIn ? new VnpCommand { Command = 110, Session = request.Session, Sequence = request.Sequence, Body = Encoding.UTF8.GetBytes(MonitoringXml ?? Monitoring().ToString(SaveOptions.DisableFormatting)) } : request.Reply(RES_NOTCONNECT, null));
                         break;
-                    case 116: // network drive check: the drive comes back mounted
+                    case 116: // network drive check: the drive comes back mounted (status 1) when its path is a folder reached from here
                         XElement nas = request.Xml;
                         client.Send(request.Reply(loggedIn && nas != null ? RES_OK : RES_NOTCONNECT, nas == null ? null : new XElement("OBJECT_LIST",
                             new XElement("NAS", new XAttribute("uid", 500), new XAttribute("type", 39), new XAttribute("parent_p_uid", NvrUid),
-                                new XAttribute("disk_name", (string)nas.Attribute("disk_name") ?? ""), new XAttribute("nas_path", (string)nas.Attribute("nas_path") ?? ""), new XAttribute("status", 1)))));
+                                new XAttribute("disk_name", (string)nas.Attribute("disk_name") ?? ""), new XAttribute("nas_path", (string)nas.Attribute("nas_path") ?? ""), new XAttribute("status", Directory.Exists((string)nas.Attribute("nas_path") ?? "") ? 1 : 0)))));
                         break;
                     case 31: // auto scan; of cameras (sub 4): the scan of scan_waittime seconds is started
                         XElement scan = request.Sub == 4 ? request.Xml : null;
@@ -341,8 +378,9 @@ namespace VnpServer
         private XElement CameraXml(uint uid, int eventType)
         {
             string name;
-            lock (_names) name = _names[uid];
-            return new XElement("CAMERA", new XAttribute("uid", uid), new XAttribute("type", 4), new XAttribute("event_type", eventType),
+            int status;
+            lock (_names) { name = _names[uid]; status = _status[uid]; }
+            return new XElement("CAMERA", new XAttribute("uid", uid), new XAttribute("type", 4), new XAttribute("event_type", eventType), new XAttribute("status", status),
                 new XAttribute("parent_p_uid", NvrUid), new XAttribute("parent_l_uid", NvrUid), new XAttribute("name", name),
                 new XAttribute("oid", Oid(uid, 0)), new XAttribute("is_activated", 1), new XAttribute("activate_index", uid - 10));
         }
@@ -406,6 +444,7 @@ namespace VnpServer
                             {
                                 if (start && known) client.Streams[session] = uid;
                                 else if (!start) known = client.Streams.Remove(session);
+                                client.FrameSequences.Remove(session);
                             }
                             client.Send(request.Reply(known ? RES_OK : RES_NOTCONNECT, new XElement("CMD_MEDIA_REQUEST", new XAttribute("media_session_id", session),
                                 new XAttribute("uid", uid), new XAttribute("mtype", (int?)xml.Attribute("mtype") ?? 1), new XAttribute("cmd", start ? 1 : 2))));
@@ -512,16 +551,21 @@ namespace VnpServer
                     lock (c.Streams) streams = c.Streams.ToArray();
                     foreach (KeyValuePair<uint, uint> s in streams)
                     {
-                        ushort seq = c.FrameSequence++;
+                        ushort seq;
+                        lock (c.Streams)
+                        {
+                            c.FrameSequences.TryGetValue(s.Key, out seq);
+                            c.FrameSequences[s.Key] = (ushort)(seq + 1);
+                        }
                         bool key = seq % 10 == 0;
                         byte[] frame = new byte[key ? 4000 : 900];
                         frame[3] = 1; frame[4] = (byte)(key ? 0x65 : 0x41);
                         for (int i = 5; i < frame.Length; i++) frame[i] = (byte)(seq + i);
-                        foreach (byte[] p in Wire.Frame(1, s.Key, seq, frame, 640, 360, key, 1400)) link.Send(p);
+                        foreach (byte[] p in Wire.Frame(1, s.Key, seq, frame, 640, 360, key, DateTime.UtcNow + ClockOffset, 1400)) link.Send(p);
                         if (tick % 4 == 0)
-                            foreach (byte[] p in Wire.Frame(2, s.Key, seq, new byte[320], 0, 0, false, 1400)) link.Send(p);
+                            foreach (byte[] p in Wire.Frame(2, s.Key, seq, new byte[320], 0, 0, false, DateTime.UtcNow, 1400)) link.Send(p);
                         if (Metadata && tick % 4 == 2)
-                            foreach (byte[] p in Wire.Frame(4, s.Key, seq, Encoding.UTF8.GetBytes("<Metadata camera=\"" + s.Value + "\" frame=\"" + seq + "\" />"), 0, 0, false, 1400)) link.Send(p);
+                            foreach (byte[] p in Wire.Frame(4, s.Key, seq, Encoding.UTF8.GetBytes("<Metadata camera=\"" + s.Value + "\" frame=\"" + seq + "\" />"), 0, 0, false, DateTime.UtcNow, 1400)) link.Send(p);
                     }
                 }
             }

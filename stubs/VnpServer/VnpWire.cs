@@ -101,10 +101,10 @@ namespace VnpServer
         }
 
         /// <summary>
-        /// The media packets of one frame: mediaType 1 video (28-byte header), 2 audio (40-byte header) or 4 metadata (8-byte header),
-        /// split into payloads of at most chunk bytes.
+        /// The media packets of one frame: mediaType 1 video (28-byte header, codec H.264 and the recording time
+        /// recTime), 2 audio (40-byte header) or 4 metadata (8-byte header), split into payloads of at most chunk bytes.
         /// </summary>
-        public static byte[][] Frame(byte mediaType, uint mediaSession, ushort frameSequence, byte[] frame, ushort width, ushort height, bool keyFrame, int chunk)
+        public static byte[][] Frame(byte mediaType, uint mediaSession, ushort frameSequence, byte[] frame, ushort width, ushort height, bool keyFrame, DateTime recTime, int chunk)
         {
             int lead = mediaType == 1 ? 28 : mediaType == 4 ? 8 : 40;
             byte[] payload = new byte[lead + frame.Length];
@@ -115,9 +115,8 @@ namespace VnpServer
                 BitConverter.GetBytes(height).CopyTo(payload, 6);
                 payload[8] = 1;                         // codec H.264
                 payload[9] = (byte)(keyFrame ? 1 : 2);  // frame type, 1 = key frame
-                DateTime now = DateTime.UtcNow;
-                BitConverter.GetBytes((long)(now - new DateTime(1970, 1, 1)).TotalSeconds).CopyTo(payload, 12);
-                BitConverter.GetBytes((uint)now.Millisecond).CopyTo(payload, 20);
+                BitConverter.GetBytes((long)(recTime - new DateTime(1970, 1, 1)).TotalSeconds).CopyTo(payload, 12);
+                BitConverter.GetBytes((uint)recTime.Millisecond).CopyTo(payload, 20);
             }
             frame.CopyTo(payload, lead);
 

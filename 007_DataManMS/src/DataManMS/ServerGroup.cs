@@ -697,6 +697,11 @@ namespace DataManMS
                     }
                     break;
                 case DataManMS.Enumerations.ResponseCode.MediaLink_OK:
+                    // A storage link that came up after its master was lost again is dropped: left up,
+                    // the master's next login would find it connected and the reconnect would never be
+                    // told. The master's login connects it again.
+                    if (this.masterServer != null && this.storageServer != null && !this.masterServer.IsConnected)
+                        this.storageServer.Disconnect();
                     // MediaReadyEvent or MasterServerReconnectSuccess is raised only once both
                     // links are up, so the host never sees readiness with only one link.
                     if (this.masterServer != null && this.storageServer != null && this.masterServer.IsConnected && this.storageServer.IsConnected)
