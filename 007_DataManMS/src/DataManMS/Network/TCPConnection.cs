@@ -1008,7 +1008,8 @@ namespace DataManMS.Network
 			catch (Exception e)
 			{
 				SolralixDebug.WriteLine(String.Format("[EXCEPTION] TCPConnection::OnThreadReceive [{0}:{1}] : {2}", m_strAddress, GetConnectPort(), e));
-				if (socket != _socket || sslStream != m_SslStream)
+				// A link closed here (Disconnect, a reconnect) is not reported lost: its end was asked for.
+				if (socket != _socket || sslStream != m_SslStream || e is ObjectDisposedException)
 					return;
 
 				// The loss is reported once: a socket closed during a receive can still read as
