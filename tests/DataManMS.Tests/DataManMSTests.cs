@@ -21,7 +21,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class DataManMSTests
+public partial class DataManMSTests
 {
     static readonly ConcurrentQueue<Tuple<int, DeviceEventArgs>> Seen = new ConcurrentQueue<Tuple<int, DeviceEventArgs>>();
     static readonly ConcurrentQueue<MediaStream> Frames = new ConcurrentQueue<MediaStream>();

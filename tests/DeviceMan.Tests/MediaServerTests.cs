@@ -21,7 +21,7 @@ namespace DeviceMan.Tests
         /// <summary>
         /// Registers the stand-in as media server device; the reply: the device and its cameras.
         /// </summary>
-        static JArray Register(Console console, VnpStandIn ms, Guid device)
+        internal static JArray Register(Console console, VnpStandIn ms, Guid device)
         {
             RES_CODE nRes;
             string strReply = console.Ask(REQ_TYPE.CMD_DEVICE_CONNECT, SUB_REQ_TYPE.REGISTER, "[{\"TypeName\":\"Recorder\",\"RecorderType\":" + (int)RECORDER_TYPE.MediaServer + ",\"Uuid\":\"" + device + "\",\"Name\":\"MS\",\"NetInfo\":{\"m_lstAddress\":{\"DEVICE_CONTROL\":\"127.0.0.1\"},\"m_lstPort\":{\"DEVICE_CONTROL\":" + ms.MasterPort + "},\"m_arrAdditionalPassword\":[\"" + ms.Password + "\",null,null]}}]", out nRes, 30000);
