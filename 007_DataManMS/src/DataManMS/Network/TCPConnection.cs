@@ -1008,9 +1008,14 @@ namespace DataManMS.Network
 			catch (Exception e)
 			{
 				SolralixDebug.WriteLine(String.Format("[EXCEPTION] TCPConnection::OnThreadReceive [{0}:{1}] : {2}", m_strAddress, GetConnectPort(), e));
-				if (socket != _socket || sslStream != m_SslStream)
+				// A link closed here (Disconnect, a reconnect) is not reported lost: its end was asked for.
+				if (socket != _socket || sslStream != m_SslStream || e is ObjectDisposedException)
 					return;
 
+				// The loss is reported once: a socket closed during a receive can still read as
+				// connected, and the loop would go on failing and reporting it (each report drops the
+				// master again) until a reconnect; the reconnect starts a new worker.
+				worker.RequestStop();
 				_packet = null;
 				if (m_bUseSSL)
 				{
