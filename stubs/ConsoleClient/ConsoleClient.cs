@@ -1,7 +1,8 @@
 // Stand-in for a console (or the management server) of the media gateway: a small client of the
 // CS protocol as the gateway's ControlSession and MediaSession read it. It logs in on the control
 // port, sends one request given on its command line, optionally logs a media session in on the
-// next port, and prints the replies, events and frames it receives.
+// next port, and prints the replies, events and frames it receives. --file sends a file as the
+// request's extension after the JSON; --save writes a reply's extension (a file) to the path given.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,9 +18,10 @@ namespace ConsoleClient
     public class Program
     {
         private static readonly int m_nHeaderSize = Marshal.SizeOf(typeof(CS_HEADER_PACKET));
+        private static string m_strSave;
 
         /// <summary>
-        /// ConsoleClient host port [--id ID] [--media VIDEO] [--wait seconds] [--param N] [COMMAND [SUBCOMMAND] [json]]
+        /// ConsoleClient host port [--id ID] [--media VIDEO] [--wait seconds] [--param N] [--file PATH] [--save PATH] [COMMAND [SUBCOMMAND] [json]]
         /// </summary>
         public static int Main(string[] args)
         {
@@ -28,6 +30,8 @@ namespace ConsoleClient
             string strMedia = TakeOption(lstArg, "--media", null);
             int nWait = int.Parse(TakeOption(lstArg, "--wait", "2"));
             int nParam = int.Parse(TakeOption(lstArg, "--param", "0"));
+            string strFile = TakeOption(lstArg, "--file", null);
+            m_strSave = TakeOption(lstArg, "--save", null);
             string strHost = lstArg[0];
             int nPort = int.Parse(lstArg[1]);
 
@@ -73,7 +77,7 @@ namespace ConsoleClient
                 {
                     REQ_TYPE nCommand = (REQ_TYPE)Enum.Parse(typeof(REQ_TYPE), lstArg[2]);
                     SUB_REQ_TYPE nSub = lstArg.Count > 3 ? (SUB_REQ_TYPE)Enum.Parse(typeof(SUB_REQ_TYPE), lstArg[3]) : SUB_REQ_TYPE.NONE;
-                    Send(stream, CS_PACKET_TYPE.CS_PACKET_JSON, nCommand, nSub, 2, lstArg.Count > 4 ? lstArg[4] : "[]", nParam);
+                    Send(stream, CS_PACKET_TYPE.CS_PACKET_JSON, nCommand, nSub, 2, lstArg.Count > 4 ? lstArg[4] : "[]", nParam, strFile == null ? null : File.ReadAllBytes(strFile));
                 }
 
                 control.ReceiveTimeout = nWait * 1000;
@@ -100,16 +104,18 @@ namespace ConsoleClient
             return strValue;
         }
 
-        private static void Send(Stream stream, CS_PACKET_TYPE nType, REQ_TYPE nCommand, SUB_REQ_TYPE nSub, uint nSeqID, string strJson, int nParam = 0)
+        private static void Send(Stream stream, CS_PACKET_TYPE nType, REQ_TYPE nCommand, SUB_REQ_TYPE nSub, uint nSeqID, string strJson, int nParam = 0, byte[] btExt = null)
         {
             RequestObj req = new RequestObj(nCommand, nSub);
             req.m_nSeqID = nSeqID;
             req.m_nParam = nParam;
             byte[] btBody = Encoding.UTF8.GetBytes(strJson);
             CS_HEADER_PACKET header = new CS_HEADER_PACKET();
-            header.SetHeader(0, nType, req, btBody.Length);
+            header.SetHeader(0, nType, req, btBody.Length, btExt == null ? 0 : btExt.Length);
             byte[] btPacket = CS_HEADER_PACKET.Binary_StructuresToBytes(header, btBody);
             stream.Write(btPacket, 0, btPacket.Length);
+            if (btExt != null)
+                stream.Write(btExt, 0, btExt.Length);
         }
 
         private static string Read(Stream stream, out CS_HEADER_PACKET header)
@@ -142,6 +148,9 @@ namespace ConsoleClient
             }
 
             string strBody = header.nBodyType == CS_PACKET_TYPE.CS_PACKET_LEGACY_BINARY ? "" : Encoding.UTF8.GetString(btBody, 0, header.nBodySize);
+            if (m_strSave != null && header.nBodyType == CS_PACKET_TYPE.CS_PACKET_JSON && header.nExtBodySize > 0)
+                using (FileStream file = new FileStream(m_strSave, FileMode.Create, FileAccess.Write))
+                    file.Write(btBody, header.nBodySize, header.nExtBodySize);
             lock (m_nHeaderSize.GetType())
                 Console.WriteLine("[{0}] {1} {2}/{3} session {4} seq {5} result {6} ext {7}: {8}", strLink,
                                   header.nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT ? "EVENT" : "REPLY",

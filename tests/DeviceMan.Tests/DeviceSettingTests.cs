@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using System.Threading;
 using CommonLib;
 using CommonLib.Network;
@@ -30,14 +31,14 @@ namespace DeviceMan.Tests
             {
                 Guid device = Guid.NewGuid();
                 JobTests.Connect(gw, console, device);
-                string strFile = Path.Combine(gw.m_strDir, "nvr.cfg");
                 RES_CODE nRes;
-                console.Ask(REQ_TYPE.CMD_CONFIG_EXPORT, SUB_REQ_TYPE.NONE, Item("CfgExport", device, ",\"FileName\":\"nvr.cfg\",\"m_strFileName\":\"" + strFile + "\""), out nRes);
+                console.Ask(REQ_TYPE.CMD_CONFIG_EXPORT, SUB_REQ_TYPE.NONE, Item("CfgExport", device, ",\"FileName\":\"nvr.cfg\""), out nRes);
                 Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
-                Assert.StartsWith("name=NVR;", File.ReadAllText(strFile));
+                string strConfig = Encoding.UTF8.GetString(console.m_btExt);
+                Assert.StartsWith("name=NVR;", strConfig);
 
-                File.WriteAllText(strFile, File.ReadAllText(strFile).Replace("name=NVR;", "name=NVR-B;"));
-                console.Ask(REQ_TYPE.CMD_CONFIG_IMPORT, SUB_REQ_TYPE.NONE, Item("CfgImport", device, ",\"FileName\":\"nvr.cfg\",\"m_strFileName\":\"" + strFile + "\",\"m_nChannelType\":4097"), out nRes);
+                byte[] btConfig = Encoding.UTF8.GetBytes(strConfig.Replace("name=NVR;", "name=NVR-B;"));
+                console.Ask(REQ_TYPE.CMD_CONFIG_IMPORT, SUB_REQ_TYPE.NONE, Item("CfgImport", device, ",\"FileName\":\"nvr.cfg\",\"FileSize\":" + btConfig.Length + ",\"m_nChannelType\":4097"), out nRes, 10000, btConfig);
                 Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
                 Assert.Equal("NVR-B", gw.m_Device.Name);
             }
@@ -51,13 +52,12 @@ namespace DeviceMan.Tests
             {
                 Guid device = Guid.NewGuid();
                 JobTests.Connect(gw, console, device);
-                string strFile = Path.Combine(gw.m_strDir, "fw.bin");
-                File.WriteAllBytes(strFile, Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray());
+                byte[] btFirmware = Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray();
                 RES_CODE nRes;
-                JArray reply = JArray.Parse(console.Ask(REQ_TYPE.CMD_SW_UPLOAD, SUB_REQ_TYPE.NONE, Item("SwUpgrade", device, ",\"FileName\":\"fw.bin\",\"m_strFileName\":\"" + strFile + "\",\"m_nChannelType\":4097"), out nRes));
+                JArray reply = JArray.Parse(console.Ask(REQ_TYPE.CMD_SW_UPLOAD, SUB_REQ_TYPE.NONE, Item("SwUpgrade", device, ",\"FileName\":\"fw.bin\",\"FileSize\":5000,\"IsSendFile\":true,\"m_nChannelType\":4097"), out nRes, 10000, btFirmware));
                 Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
                 Assert.Equal(100, (int)reply[0]["Progress"]);
-                Assert.Equal(File.ReadAllBytes(strFile), gw.m_Device.Firmware);
+                Assert.Equal(btFirmware, gw.m_Device.Firmware);
             }
         }
 

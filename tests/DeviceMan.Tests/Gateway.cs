@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -33,7 +34,7 @@ namespace DeviceMan.Tests
             m_nPort = FreePort();
             int nScanPort = FreePort();
             m_Device.Start(0, nScanPort);
-            File.WriteAllText(Path.Combine(m_strDir, "gw.ini"), string.Format("LogFile=gw.log\nMGPort={0}\nSSLPort={1}\nDeviceScanAddress=127.0.0.1\nDeviceScanPort={2}\n", m_nPort, FreePort(), nScanPort) + strSettings);
+            File.WriteAllText(Path.Combine(m_strDir, "gw.ini"), string.Format("LogFile=gw.log\nMGPort={0}\nSSLPort={1}\nDeviceScanAddress=127.0.0.1\nDeviceScanPort={2}\nPath={3}\n", m_nPort, FreePort(), nScanPort, m_strDir) + strSettings);
 
             ProcessStartInfo psi = new ProcessStartInfo("mono", "MediaGateway.exe \"" + Path.Combine(m_strDir, "gw.ini") + "\"");
             psi.UseShellExecute = false;
@@ -92,6 +93,7 @@ namespace DeviceMan.Tests
         TcpClient m_Control, m_Media;
         public uint m_nSessID;
         uint m_nSeqID = 1;
+        public byte[] m_btExt;
 
         public Console(int nPort)
         {
@@ -102,14 +104,15 @@ namespace DeviceMan.Tests
             m_nSessID = header.nSessID;
         }
 
-        public void Send(REQ_TYPE nCommand, SUB_REQ_TYPE nSub, string strJson)
+        /// <param name="btExt">the packet's extension after the JSON (a file)</param>
+        public void Send(REQ_TYPE nCommand, SUB_REQ_TYPE nSub, string strJson, byte[] btExt = null)
         {
             RequestObj req = new RequestObj(nCommand, nSub);
             req.m_nSeqID = m_nSeqID++;
             byte[] btBody = Encoding.UTF8.GetBytes(strJson);
             CS_HEADER_PACKET header = new CS_HEADER_PACKET();
-            header.SetHeader(0, CS_PACKET_TYPE.CS_PACKET_JSON, req, btBody.Length);
-            byte[] btPacket = CS_HEADER_PACKET.Binary_StructuresToBytes(header, btBody);
+            header.SetHeader(0, CS_PACKET_TYPE.CS_PACKET_JSON, req, btBody.Length, btExt == null ? 0 : btExt.Length);
+            byte[] btPacket = CS_HEADER_PACKET.Binary_StructuresToBytes(header, btExt == null ? btBody : btBody.Concat(btExt).ToArray());
             m_Control.GetStream().Write(btPacket, 0, btPacket.Length);
         }
 
@@ -117,14 +120,14 @@ namespace DeviceMan.Tests
         /// Sends a request and waits for its reply (events on the way are skipped): the result
         /// and the reply's JSON; null JSON when none came within nWait ms.
         /// </summary>
-        public string Ask(REQ_TYPE nCommand, SUB_REQ_TYPE nSub, string strJson, out RES_CODE nRes, int nWait = 10000)
+        public string Ask(REQ_TYPE nCommand, SUB_REQ_TYPE nSub, string strJson, out RES_CODE nRes, int nWait = 10000, byte[] btExt = null)
         {
-            Send(nCommand, nSub, strJson);
+            Send(nCommand, nSub, strJson, btExt);
             return Wait(h => h.nBodyType != CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)nCommand, out nRes, nWait);
         }
 
         /// <summary>
-        /// The body of the next control packet that matches; null after nWait ms.
+        /// The body of the next control packet that matches (its extension in m_btExt); null after nWait ms.
         /// </summary>
         public string Wait(Func<CS_HEADER_PACKET, bool> match, out RES_CODE nRes, int nWait = 10000)
         {
@@ -139,6 +142,7 @@ namespace DeviceMan.Tests
                 if (match(header))
                 {
                     nRes = (RES_CODE)header.nResCode;
+                    m_btExt = btBody.Skip(header.nBodySize).ToArray();
                     return Encoding.UTF8.GetString(btBody, 0, header.nBodySize);
                 }
             }
