@@ -50,6 +50,9 @@ namespace RtspServer.Tests
                 int nPort = Gateway.FreePort();
                 client.Ask("SETUP", strUrl + "/0", "Transport: RTP/AVP;unicast;client_port=" + nPort + "-" + (nPort + 1) + "\r\n");
                 Assert.StartsWith("RTSP/1.0 200", client.Ask("PLAY", strUrl, "Session: 3\r\n"));
+                // PLAY is answered before the hub's open reaches the device.
+                for (int i = 0; i < 100 && gw.m_Device.OpenStreams == 0; i++)
+                    Thread.Sleep(100);
                 Assert.Equal(1, gw.m_Device.OpenStreams);
                 Assert.StartsWith("RTSP/1.0 200", client.Ask("TEARDOWN", strUrl, "Session: 3\r\n"));
                 Assert.True(gw.StreamsClosed());
