@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using DataManMS;
 using DataManMS.EventArgs;
 using DataManMS.Structs;
@@ -489,8 +490,8 @@ internal static unsafe partial class Module1
     internal static unsafe void ou(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.GetSSLConfig_OK); }
     internal static unsafe void ov(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.DiskInfoList_OK); }
 
-    // A pair the module numbers but DataManMS does not raise.
-    internal static unsafe void ow(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e); }
+    // The schedule list (5/12; Data: its XML).
+    internal static unsafe void ow(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.GetDashSchedule_OK); }
 
     // Camera requests of the Execute* family (image, tracking, focus, normalized PTZ, defog, alarm-out setup).
     internal static unsafe void ox(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.CameraRequest_OK); }
@@ -516,6 +517,17 @@ internal static unsafe partial class Module1
             return 5;
         }
         return 0;
+    }
+
+    /// <summary>
+    /// The hub's other configurations of the media server (get 5 / add 6 / delete 7 / set 8 with their
+    /// sub-command): the XML, and the binary data after it (an SSL certificate), go to the server as
+    /// they are. Returns 5 when the request could not go out, otherwise 0; the reply answers it.
+    /// </summary>
+    internal static unsafe uint ConfigMediaServer(CDevice* e, xns_ms_config_tag* obj, ReqSeq* currentSeq, uint command, uint subCommand, string xml, byte[] data)
+    {
+        byte[] body = xml == null ? null : Encoding.UTF8.GetBytes(xml);
+        return DataManager.DM.RequestMediaServerConfig(ConnectionId(e), (VNPE_COMMAND_ID)command, (VNPE_SUB_COMMAND_ID)subCommand, body, data, *((ushort*)currentSeq)) ? 0u : 5u;
     }
 
     #endregion

@@ -106,6 +106,17 @@ namespace DllDeviceMan
                 case VNPE_COMMAND_ID.CMD_NAS_CONNECTION_CHECK:
                     nRes = Module1.ConfigCheckNasConnection(pSess.m_pDevice, null, pSeq, Config.m_strXmlData);
                     break;
+                // The hub's pushes (SET_MS_CONFIG, UPDATE_MS_CONFIG, COMMON_RECORDING_SERVER_CONFIG):
+                // settings, SSL with its certificate, schedules and holidays; of the gets only the schedule list.
+                case VNPE_COMMAND_ID.CMD_GET_OBJECT:
+                    if (Config.m_nMsSubCommand == (uint)VNPE_SUB_COMMAND_ID.VNPE_SUB_GET_DASH_SCHEDULE)
+                        goto case VNPE_COMMAND_ID.VNPE_COMMAND_SET;
+                    break;
+                case VNPE_COMMAND_ID.CMD_ADD_OBJECT:
+                case VNPE_COMMAND_ID.CMD_DELETE_OBJECT:
+                case VNPE_COMMAND_ID.VNPE_COMMAND_SET:
+                    nRes = Module1.ConfigMediaServer(pSess.m_pDevice, null, pSeq, Config.m_nMsCommand, Config.m_nMsSubCommand, Config.m_strXmlData, Config.m_btMsBinaryData);
+                    break;
             }
             if (nRes == 0)
                 return 0;

@@ -11,7 +11,8 @@
 // alarm and motion events (ObjectStatus) and events of the server itself (ServerEvent); answers the
 // monitoring info (this machine's CPU and memory use from /proc, or MonitoringXml when set), the
 // network drive check (the drive's status 1 when its path is a folder reached from here, else 0), the
-// camera IP install and auto scan. The NVR is object 9 and lists its cameras in activate order
+// camera IP install and auto scan. It keeps what the gateway sets (Configure): schedules, holidays, the
+// event discard duration, SSL use and certificate, and answers the schedule list with the schedules held. The NVR is object 9 and lists its cameras in activate order
 // (ACTIVATE_CAMERA), each camera naming its 1-based activate index and its status (bit 0x0001 link
 // up: 1 until an ObjectStatus gives another). Frames carry the codec (1, H.264) and recording time.
 using System;
@@ -24,6 +25,7 @@ using System.Net.Sockets;
 using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml.Linq;
 
@@ -31,7 +33,7 @@ namespace VnpServer
 {
     public class VnpStandIn : IDisposable
     {
-        public const uint RES_OK = 0, RES_LOGIN_INVALID_ID = 0x1001, RES_LOGIN_INVALID_PASSWORD = 0x1002, RES_NOTCONNECT = 0x1008, RES_MEDIA_NO_SESSION = 0x1101;
+        public const uint RES_OK = 0, RES_FAILED = 1, RES_LOGIN_INVALID_ID = 0x1001, RES_LOGIN_INVALID_PASSWORD = 0x1002, RES_NOTCONNECT = 0x1008, RES_MEDIA_NO_SESSION = 0x1101;
         public const uint NvrUid = 9;   // the media-server module looks the NVR up as object 9
 
         public string User = "admin";
@@ -43,6 +45,9 @@ namespace VnpServer
         public X509Certificate2 Certificate;
         public string MonitoringXml;     // when set, the monitoring answer as it is
         public TimeSpan ClockOffset;     // how far the server's clock (its frames' recording time) is from this machine's
+        public uint DiscardDuration;     // kept as the gateway sets them
+        public bool UseSsl;
+        public byte[] SslCertificate;
         public int MasterSslPort { get; private set; }
         public int StorageSslPort { get; private set; }
         public int MediaSslPort { get; private set; }
@@ -59,6 +64,9 @@ namespace VnpServer
         private readonly Dictionary<uint, int> _status = new Dictionary<uint, int>();
         private readonly Dictionary<uint, SortedDictionary<int, string>> _presets = new Dictionary<uint, SortedDictionary<int, string>>();
         private readonly List<int[]> _recordings = new List<int[]>();   // uid, start, end (0 = running), type
+        private readonly List<XElement> _schedules = new List<XElement>();   // MsSchedule, MsUnit/UID the server's id of it
+        private XElement[] _holidays = new XElement[0];
+        private uint _nextScheduleUid = 1000;
         private UdpClient _discovery;
         private volatile bool _stopped;
         private int _nextSession;
@@ -80,6 +88,8 @@ namespace VnpServer
             public readonly Dictionary<uint, uint> Streams = new Dictionary<uint, uint>();   // media session -> camera
             public readonly Dictionary<uint, ushort> FrameSequences = new Dictionary<uint, ushort>();   // media session -> its next frame
         }
+
+        public XElement[] Schedules { get { lock (_schedules) return _schedules.ToArray(); } }
 
         public IEnumerable<uint> CameraUids { get { return Enumerable.Range(0, CameraCount).Select(i => (uint)(11 + i)); } }
 
@@ -337,8 +347,11 @@ namespace VnpServer
                     case 32: // camera IP install
                         client.Send(request.Reply(loggedIn && request.Xml != null && (string)request.Xml.Attribute("ip_addr") != null ? RES_OK : RES_NOTCONNECT, null));
                         break;
-                    case 5: // get object: 1 object list, 2 disk info list
-                        client.Send(request.Reply(loggedIn ? RES_OK : RES_NOTCONNECT, request.Sub == 1 ? ObjectList() : new XElement("OBJECT_LIST")));
+                    case 5: // get object: 1 object list, 12 schedule list, 2 disk info list
+                        client.Send(request.Reply(loggedIn ? RES_OK : RES_NOTCONNECT, request.Sub == 1 ? ObjectList() : request.Sub == 12 ? new XElement("ObjectList", Schedules) : new XElement("OBJECT_LIST")));
+                        break;
+                    case 6: case 7: case 8: // add / delete / set
+                        client.Send(request.Reply(!loggedIn ? RES_NOTCONNECT : Configure(request) ? RES_OK : RES_FAILED, null));
                         break;
                     default:
                         client.Send(request.Reply(loggedIn ? RES_OK : RES_NOTCONNECT, null));
@@ -346,6 +359,49 @@ namespace VnpServer
                 }
             }
             lock (_masterClients) _masterClients.Remove(client);
+        }
+
+        /// <summary>
+        /// Keeps what the gateway adds (6), deletes (7) or sets (8): schedules (sub 12; an added one gets
+        /// the server's uid, an update or delete names it by that uid), the holidays (13, the whole list),
+        /// the event discard duration (60), SSL use and certificate (70, CertFileSize bytes after the
+        /// XML). False when the XML is not readable or names no schedule held; other subs are taken.
+        /// </summary>
+        private bool Configure(VnpCommand request)
+        {
+            try
+            {
+                Match cert = Regex.Match(Encoding.ASCII.GetString(request.Body), "<CertFileSize>(\\d+)</CertFileSize>");
+                int size = request.Sub == 70 && cert.Success ? int.Parse(cert.Groups[1].Value) : 0;
+                XElement xml = size == 0 ? request.Xml : XElement.Parse(Encoding.UTF8.GetString(request.Body, 0, request.Body.Length - size));
+                lock (_schedules)
+                {
+                    switch (request.Command * 100 + request.Sub)
+                    {
+                        case 612:
+                            if (xml.Element("MsUnit") == null) xml.AddFirst(new XElement("MsUnit"));
+                            xml.Element("MsUnit").SetElementValue("UID", ++_nextScheduleUid);
+                            _schedules.Add(xml);
+                            break;
+                        case 712: case 812:
+                            XElement held = _schedules.FirstOrDefault(e => (uint)e.Element("MsUnit").Element("UID") == (uint)xml.Element("MsUnit").Element("UID"));
+                            if (held == null) return false;
+                            _schedules[_schedules.IndexOf(held)] = xml;
+                            if (request.Command == 7) _schedules.Remove(xml);
+                            break;
+                        case 613: _holidays = xml.Elements("Holiday").ToArray(); break;
+                        case 860: DiscardDuration = (uint)xml.Element("EventDiscardDuration"); break;
+                        case 870:
+                            UseSsl = (uint)xml.Element("MsSSLCfg").Element("UseSSL") != 0;
+                            SslCertificate = request.Body.Skip(request.Body.Length - size).ToArray();
+                            break;
+                    }
+                    Console.WriteLine("VnpServer: {0}/{1} kept: {2} schedule(s) [{3}], {4} holiday(s), discard duration {5}, SSL {6} ({7} certificate bytes)", request.Command, request.Sub,
+                        _schedules.Count, string.Join(" ", _schedules.Select(e => (string)e.Element("GUID"))), _holidays.Length, DiscardDuration, UseSsl ? 1 : 0, SslCertificate == null ? 0 : SslCertificate.Length);
+                }
+                return true;
+            }
+            catch (Exception) { return false; }
         }
 
         private XElement ObjectList()

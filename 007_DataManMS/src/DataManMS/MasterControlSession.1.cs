@@ -197,6 +197,27 @@ namespace DataManMS
             });
         }
 
+        /// <summary>
+        /// The schedule list (get object, sub-command 12): its XML as the server sent it.
+        /// </summary>
+        private void OnResultToGetDashSchedule(Packet<VNP_CMD_HEADER> packet)
+        {
+            VNP_CMD_HEADER header = packet.PacketHeader;
+            int headerSize = Marshal.SizeOf(typeof(VNP_CMD_HEADER));
+            byte[] body = new byte[Math.Max(0, Math.Min((int)header.length, packet.PacketStreamLength - headerSize))];
+            Array.Copy(packet.PacketStream, headerSize, body, 0, body.Length);
+            bool success = header.rescode == (uint)VNPE_RESPONSE_CODE.VNPE_OK;
+            FireResponse(new DeviceEventArgs()
+            {
+                Seq = header.sequence,
+                ResponseCode = success ? ResponseCode.GetDashSchedule_OK : ResponseCode.GetDashSchedule_Failed,
+                Description = VnpResCodeToDescription((VNPE_RESPONSE_CODE)header.rescode),
+                Data = body,
+                Command = header.command,
+                SubCommand = header.command_sub
+            });
+        }
+
         private void OnResultToCreateObject(Packet<VNP_CMD_HEADER> packet) { OnResultToObjectCommand(packet, ResponseCode.CreateObject_OK, ResponseCode.CreateObject_Failed); }
 
         /// <summary>

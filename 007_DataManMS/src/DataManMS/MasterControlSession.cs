@@ -79,7 +79,7 @@ namespace DataManMS
                         }
                     case VNPE_COMMAND_ID.CMD_GET_OBJECT:
                         {
-                            // Only four sub-commands are handled for CMD_GET_OBJECT. Any other
+                            // Only five sub-commands are handled for CMD_GET_OBJECT. Any other
                             // sub-command is dropped.
                             if (packHdr.command_sub == (byte)VNPE_SUB_COMMAND_ID.CMD_SUB_OBJECT_LIST)
                             {
@@ -96,6 +96,10 @@ namespace DataManMS
                             else if (packHdr.command_sub == (byte)VNPE_SUB_COMMAND_ID.CMD_SUB_SSL_CONFIG)
                             {
                                 onResultToGetSSLConfig(response);
+                            }
+                            else if (packHdr.command_sub == (byte)VNPE_SUB_COMMAND_ID.VNPE_SUB_GET_DASH_SCHEDULE)
+                            {
+                                OnResultToGetDashSchedule(response);
                             }
                             break;
                         }

@@ -240,6 +240,16 @@ namespace DataManMSLib
             if (serverGroup != null)
                 serverGroup.RequestMaster(VNPE_COMMAND_ID.CMD_NAS_CONNECTION_CHECK, XMLHelperEx.ObjToXml(nas, "NAS").XmlToArray(), seq);
         }
+
+        /// <summary>
+        /// A configuration of the gateway's own to the master server: command, sub-command, the XML and
+        /// the binary data sent after it (an SSL certificate); false when not connected.
+        /// </summary>
+        public bool RequestMediaServerConfig(int serverGroupID, VNPE_COMMAND_ID cmdID, VNPE_SUB_COMMAND_ID subCmdID, byte[] body, byte[] data, ushort seq)
+        {
+            ServerGroup serverGroup = Find(serverGroupID);
+            return serverGroup != null && serverGroup.RequestMaster(cmdID, subCmdID, body, data, seq);
+        }
         #endregion
 
         #region Requests to the storage server

@@ -213,6 +213,8 @@ namespace DataManMS.Enumerations
         UpdateArchivingSchedule_Failed = 191, DeleteArchivingSchedule_OK = 192, DeleteArchivingSchedule_Failed = 193,
         ChangeVaMappingList_OK = 194, ChangeVaMappingList_Failed = 195, GetSSLConfig_OK = 196, GetSSLConfig_Failed = 197,
         DiskInfoList_OK = 198, DiskInfoList_Failed = 199,
+        // The schedule list (get object, sub-command 12).
+        GetDashSchedule_OK = 200, GetDashSchedule_Failed = 201,
         CameraRequest_OK = 220, CameraRequest_Failed = 221,
     }
 
