@@ -203,14 +203,11 @@ namespace DataManMS
         private void OnResultToGetDashSchedule(Packet<VNP_CMD_HEADER> packet)
         {
             VNP_CMD_HEADER header = packet.PacketHeader;
-            int headerSize = Marshal.SizeOf(typeof(VNP_CMD_HEADER));
-            byte[] body = new byte[Math.Max(0, Math.Min((int)header.length, packet.PacketStreamLength - headerSize))];
-            Array.Copy(packet.PacketStream, headerSize, body, 0, body.Length);
-            bool success = header.rescode == (uint)VNPE_RESPONSE_CODE.VNPE_OK;
+            byte[] body = CopyPayload(packet, header.length);
             FireResponse(new DeviceEventArgs()
             {
                 Seq = header.sequence,
-                ResponseCode = success ? ResponseCode.GetDashSchedule_OK : ResponseCode.GetDashSchedule_Failed,
+                ResponseCode = header.rescode == (uint)VNPE_RESPONSE_CODE.VNPE_OK ? ResponseCode.GetDashSchedule_OK : ResponseCode.GetDashSchedule_Failed,
                 Description = VnpResCodeToDescription((VNPE_RESPONSE_CODE)header.rescode),
                 Data = body,
                 Command = header.command,
