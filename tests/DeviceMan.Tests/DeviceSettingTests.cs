@@ -223,7 +223,7 @@ namespace DeviceMan.Tests
             {
                 ms.Start(IPAddress.Loopback);
                 RES_CODE nRes;
-                JArray reply = JArray.Parse(console.Ask(REQ_TYPE.CMD_DEVICE_CONNECT, SUB_REQ_TYPE.REGISTER, "[{\"TypeName\":\"Recorder\",\"RecorderType\":" + (int)RECORDER_TYPE.MediaServer + ",\"Uuid\":\"" + Guid.NewGuid() + "\",\"NetInfo\":{\"m_lstAddress\":{\"DEVICE_CONTROL\":\"127.0.0.1\"},\"m_lstPort\":{\"DEVICE_CONTROL\":" + ms.MasterPort + "},\"m_arrAdditionalPassword\":[\"" + ms.Password + "\",null,null]}}]", out nRes, 30000));
+                JArray reply = MediaServerTests.Register(console, ms, Guid.NewGuid());
                 Guid sm = Guid.NewGuid();
                 console.Ask(REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.FORCE_ADD_OBJECT, Item("ManagementServer", sm, ",\"m_nEventDiscardDuration\":3"), out nRes);
                 console.Send(REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.OBJECT_MANAGEMENT_SERVER, Item("ManagementServer", sm));
