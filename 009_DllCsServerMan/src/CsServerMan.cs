@@ -516,7 +516,10 @@ namespace DllCsServerMan
                 ControlSession mgmtSession = (m_MgmtUuid == Guid.Empty) ? null : GetControlSession(m_nMgmtSessID);
                 LogManager.OutputDebugString(LOG_TYPE.COMM, this, string.Format("[INFO] CMD({0}/{1}) to the management server : {2}",
                                              ReqObj.m_nCommand, ReqObj.m_nSubCommand, mgmtSession == null ? "not logged in" : "SessID(" + m_nMgmtSessID + ")"));
-                return (mgmtSession == null) ? Consts.ERR_NOTCONNECT : mgmtSession.OnResponse(ReqObj.Copy());
+                int nRet = (mgmtSession == null) ? Consts.ERR_NOTCONNECT : mgmtSession.OnResponse(ReqObj.Copy());
+                // Handed on, not answered: the caller finds no result data in the request when this returns.
+                ReqObj.m_nResCode = (mgmtSession == null) ? RES_CODE.ERR_NOTCONNECT : RES_CODE.RC_OK_NO_DATA;
+                return nRet;
             }
 
             IManInput Input = GetInput(MAN_TYPE.DATACENTER_SERVER);	// Get Input Pointer

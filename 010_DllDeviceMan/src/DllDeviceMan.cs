@@ -163,10 +163,6 @@ namespace DllDeviceMan
 					if (nResSub == SUB_REQ_TYPE.RESP_DISCONNECT_CAMERA)
 						return m_DevCenter.Req_CameraConnect(ReqObj);
 					return m_DevCenter.Req_DeviceUpdate(ReqObj);
-				case REQ_TYPE.SET_MS_CONFIG:
-				case REQ_TYPE.UPDATE_MS_CONFIG:
-				case REQ_TYPE.COMMON_RECORDING_SERVER_CONFIG:
-					return m_DevCenter.Req_MediaServerConfig(ReqObj);
 				// Requests nothing gives the device side a behaviour for: refused as the hub refuses
 				// a request it cannot serve, so the caller is answered.
 				case REQ_TYPE.CMD_RECORD_LIST:

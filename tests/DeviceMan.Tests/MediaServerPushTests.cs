@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Text.RegularExpressions;
 using System.Threading;
 using CommonLib;
 using Newtonsoft.Json.Linq;
@@ -10,35 +11,42 @@ using Xunit;
 namespace DeviceMan.Tests
 {
     /// <summary>
-    /// The hub's media-server configurations go to the server through Module1 and its schedule list comes back.
+    /// The hub's media-server configurations go to the server through Module1: its own pushes at the
+    /// server's connect and a console's schedule; a schedule list read back is not synced while the management
+    /// server's list can't be read at once.
     /// </summary>
     public class MediaServerPushTests
     {
         [Fact]
-        public void PushesReachTheServerAndItsScheduleListComesBackToTheHub()
+        public void PushesReachTheServerAndItsScheduleListIsLeftWithoutTheManagementServersList()
         {
             using (VnpStandIn ms = new VnpStandIn())
             using (Gateway gw = new Gateway())
             using (Console console = new Console(gw.m_nPort))
             {
                 ms.Start(IPAddress.Loopback);
-                Guid device = Guid.NewGuid(), schedule = Guid.NewGuid();
-                MediaServerTests.Register(console, ms, device);
-                Func<int, int, string, string> config = (nCmd, nSub, strXml) => new JArray(new JObject { { "TypeName", "MediaServerConfig" }, { "Uuid", device }, { "MsCommand", nCmd }, { "MsSubCommand", nSub }, { "XmlData", strXml } }).ToString();
+                Guid device = Guid.NewGuid(), schedule = Guid.NewGuid(), sm = Guid.NewGuid();
                 RES_CODE nRes;
-                console.Ask(REQ_TYPE.CMD_MEDIA_SERVER_CONFIG, SUB_REQ_TYPE.NONE, config(8, 60, "<SystemSettingInfo><EventDiscardDuration>7</EventDiscardDuration></SystemSettingInfo>"), out nRes, 30000);
-                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
-                Assert.Equal(7u, ms.DiscardDuration);
+                // The management server stored and registered: the hub pushes its discard duration at the connect.
+                console.Ask(REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.FORCE_ADD_OBJECT, "[{\"TypeName\":\"ManagementServer\",\"Uuid\":\"" + sm + "\",\"m_nEventDiscardDuration\":3}]", out nRes);
+                console.Send(REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.OBJECT_MANAGEMENT_SERVER, "[{\"TypeName\":\"ManagementServer\",\"Uuid\":\"" + sm + "\"}]");
+                MediaServerTests.Register(console, ms, device);
+                // The connect's reply and its event each push the duration and ask for the server's schedule list.
+                Func<int> skips = () => Regex.Matches(gw.Log, "Record Schedule Update Skip").Count;
+                for (int i = 0; i < 100 && skips() < 2; i++) Thread.Sleep(100);
+                Assert.Equal(3u, ms.DiscardDuration);
+                Func<int, int, string, string> config = (nCmd, nSub, strXml) => new JArray(new JObject { { "TypeName", "MediaServerConfig" }, { "Uuid", device }, { "MsCommand", nCmd }, { "MsSubCommand", nSub }, { "XmlData", strXml } }).ToString();
 
-                // An added schedule is held; the hub reads the server's list (sub 12) and, holding no
-                // schedules itself, has the server delete it.
+                // An added schedule is held; the hub reads the server's list (sub 12), but with the management
+                // server not logged in it has no list of its own and leaves the server's as it is.
                 console.Send(REQ_TYPE.CMD_MEDIA_SERVER_CONFIG, SUB_REQ_TYPE.NONE, config(6, 12, "<MsSchedule><GUID>" + schedule + "</GUID><RevisionNumber>1</RevisionNumber></MsSchedule>"));
                 for (int i = 0; i < 100 && ms.Schedules.Length == 0; i++) Thread.Sleep(100);
                 Assert.Equal(schedule.ToString(), (string)ms.Schedules.Single().Element("GUID"));
                 console.Send(REQ_TYPE.CMD_MEDIA_SERVER_CONFIG, SUB_REQ_TYPE.NONE, config(5, 12, ""));
-                for (int i = 0; i < 100 && ms.Schedules.Length > 0; i++) Thread.Sleep(100);
-                Assert.Empty(ms.Schedules);
-                Assert.Contains("DELETE_SCHEDULE  MediaServerUID(" + device + ") MS[GUID(" + schedule + "), Revision(1)]", gw.Log);
+                for (int i = 0; i < 100 && skips() < 3; i++) Thread.Sleep(100);
+                Assert.Equal(3, skips());
+                Assert.Single(ms.Schedules);
+                Assert.DoesNotContain("DELETE_SCHEDULE", gw.Log);
             }
         }
     }
