@@ -43,7 +43,10 @@ namespace ConfigServer
 
         /// <summary>
         /// Registers the units and records of a data file (ConfigServerUnits.txt, beside the tool)
-        /// and takes its option; the file tells its line format.
+        /// and takes its option; the file tells its line format. The local system (system) is
+        /// recorded as a federation entry among the unit records: the user-group tree looks the
+        /// top sites' system up among the unit records and keeps only such an entry under a user
+        /// group.
         /// </summary>
         public void Load(string strPath)
         {
@@ -65,7 +68,8 @@ namespace ConfigServer
                 }
                 int nName = f[0] == "gateway" || f[0] == "recorder" ? 5 : 3;
                 string[] names = string.Join(" ", f.Skip(nName)).Split('|');
-                BaseObj obj = f[0] == "gateway" ? new MediaGateway(uuid, parent)
+                BaseObj obj = f[0] == "system" ? new FederationSiteInfo(uuid, parent) { ConfigType = CONFIGURATION_TYPE.UNIT }
+                            : f[0] == "gateway" ? new MediaGateway(uuid, parent)
                             : f[0] == "recorder" ? new Recorder(uuid, parent, RECORDER_TYPE.NVR)
                             : f[0] == "camera" ? new Camera(uuid, parent)
                             : f[0] == "sensor" ? new Sensor(uuid, parent)

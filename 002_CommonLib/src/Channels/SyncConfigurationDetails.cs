@@ -5,6 +5,7 @@ namespace CommonLib.Channels{
     /// Sync job settings for a federated site; enabled, with a successful last sync, until told
     /// otherwise.
     /// </summary>
+    [Serializable]
     public class  SyncConfigurationDetails{
 
         public string jobName;

@@ -399,8 +399,6 @@ namespace ConfigurationManager.ViewModel
                             lsmodel.Children.Add(smodel);   // 시스템의 자식노드로 사이트 등록
                             smodel.Parent = lsmodel;    // ★트리 표시 순서를 정하려면 UnitModel.Parent에도 부모-자식의 관계가 좀 더 명확히 지정되어야 한다.
                         }
-                        else
-                            siteUnits.Add(smodel);      // with no record of its system, the top site hangs right under the user group (⑤)
                     }
                     else
                     {
