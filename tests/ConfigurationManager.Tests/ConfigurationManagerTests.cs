@@ -136,6 +136,35 @@ public class ConfigurationManagerTests
     }
 
     [Fact]
+    public void DeviceToSitePage_UnitsDeletedAndAddedAtTheServer_DeviceNameOption_ReachItsTree()
+    {
+        var server = App.CreateServer();
+        var messenger = new MessengerService();
+        var configMan = new ConfigurationMan(server, messenger);
+        var page = new DeviceToSiteViewModel(messenger);
+        page.StartService();
+        configMan.Start();
+        Func<EnhancedTreeViewItem> parking = () => page.SiteTree.RootUnits?[0].Children[1];
+        Assert.True(SpinWait.SpinUntil(() => parking()?.Children.Count == 1, 5000));
+        BaseObj rec = configMan.GetUnitWithUID(Id("30")), cam = configMan.GetUnitWithUID(Id("31"));
+
+        // The yard recorder deleted and registered again: its camera granted in the parking goes and comes back.
+        server.DeleteUnits(new List<Guid> { Id("30") });
+        Assert.True(SpinWait.SpinUntil(() => parking().Children.Count == 0, 5000));
+        server.AddObjects(new List<BaseObj> { rec, cam });
+        Assert.True(SpinWait.SpinUntil(() => parking().Children.Count == 1, 5000));
+        UnitModel camNode = (UnitModel)Assert.Single(parking().Children[0].Children);
+        Assert.Equal("Yard", camNode.Name);
+
+        // The server's device-name option: the tree shows the names the devices give.
+        server.UseDeviceName = true;
+        configMan.RequestCall(REQ_TYPE.CONFIG_COMMON, SUB_REQ_TYPE.GET_USE_DEVICENAME, new List<BaseObj>());
+        Assert.True(SpinWait.SpinUntil(() => camNode.Name == "CH1", 5000));
+        Assert.Equal("NVR-0431", ((UnitModel)parking().Children[0]).Name);
+        App.SetUseDeviceName(false);
+    }
+
+    [Fact]
     public void Find_SelectsEachMatchInTurnOnItsOwner()
     {
         var recorder = new UnitModel(new Recorder(Guid.NewGuid(), Guid.Empty, RECORDER_TYPE.NVR) { Name = "NVR" });

@@ -240,9 +240,10 @@ namespace ConfigurationManager.ViewModel
 
     /// <summary>
     /// An assignment page (devices to sites, sites to user groups ...) with its two trees, filled
-    /// from the server's unit list once started; a changed site table or site builds them again
-    /// from the register's units. A find puts the find box (FindViewModel, shown in the page) over
-    /// the tree it names: its search selects that tree's node.
+    /// from the server's unit list once started; units added or deleted at the server, or a changed
+    /// site table or site, build them again from the register's units, and the device-name option
+    /// renames their nodes. A find puts the find box (FindViewModel, shown in the page) over the
+    /// tree it names: its search selects that tree's node.
     /// </summary>
     public class AssignmentPageViewModel : ConfigViewModel
     {
@@ -268,7 +269,10 @@ namespace ConfigurationManager.ViewModel
         public override void StartService()
         {
             messenger.Messenger.Register<Message>("GetUnitList", OnGetUnitList);
+            messenger.Messenger.Register<Message>("AddUnitList", OnAddOrDeleteUnitList);
+            messenger.Messenger.Register<Message>("DeleteUnitList", OnAddOrDeleteUnitList);
             messenger.Messenger.Register<Message>("UpdateUnitList", OnUpdateUnitList);
+            messenger.Messenger.Register<Message>("UseDevicesName", OnChangeUseDeviceNameOption);
         }
 
         public override void StopService()
@@ -279,6 +283,16 @@ namespace ConfigurationManager.ViewModel
         private void OnGetUnitList(Message message)
         {
             SetUnits((IEnumerable<BaseObj>)message.Payload);
+        }
+
+        private void OnAddOrDeleteUnitList(Message message)
+        {
+            SetUnits(DataCenter.GetInstance().GetAllChannelList());
+        }
+
+        private void OnChangeUseDeviceNameOption(Message message)
+        {
+            UpdateDeviceAndCameraNameByUseDeviceNameOption();
         }
 
         private void OnUpdateUnitList(Message message)
@@ -304,6 +318,14 @@ namespace ConfigurationManager.ViewModel
         protected virtual void UpdateUnitList(IEnumerable<BaseObj> units)
         {
             SiteTree.UpdateUnitList(units);
+        }
+
+        /// <summary>
+        /// Shows the names the device-name option gives in the page's trees.
+        /// </summary>
+        protected virtual void UpdateDeviceAndCameraNameByUseDeviceNameOption()
+        {
+            SiteTree.UpdateDeviceAndCameraNameByUseDeviceNameOption();
         }
 
         private void Find(object tree, ObservableCollection<EnhancedTreeViewItem> roots)
@@ -348,6 +370,12 @@ namespace ConfigurationManager.ViewModel
         {
             base.UpdateUnitList(units);
             UserGroupTree.UpdateUnitList(units);
+        }
+
+        protected override void UpdateDeviceAndCameraNameByUseDeviceNameOption()
+        {
+            base.UpdateDeviceAndCameraNameByUseDeviceNameOption();
+            UserGroupTree.UpdateDeviceAndCameraNameByUseDeviceNameOption();
         }
     }
 
