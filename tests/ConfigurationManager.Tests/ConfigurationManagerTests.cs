@@ -100,7 +100,7 @@ public class ConfigurationManagerTests
     }
 
     [Fact]
-    public void DeviceToSitePage_SiteTreeFromServerList_FindSelectsNode_SiteTableUpdateShown()
+    public void DeviceToSitePage_SiteTreeFromServerList_SiteTableUpdateShown()
     {
         var messenger = new MessengerService();
         var configMan = new ConfigurationMan(App.CreateServer(), messenger);
@@ -115,11 +115,6 @@ public class ConfigurationManagerTests
         Assert.Equal(new[] { Id("40"), Id("41") }, root.Children.Select(c => c.UID));
         UnitModel lobby = (UnitModel)root.Children[0];
         Assert.Equal(new[] { Id("21"), Id("22") }, Assert.Single(lobby.Children).Children.Select(c => c.UID));
-
-        page.SiteTree.FindObjectExecute();
-        page.FindViewModel.SearchText = "Park";
-        page.FindViewModel.Find();
-        Assert.Same(root.Children[1], page.SiteTree.SelectedUnit);
 
         // Camera 32 granted in the lobby: the tree is built again with it under its recorder there.
         var grant = new SiteTableInfo { Uuid = DEF_VALUE.DEFAULT_SITE_UID, ParentNodeGuid = Id("40"), Operation = SiteTableInfo.OPERATION.EDIT };

@@ -4,8 +4,7 @@ using System.Windows.Controls;
 namespace ConfigurationManager.View
 {
     /// <summary>
-    /// An assignment page: its trees side by side, each with its commands and selection, and the
-    /// find box of the last tree a find was asked on.
+    /// An assignment page: its trees side by side, each with its commands and selection.
     /// </summary>
     public partial class AssignmentPageView : UserControl
     {

@@ -242,13 +242,14 @@ namespace ConfigurationManager.ViewModel
     /// An assignment page (devices to sites, sites to user groups ...) with its two trees, filled
     /// from the server's unit list once started; units added or deleted at the server, or a changed
     /// site table or site, build them again from the register's units, and the device-name option
-    /// renames their nodes. A find puts the find box (FindViewModel, shown in the page) over the
-    /// tree it names: its search selects that tree's node.
+    /// renames their nodes. A find shows the find window over the tree it names: its search
+    /// selects that tree's node.
     /// </summary>
     public class AssignmentPageViewModel : ConfigViewModel
     {
         protected IMessengerService messenger;
-        private FindObjectViewModel findViewModel;
+        // The open find window's Close (the page holds no WPF type, so it loads where WPF does not).
+        private System.Action closeFindDialog;
 
         public AssignmentPageViewModel() { }
 
@@ -259,12 +260,6 @@ namespace ConfigurationManager.ViewModel
 
         public AssignmentSiteViewModel SiteTree { get; set; }
         public AssignmentUserGroupViewModel UserGroupTree { get; set; }
-
-        public FindObjectViewModel FindViewModel
-        {
-            get { return findViewModel; }
-            private set { findViewModel = value; RaisePropertyChanged("FindViewModel"); }
-        }
 
         public override void StartService()
         {
@@ -328,9 +323,14 @@ namespace ConfigurationManager.ViewModel
             SiteTree.UpdateDeviceAndCameraNameByUseDeviceNameOption();
         }
 
+        /// <summary>
+        /// Shows the find window of the tree (an open one of the page closes).
+        /// </summary>
         private void Find(object tree, ObservableCollection<EnhancedTreeViewItem> roots)
         {
-            FindViewModel = new FindObjectViewModel(roots, tree, null);
+            IDialogService dialog = App.GetContainer().Resolve<IDialogService>();
+            closeFindDialog?.Invoke();
+            closeFindDialog = dialog.ShowWindow(this, new FindObjectViewModel(roots, tree, dialog.GetViewFromViewModel(this))).Close;
         }
 
         public void FindObjectExcute() { Find(SiteTree, SiteTree.RootUnits); }
