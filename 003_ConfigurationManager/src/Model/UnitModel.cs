@@ -101,25 +101,25 @@ namespace ConfigurationManager.Model
         public string Address
         {
             get { return BaseUnit is BaseComponent ? ((BaseComponent)BaseUnit).NetInfo.GetAddress(ADDRESS_TYPE.DEVICE_CONTROL) : ""; }
-            set { ((BaseComponent)BaseUnit).NetInfo.SetAddress(ADDRESS_TYPE.DEVICE_CONTROL, value, Port); }
+            set { if (BaseUnit is BaseComponent) ((BaseComponent)BaseUnit).NetInfo.SetAddress(ADDRESS_TYPE.DEVICE_CONTROL, value, Port); }
         }
 
         public ushort Port
         {
             get { return BaseUnit is BaseComponent ? ((BaseComponent)BaseUnit).NetInfo.GetPort(ADDRESS_TYPE.DEVICE_CONTROL) : (ushort)0; }
-            set { ((BaseComponent)BaseUnit).NetInfo.SetAddress(ADDRESS_TYPE.DEVICE_CONTROL, Address, value); }
+            set { if (BaseUnit is BaseComponent) ((BaseComponent)BaseUnit).NetInfo.SetAddress(ADDRESS_TYPE.DEVICE_CONTROL, Address, value); }
         }
 
         public string LoginID
         {
             get { return BaseUnit is BaseComponent ? ((BaseComponent)BaseUnit).NetInfo.m_strID : ""; }
-            set { ((BaseComponent)BaseUnit).NetInfo.m_strID = value; }
+            set { if (BaseUnit is BaseComponent) ((BaseComponent)BaseUnit).NetInfo.m_strID = value; }
         }
 
         public string Password
         {
             get { return BaseUnit is BaseComponent ? ((BaseComponent)BaseUnit).NetInfo.m_strPassword : ""; }
-            set { ((BaseComponent)BaseUnit).NetInfo.m_strPassword = value; }
+            set { if (BaseUnit is BaseComponent) ((BaseComponent)BaseUnit).NetInfo.m_strPassword = value; }
         }
 
         public DateTime CreateTime { get { return BaseUnit != null ? BaseUnit.CreateTime : DateTime.MinValue; } }
