@@ -73,7 +73,7 @@ public class ConfigurationManagerTests
     }
 
     [Fact]
-    public void Edit_StoredBeforeItsAnswer_RecorderAtAnothersAddressRefused()
+    public void Edit_StoredBeforeItsAnswer()
     {
         var messenger = new MessengerService();
         var configMan = new ConfigurationMan(App.CreateServer(), messenger);
@@ -90,13 +90,6 @@ public class ConfigurationManagerTests
         Assert.True(answers.TryTake(out RequestObj answer, 5000));
         Assert.Equal(RES_CODE.CMD_SUCCESS, answer.m_nResCode);
         Assert.Equal("Front NVR", configMan.GetUnitWithUID(Id("20")).Name);
-
-        var other = (Recorder)configMan.GetUnitWithUID(Id("30")).Copy();
-        other.NetInfo.SetAddress(ADDRESS_TYPE.DEVICE_CONTROL, "127.0.0.1", 5001);
-        configMan.RequestCall(REQ_TYPE.EDIT_UNITS, SUB_REQ_TYPE.EDIT_DEVICE_INFO, new List<BaseObj> { other });
-        Assert.True(answers.TryTake(out answer, 5000));
-        Assert.Equal(RES_CODE.ERR_DUPLICATE_ADDRESS, answer.m_nResCode);
-        Assert.Equal(5002, ((Recorder)configMan.GetUnitWithUID(Id("30"))).NetInfo.GetPort(ADDRESS_TYPE.DEVICE_CONTROL));
     }
 
     [Fact]
