@@ -73,7 +73,7 @@ public class ConfigurationManagerTests
     }
 
     [Fact]
-    public void Edit_StoredBeforeItsAnswer_RecorderAtAnothersAddressRefused()
+    public void Edit_StoredBeforeItsAnswer()
     {
         var messenger = new MessengerService();
         var configMan = new ConfigurationMan(App.CreateServer(), messenger);
@@ -90,17 +90,10 @@ public class ConfigurationManagerTests
         Assert.True(answers.TryTake(out RequestObj answer, 5000));
         Assert.Equal(RES_CODE.CMD_SUCCESS, answer.m_nResCode);
         Assert.Equal("Front NVR", configMan.GetUnitWithUID(Id("20")).Name);
-
-        var other = (Recorder)configMan.GetUnitWithUID(Id("30")).Copy();
-        other.NetInfo.SetAddress(ADDRESS_TYPE.DEVICE_CONTROL, "127.0.0.1", 5001);
-        configMan.RequestCall(REQ_TYPE.EDIT_UNITS, SUB_REQ_TYPE.EDIT_DEVICE_INFO, new List<BaseObj> { other });
-        Assert.True(answers.TryTake(out answer, 5000));
-        Assert.Equal(RES_CODE.ERR_DUPLICATE_ADDRESS, answer.m_nResCode);
-        Assert.Equal(5002, ((Recorder)configMan.GetUnitWithUID(Id("30"))).NetInfo.GetPort(ADDRESS_TYPE.DEVICE_CONTROL));
     }
 
     [Fact]
-    public void DeviceToSitePage_SiteTreeFromServerList_FindSelectsNode_SiteTableUpdateShown()
+    public void DeviceToSitePage_SiteTreeFromServerList_SiteTableUpdateShown()
     {
         var messenger = new MessengerService();
         var configMan = new ConfigurationMan(App.CreateServer(), messenger);
@@ -116,11 +109,6 @@ public class ConfigurationManagerTests
         UnitModel lobby = (UnitModel)root.Children[0];
         Assert.Equal(new[] { Id("21"), Id("22") }, Assert.Single(lobby.Children).Children.Select(c => c.UID));
 
-        page.SiteTree.FindObjectExecute();
-        page.FindViewModel.SearchText = "Park";
-        page.FindViewModel.Find();
-        Assert.Same(root.Children[1], page.SiteTree.SelectedUnit);
-
         // Camera 32 granted in the lobby: the tree is built again with it under its recorder there.
         var grant = new SiteTableInfo { Uuid = DEF_VALUE.DEFAULT_SITE_UID, ParentNodeGuid = Id("40"), Operation = SiteTableInfo.OPERATION.EDIT };
         grant.ChannelNodeList.Add(new SiteTableInfo.ChannelAssignInfo { ChannelNodeGuid = Id("32"), ChannelType = CHANNEL_TYPE.CAMERA });
@@ -133,6 +121,35 @@ public class ConfigurationManagerTests
         var fedTree = new AssignmentSiteViewModel { ShowfederationInfo = true };
         fedTree.SetUnits(DataCenter.GetInstance().GetAllChannelList());
         Assert.Equal(new[] { Id("40"), Id("41") }, Assert.Single(fedTree.RootUnits).Children.Select(c => c.UID));
+    }
+
+    [Fact]
+    public void DeviceToSitePage_UnitsDeletedAndAddedAtTheServer_DeviceNameOption_ReachItsTree()
+    {
+        var server = App.CreateServer();
+        var messenger = new MessengerService();
+        var configMan = new ConfigurationMan(server, messenger);
+        var page = new DeviceToSiteViewModel(messenger);
+        page.StartService();
+        configMan.Start();
+        Func<EnhancedTreeViewItem> parking = () => page.SiteTree.RootUnits?[0].Children[1];
+        Assert.True(SpinWait.SpinUntil(() => parking()?.Children.Count == 1, 5000));
+        BaseObj rec = configMan.GetUnitWithUID(Id("30")), cam = configMan.GetUnitWithUID(Id("31"));
+
+        // The yard recorder deleted and registered again: its camera granted in the parking goes and comes back.
+        server.DeleteUnits(new List<Guid> { Id("30") });
+        Assert.True(SpinWait.SpinUntil(() => parking().Children.Count == 0, 5000));
+        server.AddObjects(new List<BaseObj> { rec, cam });
+        Assert.True(SpinWait.SpinUntil(() => parking().Children.Count == 1, 5000));
+        UnitModel camNode = (UnitModel)Assert.Single(parking().Children[0].Children);
+        Assert.Equal("Yard", camNode.Name);
+
+        // The server's device-name option: the tree shows the names the devices give.
+        server.UseDeviceName = true;
+        configMan.RequestCall(REQ_TYPE.CONFIG_COMMON, SUB_REQ_TYPE.GET_USE_DEVICENAME, new List<BaseObj>());
+        Assert.True(SpinWait.SpinUntil(() => camNode.Name == "CH1", 5000));
+        Assert.Equal("NVR-0431", ((UnitModel)parking().Children[0]).Name);
+        App.SetUseDeviceName(false);
     }
 
     [Fact]

@@ -240,14 +240,16 @@ namespace ConfigurationManager.ViewModel
 
     /// <summary>
     /// An assignment page (devices to sites, sites to user groups ...) with its two trees, filled
-    /// from the server's unit list once started; a changed site table or site builds them again
-    /// from the register's units. A find puts the find box (FindViewModel, shown in the page) over
-    /// the tree it names: its search selects that tree's node.
+    /// from the server's unit list once started; units added or deleted at the server, or a changed
+    /// site table or site, build them again from the register's units, and the device-name option
+    /// renames their nodes. A find shows the find window over the tree it names: its search
+    /// selects that tree's node.
     /// </summary>
     public class AssignmentPageViewModel : ConfigViewModel
     {
         protected IMessengerService messenger;
-        private FindObjectViewModel findViewModel;
+        // The open find window's Close (the page holds no WPF type, so it loads where WPF does not).
+        private System.Action closeFindDialog;
 
         public AssignmentPageViewModel() { }
 
@@ -259,16 +261,13 @@ namespace ConfigurationManager.ViewModel
         public AssignmentSiteViewModel SiteTree { get; set; }
         public AssignmentUserGroupViewModel UserGroupTree { get; set; }
 
-        public FindObjectViewModel FindViewModel
-        {
-            get { return findViewModel; }
-            private set { findViewModel = value; RaisePropertyChanged("FindViewModel"); }
-        }
-
         public override void StartService()
         {
             messenger.Messenger.Register<Message>("GetUnitList", OnGetUnitList);
+            messenger.Messenger.Register<Message>("AddUnitList", OnAddOrDeleteUnitList);
+            messenger.Messenger.Register<Message>("DeleteUnitList", OnAddOrDeleteUnitList);
             messenger.Messenger.Register<Message>("UpdateUnitList", OnUpdateUnitList);
+            messenger.Messenger.Register<Message>("UseDevicesName", OnChangeUseDeviceNameOption);
         }
 
         public override void StopService()
@@ -279,6 +278,16 @@ namespace ConfigurationManager.ViewModel
         private void OnGetUnitList(Message message)
         {
             SetUnits((IEnumerable<BaseObj>)message.Payload);
+        }
+
+        private void OnAddOrDeleteUnitList(Message message)
+        {
+            SetUnits(DataCenter.GetInstance().GetAllChannelList());
+        }
+
+        private void OnChangeUseDeviceNameOption(Message message)
+        {
+            UpdateDeviceAndCameraNameByUseDeviceNameOption();
         }
 
         private void OnUpdateUnitList(Message message)
@@ -306,9 +315,22 @@ namespace ConfigurationManager.ViewModel
             SiteTree.UpdateUnitList(units);
         }
 
+        /// <summary>
+        /// Shows the names the device-name option gives in the page's trees.
+        /// </summary>
+        protected virtual void UpdateDeviceAndCameraNameByUseDeviceNameOption()
+        {
+            SiteTree.UpdateDeviceAndCameraNameByUseDeviceNameOption();
+        }
+
+        /// <summary>
+        /// Shows the find window of the tree (an open one of the page closes).
+        /// </summary>
         private void Find(object tree, ObservableCollection<EnhancedTreeViewItem> roots)
         {
-            FindViewModel = new FindObjectViewModel(roots, tree, null);
+            IDialogService dialog = App.GetContainer().Resolve<IDialogService>();
+            closeFindDialog?.Invoke();
+            closeFindDialog = dialog.ShowWindow(this, new FindObjectViewModel(roots, tree, dialog.GetViewFromViewModel(this))).Close;
         }
 
         public void FindObjectExcute() { Find(SiteTree, SiteTree.RootUnits); }
@@ -348,6 +370,12 @@ namespace ConfigurationManager.ViewModel
         {
             base.UpdateUnitList(units);
             UserGroupTree.UpdateUnitList(units);
+        }
+
+        protected override void UpdateDeviceAndCameraNameByUseDeviceNameOption()
+        {
+            base.UpdateDeviceAndCameraNameByUseDeviceNameOption();
+            UserGroupTree.UpdateDeviceAndCameraNameByUseDeviceNameOption();
         }
     }
 
