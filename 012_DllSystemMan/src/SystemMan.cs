@@ -126,8 +126,8 @@ namespace DllSystemMan
 
             // Release always ends the process here, so StopService, the finalizer and any other
             // caller never return; anything that must be saved or flushed has to happen before
-            // this line. The exit runs the finalizers still pending, and this one's Release would
-            // then wait on the exit itself, so the process never ended: it is taken off first.
+            // this line. This object's finalizer is taken off first, so the exit, which runs the
+            // finalizers still pending, does not run its Release again.
             GC.SuppressFinalize(this);
             System.Environment.Exit(0);
         }

@@ -697,9 +697,8 @@ namespace DataManMS
                     }
                     break;
                 case DataManMS.Enumerations.ResponseCode.MediaLink_OK:
-                    // A storage link that came up after its master was lost again is dropped: left up,
-                    // the master's next login would find it connected and the reconnect would never be
-                    // told. The master's login connects it again.
+                    // A storage link that comes up while its master is not connected is dropped; the
+                    // master's next login connects it again.
                     if (this.masterServer != null && this.storageServer != null && !this.masterServer.IsConnected)
                         this.storageServer.Disconnect();
                     // MediaReadyEvent or MasterServerReconnectSuccess is raised only once both

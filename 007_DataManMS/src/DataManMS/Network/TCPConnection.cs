@@ -1012,9 +1012,8 @@ namespace DataManMS.Network
 				if (socket != _socket || sslStream != m_SslStream || e is ObjectDisposedException)
 					return;
 
-				// The loss is reported once: a socket closed during a receive can still read as
-				// connected, and the loop would go on failing and reporting it (each report drops the
-				// master again) until a reconnect; the reconnect starts a new worker.
+				// The worker stops and the link closes, so the loss is reported once; a reconnect
+				// starts a new worker.
 				worker.RequestStop();
 				_packet = null;
 				if (m_bUseSSL)
