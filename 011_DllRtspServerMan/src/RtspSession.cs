@@ -46,6 +46,7 @@ namespace DllRtspServerMan
         /// MediaID
         /// </summary>
         private uint nMediaID;
+        private bool m_bMediaClosed = false;   // the media was closed since it was last opened
         private int nTrackID;       //for TrackID
         private bool bPlayback;     //for PlayBack
         ///For PlayBack
@@ -1504,6 +1505,7 @@ namespace DllRtspServerMan
             mreq.Uuid = CamUuid;
             mreq.m_nProfile = nVideoUID;
             mreq.m_nMediaID = 0;
+            m_bMediaClosed = false;
             if (this.bPlayback)
             {
                 mreq.m_nTranscoderProfile = rtspRequest.transcoderProfile;
@@ -1563,6 +1565,11 @@ namespace DllRtspServerMan
 
         public void Req_MediaClose()
         {
+            // Once per open: a disconnect after a TEARDOWN does not close it again.
+            if (m_bMediaClosed)
+                return;
+            m_bMediaClosed = true;
+
             // Listening is stopped first, only for cameras with the listen capability, the same
             // condition that started it.
             if (cameraObj != null && (cameraObj.Capability & ENTITY_CAPABILITY.DEV_CAP_LISTEN) == ENTITY_CAPABILITY.DEV_CAP_LISTEN)
