@@ -699,10 +699,7 @@ namespace NetworkLib
                     m_bNotifiedDisConnect = true;
 
                     Util.OutputDebugString(string.Format("[LOG] BaseSession::OnDisConnectedEx[IP({0}:{1}),ErrCode({2})]", m_strAddress, GetConnectPort(), nErrCode));
-                    // Runs on socket callbacks: what the subclass throws is logged, never left to
-                    // end the process.
-                    try { this.OnDisConnected(); }
-                    catch (Exception e) { Util.OutputDebugString("[EXCEPTION] BaseSession::OnDisConnected : " + e); }
+                    this.OnDisConnected();
                 }
 
             }
@@ -1472,8 +1469,7 @@ namespace NetworkLib
         {
             if (m_bConnected)
             {
-                try { this.OnReceived((RecvPacket)state); }
-                catch (Exception e) { Util.OutputDebugString("[EXCEPTION] BaseSession::OnReceived : " + e); }
+                this.OnReceived((RecvPacket)state);
             }
         }
 
