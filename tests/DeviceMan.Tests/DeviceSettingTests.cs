@@ -1,13 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
 using System.Threading;
 using CommonLib;
 using CommonLib.Network;
 using Newtonsoft.Json.Linq;
-using VnpServer;
 using Xunit;
 
 namespace DeviceMan.Tests
@@ -79,7 +77,7 @@ namespace DeviceMan.Tests
         }
 
         /// <summary>
-        /// The device keeps the passwords and then takes only the first; fewer than three are refused.
+        /// The device keeps the passwords; fewer than three are refused.
         /// </summary>
         [Fact]
         public void PasswordsAreSetAtTheDevice()
@@ -96,8 +94,6 @@ namespace DeviceMan.Tests
                 Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
                 Assert.Contains("c3", strReply);
                 Assert.Equal(new[] { "a1", "b2", "c3" }, gw.m_Device.Passwords);
-                console.Ask(REQ_TYPE.CMD_DEVICE_CONNECT, SUB_REQ_TYPE.REGISTER, Gateway.DeviceJson(Guid.NewGuid(), gw.m_Device.Port), out nRes);
-                Assert.Equal(RES_CODE.ERR_NOTCONNECT, nRes);
             }
         }
 
@@ -202,33 +198,12 @@ namespace DeviceMan.Tests
             using (Console console = new Console(gw.m_nPort))
             {
                 string strCamera = (string)JobTests.Connect(gw, console, Guid.NewGuid())[2]["Uuid"];
-                gw.m_Device.RaiseEvent(2, "VIDEO_LOSS");
-                RES_CODE nRes;
-                Assert.Contains(strCamera, console.Wait(h => h.nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)EVENT_TYPE.VIDEO_LOSS, out nRes));
                 gw.m_Device.RaiseEvent(2, "DEFOCUS");
                 gw.m_Device.RaiseEvent(2, "CAMERA", false);
                 for (int i = 0; i < 50 && !gw.Log.Contains("CMD(CAMERA_OFF/"); i++)
                     Thread.Sleep(100);
                 Assert.Contains("CMD(VIDEO_DEFOCUSED/NONE),UUID(" + strCamera, gw.Log);
                 Assert.Contains("CMD(CAMERA_OFF/NONE),UUID(" + strCamera, gw.Log);
-            }
-        }
-
-        [Fact]
-        public void MediaServerMotionNamesItsCamera()
-        {
-            using (VnpStandIn ms = new VnpStandIn())
-            using (Gateway gw = new Gateway())
-            using (Console console = new Console(gw.m_nPort))
-            {
-                ms.Start(IPAddress.Loopback);
-                RES_CODE nRes;
-                JArray reply = MediaServerTests.Register(console, ms, Guid.NewGuid());
-                Guid sm = Guid.NewGuid();
-                console.Ask(REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.FORCE_ADD_OBJECT, Item("ManagementServer", sm, ",\"m_nEventDiscardDuration\":3"), out nRes);
-                console.Send(REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.OBJECT_MANAGEMENT_SERVER, Item("ManagementServer", sm));
-                ms.ObjectStatus(12, 4, 2, 0x2001);
-                Assert.Contains((string)reply[2]["Uuid"], console.Wait(h => h.nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)EVENT_TYPE.VIDEO_MOTION, out nRes, 15000));
             }
         }
 

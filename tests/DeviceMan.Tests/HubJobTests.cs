@@ -142,6 +142,8 @@ namespace DeviceMan.Tests
                 Func<int> gotos = () => { lock (gw.m_Device.Received) return gw.m_Device.Received.Count(c => c.Contains("GOTO_PRESET")); };
                 Thread.Sleep(2500);
                 Assert.InRange(gotos(), 2, 4);
+                lock (gw.m_Device.Received)
+                    Assert.Equal(new[] { "3", "5", "3" }, gw.m_Device.Received.Where(c => c.Contains("GOTO_PRESET")).Select(c => c.Split(' ').Last()).Take(3).ToArray());
 
                 console.Ask(REQ_TYPE.CMD_PTZ_CONTROL, SUB_REQ_TYPE.NONE, "[{\"TypeName\":\"PtzCtrl\",\"Uuid\":\"" + strCamera + "\",\"Command\":6,\"X\":-5}]", out nRes);
                 int nGotos = gotos();

@@ -137,7 +137,7 @@ namespace DeviceMan.Tests
                 string strCtrl = "[{\"TypeName\":\"MediaCtrl\",\"Uuid\":\"" + strCamera + "\"}]";
                 console.Ask(REQ_TYPE.CMD_DEVICE_RECORD_START, SUB_REQ_TYPE.NONE, strCtrl, out nRes);
                 Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
-                Thread.Sleep(1100);
+                Thread.Sleep(2100);
                 console.Ask(REQ_TYPE.CMD_DEVICE_RECORD_STOP, SUB_REQ_TYPE.NONE, strCtrl, out nRes);
                 Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
 
@@ -149,7 +149,10 @@ namespace DeviceMan.Tests
                     string.Format(strTime, t.AddHours(-1).Year, t.AddHours(-1).Month, t.AddHours(-1).Day, t.AddHours(-1).Hour) + ",\"EndTime\":" + string.Format(strTime, t.AddHours(1).Year, t.AddHours(1).Month, t.AddHours(1).Day, t.AddHours(1).Hour) + "}]", out nRes));
                 Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
                 Assert.Contains(gw.m_Device.Received, c => c.StartsWith("TIMELIST 1 "));
-                Assert.Single(list[0]["RecDataList"]);
+                JToken rec = Assert.Single(list[0]["RecDataList"]);
+                Func<JToken, DateTime> time = r => new DateTime((int)r["wYear"], (int)r["wMonth"], (int)r["wDay"], (int)r["wHour"], (int)r["wMinute"], (int)r["wSecond"]);
+                Assert.InRange((time(rec["EndTime"]) - time(rec["StartTime"])).TotalSeconds, 1, 4);
+                Assert.Equal(DateTime.UtcNow.Year, (int)rec["StartTime"]["wYear"]);
             }
         }
 

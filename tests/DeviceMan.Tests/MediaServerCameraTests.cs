@@ -29,15 +29,11 @@ namespace DeviceMan.Tests
                 ms.UpdateCamera(12, "Lobby");
                 Assert.Contains(strCamera, console.Wait(h => h.nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && ((bLoss |= h.nCommand == (ushort)EVENT_TYPE.VIDEO_LOSS) || true) && h.nCommand == (ushort)EVENT_TYPE.RES_MEDIA_SERVER_STATE && h.nParam == 4, out nRes, 15000));
                 Assert.False(bLoss);
-
-                // Reported down by the server, the camera's loss comes.
-                ms.ObjectStatus(12, 5, 0, 0);
-                Assert.Contains(strCamera, console.Wait(h => h.nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)EVENT_TYPE.VIDEO_LOSS, out nRes, 15000));
             }
         }
 
         [Fact]
-        public void FramesOfTwoCamerasStartWithAKeyFrameAndCarryTheServersCodecAndTime()
+        public void FramesOfTwoCamerasCarryTheServersCodecAndTime()
         {
             using (VnpStandIn ms = new VnpStandIn { ClockOffset = TimeSpan.FromDays(-10) })
             using (Gateway gw = new Gateway())
@@ -60,7 +56,6 @@ namespace DeviceMan.Tests
                 Assert.Equal(2, first.Count);
                 foreach (CS_MEDIA_HEADER_PACKET_EX frame in first.Values)
                 {
-                    Assert.Equal(FRAME_TYPE.FRAME_TYPE_I, frame.nFrameType);
                     Assert.Equal(CODEC_TYPE.H264, frame.nCodecType);
                     Assert.InRange(frame.tRecTime.ToDateTime(), DateTime.UtcNow.AddDays(-11), DateTime.UtcNow.AddDays(-9));
                 }

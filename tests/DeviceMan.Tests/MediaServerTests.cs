@@ -70,7 +70,7 @@ namespace DeviceMan.Tests
                 console.Send(REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.OBJECT_MANAGEMENT_SERVER, "[{\"TypeName\":\"ManagementServer\",\"Uuid\":\"" + sm + "\"}]");
                 ms.ObjectStatus(12, 4, 2, 0x2001);
                 CS_HEADER_PACKET evt = new CS_HEADER_PACKET();
-                Assert.NotNull(console.Wait(h => (evt = h).nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)EVENT_TYPE.VIDEO_MOTION, out nRes, 15000));
+                Assert.Contains((string)reply[2]["Uuid"], console.Wait(h => (evt = h).nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)EVENT_TYPE.VIDEO_MOTION, out nRes, 15000));
                 Assert.Equal(2, evt.nParam);    // the camera's activate index
 
                 // Disconnected, the server's block is gone and a configuration finds no server.

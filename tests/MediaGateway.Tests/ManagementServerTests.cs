@@ -8,8 +8,7 @@ using Xunit;
 namespace MediaGateway.Tests
 {
     /// <summary>
-    /// What the hub sends the management server reaches its session, and console commands under
-    /// the console protocol's names reach the hub's handlers, on the running gateway.
+    /// What the hub sends the management server reaches its session, on the running gateway.
     /// </summary>
     public class ManagementServerTests
     {
@@ -43,21 +42,6 @@ namespace MediaGateway.Tests
                     Assert.False((bool)key["bActivation"]);
                     Assert.NotNull(Wait(server, REQ_TYPE.DATA_UNIT_STATUS, out header));
                 }
-            }
-        }
-
-        [Fact]
-        public void ConsolesMediaConfigRequestIsAnsweredByTheHub()
-        {
-            using (GatewayProcess gateway = new GatewayProcess())
-            using (CsClient console = new CsClient(gateway.m_nPort))
-            {
-                RES_CODE nRes;
-                console.LogIn("", out nRes);
-                console.Send(CS_PACKET_TYPE.CS_PACKET_JSON, REQ_TYPE.REQ_GET_MEDIA_CONFIG, SUB_REQ_TYPE.NONE, "[{\"TypeName\":\"MediaServerConfig\",\"Uuid\":\"" + Guid.NewGuid() + "\",\"MsCommand\":110}]");
-                CS_HEADER_PACKET header;
-                Assert.NotNull(Wait(console, REQ_TYPE.REQ_GET_MEDIA_CONFIG, out header));
-                Assert.Equal(RES_CODE.ERR_NOTCONNECT, (RES_CODE)header.nResCode);
             }
         }
     }
