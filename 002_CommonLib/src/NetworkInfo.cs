@@ -9,12 +9,15 @@ namespace CommonLib
     [Serializable]
     public class NetworkInfo
     {
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public Dictionary<ADDRESS_TYPE, string> m_lstAddress = new Dictionary<ADDRESS_TYPE, string>();
 
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public Dictionary<ADDRESS_TYPE, ushort> m_lstPort = new Dictionary<ADDRESS_TYPE, ushort>();
 
         public bool m_bUseSSL = false;
 
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public string m_strMacAddress = "";
 
         public bool m_bUseDdns = false;

@@ -29,7 +29,9 @@ namespace DllDeviceMan
             DeviceSession pSess = data == null ? null : GetDeviceSession(data.Uuid) ?? GetCameraDevice(data.Uuid, out nChannel);
             if (pSess == null || pSess is MsDeviceSession)
             {
-                ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
+                // An export not done is RES_FAILED, the one failure the console server reads as
+                // no file.
+                ReqObj.m_nResCode = ReqObj.m_nCommand == REQ_TYPE.CMD_CONFIG_EXPORT ? RES_CODE.RES_FAILED : RES_CODE.ERR_NOTCONNECT;
                 return m_DevMan.OnResponseEx(ReqObj);
             }
             CfgExport file = data as CfgExport;
@@ -41,12 +43,15 @@ namespace DllDeviceMan
                     return Send(ReqObj, Xns.XNS_CMD_CONFIG_EXPORT, nSeqID => Xns.xns_config_export(nSeqID, pSess.m_nCnxID));
                 case REQ_TYPE.CMD_CONFIG_IMPORT:
                 case REQ_TYPE.CMD_SW_UPLOAD:
-                    if (file == null || string.IsNullOrEmpty(strFile) || !File.Exists(strFile))
+                    // No file, or an empty one: none sent (FileSize 0), or an empty file kept.
+                    // Firmware without IsSendFile takes the file sent before.
+                    SwUpgrade firmware = data as SwUpgrade;
+                    byte[] btFile = file == null || string.IsNullOrEmpty(strFile) || !File.Exists(strFile) || (file.m_nFileSize == 0 && (firmware == null || firmware.m_bIsSendFile)) ? null : File.ReadAllBytes(strFile);
+                    if (btFile == null || btFile.Length == 0)
                     {
                         ReqObj.m_nResCode = RES_CODE.RES_NO_FILE;
                         return m_DevMan.OnResponseEx(ReqObj);
                     }
-                    byte[] btFile = File.ReadAllBytes(strFile);
                     file.m_nFileSize = (uint)btFile.Length;
                     if (ReqObj.m_nCommand == REQ_TYPE.CMD_CONFIG_IMPORT)
                         return Send(ReqObj, Xns.XNS_CMD_CONFIG_IMPORT, nSeqID => Xns.xns_config_import(nSeqID, pSess.m_nCnxID, btFile));
@@ -57,7 +62,7 @@ namespace DllDeviceMan
                 case REQ_TYPE.CMD_SET_MULTI_PASSWORD:
                     // The hub stores three passwords of the reply.
                     MultiPasswordInfo pw = data as MultiPasswordInfo;
-                    if (pw == null || nChannel != 0 || pw.AdditionalPasswordList == null || pw.AdditionalPasswordList.Count < 3 || pw.AdditionalPasswordList.Exists(p => string.IsNullOrEmpty(p) || p.Contains(" ")))
+                    if (pw == null || nChannel != 0 || pw.AdditionalPasswordList == null || pw.AdditionalPasswordList.Count < 3)
                         break;
                     return Send(ReqObj, Xns.XNS_CMD_PASSWORD, nSeqID => Xns.xns_set_password(nSeqID, pSess.m_nCnxID, pw.AdditionalPasswordList.GetRange(0, 3).ToArray()));
                 case REQ_TYPE.CMD_ALARM_MANUAL:
@@ -139,7 +144,10 @@ namespace DllDeviceMan
                     CloseDeviceSession(pOld);
                 pDevice.Status = ENTITY_STATUS.NO_STATUS;
                 ReqObj.m_nResCode = pOld != null ? RES_CODE.RES_SUCCESS : RES_CODE.TARGET_NOT_EXIST;
-                return m_DevMan.OnResponseEx(ReqObj);
+                int ret = m_DevMan.OnResponseEx(ReqObj);
+                if (pOld != null)
+                    OnDeviceDisconnected(pDevice.Uuid);
+                return ret;
             }
             DeviceSession pSess = pDevice != null ? GetDeviceSession(pDevice.Uuid) : null;
             if (pSess == null || pSess is MsDeviceSession)

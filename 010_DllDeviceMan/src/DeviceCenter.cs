@@ -353,8 +353,8 @@ namespace DllDeviceMan
         public int Req_TalkControl(RequestObj ReqObj)
         {
             MediaTalkCtrl Ctrl = (MediaTalkCtrl)ReqObj.m_lstData[0];
-            uint nChannel = 0;
-            DeviceSession pSess = Ctrl.m_lstEntry.Count > 0 ? GetCameraDevice(Ctrl.m_lstEntry[0].m_Uuid, out nChannel) : null;
+            uint nChannel;
+            DeviceSession pSess = GetCameraDevice(Ctrl.m_lstEntry[0].m_Uuid, out nChannel);
             if (pSess == null)
             {
                 ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
@@ -458,7 +458,9 @@ namespace DllDeviceMan
                             Res_DeviceSetting(ReqObj, ReqData.m_nXnsCmd, request->nParam, strText);
                         break;
                 }
-                ReqObj.m_nResCode = bOK ? RES_CODE.RES_SUCCESS : request->nResult == Xns.XNS_ERR_DEVICE ? RES_CODE.RES_FAILED : RES_CODE.ERR_NOTCONNECT;
+                // An export not done is RES_FAILED, the one failure the console server reads as
+                // no file.
+                ReqObj.m_nResCode = bOK ? RES_CODE.RES_SUCCESS : request->nResult == Xns.XNS_ERR_DEVICE || ReqData.m_nXnsCmd == Xns.XNS_CMD_CONFIG_EXPORT ? RES_CODE.RES_FAILED : RES_CODE.ERR_NOTCONNECT;
                 return m_DevMan.OnResponseEx(ReqObj);
             }
             catch (Exception e)
@@ -552,14 +554,7 @@ namespace DllDeviceMan
                 // The link dropped: the device is told disconnected and its streams are gone.
                 RemoveDeviceSession(pSess.m_Uuid);
                 CloseDeviceSession(pSess);
-                BaseUnit pDevice = m_DataCenter.GetChannel(pSess.m_Uuid);
-                if (pDevice == null)
-                    return 0;
-                pDevice.Status = ENTITY_STATUS.NO_STATUS;
-                EventObj DisEvt = new EventObj(EVENT_TYPE.DEVICE_DISCONNECTED);
-                DisEvt.m_Uuid = pDevice.Uuid;
-                DisEvt.m_lstData.Add(pDevice);
-                return m_DevMan.OnEvent(DisEvt);
+                return OnDeviceDisconnected(pSess.m_Uuid);
             }
 
             if (!pSess.m_bEventOn)
@@ -675,6 +670,31 @@ namespace DllDeviceMan
         #endregion
 
         #region Helpers
+
+        /// <summary>
+        /// The system is told that the device (its link dropped, or disconnected on request) and
+        /// its cameras are disconnected.
+        /// </summary>
+        private int OnDeviceDisconnected(Guid DeviceUuid)
+        {
+            BaseUnit pDevice = m_DataCenter.GetChannel(DeviceUuid);
+            if (pDevice == null)
+                return 0;
+            pDevice.Status = ENTITY_STATUS.NO_STATUS;
+            EventObj DisEvt = new EventObj(EVENT_TYPE.DEVICE_DISCONNECTED);
+            DisEvt.m_Uuid = pDevice.Uuid;
+            DisEvt.m_lstData.Add(pDevice);
+            // The hub takes the cameras' state from the event: a camera not connected opens no
+            // stream.
+            List<BaseUnit> lstChannel = new List<BaseUnit>();
+            m_DataCenter.GetSubChannels(DeviceUuid, ref lstChannel);
+            foreach (BaseUnit pChannel in lstChannel)
+            {
+                pChannel.Status &= ~ENTITY_STATUS.CONNECTED;
+                DisEvt.m_lstData.Add(pChannel);
+            }
+            return m_DevMan.OnEvent(DisEvt);
+        }
 
         private uint AddReqData(uint nXnsCmd, RequestObj ReqObj)
         {

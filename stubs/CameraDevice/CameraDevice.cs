@@ -13,7 +13,8 @@
 // its passwords (PASSWORD; LOGIN then needs the first); the firmware last received (UPGRADE);
 // its alarm outputs (ALARMOUT, with an ALARM_OUT event as one switches); its cameras on or off
 // (CAMERA; a camera off streams nothing). DELETEREC deletes a channel's recordings; VIDEOINFO and
-// NETINFO tell a channel's video settings and the device's address.
+// NETINFO tell a channel's video settings and the device's address. Passwords go in base64 on the
+// line (LOGIN, PASSWORD), so any text passes.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -186,7 +187,7 @@ namespace CameraDevice
             switch (arg[1])
             {
                 case "LOGIN":
-                    if (Passwords.Length > 0 && (arg.Length < 4 || arg[3] != Passwords[0])) return "3 wrong password";
+                    if (Passwords.Length > 0 && (arg.Length < 4 || FromBase64(arg[3]) != Passwords[0])) return "3 wrong password";
                     lock (m_lstClient) m_lstClient.Add(c);
                     return string.Format("0 name={0};model={1};mac={2};channels={3};tz=UTC;talk={4};codec=JPEG;fps={5}", Name, Model, MacAddress, Channels, TalkChannels, 1000 / FrameInterval);
                 case "OPEN":
@@ -275,7 +276,7 @@ namespace CameraDevice
                     }
                 case "PASSWORD":
                     if (arg.Length < 5) return "2 three passwords";
-                    Passwords = new string[] { arg[2], arg[3], arg[4] };
+                    Passwords = new string[] { FromBase64(arg[2]), FromBase64(arg[3]), FromBase64(arg[4]) };
                     return "0";
                 case "ALARMOUT":
                     if (!bChannel) return "2 no such channel";
@@ -308,12 +309,12 @@ namespace CameraDevice
         }
 
         /// <summary>
-        /// The configuration as "name=..;passwords=a,b,c;alarmout=1,2;cameraoff=3" (set: each part
-        /// given is taken).
+        /// The configuration as "name=..;passwords=a,b,c;alarmout=1,2;cameraoff=3", the passwords in
+        /// base64 (set: each part given is taken).
         /// </summary>
         public string Config
         {
-            get { lock (m_lstClient) return string.Format("name={0};passwords={1};alarmout={2};cameraoff={3}", Name, string.Join(",", Passwords), string.Join(",", AlarmOut), string.Join(",", CameraOff)); }
+            get { lock (m_lstClient) return string.Format("name={0};passwords={1};alarmout={2};cameraoff={3}", Name, string.Join(",", Array.ConvertAll(Passwords, p => Convert.ToBase64String(Encoding.UTF8.GetBytes(p)))), string.Join(",", AlarmOut), string.Join(",", CameraOff)); }
             set
             {
                 foreach (string strPair in value.Split(';'))
@@ -321,7 +322,7 @@ namespace CameraDevice
                     string[] kv = strPair.Split(new char[] { '=' }, 2);
                     string[] lst = kv.Length > 1 && kv[1] != "" ? kv[1].Split(',') : new string[0];
                     if (kv[0] == "name") Name = kv[1];
-                    else if (kv[0] == "passwords") Passwords = lst;
+                    else if (kv[0] == "passwords") Passwords = Array.ConvertAll(lst, FromBase64);
                     else if (kv[0] == "alarmout") lock (m_lstClient) AlarmOut = new HashSet<int>(Array.ConvertAll(lst, ParseInt));
                     else if (kv[0] == "cameraoff") lock (m_lstClient) CameraOff = new HashSet<int>(Array.ConvertAll(lst, ParseInt));
                 }
@@ -344,6 +345,11 @@ namespace CameraDevice
             }
             if (TalkReceived != null)
                 TalkReceived(nChannel, btFrame);
+        }
+
+        private static string FromBase64(string s)
+        {
+            return Encoding.UTF8.GetString(Convert.FromBase64String(s));
         }
 
         private static int ParseInt(string s)

@@ -163,6 +163,7 @@ namespace XnsSdk
         /// <summary>
         /// Connects and logs in; returns the device handle at once, the result comes as a
         /// XNS_CMD_CONNECT response (nParam: channels, data: "name=..;model=..;mac=..;channels=..;tz=..;talk=..;codec=..;fps=..").
+        /// The password goes as base64, so any text passes.
         /// </summary>
         public static uint xns_connect(uint nRequestID, string strAddress, int nPort, string strUser, string strPassword)
         {
@@ -189,7 +190,7 @@ namespace XnsSdk
                     return;
                 }
                 new Thread(() => ReadLoop(link)) { IsBackground = true }.Start();
-                Send(link, nRequestID, XNS_CMD_CONNECT, "LOGIN " + strUser + " " + strPassword);
+                Send(link, nRequestID, XNS_CMD_CONNECT, "LOGIN " + strUser + " " + Base64(strPassword));
             }) { IsBackground = true }.Start();
             return link.m_hDevice;
         }
@@ -303,11 +304,16 @@ namespace XnsSdk
         }
 
         /// <summary>
-        /// Sets the device's passwords (admin first); none may hold a space.
+        /// Sets the device's passwords (admin first), each as base64, so any text passes.
         /// </summary>
         public static int xns_set_password(uint nRequestID, uint hDevice, string[] arrPassword)
         {
-            return Request(hDevice, nRequestID, XNS_CMD_PASSWORD, "PASSWORD " + string.Join(" ", arrPassword));
+            return Request(hDevice, nRequestID, XNS_CMD_PASSWORD, "PASSWORD " + string.Join(" ", Array.ConvertAll(arrPassword, Base64)));
+        }
+
+        private static string Base64(string strText)
+        {
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(strText ?? ""));
         }
 
         /// <summary>

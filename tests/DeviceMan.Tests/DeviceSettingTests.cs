@@ -41,6 +41,11 @@ namespace DeviceMan.Tests
                 console.Ask(REQ_TYPE.CMD_CONFIG_IMPORT, SUB_REQ_TYPE.NONE, Item("CfgImport", device, ",\"FileName\":\"nvr.cfg\",\"FileSize\":" + btConfig.Length + ",\"m_nChannelType\":4097"), out nRes, 10000, btConfig);
                 Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
                 Assert.Equal("NVR-B", gw.m_Device.Name);
+                // An empty file is none; an unknown device's export is answered RES_FAILED.
+                console.Ask(REQ_TYPE.CMD_CONFIG_IMPORT, SUB_REQ_TYPE.NONE, Item("CfgImport", device, ",\"FileName\":\"empty.cfg\",\"FileSize\":0,\"m_nChannelType\":4097"), out nRes);
+                Assert.Equal(RES_CODE.RES_NO_FILE, nRes);
+                Assert.NotNull(console.Ask(REQ_TYPE.CMD_CONFIG_EXPORT, SUB_REQ_TYPE.NONE, Item("CfgExport", Guid.NewGuid(), ",\"FileName\":\"none.cfg\""), out nRes));
+                Assert.Equal(RES_CODE.RES_FAILED, nRes);
             }
         }
 
@@ -79,7 +84,7 @@ namespace DeviceMan.Tests
         }
 
         /// <summary>
-        /// The device keeps the passwords and then takes only the first; fewer than three are refused.
+        /// The device keeps the passwords, any text, and then takes only the first; fewer than three are refused.
         /// </summary>
         [Fact]
         public void PasswordsAreSetAtTheDevice()
@@ -92,10 +97,10 @@ namespace DeviceMan.Tests
                 RES_CODE nRes;
                 console.Ask(REQ_TYPE.CMD_SET_MULTI_PASSWORD, SUB_REQ_TYPE.NONE, Item("MultiPasswordInfo", device, ",\"AdditionalPasswordList\":[\"a1\",\"b2\"]"), out nRes);
                 Assert.Equal(RES_CODE.INVALID_DATA, nRes);
-                string strReply = console.Ask(REQ_TYPE.CMD_SET_MULTI_PASSWORD, SUB_REQ_TYPE.NONE, Item("MultiPasswordInfo", device, ",\"AdditionalPasswordList\":[\"a1\",\"b2\",\"c3\"]"), out nRes);
+                string strReply = console.Ask(REQ_TYPE.CMD_SET_MULTI_PASSWORD, SUB_REQ_TYPE.NONE, Item("MultiPasswordInfo", device, ",\"AdditionalPasswordList\":[\"a 1\",\"\",\"c3\"]"), out nRes);
                 Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
                 Assert.Contains("c3", strReply);
-                Assert.Equal(new[] { "a1", "b2", "c3" }, gw.m_Device.Passwords);
+                Assert.Equal(new[] { "a 1", "", "c3" }, gw.m_Device.Passwords);
                 console.Ask(REQ_TYPE.CMD_DEVICE_CONNECT, SUB_REQ_TYPE.REGISTER, Gateway.DeviceJson(Guid.NewGuid(), gw.m_Device.Port), out nRes);
                 Assert.Equal(RES_CODE.ERR_NOTCONNECT, nRes);
             }
@@ -116,16 +121,19 @@ namespace DeviceMan.Tests
         }
 
         [Fact]
-        public void VideoInfoOfACameraComesFromTheDevice()
+        public void VideoAndNetworkInfoComeFromTheDevice()
         {
             using (Gateway gw = new Gateway())
             using (Console console = new Console(gw.m_nPort))
             {
-                string strCamera = (string)JobTests.Connect(gw, console, Guid.NewGuid())[1]["Uuid"];
+                Guid device = Guid.NewGuid();
+                string strCamera = (string)JobTests.Connect(gw, console, device)[1]["Uuid"];
                 RES_CODE nRes;
                 JArray reply = JArray.Parse(console.Ask(REQ_TYPE.CMD_GET_OBJECT, SUB_REQ_TYPE.SUB_REQ_TYPE_MEDIA_INFO, Item("VideoInfo", strCamera, ",\"m_nProfile\":1"), out nRes));
                 Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
                 Assert.Equal(320, (int)reply[0]["m_lstCodecInfo"][0]["m_lstResolutionInfo"][0]["m_nWidth"]);
+                reply = JArray.Parse(console.Ask(REQ_TYPE.CMD_UPDATE_OBJECT, SUB_REQ_TYPE.REQ_GET_NETWORK_INFO, Item("BaseComponent", device), out nRes));
+                Assert.Equal(gw.m_Device.MacAddress, (string)reply[0]["NetInfo"]["m_strMacAddress"]);
             }
         }
 

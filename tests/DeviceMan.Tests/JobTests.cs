@@ -80,6 +80,12 @@ namespace DeviceMan.Tests
                 Assert.Equal(RES_CODE.RC_ENTITY_NOT_FOUND, nRes);
 
                 strCamera = (string)Connect(gw, console, device)[1]["Uuid"];
+                // Disconnected on request (once the hub has taken the connect), its cameras open no stream.
+                console.Wait(h => h.nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)EVENT_TYPE.DEVICE_CONNECTED, out nRes);
+                console.Send(REQ_TYPE.CMD_UPDATE_OBJECT, SUB_REQ_TYPE.REQ_DISCONNECT_DEVICE, "[{\"TypeName\":\"BaseComponent\",\"Uuid\":\"" + device + "\",\"Disable\":true}]");
+                WaitFor(() => gw.Log.Contains("CMD(DEVICE_DISCONNECTED/"));
+                console.Ask(REQ_TYPE.MEDIA_OPEN, SUB_REQ_TYPE.NONE, MediaReq(strCamera), out nRes);
+                Assert.Equal(RES_CODE.NOT_AVAILABLE_CHANNEL, nRes);
                 console.Send(REQ_TYPE.CMD_DELETE_OBJECT, SUB_REQ_TYPE.DEVICE_DELETE, "[{\"TypeName\":\"BaseComponent\",\"Uuid\":\"" + device + "\"}]");
                 WaitFor(() => gw.m_Device.Received.Count(c => c.StartsWith("LOGIN")) == 2 && gw.Log.Contains("DELETE"));
                 Thread.Sleep(500);

@@ -41,6 +41,7 @@ namespace CommonLib.Channels
     [Serializable]
     public class BaseComponent : BaseUnit
     {
+        [CommonLib.Json.MessageDistributor(CommonLib.Json.MessageType.Command)]
         public NetworkInfo NetInfo = new NetworkInfo();
 
         /// <summary>
