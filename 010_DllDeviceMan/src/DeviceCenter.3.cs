@@ -189,6 +189,18 @@ namespace DllDeviceMan
                     info.m_lstCodecInfo = new System.Collections.Generic.List<CodecInfo> { codec };
                     info.m_nCodecCount = 1;
                     info.m_nCurrentCodecID = 1;
+                    // A refresh (the device changed its codec settings) keeps them in the camera's
+                    // profile.
+                    CameraEx pRefreshed = m_DataCenter.GetChannel(info.Uuid) as CameraEx;
+                    if (ReqObj.m_nCommand == REQ_TYPE.RT_EVENT_REFRESH && pRefreshed != null)
+                    {
+                        VideoProfileInfo profile = pRefreshed.GetVideoProfileInfo(info.m_nProfile) ?? new VideoProfileInfo { m_nProfile = info.m_nProfile };
+                        profile.m_nVideoCodec = codec.m_CodecType;
+                        profile.m_nFrameRateCap = 1000u * codec.m_lstFrameRateInfo[0];
+                        profile.m_VideoGetInfo = info;
+                        pRefreshed.SetVideoProfileInfo(info.m_nProfile, profile);
+                        m_DataCenter.UpdateChannel(pRefreshed);
+                    }
                     break;
                 case Xns.XNS_CMD_CAMERA:
                     BaseUnit pCamera = (BaseUnit)data;

@@ -147,6 +147,8 @@ namespace DllDeviceMan
 					// A time list holds nothing open at the device.
 					return OnResponseEx(ReqObj);
 				case REQ_TYPE.NVR_REQ_GET_PARAM:
+				case REQ_TYPE.RT_EVENT_REFRESH:
+					// A refresh reads the camera's video settings again and keeps them.
 					return m_DevCenter.Req_VideoInfo(ReqObj);
 				case REQ_TYPE.CMD_CAMERA_CONNECT:
 				case REQ_TYPE.CMD_CAMERA_DISCONNECT:
@@ -195,7 +197,6 @@ namespace DllDeviceMan
 				case REQ_TYPE.NVR_CTRLCMD_MM:
 				case REQ_TYPE.NVR_SYSTEMCTRLCMD:
 				case REQ_TYPE.REQ_SESSION:
-				case REQ_TYPE.RT_EVENT_REFRESH:
 				case REQ_TYPE.SET_DDNS_INFO:
 					ReqObj.m_nResCode = RES_CODE.BADREQUEST;
 					return OnResponseEx(ReqObj);

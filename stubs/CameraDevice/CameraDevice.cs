@@ -13,8 +13,9 @@
 // its passwords (PASSWORD; LOGIN then needs the first); the firmware last received (UPGRADE);
 // its alarm outputs (ALARMOUT, with an ALARM_OUT event as one switches); its cameras on or off
 // (CAMERA; a camera off streams nothing). DELETEREC deletes a channel's recordings; VIDEOINFO and
-// NETINFO tell a channel's video settings and the device's address. Passwords go in base64 on the
-// line (LOGIN, PASSWORD), so any text passes.
+// NETINFO tell a channel's video settings and the device's address. A codec change of a channel
+// (ChangeCodec) doubles its frame rate, or halves it back, before its CODEC event. Passwords go in
+// base64 on the line (LOGIN, PASSWORD), so any text passes.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -70,6 +71,8 @@ namespace CameraDevice
         private Dictionary<int, List<KeyValuePair<DateTime, byte[]>>> m_dicRecFrame = new Dictionary<int, List<KeyValuePair<DateTime, byte[]>>>();
         private int m_nNextStream = 0;
         private HashSet<int> m_setTalk = new HashSet<int>();
+        // channels whose codec change doubled their frame rate
+        private HashSet<int> m_setFast = new HashSet<int>();
         private volatile bool m_bRun = true;
 
         class Client
@@ -126,6 +129,23 @@ namespace CameraDevice
         public void RaiseEvent(int nChannel, string strType, int nStatus)
         {
             Broadcast(string.Format("EVENT {0} {1} {2}", nChannel, strType, nStatus));
+        }
+
+        /// <summary>
+        /// Changes a setting of the channel's stream: its frame rate doubles (or halves back); then
+        /// the CODEC event tells it.
+        /// </summary>
+        public void ChangeCodec(int nChannel)
+        {
+            lock (m_setFast)
+                if (!m_setFast.Remove(nChannel))
+                    m_setFast.Add(nChannel);
+            RaiseEvent(nChannel, "CODEC");
+        }
+
+        private int FrameRate(int nChannel)
+        {
+            lock (m_setFast) return 1000 / FrameInterval * (m_setFast.Contains(nChannel) ? 2 : 1);
         }
 
         private void Broadcast(string strLine)
@@ -289,7 +309,7 @@ namespace CameraDevice
                 case "VIDEOINFO":
                     // One profile (1): the JPEG pictures FrameLoop draws.
                     if (!bChannel || arg[3] != "1") return "2 no such profile";
-                    return string.Format("0 codec=JPEG;width=320;height=240;fps={0}", 1000 / FrameInterval);
+                    return string.Format("0 codec=JPEG;width=320;height=240;fps={0}", FrameRate(nChannel));
                 case "CAMERA":
                     if (!bChannel) return "2 no such channel";
                     lock (m_lstClient)
@@ -363,13 +383,16 @@ namespace CameraDevice
             uint nSeq = 0;
             while (m_bRun)
             {
-                Thread.Sleep(FrameInterval);
+                // Ticks of half the frame interval: a channel at twice the rate draws on each.
+                Thread.Sleep(FrameInterval / 2);
                 nSeq++;
                 // One picture per channel and tick, for its live streams and its recording.
                 Dictionary<int, byte[]> dicFrame = new Dictionary<int, byte[]>();
                 lock (m_dicRecording)
                     foreach (int nChannel in m_dicRecording.Keys)
                     {
+                        if (nSeq % 2 != 0 && FrameRate(nChannel) == 1000 / FrameInterval)
+                            continue;
                         if (!m_dicRecFrame.ContainsKey(nChannel))
                             m_dicRecFrame[nChannel] = new List<KeyValuePair<DateTime, byte[]>>();
                         m_dicRecFrame[nChannel].Add(new KeyValuePair<DateTime, byte[]>(DateTime.UtcNow, dicFrame[nChannel] = DrawFrame(nChannel, nSeq)));
@@ -380,6 +403,8 @@ namespace CameraDevice
                     lock (m_lstClient) streams = new List<KeyValuePair<int, int>>(c.m_dicStream).ToArray();
                     foreach (KeyValuePair<int, int> s in streams)
                     {
+                        if (nSeq % 2 != 0 && FrameRate(s.Value) == 1000 / FrameInterval)
+                            continue;
                         byte[] btJpeg;
                         if (!dicFrame.TryGetValue(s.Value, out btJpeg))
                             btJpeg = dicFrame[s.Value] = DrawFrame(s.Value, nSeq);

@@ -1,7 +1,8 @@
 // Stand-in (not the product): console host of the recorder stand-in (CameraDevice.cs).
 // Usage: CameraDevice [port (4600)] [channels (4)] [discovery UDP port (4602), 0: none]
 // stdin: "motion <ch>", "alarm <ch>", "alarmout <ch>", "loss <ch>", "defocus <ch>", "fog <ch>",
-// "audio <ch>", "audioanalytics <ch>", "iv <ch>", "codec <ch>" raise that event; "cameraoff <ch>" /
+// "audio <ch>", "audioanalytics <ch>", "iv <ch>" raise that event; "codec <ch>" doubles (or halves
+// back) the channel's frame rate and raises its CODEC event; "cameraoff <ch>" /
 // "cameraon <ch>" tell the camera's state; "ptzpos <ch> <n>", "preset <ch> <n>" its PTZ position or
 // preset; "quit" ends it.
 // Each talk frame received is printed as "talk <ch> <bytes>", each command as it came ("CLOSE 5").
@@ -14,7 +15,7 @@ namespace CameraDevice
     {
         static readonly Dictionary<string, string> m_dicEvent = new Dictionary<string, string> {
             { "motion", "MOTION" }, { "alarm", "ALARM_IN" }, { "alarmout", "ALARM_OUT" }, { "loss", "VIDEO_LOSS" }, { "defocus", "DEFOCUS" },
-            { "fog", "FOG" }, { "audio", "AUDIO" }, { "audioanalytics", "AUDIO_ANALYTICS" }, { "iv", "IV" }, { "codec", "CODEC" },
+            { "fog", "FOG" }, { "audio", "AUDIO" }, { "audioanalytics", "AUDIO_ANALYTICS" }, { "iv", "IV" },
             { "cameraoff", "CAMERA" }, { "cameraon", "CAMERA" }, { "ptzpos", "PTZ_POSITION" }, { "preset", "PTZ_PRESET" } };
 
         public static int Main(string[] args)
@@ -31,7 +32,9 @@ namespace CameraDevice
                 {
                     string[] arg = strLine.Split(' ');
                     string strType;
-                    if (m_dicEvent.TryGetValue(arg[0], out strType) && arg.Length > 1)
+                    if (arg[0] == "codec" && arg.Length > 1)
+                        device.ChangeCodec(int.Parse(arg[1]));
+                    else if (m_dicEvent.TryGetValue(arg[0], out strType) && arg.Length > 1)
                         device.RaiseEvent(int.Parse(arg[1]), strType, arg[0] == "cameraoff" ? 0 : arg.Length > 2 ? int.Parse(arg[2]) : 1);
                 }
             }

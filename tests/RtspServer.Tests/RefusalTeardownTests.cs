@@ -6,8 +6,8 @@ using Xunit;
 namespace RtspServer.Tests
 {
     /// <summary>
-    /// A refusal before the close, TEARDOWN, playback over UDP and the device's search, against
-    /// their own gateway and recorder stand-in.
+    /// A refusal before the close, TEARDOWN, playback over UDP, the device's search and the refresh
+    /// after a codec change, against their own gateway and recorder stand-in.
     /// </summary>
     public class RefusalTeardownTests : IClassFixture<Gateway>
     {
@@ -59,6 +59,22 @@ namespace RtspServer.Tests
                 lock (gw.m_Device.Received)
                     Assert.Contains(gw.m_Device.Received, c => c.StartsWith("CLOSE "));
                 Assert.StartsWith("RTSP/1.0 200", client.Ask("GET_PARAMETER", strUrl, "Session: 3\r\n"));
+            }
+        }
+
+        [Fact]
+        public void CodecChangeAtTheDeviceReachesTheDescribe()
+        {
+            string strUrl = gw.Url("live/" + gw.m_strCamera + "/1");
+            using (RtspClient client = new RtspClient(gw.m_nRtspPort))
+            {
+                client.Ask("OPTIONS", strUrl);
+                Assert.Contains("a=framerate:5\r\n", client.Ask("DESCRIBE", strUrl, "", "secret"));
+                gw.m_Device.ChangeCodec(1);
+                string strSdp = "";
+                for (int i = 0; i < 50 && !strSdp.Contains("a=framerate:10\r\n"); i++, Thread.Sleep(100))
+                    strSdp = client.Ask("DESCRIBE", strUrl);
+                Assert.Contains("a=framerate:10\r\n", strSdp);
             }
         }
 
