@@ -1116,8 +1116,8 @@ namespace CommonLib
         STOP = 13,
         PLAY = 40,
         SET = 41,
-        LISTEN_START = 42,
-        LISTEN_STOP = 43,
+        LISTEN_START = START,
+        LISTEN_STOP = STOP,
     }
 
     public enum PTZ_COMMAND : uint

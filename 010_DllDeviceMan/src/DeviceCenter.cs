@@ -40,6 +40,7 @@ namespace DllDeviceMan
         private Dele_OnResponse m_DeleOnResponse;
         private Dele_OnEvent m_DeleOnEvent;
         private Dele_OnVideo m_DeleOnVideo;
+        private Dele_OnAudio m_DeleOnAudio;
         private Dele_OnLog m_DeleOnLog;
 
         public unsafe DeviceCenter(MGDataCenter dc, DeviceMan DevMan)
@@ -51,9 +52,11 @@ namespace DllDeviceMan
             m_DeleOnResponse = new Dele_OnResponse(OnXnsResponse);
             m_DeleOnEvent = new Dele_OnEvent(OnXnsEvent);
             m_DeleOnVideo = new Dele_OnVideo(OnXnsVideo);
+            m_DeleOnAudio = new Dele_OnAudio(OnXnsAudio);
             m_DeleOnLog = new Dele_OnLog(OnXnsLog);
             Xns.xns_initialize(Marshal.GetFunctionPointerForDelegate(m_DeleOnResponse), Marshal.GetFunctionPointerForDelegate(m_DeleOnEvent),
-                               Marshal.GetFunctionPointerForDelegate(m_DeleOnVideo), Marshal.GetFunctionPointerForDelegate(m_DeleOnLog), XNS_TIMEOUT);
+                               Marshal.GetFunctionPointerForDelegate(m_DeleOnVideo), Marshal.GetFunctionPointerForDelegate(m_DeleOnAudio),
+                               Marshal.GetFunctionPointerForDelegate(m_DeleOnLog), XNS_TIMEOUT);
             InitMediaServer();
         }
 
@@ -259,6 +262,26 @@ namespace DllDeviceMan
                 return m_DevMan.OnResponseEx(ReqObj);
             }
             return Send(ReqObj, Xns.XNS_CMD_CLOSE_MEDIA, nSeqID => Xns.xns_close_media(nSeqID, hMedia));
+        }
+
+        /// <summary>
+        /// Starts or stops the audio of the camera's stream of the control's type and profile at the
+        /// device (MediaCtrl, item 0: START or STOP); a live stream's audio then comes as its frames.
+        /// Other controls are refused.
+        /// </summary>
+        public int Req_MediaControl(RequestObj ReqObj)
+        {
+            MediaCtrl Ctrl = (MediaCtrl)ReqObj.m_lstData[0];
+            uint nChannel;
+            DeviceSession pSess = GetCameraDevice(Ctrl.Uuid, out nChannel);
+            MediaSession pMedia = m_MedCen.GetMediaSessionList(Ctrl.Uuid).Find(m => m.m_nStreamType == Ctrl.m_nStreamType && m.m_nVideoProfile == Ctrl.m_nProfile);
+            if (Ctrl.m_nControl != MEDIA_CONTROL.START && Ctrl.m_nControl != MEDIA_CONTROL.STOP)
+                ReqObj.m_nResCode = RES_CODE.BADREQUEST;
+            else if (pSess == null || pSess is MsDeviceSession || pMedia == null)
+                ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
+            else
+                return Send(ReqObj, Xns.XNS_CMD_LISTEN, nSeqID => Xns.xns_listen(nSeqID, pMedia.m_nSessID, Ctrl.m_nControl == MEDIA_CONTROL.START));
+            return m_DevMan.OnResponseEx(ReqObj);
         }
 
         /// <summary>
@@ -502,6 +525,7 @@ namespace DllDeviceMan
             ReqObj.m_lstData.RemoveRange(1, ReqObj.m_lstData.Count - 1);
             uint nChannels = uint.Parse(Xns.Field(strText, "channels") ?? "0");
             string[] arrTalk = (Xns.Field(strText, "talk") ?? "").Split(',');
+            string[] arrAudio = (Xns.Field(strText, "audio") ?? "").Split(',');
             string strCodec = Xns.Field(strText, "codec");
             uint nFrameRate = uint.Parse(Xns.Field(strText, "fps") ?? "0");
             for (uint nChannel = 1; nChannel <= nChannels; nChannel++)
@@ -516,6 +540,12 @@ namespace DllDeviceMan
                 }
                 pCamera.Status |= ENTITY_STATUS.CONNECTED;
                 pCamera.Disable = false;
+                // A camera with audio can be listened to.
+                if (Array.IndexOf(arrAudio, nChannel.ToString()) >= 0 && pCamera is Camera)
+                {
+                    pCamera.Capability |= ENTITY_CAPABILITY.DEV_CAP_LISTEN;
+                    ((Camera)pCamera).m_bAudioOn = true;
+                }
                 // The device streams its channels in one codec at its frame rate: profile 1.
                 if (pCamera is CameraEx && strCodec != null)
                     ((CameraEx)pCamera).SetVideoProfileInfo(1, new VideoProfileInfo { m_nProfile = 1, m_nVideoCodec = strCodec == "JPEG" ? CODEC_TYPE.MJPEG : CODEC_TYPE.H264, m_nFrameRateCap = 1000 * nFrameRate });
@@ -652,6 +682,34 @@ namespace DllDeviceMan
             frame.m_tRecTime = ToSystemTime(TimeZoneInfo.ConvertTimeFromUtc(tFrame, pMedia.m_TzInfo.GetTimeZoneInfo()));
             pMedia.m_nFrameWidth = videoHeader->nWidth;
             pMedia.m_nFrameHeight = videoHeader->nHeight;
+
+            MediaObj MedObj = new MediaObj();
+            MedObj.m_Uuid = pMedia.m_Uuid;
+            MedObj.m_nMediaID = pMedia.m_nMediaID;
+            MedObj.m_nStreamType = pMedia.m_nStreamType;
+            MedObj.m_lstFrame.Add(frame);
+            return m_DevMan.OnMedia(MedObj);
+        }
+
+        /// <summary>
+        /// An audio frame (G.711 u-law) of a listened live stream: handed to the system as the
+        /// stream's audio.
+        /// </summary>
+        private unsafe int OnXnsAudio(uint handle, xns_audio_header2_tag* audioHeader)
+        {
+            MediaSession pMedia = m_MedCen.GetMediaSession(handle, STREAM_TYPE.ST_REALTIME);
+            if (pMedia == null)
+                return 0;
+            m_MedCen.m_nAudioCnt++;
+
+            AudioFrame frame = new AudioFrame();
+            frame.m_btFrame = new byte[audioHeader->nDataSize];
+            Marshal.Copy((IntPtr)audioHeader->pData, frame.m_btFrame, 0, audioHeader->nDataSize);
+            frame.m_nCodecType = CODEC_TYPE.G711_ULAW;
+            frame.m_nSampling = (int)audioHeader->nSampleRate;
+            frame.m_nSequence = ++pMedia.m_nAudioSequence;
+            frame.m_nTimeStamp = audioHeader->nTimeStamp;
+            frame.m_tRecTime = ToSystemTime(TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, pMedia.m_TzInfo.GetTimeZoneInfo()));
 
             MediaObj MedObj = new MediaObj();
             MedObj.m_Uuid = pMedia.m_Uuid;

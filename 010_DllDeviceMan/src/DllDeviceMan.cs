@@ -150,6 +150,8 @@ namespace DllDeviceMan
 				case REQ_TYPE.RT_EVENT_REFRESH:
 					// A refresh reads the camera's video settings again and keeps them.
 					return m_DevCenter.Req_VideoInfo(ReqObj);
+				case REQ_TYPE.CMD_MEDIA_CONTROL:
+					return m_DevCenter.Req_MediaControl(ReqObj);
 				case REQ_TYPE.CMD_CAMERA_CONNECT:
 				case REQ_TYPE.CMD_CAMERA_DISCONNECT:
 					return m_DevCenter.Req_CameraConnect(ReqObj);
@@ -190,7 +192,6 @@ namespace DllDeviceMan
 				case REQ_TYPE.CMD_GET_SNMP:
 				case REQ_TYPE.CMD_DEFOG:
 				case REQ_TYPE.CMD_CAMERA_IP_INSTALL:
-				case REQ_TYPE.CMD_MEDIA_CONTROL:
 				case REQ_TYPE.CMD_METADATA_OPEN:
 				case REQ_TYPE.CMD_METADATA_CLOSE:
 				case REQ_TYPE.GET_CAPABILITY:

@@ -62,6 +62,10 @@ namespace DllSystemMan
                 }
             }
 
+            // The requester learns the camera (whether it can listen, RtspSession), as
+            // MediaProvider.Res_MediaOpen adds it to the device's reply.
+            if (ResObj.PeekLastManType() != MAN_TYPE.MAN_NONE)
+                ResObj.m_lstData.Add(m_DataCenter.GetChannel(MedReq.Uuid));
             return m_ISysMan.OnResponseEx(ResObj);
         }
     }

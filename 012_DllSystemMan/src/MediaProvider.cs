@@ -806,9 +806,8 @@ namespace DllSystemMan
             MediaCtrl SrcMedCtrl = (MediaCtrl)ResObj.m_lstData[0];
             MediaAgent MAgent = null;
 
-            // The response is looked up by treating the control's media ID as an agent MID, while
-            // the request is looked up by token media ID.
-            if ((MAgent = GetMediaAgent(SrcMedCtrl.m_nMediaID)) == null)
+            // The control's media ID is a token's, as the request was looked up.
+            if ((MAgent = GetMediaAgentWithMediaID(SrcMedCtrl.m_nMediaID)) == null)
                 return -1;
 
             MAgent.Res_MediaControl(ResObj);

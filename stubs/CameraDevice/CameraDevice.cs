@@ -13,9 +13,11 @@
 // its passwords (PASSWORD; LOGIN then needs the first); the firmware last received (UPGRADE);
 // its alarm outputs (ALARMOUT, with an ALARM_OUT event as one switches); its cameras on or off
 // (CAMERA; a camera off streams nothing). DELETEREC deletes a channel's recordings; VIDEOINFO and
-// NETINFO tell a channel's video settings and the device's address. A codec change of a channel
-// (ChangeCodec) doubles its frame rate, or halves it back, before its CODEC event. Passwords go in
-// base64 on the line (LOGIN, PASSWORD), so any text passes.
+// NETINFO tell a channel's video settings and the device's address. A live stream listened to
+// (LISTEN <stream> START until STOP or CLOSE) of a channel with audio also carries a 1 kHz tone,
+// G.711 u-law ("AUDIOFRAME <stream> <bytes>" + the audio, each half frame interval); a codec
+// change of a channel (ChangeCodec) doubles its frame rate, or halves it back, before its CODEC
+// event. Passwords go in base64 on the line (LOGIN, PASSWORD), so any text passes.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -39,6 +41,10 @@ namespace CameraDevice
         /// Channels that can talk (audio out), as LOGIN tells them.
         /// </summary>
         public string TalkChannels = "1";
+        /// <summary>
+        /// Channels with audio (a microphone) to listen to, as LOGIN tells them.
+        /// </summary>
+        public string AudioChannels = "1";
         /// <summary>
         /// Talk audio received per channel, frame after frame; TalkReceived is told of each frame.
         /// </summary>
@@ -82,6 +88,7 @@ namespace CameraDevice
             public Dictionary<int, int> m_dicStream = new Dictionary<int, int>();   // stream -> channel
             public HashSet<int> m_setPlayback = new HashSet<int>();                 // playback streams
             public HashSet<int> m_setSearch = new HashSet<int>();                   // open searches
+            public HashSet<int> m_setListen = new HashSet<int>();                   // listened live streams
         }
 
         public void Start(int nPort, int nDiscoveryPort = 0)
@@ -209,14 +216,28 @@ namespace CameraDevice
                 case "LOGIN":
                     if (Passwords.Length > 0 && (arg.Length < 4 || FromBase64(arg[3]) != Passwords[0])) return "3 wrong password";
                     lock (m_lstClient) m_lstClient.Add(c);
-                    return string.Format("0 name={0};model={1};mac={2};channels={3};tz=UTC;talk={4};codec=JPEG;fps={5}", Name, Model, MacAddress, Channels, TalkChannels, 1000 / FrameInterval);
+                    return string.Format("0 name={0};model={1};mac={2};channels={3};tz=UTC;talk={4};codec=JPEG;fps={5};audio={6}", Name, Model, MacAddress, Channels, TalkChannels, 1000 / FrameInterval, AudioChannels);
                 case "OPEN":
                     if (!bChannel || CameraOff.Contains(nChannel)) return "2 no such channel";
                     int nStream = Interlocked.Increment(ref m_nNextStream);
                     lock (m_lstClient) c.m_dicStream[nStream] = nChannel;
                     return "0 " + nStream;
                 case "CLOSE":
-                    lock (m_lstClient) return c.m_dicStream.Remove(nChannel) || c.m_setPlayback.Remove(nChannel) ? "0" : "2 no such stream";
+                    lock (m_lstClient)
+                    {
+                        c.m_setListen.Remove(nChannel);
+                        return c.m_dicStream.Remove(nChannel) || c.m_setPlayback.Remove(nChannel) ? "0" : "2 no such stream";
+                    }
+                case "LISTEN":
+                    // LISTEN <stream> START|STOP: the audio of a live stream whose channel has audio.
+                    lock (m_lstClient)
+                    {
+                        int nListened;
+                        if (!c.m_dicStream.TryGetValue(nChannel, out nListened) || Array.IndexOf(AudioChannels.Split(','), nListened.ToString()) < 0) return "2 no audio on stream";
+                        if (arg[3] == "START") c.m_setListen.Add(nChannel);
+                        else c.m_setListen.Remove(nChannel);
+                    }
+                    return "0";
                 case "PLAYBACK":
                     // PLAYBACK <channel> <from> <to>: the recorded frames of the channel in the range.
                     List<KeyValuePair<DateTime, byte[]>> lstFrame;
@@ -386,6 +407,7 @@ namespace CameraDevice
                 // Ticks of half the frame interval: a channel at twice the rate draws on each.
                 Thread.Sleep(FrameInterval / 2);
                 nSeq++;
+                byte[] btTone = Tone(8 * FrameInterval / 2);
                 // One picture per channel and tick, for its live streams and its recording.
                 Dictionary<int, byte[]> dicFrame = new Dictionary<int, byte[]>();
                 lock (m_dicRecording)
@@ -400,9 +422,16 @@ namespace CameraDevice
                 foreach (Client c in ClientList())
                 {
                     KeyValuePair<int, int>[] streams;
-                    lock (m_lstClient) streams = new List<KeyValuePair<int, int>>(c.m_dicStream).ToArray();
+                    HashSet<int> setListen;
+                    lock (m_lstClient)
+                    {
+                        streams = new List<KeyValuePair<int, int>>(c.m_dicStream).ToArray();
+                        setListen = new HashSet<int>(c.m_setListen);
+                    }
                     foreach (KeyValuePair<int, int> s in streams)
                     {
+                        if (setListen.Contains(s.Key))
+                            Send(c, string.Format("AUDIOFRAME {0} {1}", s.Key, btTone.Length), btTone);
                         if (nSeq % 2 != 0 && FrameRate(s.Value) == 1000 / FrameInterval)
                             continue;
                         byte[] btJpeg;
@@ -428,6 +457,25 @@ namespace CameraDevice
                         return;
                 Send(c, string.Format("FRAME {0} {1} 320 240 {2} {3:yyyy-MM-dd'T'HH:mm:ss.fff}", nStream, i + 1, lstFrame[i].Value.Length, lstFrame[i].Key), lstFrame[i].Value);
             }
+        }
+
+        /// <summary>
+        /// nSamples of a 1 kHz tone at 8 kHz, G.711 u-law.
+        /// </summary>
+        private static byte[] Tone(int nSamples)
+        {
+            byte[] btTone = new byte[nSamples];
+            for (int i = 0; i < nSamples; i++)
+            {
+                int nSample = (int)(8000 * Math.Sin(2 * Math.PI * 1000 * i / 8000));
+                int nSign = nSample < 0 ? 0x80 : 0;
+                nSample = Math.Min(Math.Abs(nSample), 32635) + 0x84;
+                int nExp = 7;
+                for (int nMask = 0x4000; (nSample & nMask) == 0 && nExp > 0; nMask >>= 1)
+                    nExp--;
+                btTone[i] = (byte)~(nSign | (nExp << 4) | ((nSample >> (nExp + 3)) & 0x0F));
+            }
+            return btTone;
         }
 
         /// <summary>

@@ -96,7 +96,7 @@ namespace XnsSdk
         public const uint XNS_CODEC_G711U = 7;
         public const ushort XNS_FRAME_I = 1;
         public const uint XNS_CMD_CONFIG_EXPORT = 21, XNS_CMD_CONFIG_IMPORT = 22, XNS_CMD_UPGRADE = 23, XNS_CMD_DELETE_RECORD = 24, XNS_CMD_PASSWORD = 25,
-                          XNS_CMD_ALARM_OUT = 26, XNS_CMD_VIDEO_INFO = 27, XNS_CMD_CAMERA = 28, XNS_CMD_NETWORK_INFO = 29;
+                          XNS_CMD_ALARM_OUT = 26, XNS_CMD_VIDEO_INFO = 27, XNS_CMD_CAMERA = 28, XNS_CMD_NETWORK_INFO = 29, XNS_CMD_LISTEN = 30;
         /// <summary>
         /// Events of a channel beside motion, alarms, loss and recording; nStatus 1 on, 0 off (camera:
         /// 1 on, 0 off; PTZ: the preset or position number).
@@ -112,11 +112,13 @@ namespace XnsSdk
         private unsafe delegate int OnResponse(xns_request_tag* request);
         private unsafe delegate int OnEvent(xns_event_tag* eventInfo);
         private unsafe delegate int OnVideo(uint handle, xns_video_header2_tag* videoHeader);
+        private unsafe delegate int OnAudio(uint handle, xns_audio_header2_tag* audioHeader);
         private unsafe delegate int OnLog(uint level, sbyte* category, sbyte* message);
 
         private static OnResponse m_OnResponse;
         private static OnEvent m_OnEvent;
         private static OnVideo m_OnVideo;
+        private static OnAudio m_OnAudio;
         private static OnLog m_OnLog;
         private static int m_nTimeout = 3000;
         private static uint m_nNextDevice = 0;
@@ -140,11 +142,12 @@ namespace XnsSdk
         /// <summary>
         /// Takes the callbacks (function pointers); nTimeout (ms) bounds a connect and each reply.
         /// </summary>
-        public static int xns_initialize(IntPtr onResponse, IntPtr onEvent, IntPtr onVideo, IntPtr onLog, int nTimeout)
+        public static int xns_initialize(IntPtr onResponse, IntPtr onEvent, IntPtr onVideo, IntPtr onAudio, IntPtr onLog, int nTimeout)
         {
             m_OnResponse = Callback<OnResponse>(onResponse);
             m_OnEvent = Callback<OnEvent>(onEvent);
             m_OnVideo = Callback<OnVideo>(onVideo);
+            m_OnAudio = Callback<OnAudio>(onAudio);
             m_OnLog = Callback<OnLog>(onLog);
             m_nTimeout = nTimeout;
             return XNS_OK;
@@ -162,7 +165,7 @@ namespace XnsSdk
 
         /// <summary>
         /// Connects and logs in; returns the device handle at once, the result comes as a
-        /// XNS_CMD_CONNECT response (nParam: channels, data: "name=..;model=..;mac=..;channels=..;tz=..;talk=..;codec=..;fps=..").
+        /// XNS_CMD_CONNECT response (nParam: channels, data: "name=..;model=..;mac=..;channels=..;tz=..;talk=..;codec=..;fps=..;audio=..").
         /// The password goes as base64, so any text passes.
         /// </summary>
         public static uint xns_connect(uint nRequestID, string strAddress, int nPort, string strUser, string strPassword)
@@ -225,6 +228,16 @@ namespace XnsSdk
         public static int xns_close_media(uint nRequestID, uint hMedia)
         {
             return Request(hMedia >> 16, nRequestID, XNS_CMD_CLOSE_MEDIA, "CLOSE " + (hMedia & 0xFFFF));
+        }
+
+        /// <summary>
+        /// Starts or stops the audio of a live stream (the open's media handle) whose channel has
+        /// audio (the connect reply's "audio=1,2,.."); its G.711 u-law frames come through the audio
+        /// callback under the media handle.
+        /// </summary>
+        public static int xns_listen(uint nRequestID, uint hMedia, bool bStart)
+        {
+            return Request(hMedia >> 16, nRequestID, XNS_CMD_LISTEN, "LISTEN " + (hMedia & 0xFFFF) + (bStart ? " START" : " STOP"));
         }
 
         public static int xns_ptz(uint nRequestID, uint hDevice, uint nChannel, string strCommand)
@@ -520,6 +533,19 @@ namespace XnsSdk
                             if (f.Length > 6)
                                 header.tRecTime = new DateTimeOffset(DateTime.Parse(f[6], null, System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal)).ToUnixTimeMilliseconds();
                             m_OnVideo((link.m_hDevice << 16) | uint.Parse(f[1]), &header);
+                        }
+                    }
+                    else if (arg[0] == "AUDIOFRAME")
+                    {
+                        // AUDIOFRAME <stream> <bytes>, then the G.711 u-law audio (8 kHz).
+                        byte[] btData = new byte[int.Parse(arg[2])];
+                        for (int nRead = 0, n; nRead < btData.Length; nRead += n)
+                            if ((n = link.m_Stream.Read(btData, nRead, btData.Length - nRead)) <= 0)
+                                throw new EndOfStreamException();
+                        fixed (byte* pData = btData)
+                        {
+                            xns_audio_header2_tag header = new xns_audio_header2_tag { nCodecType = XNS_CODEC_G711U, nSampleRate = 8000, nTimeStamp = (uint)Environment.TickCount, nDataSize = btData.Length, pData = pData };
+                            m_OnAudio((link.m_hDevice << 16) | uint.Parse(arg[1]), &header);
                         }
                     }
                 }

@@ -128,6 +128,29 @@ namespace DeviceMan.Tests
         }
 
         [Fact]
+        public void ListeningConsoleGetsTheCamerasAudioUntilTheLastStop()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                string strCamera = (string)Connect(gw, console, Guid.NewGuid())[1]["Uuid"];
+                console.OpenMediaSession(gw.m_nPort);
+                RES_CODE nRes;
+                uint nMediaID = (uint)JArray.Parse(console.Ask(REQ_TYPE.MEDIA_OPEN, SUB_REQ_TYPE.NONE, MediaReq(strCamera), out nRes))[0]["MediaID"];
+                string strCtrl = "[{\"TypeName\":\"MediaCtrl\",\"Uuid\":\"" + strCamera + "\",\"MediaID\":" + nMediaID + ",\"Control\":";
+                console.Ask(REQ_TYPE.CMD_MEDIA_CONTROL, SUB_REQ_TYPE.NONE, strCtrl + (int)MEDIA_CONTROL.START + "}]", out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+                CS_MEDIA_HEADER_PACKET_EX media = new CS_MEDIA_HEADER_PACKET_EX();
+                for (int i = 0; i < 20 && media.nMediaType != MEDIA_TYPE.AUDIO; i++)
+                    console.ReadFrame(out media);
+                Assert.Equal(CODEC_TYPE.G711_ULAW, media.nCodecType);
+                console.Ask(REQ_TYPE.CMD_MEDIA_CONTROL, SUB_REQ_TYPE.NONE, strCtrl + (int)MEDIA_CONTROL.STOP + "}]", out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+                Assert.Contains(gw.m_Device.Received, c => c.StartsWith("LISTEN ") && c.EndsWith(" STOP"));
+            }
+        }
+
+        [Fact]
         public void PtzRecordingAndSearchesReachTheDevice()
         {
             using (Gateway gw = new Gateway())

@@ -62,6 +62,9 @@ namespace RtspServer.Tests
         {
             Assert.Equal(new[] { "frame,320,240", "frame,320,240", "frame,320,240" }, Ffprobe("-rtsp_transport tcp \"" + gw.Url("live/" + gw.m_strCamera + "/1", true) + "\""));
             Assert.True(gw.StreamsClosed());
+            // The camera has audio: the session listened to it.
+            lock (gw.m_Device.Received)
+                Assert.Contains(gw.m_Device.Received, c => c.StartsWith("LISTEN ") && c.EndsWith(" START"));
         }
 
         [FfprobeFact]
