@@ -40,6 +40,7 @@ namespace DllDeviceMan
         private Dele_OnResponse m_DeleOnResponse;
         private Dele_OnEvent m_DeleOnEvent;
         private Dele_OnVideo m_DeleOnVideo;
+        private Dele_OnAudio m_DeleOnAudio;
         private Dele_OnLog m_DeleOnLog;
 
         public unsafe DeviceCenter(MGDataCenter dc, DeviceMan DevMan)
@@ -51,9 +52,11 @@ namespace DllDeviceMan
             m_DeleOnResponse = new Dele_OnResponse(OnXnsResponse);
             m_DeleOnEvent = new Dele_OnEvent(OnXnsEvent);
             m_DeleOnVideo = new Dele_OnVideo(OnXnsVideo);
+            m_DeleOnAudio = new Dele_OnAudio(OnXnsAudio);
             m_DeleOnLog = new Dele_OnLog(OnXnsLog);
             Xns.xns_initialize(Marshal.GetFunctionPointerForDelegate(m_DeleOnResponse), Marshal.GetFunctionPointerForDelegate(m_DeleOnEvent),
-                               Marshal.GetFunctionPointerForDelegate(m_DeleOnVideo), Marshal.GetFunctionPointerForDelegate(m_DeleOnLog), XNS_TIMEOUT);
+                               Marshal.GetFunctionPointerForDelegate(m_DeleOnVideo), Marshal.GetFunctionPointerForDelegate(m_DeleOnAudio),
+                               Marshal.GetFunctionPointerForDelegate(m_DeleOnLog), XNS_TIMEOUT);
             InitMediaServer();
         }
 
@@ -262,6 +265,26 @@ namespace DllDeviceMan
         }
 
         /// <summary>
+        /// Starts or stops the audio of the camera's stream of the control's type and profile at the
+        /// device (MediaCtrl, item 0: START or STOP); a live stream's audio then comes as its frames.
+        /// Other controls are refused.
+        /// </summary>
+        public int Req_MediaControl(RequestObj ReqObj)
+        {
+            MediaCtrl Ctrl = (MediaCtrl)ReqObj.m_lstData[0];
+            uint nChannel;
+            DeviceSession pSess = GetCameraDevice(Ctrl.Uuid, out nChannel);
+            MediaSession pMedia = m_MedCen.GetMediaSessionList(Ctrl.Uuid).Find(m => m.m_nStreamType == Ctrl.m_nStreamType && m.m_nVideoProfile == Ctrl.m_nProfile);
+            if (Ctrl.m_nControl != MEDIA_CONTROL.START && Ctrl.m_nControl != MEDIA_CONTROL.STOP)
+                ReqObj.m_nResCode = RES_CODE.BADREQUEST;
+            else if (pSess == null || pSess is MsDeviceSession || pMedia == null)
+                ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
+            else
+                return Send(ReqObj, Xns.XNS_CMD_LISTEN, nSeqID => Xns.xns_listen(nSeqID, pMedia.m_nSessID, Ctrl.m_nControl == MEDIA_CONTROL.START));
+            return m_DevMan.OnResponseEx(ReqObj);
+        }
+
+        /// <summary>
         /// Sends the PTZ command (PtzCtrl) to the camera: "command action x y z speed [preset]" (a preset tour's preset: m_lstItem[0]).
         /// </summary>
         public int Req_PtzControl(RequestObj ReqObj)
@@ -353,8 +376,8 @@ namespace DllDeviceMan
         public int Req_TalkControl(RequestObj ReqObj)
         {
             MediaTalkCtrl Ctrl = (MediaTalkCtrl)ReqObj.m_lstData[0];
-            uint nChannel = 0;
-            DeviceSession pSess = Ctrl.m_lstEntry.Count > 0 ? GetCameraDevice(Ctrl.m_lstEntry[0].m_Uuid, out nChannel) : null;
+            uint nChannel;
+            DeviceSession pSess = GetCameraDevice(Ctrl.m_lstEntry[0].m_Uuid, out nChannel);
             if (pSess == null)
             {
                 ReqObj.m_nResCode = RES_CODE.ERR_NOTCONNECT;
@@ -458,7 +481,9 @@ namespace DllDeviceMan
                             Res_DeviceSetting(ReqObj, ReqData.m_nXnsCmd, request->nParam, strText);
                         break;
                 }
-                ReqObj.m_nResCode = bOK ? RES_CODE.RES_SUCCESS : request->nResult == Xns.XNS_ERR_DEVICE ? RES_CODE.RES_FAILED : RES_CODE.ERR_NOTCONNECT;
+                // An export not done is RES_FAILED, the one failure the console server reads as
+                // no file.
+                ReqObj.m_nResCode = bOK ? RES_CODE.RES_SUCCESS : request->nResult == Xns.XNS_ERR_DEVICE || ReqData.m_nXnsCmd == Xns.XNS_CMD_CONFIG_EXPORT ? RES_CODE.RES_FAILED : RES_CODE.ERR_NOTCONNECT;
                 return m_DevMan.OnResponseEx(ReqObj);
             }
             catch (Exception e)
@@ -500,6 +525,7 @@ namespace DllDeviceMan
             ReqObj.m_lstData.RemoveRange(1, ReqObj.m_lstData.Count - 1);
             uint nChannels = uint.Parse(Xns.Field(strText, "channels") ?? "0");
             string[] arrTalk = (Xns.Field(strText, "talk") ?? "").Split(',');
+            string[] arrAudio = (Xns.Field(strText, "audio") ?? "").Split(',');
             string strCodec = Xns.Field(strText, "codec");
             uint nFrameRate = uint.Parse(Xns.Field(strText, "fps") ?? "0");
             for (uint nChannel = 1; nChannel <= nChannels; nChannel++)
@@ -514,6 +540,12 @@ namespace DllDeviceMan
                 }
                 pCamera.Status |= ENTITY_STATUS.CONNECTED;
                 pCamera.Disable = false;
+                // A camera with audio can be listened to.
+                if (Array.IndexOf(arrAudio, nChannel.ToString()) >= 0 && pCamera is Camera)
+                {
+                    pCamera.Capability |= ENTITY_CAPABILITY.DEV_CAP_LISTEN;
+                    ((Camera)pCamera).m_bAudioOn = true;
+                }
                 // The device streams its channels in one codec at its frame rate: profile 1.
                 if (pCamera is CameraEx && strCodec != null)
                     ((CameraEx)pCamera).SetVideoProfileInfo(1, new VideoProfileInfo { m_nProfile = 1, m_nVideoCodec = strCodec == "JPEG" ? CODEC_TYPE.MJPEG : CODEC_TYPE.H264, m_nFrameRateCap = 1000 * nFrameRate });
@@ -552,14 +584,7 @@ namespace DllDeviceMan
                 // The link dropped: the device is told disconnected and its streams are gone.
                 RemoveDeviceSession(pSess.m_Uuid);
                 CloseDeviceSession(pSess);
-                BaseUnit pDevice = m_DataCenter.GetChannel(pSess.m_Uuid);
-                if (pDevice == null)
-                    return 0;
-                pDevice.Status = ENTITY_STATUS.NO_STATUS;
-                EventObj DisEvt = new EventObj(EVENT_TYPE.DEVICE_DISCONNECTED);
-                DisEvt.m_Uuid = pDevice.Uuid;
-                DisEvt.m_lstData.Add(pDevice);
-                return m_DevMan.OnEvent(DisEvt);
+                return OnDeviceDisconnected(pSess.m_Uuid);
             }
 
             if (!pSess.m_bEventOn)
@@ -666,6 +691,34 @@ namespace DllDeviceMan
             return m_DevMan.OnMedia(MedObj);
         }
 
+        /// <summary>
+        /// An audio frame (G.711 u-law) of a listened live stream: handed to the system as the
+        /// stream's audio.
+        /// </summary>
+        private unsafe int OnXnsAudio(uint handle, xns_audio_header2_tag* audioHeader)
+        {
+            MediaSession pMedia = m_MedCen.GetMediaSession(handle, STREAM_TYPE.ST_REALTIME);
+            if (pMedia == null)
+                return 0;
+            m_MedCen.m_nAudioCnt++;
+
+            AudioFrame frame = new AudioFrame();
+            frame.m_btFrame = new byte[audioHeader->nDataSize];
+            Marshal.Copy((IntPtr)audioHeader->pData, frame.m_btFrame, 0, audioHeader->nDataSize);
+            frame.m_nCodecType = CODEC_TYPE.G711_ULAW;
+            frame.m_nSampling = (int)audioHeader->nSampleRate;
+            frame.m_nSequence = ++pMedia.m_nAudioSequence;
+            frame.m_nTimeStamp = audioHeader->nTimeStamp;
+            frame.m_tRecTime = ToSystemTime(TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, pMedia.m_TzInfo.GetTimeZoneInfo()));
+
+            MediaObj MedObj = new MediaObj();
+            MedObj.m_Uuid = pMedia.m_Uuid;
+            MedObj.m_nMediaID = pMedia.m_nMediaID;
+            MedObj.m_nStreamType = pMedia.m_nStreamType;
+            MedObj.m_lstFrame.Add(frame);
+            return m_DevMan.OnMedia(MedObj);
+        }
+
         private unsafe int OnXnsLog(uint level, sbyte* category, sbyte* message)
         {
             LogManager.OutputDebugString(LOG_TYPE.INFO, this, string.Format("[XNS] {0} : {1}", new string(category), new string(message)));
@@ -675,6 +728,31 @@ namespace DllDeviceMan
         #endregion
 
         #region Helpers
+
+        /// <summary>
+        /// The system is told that the device (its link dropped, or disconnected on request) and
+        /// its cameras are disconnected.
+        /// </summary>
+        private int OnDeviceDisconnected(Guid DeviceUuid)
+        {
+            BaseUnit pDevice = m_DataCenter.GetChannel(DeviceUuid);
+            if (pDevice == null)
+                return 0;
+            pDevice.Status = ENTITY_STATUS.NO_STATUS;
+            EventObj DisEvt = new EventObj(EVENT_TYPE.DEVICE_DISCONNECTED);
+            DisEvt.m_Uuid = pDevice.Uuid;
+            DisEvt.m_lstData.Add(pDevice);
+            // The hub takes the cameras' state from the event: a camera not connected opens no
+            // stream.
+            List<BaseUnit> lstChannel = new List<BaseUnit>();
+            m_DataCenter.GetSubChannels(DeviceUuid, ref lstChannel);
+            foreach (BaseUnit pChannel in lstChannel)
+            {
+                pChannel.Status &= ~ENTITY_STATUS.CONNECTED;
+                DisEvt.m_lstData.Add(pChannel);
+            }
+            return m_DevMan.OnEvent(DisEvt);
+        }
 
         private uint AddReqData(uint nXnsCmd, RequestObj ReqObj)
         {

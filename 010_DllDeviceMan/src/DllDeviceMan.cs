@@ -147,7 +147,11 @@ namespace DllDeviceMan
 					// A time list holds nothing open at the device.
 					return OnResponseEx(ReqObj);
 				case REQ_TYPE.NVR_REQ_GET_PARAM:
+				case REQ_TYPE.RT_EVENT_REFRESH:
+					// A refresh reads the camera's video settings again and keeps them.
 					return m_DevCenter.Req_VideoInfo(ReqObj);
+				case REQ_TYPE.CMD_MEDIA_CONTROL:
+					return m_DevCenter.Req_MediaControl(ReqObj);
 				case REQ_TYPE.CMD_CAMERA_CONNECT:
 				case REQ_TYPE.CMD_CAMERA_DISCONNECT:
 					return m_DevCenter.Req_CameraConnect(ReqObj);
@@ -184,14 +188,12 @@ namespace DllDeviceMan
 				case REQ_TYPE.CMD_GET_SNMP:
 				case REQ_TYPE.CMD_DEFOG:
 				case REQ_TYPE.CMD_CAMERA_IP_INSTALL:
-				case REQ_TYPE.CMD_MEDIA_CONTROL:
 				case REQ_TYPE.CMD_METADATA_OPEN:
 				case REQ_TYPE.CMD_METADATA_CLOSE:
 				case REQ_TYPE.GET_CAPABILITY:
 				case REQ_TYPE.NVR_CTRLCMD_MM:
 				case REQ_TYPE.NVR_SYSTEMCTRLCMD:
 				case REQ_TYPE.REQ_SESSION:
-				case REQ_TYPE.RT_EVENT_REFRESH:
 				case REQ_TYPE.SET_DDNS_INFO:
 					ReqObj.m_nResCode = RES_CODE.BADREQUEST;
 					return OnResponseEx(ReqObj);

@@ -80,6 +80,12 @@ namespace DeviceMan.Tests
                 Assert.Equal(RES_CODE.RC_ENTITY_NOT_FOUND, nRes);
 
                 strCamera = (string)Connect(gw, console, device)[1]["Uuid"];
+                // Disconnected on request (once the hub has taken the connect), its cameras open no stream.
+                console.Wait(h => h.nBodyType == CS_PACKET_TYPE.CS_PACKET_EVENT && h.nCommand == (ushort)EVENT_TYPE.DEVICE_CONNECTED, out nRes);
+                console.Send(REQ_TYPE.CMD_UPDATE_OBJECT, SUB_REQ_TYPE.REQ_DISCONNECT_DEVICE, "[{\"TypeName\":\"BaseComponent\",\"Uuid\":\"" + device + "\",\"Disable\":true}]");
+                WaitFor(() => gw.Log.Contains("CMD(DEVICE_DISCONNECTED/"));
+                console.Ask(REQ_TYPE.MEDIA_OPEN, SUB_REQ_TYPE.NONE, MediaReq(strCamera), out nRes);
+                Assert.Equal(RES_CODE.NOT_AVAILABLE_CHANNEL, nRes);
                 console.Send(REQ_TYPE.CMD_DELETE_OBJECT, SUB_REQ_TYPE.DEVICE_DELETE, "[{\"TypeName\":\"BaseComponent\",\"Uuid\":\"" + device + "\"}]");
                 WaitFor(() => gw.m_Device.Received.Count(c => c.StartsWith("LOGIN")) == 2 && gw.Log.Contains("DELETE"));
                 Thread.Sleep(500);
@@ -118,6 +124,29 @@ namespace DeviceMan.Tests
                 second.Ask(REQ_TYPE.MEDIA_CLOSE, SUB_REQ_TYPE.NONE, MediaReq(strCamera, mediaID[1]), out nRes);
                 WaitFor(() => gw.m_Device.OpenStreams == 0);
                 Assert.Equal(0, gw.m_Device.OpenStreams);
+            }
+        }
+
+        [Fact]
+        public void ListeningConsoleGetsTheCamerasAudioUntilTheLastStop()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                string strCamera = (string)Connect(gw, console, Guid.NewGuid())[1]["Uuid"];
+                console.OpenMediaSession(gw.m_nPort);
+                RES_CODE nRes;
+                uint nMediaID = (uint)JArray.Parse(console.Ask(REQ_TYPE.MEDIA_OPEN, SUB_REQ_TYPE.NONE, MediaReq(strCamera), out nRes))[0]["MediaID"];
+                string strCtrl = "[{\"TypeName\":\"MediaCtrl\",\"Uuid\":\"" + strCamera + "\",\"MediaID\":" + nMediaID + ",\"Control\":";
+                console.Ask(REQ_TYPE.CMD_MEDIA_CONTROL, SUB_REQ_TYPE.NONE, strCtrl + (int)MEDIA_CONTROL.START + "}]", out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+                CS_MEDIA_HEADER_PACKET_EX media = new CS_MEDIA_HEADER_PACKET_EX();
+                for (int i = 0; i < 20 && media.nMediaType != MEDIA_TYPE.AUDIO; i++)
+                    console.ReadFrame(out media);
+                Assert.Equal(CODEC_TYPE.G711_ULAW, media.nCodecType);
+                console.Ask(REQ_TYPE.CMD_MEDIA_CONTROL, SUB_REQ_TYPE.NONE, strCtrl + (int)MEDIA_CONTROL.STOP + "}]", out nRes);
+                Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+                Assert.Contains(gw.m_Device.Received, c => c.StartsWith("LISTEN ") && c.EndsWith(" STOP"));
             }
         }
 
