@@ -313,6 +313,13 @@ namespace DllRtspServerMan
                     break;
 
                 case "SETUP":
+                    // Over TCP the last path segment names the interleaved channel: a track number.
+                    int nInterleaved;
+                    if (rtspRequest.m_bRTPOnTcp && !Int32.TryParse(rtspRequest.m_lstPrefix[rtspRequest.m_lstPrefix.Count - 1], out nInterleaved))
+                    {
+                        ReplayError(rtspRequest, 400, "Bad Request");
+                        break;
+                    }
                     ReplaySetup(rtspRequest);
                     break;
 
@@ -513,7 +520,7 @@ namespace DllRtspServerMan
             if (rtspRequest.m_bRTPOnTcp)
             {
                 // The interleaved channel pair is taken from the last path segment: N for RTP and
-                // N+1 for RTCP. Convert.ToInt32 throws if that segment is not numeric.
+                // N+1 for RTCP (a SETUP whose segment is not numeric was refused before).
                 rtspRequest.m_sReply += "Transport: RTP/AVP/TCP;unicast" + ";interleaved=" +
                                              Convert.ToString(Convert.ToInt32(rtspRequest.m_lstPrefix[rtspRequest.m_lstPrefix.Count - 1]))
                                              + "-" + Convert.ToString(Convert.ToInt32(rtspRequest.m_lstPrefix[rtspRequest.m_lstPrefix.Count - 1]) + 1) + "\r\n";

@@ -59,6 +59,9 @@ namespace RtspServer.Tests
                 lock (gw.m_Device.Received)
                     Assert.Contains(gw.m_Device.Received, c => c.StartsWith("CLOSE "));
                 Assert.StartsWith("RTSP/1.0 200", client.Ask("GET_PARAMETER", strUrl, "Session: 3\r\n"));
+                // A TCP SETUP whose track is no number is refused, and the gateway goes on.
+                Assert.StartsWith("RTSP/1.0 400", client.Ask("SETUP", strUrl + "/trackID=0", "Transport: RTP/AVP/TCP;unicast;interleaved=0-1\r\n"));
+                Assert.StartsWith("RTSP/1.0 200", client.Ask("GET_PARAMETER", strUrl, "Session: 3\r\n"));
             }
         }
 
