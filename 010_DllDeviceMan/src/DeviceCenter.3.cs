@@ -191,8 +191,8 @@ namespace DllDeviceMan
                     info.m_nCurrentCodecID = 1;
                     // A refresh (the device changed its codec settings) keeps them in the camera's
                     // profile.
-                    CameraEx pRefreshed = m_DataCenter.GetChannel(info.Uuid) as CameraEx;
-                    if (ReqObj.m_nCommand == REQ_TYPE.RT_EVENT_REFRESH && pRefreshed != null)
+                    CameraEx pRefreshed = ReqObj.m_nCommand == REQ_TYPE.RT_EVENT_REFRESH ? m_DataCenter.GetChannel(info.Uuid) as CameraEx : null;
+                    if (pRefreshed != null)
                     {
                         VideoProfileInfo profile = pRefreshed.GetVideoProfileInfo(info.m_nProfile) ?? new VideoProfileInfo { m_nProfile = info.m_nProfile };
                         profile.m_nVideoCodec = codec.m_CodecType;

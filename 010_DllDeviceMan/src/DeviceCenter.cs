@@ -683,12 +683,7 @@ namespace DllDeviceMan
             pMedia.m_nFrameWidth = videoHeader->nWidth;
             pMedia.m_nFrameHeight = videoHeader->nHeight;
 
-            MediaObj MedObj = new MediaObj();
-            MedObj.m_Uuid = pMedia.m_Uuid;
-            MedObj.m_nMediaID = pMedia.m_nMediaID;
-            MedObj.m_nStreamType = pMedia.m_nStreamType;
-            MedObj.m_lstFrame.Add(frame);
-            return m_DevMan.OnMedia(MedObj);
+            return OnMediaFrame(pMedia, frame);
         }
 
         /// <summary>
@@ -711,12 +706,7 @@ namespace DllDeviceMan
             frame.m_nTimeStamp = audioHeader->nTimeStamp;
             frame.m_tRecTime = ToSystemTime(TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, pMedia.m_TzInfo.GetTimeZoneInfo()));
 
-            MediaObj MedObj = new MediaObj();
-            MedObj.m_Uuid = pMedia.m_Uuid;
-            MedObj.m_nMediaID = pMedia.m_nMediaID;
-            MedObj.m_nStreamType = pMedia.m_nStreamType;
-            MedObj.m_lstFrame.Add(frame);
-            return m_DevMan.OnMedia(MedObj);
+            return OnMediaFrame(pMedia, frame);
         }
 
         private unsafe int OnXnsLog(uint level, sbyte* category, sbyte* message)
@@ -728,6 +718,19 @@ namespace DllDeviceMan
         #endregion
 
         #region Helpers
+
+        /// <summary>
+        /// Hands a frame to the system as the media of the session's stream.
+        /// </summary>
+        private int OnMediaFrame(MediaSession pMedia, BaseFrame frame)
+        {
+            MediaObj MedObj = new MediaObj();
+            MedObj.m_Uuid = pMedia.m_Uuid;
+            MedObj.m_nMediaID = pMedia.m_nMediaID;
+            MedObj.m_nStreamType = pMedia.m_nStreamType;
+            MedObj.m_lstFrame.Add(frame);
+            return m_DevMan.OnMedia(MedObj);
+        }
 
         /// <summary>
         /// The system is told that the device (its link dropped, or disconnected on request) and
