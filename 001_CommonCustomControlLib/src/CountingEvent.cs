@@ -859,6 +859,7 @@ namespace CommonCustomControlLib
         public void Clear()
         {
             m_nIvDetectCount = 0;
+            m_nIvDetectConfirmCount = 0;
             m_nTsmTypeCount = 0;
             CameraTypeCount = 0;
             m_nMotionDetect = 0;
