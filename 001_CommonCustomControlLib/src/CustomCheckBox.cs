@@ -273,6 +273,7 @@ namespace CommonCustomControlLib
                             {
                                 CustomControlLib.DrawImage(g, _BackgroundImageSet[1], 0, 0, w, h, x, 0, x + w, h);
                             }
+                            g.Dispose();
                         }
                     }
 
@@ -496,7 +497,7 @@ namespace CommonCustomControlLib
         public void SetText()
         {
             string text = string.Empty;
-            CheckedListBox.ObjectCollection tempList = new CheckedListBox.ObjectCollection(_CheckedListBox);
+            List<object> tempList = new List<object>();
 
             for (int i = 0; i < _CheckedListBox.Items.Count; ++i)
             {
