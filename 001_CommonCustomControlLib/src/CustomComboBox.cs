@@ -567,16 +567,15 @@ namespace CommonCustomControlLib
 
 		public string GetItemType()
 		{					
-			if (ItemType.Count == 0)
+			if (ItemType.Count == 0 || SelectedIndex < 0 || SelectedIndex >= ItemType.Count)
 				return "";
-			// Throws when SelectedIndex is -1 or past the end of ItemType while ItemType is not
-			// empty.
+			// Returns "" when SelectedIndex is -1 or past the end of ItemType.
 			return ItemType[SelectedIndex];
 		}
 
 		public string GetItemPath()
 		{
-			if (ItemPath.Count == 0)
+			if (ItemPath.Count == 0 || SelectedIndex < 0 || SelectedIndex >= ItemPath.Count)
 				return "";
 			return ItemPath[SelectedIndex];
 		}
@@ -630,25 +629,16 @@ namespace CommonCustomControlLib
 		{
 			if (m_nStyle == 2)
 			{
-				// Only valid in style 2 and only for index < ItemType.Count: the backup is empty
-				// at index == Count, and reading currenttypebackup[0] would then throw. This
-				// overwrites the entry at index and appends the old value at the end, so it keeps
-				// the count but does not shift the others.
-				string[] currenttypebackup = new string[ItemType.Count - index];					
-				ItemType.CopyTo(index, currenttypebackup, 0, currenttypebackup.Length);
-				// The inserted object itself is stored as the type string, so obj must be a string
-				// in style 2.
-				ItemType[index] = (string)obj;
-				ItemType.Add(currenttypebackup[0]);
+				// Only valid in style 2. The type and path are inserted at index, so they shift
+				// together with _ObjectList below. The inserted object itself is stored as the
+				// type string, so obj must be a string in style 2.
+				ItemType.Insert(index, (string)obj);
 
-				string[] currentpathbackup = new string[ItemPath.Count - index];
-				ItemPath.CopyTo(index, currentpathbackup, 0, currentpathbackup.Length);		
-				ItemPath[index] = _path;
-				ItemPath.Add(currentpathbackup[0]);
+				ItemPath.Insert(index, _path);
 			}
 
-			// _ObjectList is shifted by a real insert, unlike ItemType and ItemPath above, so in
-			// style 2 the three lists line up only for the entries before index and at index.
+			// _ObjectList is shifted by a real insert, like ItemType and ItemPath above, so in
+			// style 2 the three lists stay aligned.
 			if (index >= 0 && index <= this._ObjectList.Count)
 			{				
 				this._ObjectList.Insert(index, obj);
@@ -709,6 +699,10 @@ namespace CommonCustomControlLib
 			if (index >= 0 && index < this._ObjectList.Count)
 			{
 				this._ObjectList.RemoveAt(index);
+				if (index < this.ItemType.Count)
+					this.ItemType.RemoveAt(index);
+				if (index < this.ItemPath.Count)
+					this.ItemPath.RemoveAt(index);
 				if (this.Count == 0)
 				{
 					this.lblText.Text = "";
@@ -716,8 +710,7 @@ namespace CommonCustomControlLib
 				}
 				else
 				{
-					// ItemType and ItemPath are not changed here, so in style 2 the lists fall out
-					// of alignment after this call.
+					// ItemType and ItemPath were shortened above, so the lists stay aligned.
 					if (this._SelectedIndex > index)
 					{
 						this._SelectedIndex--;

@@ -89,6 +89,32 @@ namespace CommonCustomControlLib.Tests
         }
 
         [Fact]
+        public void ComboBoxKeepsItemTypesInLineOnRemoveAndInsert()
+        {
+            CustomComboBoxEx combo = new CustomComboBoxEx();
+            combo.Add("Live", "LIVE");
+            combo.Add("Event", "EVENT");
+            combo.Add("Search", "SEARCH");
+            combo.SelectedIndex = 2;
+            combo.RemoveAt(2);
+            Assert.Equal("", combo.GetItemType());
+            combo.RemoveAt(0);
+            combo.SelectedIndex = 0;
+            Assert.Equal("EVENT", combo.GetItemType());
+
+            CustomComboBoxEx tabs = new CustomComboBoxEx(2);
+            tabs.Add("LIVE", "LIVE");
+            tabs.Add("SEARCH", "SEARCH");
+            tabs.Insert(1, "EVENT", "event.xml");
+            tabs.Insert(3, "MAP", "map.xml");
+            tabs.SelectedIndex = 2;
+            Assert.Equal("SEARCH", tabs.GetItemType());
+            Assert.Equal("NONE", tabs.GetItemPath());
+            tabs.SelectedIndex = 3;
+            Assert.Equal("map.xml", tabs.GetItemPath());
+        }
+
+        [Fact]
         public void TextBoxKeepsByteLimitUpperCaseAndDigits()
         {
             CustomTextBoxEx box = new CustomTextBoxEx { MaxLength = 6 };
