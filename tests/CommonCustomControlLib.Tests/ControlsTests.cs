@@ -227,6 +227,11 @@ namespace CommonCustomControlLib.Tests
             Assert.Equal(3, row.nEventPriority);
             Assert.Equal(new DateTime(1970, 1, 2), row.DtOccurrenceDeviceTime);
             Assert.Equal("-", row.SystemName);
+
+            DataCenter.GetInstance().EvtTable.m_lstEvent[(LOG_TYPE)3008] = new EventInfo { m_nLogType = (LOG_TYPE)3008, m_strDescription = "Recording stopped on {0}" };
+            row = InsertEvents.GetEventLogTagObj(MakeLog(3008, CONFIRM_STATUS.NEW, CamUid), 1, false);
+            Assert.Equal("Recording stopped on Cam1(127.0.0.2)", row.Description);
+            Assert.Equal("admin", row.m_strUser);
         }
 
         [Fact]

@@ -347,8 +347,7 @@ namespace CommonCustomControlLib.CustomControls.Event {
             return null;
         }
         /// <summary>
-        /// Fills every column of one row; returns null when the device name cannot be resolved or a
-        /// type requires channel text.
+        /// Fills every column of one row; returns null when the device name cannot be resolved.
         /// </summary>
         private static EventLogTagObj InternalGetEventLogTagObj(CommonLib.Control.Log log, string description, uint m_nEventCount) {
             string status = "";
@@ -478,9 +477,9 @@ namespace CommonCustomControlLib.CustomControls.Event {
                 tagObj.m_strConFirmDescription = "-";
             }
             if (log.m_nType == (CommonLib.LOG_TYPE)3008u || log.m_nType == (CommonLib.LOG_TYPE)3009u) {
-                // channelText is always null, so types 3008 and 3009 always yield null here and
-                // never reach the format call.
-                string channelText = null;
+                // The row's device name fills the placeholder of the description for types 3008
+                // and 3009.
+                string channelText = tagObj.m_strDeviceName;
                 if (channelText == null) {
                     return null;
                 }
