@@ -36,7 +36,7 @@ namespace CommonCustomControlLib
                     _BackgroundImageSet[2].Dispose();
                     _BackgroundImageSet[2] = null;
                 }
-                if (_BackgroundImageSet[3] != null)
+                if (_BackgroundImageSet.Length > 3 && _BackgroundImageSet[3] != null)
                 {
                     _BackgroundImageSet[3].Dispose();
                     _BackgroundImageSet[3] = null;

@@ -37,8 +37,7 @@ namespace CommonCustomControlLib
                 {
                     case 0:
                         this.BackColor = SystemColors.Window;
-                        // The fourth slot stays null. The array keeps four entries because Dispose
-                        // reads index 3.
+                        // The fourth slot stays null.
                         this.BackgroundImageSet = new Image[]{CommonCustomControlLib.Properties.Resources.setup_device_input_left, CommonCustomControlLib.Properties.Resources.setup_device_input_center
                         , CommonCustomControlLib.Properties.Resources.setup_device_input_right, null};
                         this.ForeColorSet = new Color[] { Color.Black, Color.Black, Color.Black, Color.Black };
