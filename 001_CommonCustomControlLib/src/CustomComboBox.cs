@@ -881,6 +881,8 @@ namespace CommonCustomControlLib
 			{
 				// A new bitmap is made for the current size on each call, so size and state
 				// changes take effect only through this method.
+				if (_ControlImage != null)
+					_ControlImage.Dispose();
 				_ControlImage = new Bitmap(this.Width, this.Height);
 				Graphics memo = Graphics.FromImage(_ControlImage);
 

@@ -133,6 +133,8 @@ namespace CommonCustomControlLib
 		{
 			if (_StartPaint && _BackgroundImageSet != null)
 			{
+				if (_ControlImage != null)
+					_ControlImage.Dispose();
 				_ControlImage = new Bitmap(Width, Height);
 				Graphics _gpControl = Graphics.FromImage(_ControlImage);
 				// If any of the three strips is null, the new bitmap stays blank but still

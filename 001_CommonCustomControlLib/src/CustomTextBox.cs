@@ -359,6 +359,8 @@ namespace CommonCustomControlLib
             index += this._Sytle * 3;
             if (this._StartPaint && (_BackgroundImageSet != null))
             {
+                if (this._ControlImage != null)
+                    this._ControlImage.Dispose();
                 this._ControlImage = new Bitmap(base.Width, base.Height);
                 Graphics graphics = Graphics.FromImage(this._ControlImage);
                 if (((_BackgroundImageSet[index] != null) && (_BackgroundImageSet[index + 1] != null)) && (_BackgroundImageSet[index + 2] != null))
