@@ -1890,8 +1890,8 @@ namespace CommonCustomControlLib
         }
 
         /// <summary>
-        /// Only the first row whose Tag is a Camera is renamed; the loop stops there. Mode 0 shows
-        /// Name, mode 1 shows Name2, and any other value shows the Guid text.
+        /// Every row whose Tag is a Camera is renamed. Mode 0 shows Name, mode 1 shows Name2, and
+        /// any other value shows the Guid text.
         /// </summary>
         public void UpdateCameraName(uint bViewCameraNameOfDevice)
         {
@@ -1919,8 +1919,6 @@ namespace CommonCustomControlLib
                     {
                         camNameBox.Text = camNameBox.Tag.ToString();
                     }
-
-                    break;
                 }
             }
         }

@@ -196,6 +196,29 @@ namespace CommonCustomControlLib.Tests
         }
 
         [Fact]
+        public void TimeLineRenamesEveryCameraRow()
+        {
+            Guid camUid2 = Guid.NewGuid();
+            BaseUnit unit = new Camera(camUid2, RecUid) { Name = "Cam2", Name2 = "Hall" };
+            DataCenter.GetInstance().AddChannel(ref unit);
+            SearchTime search = new SearchTime();
+            search.m_lstCamUuid.Add(CamUid);
+            search.m_lstCamUuid.Add(camUid2);
+            search.m_lstRecData.Add(Rec(8, 12, RECORD_TYPE.RECORD_TYPE_CONTINUOUS));
+            search.m_lstRecData.Add(new SearchTime.Record { m_CamUuid = camUid2, m_tStart = Time(9, 0), m_tEnd = Time(10, 0) });
+            TimeLineList list = new TimeLineList();
+            list.Init(2, 730, 100);
+            list.SetTimeLineList(search);
+            list.UpdateCameraName(1);
+            string strName = null, strStart = null, strEnd = null;
+            Guid uid = Guid.Empty;
+            list.GetItemInfo(0, ref strName, ref strStart, ref strEnd, ref uid);
+            Assert.StartsWith("Door(", strName);
+            list.GetItemInfo(1, ref strName, ref strStart, ref strEnd, ref uid);
+            Assert.StartsWith("Hall(", strName);
+        }
+
+        [Fact]
         public void CountingEventCountsNewAndConfirmedPerType()
         {
             CountingEvent count = new CountingEvent();
