@@ -40,7 +40,17 @@ namespace CommonCustomControlLib.WPFControls.Common
                 string convertedValueAsString = (string)value;
                 if (convertedValueAsString != "UNSET")
                 {
-                    convertedValue = DateTime.Parse(convertedValueAsString);
+                    DateTime exactValue;
+                    if (DateTime.TryParseExact(convertedValueAsString, "yy-MM-dd HH:mm:ss",
+                                               CultureInfo.CurrentCulture, DateTimeStyles.None,
+                                               out exactValue))
+                    {
+                        convertedValue = exactValue;
+                    }
+                    else
+                    {
+                        convertedValue = DateTime.Parse(convertedValueAsString);
+                    }
                 }
             }
 
