@@ -258,7 +258,7 @@ namespace ConfigurationManager.ViewModel
 
             List<ObjectList> msConfPayload = configMan.GetMSObjectList(SelectedUnit.UID);
             if (msConfPayload.Count == 0) return;
-            if (msConfPayload[0].MsDevice == null) return;
+            if (msConfPayload[0].MsDevice == null || !msConfPayload[0].MsDevice.Any()) return;
             // This overwrites the Bias from the response with the first cached device's time zone
             // bias. Nothing is overwritten when the cache is empty or has no devices.
             this.DeviceConnectionInfoViewModel.MSSystemSettingInfo.Bias = msConfPayload[0].MsDevice[0].MsTimeZoneInfo.Bias;
