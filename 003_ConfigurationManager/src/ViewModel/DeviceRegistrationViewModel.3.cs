@@ -66,7 +66,7 @@ namespace ConfigurationManager.ViewModel
                 string webBrowser = GetSystemDefaultBrowser();
 
                 // 접속 URI 만들기.
-                string param = string.Format("http://{0}:{1}/web/index.html?sessionid={2}",
+                string param = string.Format("https://{0}:{1}/web/index.html?sessionid={2}",
                     ts.NetInfo.GetAddress(ADDRESS_TYPE.PUBLIC),
                     ts.NetInfo.GetPort(ADDRESS_TYPE.HTTPS),
                     str);
