@@ -31,7 +31,9 @@ namespace ConfigurationManager.ViewModel
                 List<BaseObj> addingUnits = new List<BaseObj>();
                 // Finds the selected recorder's node under its parent in the tree, so the children
                 // and their order come from what is displayed.
-                EnhancedTreeViewItem parentUnit = ((devices.FirstOrDefault(x => ((UnitModel)x).UID == selectedUnit.ParentUuid))).Children.FirstOrDefault(a => ((UnitModel)a).UID == selectedUnit.UID);
+                var parentNode = devices.FirstOrDefault(x => ((UnitModel)x).UID == selectedUnit.ParentUuid);
+                if (parentNode == null) return;
+                EnhancedTreeViewItem parentUnit = parentNode.Children.FirstOrDefault(a => ((UnitModel)a).UID == selectedUnit.UID);
                 if (parentUnit == null) return;
                 UnitModel selectedOriginalUnit = OriginalSelectedUnit;
                 selectedOriginalUnit.Name = strName;
