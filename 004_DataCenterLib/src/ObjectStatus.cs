@@ -78,7 +78,7 @@ namespace DataCenterLib
     }
 
     /// <summary>
-    /// Status rows keyed by unit uuid; every method except GetStatusList locks the table.
+    /// Status rows keyed by unit uuid; every method locks the table.
     /// </summary>
     public class UnitStatusCenter
     {
@@ -190,8 +190,11 @@ namespace DataCenterLib
 
         public List<UnitStatus> GetStatusList()
         {
-            // Reads without the lock, so it can run at the same time as an add or delete.
-            return m_lstUnitStatus.Values.ToList<UnitStatus>();
+            // Copies under the lock, so an add or delete cannot run during the read.
+            lock (m_lstUnitStatus)
+            {
+                return m_lstUnitStatus.Values.ToList<UnitStatus>();
+            }
         }
 
         public void ClearAllStatus()
