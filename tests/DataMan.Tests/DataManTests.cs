@@ -125,6 +125,22 @@ public class DataManTests
     }
 
     [Fact]
+    public void ConnectAgainOnTheSameGroupKeepsItWorking()
+    {
+        using (VnpStandIn s = Ready(80))
+        {
+            Func<ResponseCode, int> count = code => Seen.Count(t => t.Item1 == 80 && t.Item2.ResponseCode == code);
+            int logins = count(ResponseCode.Authenticate_OK), lists = count(ResponseCode.ObjectList_OK);
+            Dm.Connect(80, "127.0.0.1", s.MasterPort, "admin", "4321", VNPE_MODE.MODE_NORMAL, ConnectType.Connect);
+            Wait(80, e => e.ResponseCode == ResponseCode.Authenticate_OK && count(ResponseCode.Authenticate_OK) > logins);
+            Dm.RequestObjectList(80, Dm.Sequence);
+            Wait(80, e => e.ResponseCode == ResponseCode.ObjectList_OK && count(ResponseCode.ObjectList_OK) > lists);
+            Assert.Equal(new uint[] { 11, 12 }, Dm.GetAllCameras(80).Select(c => c.uid));
+            Dm.Disconnect(80);
+        }
+    }
+
+    [Fact]
     public void ServerObjectEventUpdatesTheCache()
     {
         using (VnpStandIn s = Ready(40))

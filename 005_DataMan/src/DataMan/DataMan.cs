@@ -555,9 +555,9 @@ namespace DataMan
 
                                 foreach(VNP_BASE_UNIT region2 in cameraAlarmList)
                                 {
-                                    // These ALARM nodes are opened with no matching EndNode inside
-                                    // the loop, so nesting depends on how XMLHelper closes nodes.
+                                    // Each ALARM node is closed before the next one is opened.
                                     xmlHelper.BeginNode("ALARM", region2);
+                                    xmlHelper.EndNode();
                                 }
 
                                 xmlHelper.EndNode();
@@ -658,9 +658,8 @@ namespace DataMan
 
                                 foreach (VNP_BASE_UNIT region2 in cameraAlarmList)
                                 {
-                                    // Each ALARM node is written from the camera object, once per
-                                    // matching alarm, so only the count of matching alarms varies.
-                                    xmlHelper.BeginNode("ALARM", camera);
+                                    // Each ALARM node is written from its matching alarm object.
+                                    xmlHelper.BeginNode("ALARM", region2);
                                     xmlHelper.EndNode();
                                 }
 
@@ -1957,7 +1956,7 @@ namespace DataMan
 
                     foreach (VNP_BASE_UNIT region2 in cameraAlarmList)
                     {
-                        xmlHelper.BeginNode("ALARM", camera);
+                        xmlHelper.BeginNode("ALARM", region2);
                         xmlHelper.EndNode();
                     }
 
@@ -2432,11 +2431,11 @@ namespace DataMan
 
                     if (mediaSessionID > 0)
                     {
-                        uint MediaId = MediaList[mediaSessionID].mediaID;
+                        uint MediaId = MediaList[mediaSessionID].multicastMediaID;
 
-                        // The removal uses the caller's media ID as the key, while OnResponse
-                        // stores multicast entries keyed by the multicast ID.
-                        if (MulticastMediaList.ContainsKey(MediaId))
+                        // The removal uses the session's multicast ID, the key OnResponse stores
+                        // multicast entries under, and only when the entry maps to this session.
+                        if (MulticastMediaList.ContainsKey(MediaId) && MulticastMediaList[MediaId] == mediaSessionID)
                         {
                             MulticastMediaList.Remove(MediaId);
                         }
@@ -2816,6 +2815,7 @@ namespace DataMan
             if (null != serverGroup)
             {
                 XMLHelper xmlHelper = new XMLHelper("PTZ_CONTROL");
+                xmlHelper.SetAttribute("uid", cameraID);
                 xmlHelper.SetAttribute("x", x);
                 xmlHelper.SetAttribute("y", y);
                 xmlHelper.SetAttribute("zoom", zoom);
@@ -3339,25 +3339,21 @@ namespace DataMan
         {
             ServerGroup serverGroup = _serverGroupList.Find(item => item.ServerGroupID == serverGroupID);
 
-            // A new group subscribes to all four callbacks and is added before connecting. An
-            // existing group is disconnected first.
-            if (null == serverGroup)
+            // An existing group is disconnected first. Disconnect removes it from the list,
+            // detaches Event and Response and disposes its timer, so a new group takes its place.
+            if (null != serverGroup)
             {
-                serverGroup = new ServerGroup(serverGroupID);
-                serverGroup.Event += new ServerGroup.DeviceEventSink(this.OnEvent);
-                serverGroup.Response += new ServerGroup.DeviceEventSink(this.OnResponse);
-                serverGroup.Video += new ServerGroup.MediaEventSink(this.OnVideo);
-                serverGroup.Audio += new ServerGroup.MediaEventSink(this.OnAudio);
-
-                _serverGroupList.Add(serverGroup);
-            }
-            else
-            {
-                // Disconnect removes the group from the list and detaches Event and Response. The
-                // group object itself is still reconnected below, but it is no longer in the list
-                // that requests search.
                 Disconnect(serverGroupID);
             }
+
+            // The new group subscribes to all four callbacks and is added before connecting.
+            serverGroup = new ServerGroup(serverGroupID);
+            serverGroup.Event += new ServerGroup.DeviceEventSink(this.OnEvent);
+            serverGroup.Response += new ServerGroup.DeviceEventSink(this.OnResponse);
+            serverGroup.Video += new ServerGroup.MediaEventSink(this.OnVideo);
+            serverGroup.Audio += new ServerGroup.MediaEventSink(this.OnAudio);
+
+            _serverGroupList.Add(serverGroup);
 
             serverGroup.MasterConnect(address, controlPort, userID, password, clientMode, connectType);
         }

@@ -407,8 +407,7 @@ namespace DataMan
                         xmlHelper = new XMLHelper("CAMERA_LIST");
                         foreach (var camera in cameras)
                         {
-                            // No EndNode follows here, unlike the e-mail branch, so the CAMERA
-                            // node stays open.
+                            // Each CAMERA node is closed after its alarms, as in the e-mail branch.
                             xmlHelper.BeginNode("CAMERA", camera);
                             List<VNP_BASE_UNIT> alarms = cameraList.FindAll(obj2 => obj2.type == (byte)global::DataMan.Enumerations.UnitType.ALARM_IN &&
                             obj2.parent_l_uid == camera.uid);
@@ -417,6 +416,7 @@ namespace DataMan
                                 xmlHelper.BeginNode("ALARM", alarm);
                                 xmlHelper.EndNode();
                             }
+                            xmlHelper.EndNode();
                         }
                     }
                     else
