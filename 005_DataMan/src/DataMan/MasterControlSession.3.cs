@@ -104,6 +104,16 @@ namespace DataMan
                     SubCommand = header.command_sub
                 });
             }
+            else
+            {
+                FireResponse(new EventArgs.DeviceEventArgs()
+                {
+                    Seq = header.sequence,
+                    ResponseCode = ResponseCode.GetSetupAuth_Failed,
+                    Command = header.command,
+                    SubCommand = header.command_sub
+                });
+            }
         }
 
         private void OnResultToGetTimeZoneInformation(Packet<VNP_CMD_HEADER> packet)
@@ -302,7 +312,7 @@ namespace DataMan
 
                     lock (_thisLock)
                     {
-                        _objList.RemoveAll(item => item.type == (short)VNPE_OBJECT_TYPE.NVSE_OBJECT_TYPE_DISK);
+                        _objList.RemoveAll(item => item.type == (short)VNPE_OBJECT_TYPE.NVSE_OBJECT_TYPE_DISK && (item.parent_p_uid == serverID || objList.Exists(r => r.uid == item.uid && r.type == (short)VNPE_OBJECT_TYPE.NVSE_OBJECT_TYPE_DISK)));
                         _objList.RemoveAll(item => item.uid == serverID && item.type == (short)VNPE_OBJECT_TYPE.NVSE_OBJECT_TYPE_STORAGE_SERVER);
                     }
 
