@@ -253,10 +253,11 @@ namespace DataMan
 
             this.ParseList(ref objList, ref videoInfoList, packet.PacketStream, Marshal.SizeOf(typeof(VNP_CMD_HEADER)), packet.PacketStreamLength - Marshal.SizeOf(typeof(VNP_CMD_HEADER)));
 
-            // Permissions are replaced before rescode is checked, so an authorize reply updates
-            // authCamera whatever the result. As with create, the first user in the reply owns the
-            // listed cameras, and its previous list is fully replaced.
-            if (header.command_sub == (int)DM_SUB_CMD.DM_SUB_CMD_USER_AUTHORIZE)
+            // Permissions are replaced before rescode is checked, so an authorize reply that holds
+            // a user updates authCamera whatever the result. As with create, the first user in the
+            // reply owns the listed cameras, and its previous list is fully replaced.
+            if (header.command_sub == (int)DM_SUB_CMD.DM_SUB_CMD_USER_AUTHORIZE
+                && objList.Exists(obj => obj.type == (int)DM_OBJECT.DM_OBJ_USER))
             {
                 VNP_BASE_UNIT _user = objList.Find(obj => obj.type == (int)DM_OBJECT.DM_OBJ_USER);
                 IEnumerable<uint> authorize = objList
