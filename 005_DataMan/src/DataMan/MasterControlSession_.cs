@@ -225,7 +225,7 @@ namespace DataMan
 
                 foreach (
                     VNP_VIDEO video in
-                        _objList.Where(obj => obj.type == (byte) VNPE_ITEM_TYPE.SERVER_ITEM_TYPE_VIDEO)
+                        _objList.Where(obj => obj.type == (byte) VNPE_ITEM_TYPE.SERVER_ITEM_TYPE_VIDEO && obj.parent_p_uid == camera.uid)
                             .Select(obj => new {BaseUnit = obj, camera = obj as VNP_VIDEO}
                             ).Where(e=> e.camera!=null).Select(e=> e.camera))
                 {
@@ -306,7 +306,7 @@ namespace DataMan
 
                         foreach (
                             VNP_VIDEO video in
-                                _objList.Where(obj => obj.type == (byte) VNPE_ITEM_TYPE.SERVER_ITEM_TYPE_VIDEO)
+                                _objList.Where(obj => obj.type == (byte) VNPE_ITEM_TYPE.SERVER_ITEM_TYPE_VIDEO && obj.parent_p_uid == camera.uid)
                                     .Select(obj => new {BaseUnit = obj, camera = obj as VNP_VIDEO}
                                     ).Where(e => e.camera != null).Select(e => e.camera))
                         {
