@@ -31,6 +31,7 @@ namespace DataMan
         /// Disconnect on any session disposes it and clears it for all.
         /// </summary>
         static Timer timer;
+        static readonly object timerLock = new object();
 
         public bool IsConnected
         {
@@ -68,13 +69,16 @@ namespace DataMan
         {
             Address = address;
 
-            if (timer == null)
+            lock (timerLock)
             {
-                timer = new Timer(OnTimer);
+                if (timer == null)
+                {
+                    timer = new Timer(OnTimer);
+                }
+                // Restarting with 5000 ms due time and period resets the shared timer's phase on every
+                // new session.
+                timer.Change(5000, 5000);
             }
-            // Restarting with 5000 ms due time and period resets the shared timer's phase on every
-            // new session.
-            timer.Change(5000, 5000);
         }
 
         /// <summary>
@@ -219,14 +223,17 @@ namespace DataMan
 
             // Dispose(WaitHandle) signals once pending timer callbacks finish, so OnTimer cannot
             // run on a disposed timer after this returns.
-            if (timer != null)
+            lock (timerLock)
             {
-                WaitHandle handle = new AutoResetEvent(false);
-                timer.Change(-1, -1);
-                timer.Dispose(handle);
-                handle.WaitOne(-1, false);
-                handle.Close();
-                timer = null;
+                if (timer != null)
+                {
+                    WaitHandle handle = new AutoResetEvent(false);
+                    timer.Change(-1, -1);
+                    timer.Dispose(handle);
+                    handle.WaitOne(-1, false);
+                    handle.Close();
+                    timer = null;
+                }
             }
         }
 
@@ -268,7 +275,7 @@ namespace DataMan
                 if (cmdID == VNPE_COMMAND_ID.CMD_MEDIA_LINK)
                 {
                     OnResultToAuthenticate(packet);
-                    if (header.command_sub != (byte)VNPE_SUB_COMMAND_ID.CMD_MEDIA_LINK_SUB)
+                    if (header.command_sub != (byte)VNPE_SUB_COMMAND_ID.CMD_MEDIA_LINK_SUB && header.rescode == 0)
                     {
                         FireResponse(new DeviceEventArgs()
                         {
