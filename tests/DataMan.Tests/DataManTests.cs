@@ -141,6 +141,16 @@ public class DataManTests
     }
 
     [Fact]
+    public void SetStringOfAnEmptyTextClearsTheBuffer()
+    {
+        byte[] name = new byte[16];
+        name.SetString("Camera 1");
+        Assert.Equal("Camera 1", name.ByteArrayToString());
+        name.SetString("");
+        Assert.Equal("", name.ByteArrayToString());
+    }
+
+    [Fact]
     public void ServerObjectEventUpdatesTheCache()
     {
         using (VnpStandIn s = Ready(40))

@@ -128,7 +128,7 @@ namespace DataMan.Utility
         /// <returns></returns>
         public static string ByteArrayToString(this byte[] bytes)
         {
-        	string val = Encoding.Default.GetString(bytes);
+        	string val = Encoding.UTF8.GetString(bytes);
         	int index = val.IndexOf('\0');
        		if( index >= 0 )
         	{
@@ -228,7 +228,7 @@ namespace DataMan.Utility
         /// <param name="str"></param>
         public static void SetString(this byte[] buf, string str)
         {
-            Byte[] temp = StringToByte(str);
+            Byte[] temp = (str == "") ? new byte[] { 0 } : StringToByte(str);
             if (temp != null)
             {
                 Int32 size = (buf.Length > temp.Length) ? (temp.Length) : (buf.Length);
