@@ -45,7 +45,7 @@ namespace SolleRel.Utility
 
                 IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse(hostEntry.AddressList[0].ToString()), nServerPort);
 
-                socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                socket = new Socket(endPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                 socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, nBufferSize);
                 socket.Connect(endPoint);
 
@@ -58,7 +58,16 @@ namespace SolleRel.Utility
 
                     byte[] receiveBuff = new byte[nBufferSize];
 
-                    socket.Receive(receiveBuff);
+                    int nTotal = 0;
+                    int nRead;
+                    while (nTotal < receiveBuff.Length && (nRead = socket.Receive(receiveBuff, nTotal, receiveBuff.Length - nTotal, SocketFlags.None)) > 0)
+                    {
+                        nTotal += nRead;
+                        if (Encoding.ASCII.GetString(receiveBuff, 0, nTotal).Contains("\r\n\r\n"))
+                        {
+                            break;
+                        }
+                    }
 
                     string strAddress = Encoding.Default.GetString(receiveBuff);
 
