@@ -172,9 +172,20 @@ namespace DataMan
                         {
                             if (email.event_type == (uint)Enumerations.VNPE_EVENT_TYPE.EVENT_ADD_OBJECT)
                             {
-                                // Only the notify object is appended. Its from, to, camera and
-                                // SMTP children are not added on this path.
+                                // The notify object is appended together with its from, to,
+                                // camera and SMTP children taken from objList.
                                 _objList.Add(email);
+                                List<Structs.VNP_BASE_UNIT> addedChildren = objList.FindAll(obj => ((obj.parent_l_uid == email.uid) && (obj.type == (byte)Enumerations.VNPE_OBJECT_TYPE.VNPE_OBJECT_EMAIL_FROM || obj.type == (byte)Enumerations.VNPE_OBJECT_TYPE.VNPE_OBJECT_EMAIL_TO)) ||
+                                                                                                 ((obj.uid == email.uid) && (obj.type == (byte)Enumerations.VNPE_OBJECT_TYPE.VNPE_OBJECT_EMAIL_CAMERA)));
+                                foreach (Structs.VNP_BASE_UNIT child in addedChildren)
+                                {
+                                    Structs.VNP_EMAIL_CAMERA camera = child as Structs.VNP_EMAIL_CAMERA;
+                                    if (child.type == (byte)Enumerations.VNPE_OBJECT_TYPE.VNPE_OBJECT_EMAIL_CAMERA && camera != null)
+                                    {
+                                        _objList.AddRange(objList.FindAll(obj => obj.parent_l_uid == camera.camera_uid && obj.type == (byte)Enumerations.VNPE_OBJECT_TYPE.VNPE_OBJECT_EMAIL_SMTP_SERVER));
+                                    }
+                                }
+                                _objList.AddRange(addedChildren);
                             }
                             else if (email.event_type == (uint)Enumerations.VNPE_EVENT_TYPE.EVENT_DELETE_OBJECT)
                             {
