@@ -236,6 +236,8 @@ namespace DataManMoxa
                 }
             }
 
+            EndTimer();
+
             MXIO_CS.MXEIO_Disconnect(hConnection[0]);
         }
 
@@ -289,7 +291,8 @@ namespace DataManMoxa
             request.Method = "GET";
 
             // This runs synchronously with no try/catch, so an HTTP failure throws out of Connect
-            // or the timer callback after the MXIO connection has already succeeded.
+            // after the MXIO connection has already succeeded; the timer callback catches it and
+            // tries again.
             WebResponse response = request.GetResponse();
             StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
             string output = reader.ReadToEnd();
@@ -396,14 +399,32 @@ namespace DataManMoxa
             int ret = MXIO_CS.MXEIO_Connect(System.Text.Encoding.UTF8.GetBytes(ipAddress), (ushort)port, 2000, hConnection);
             if (ret == (int)MOXA_RES_CODE.NOERR)
             {
-                SetDeviceInfo(ipAddress, port);
+                try
+                {
+                    SetDeviceInfo(ipAddress, port);
+                }
+                catch (Exception ex)
+                {
+                    Trace.WriteLine("[MOXA_SP - Connection Timer] Device Info Error : " + ex.Message);
+                    MXIO_CS.MXEIO_Disconnect(hConnection[0]);
+                    Timer retryTimer = connectTimer;
+                    if (retryTimer != null)
+                    {
+                        retryTimer.Change(5000, 0);
+                    }
+                    return;
+                }
                 DeviceEventArgs deviceEvent = new DeviceEventArgs();
                 deviceEvent.Command = (uint)MOXA_COMMAND.DEVICE_CONNECT;
 
                 Event(connectionID, deviceEvent);
                 // Success parks the timer instead of disposing it, so connectTimer stays non-null
                 // and StartTimer will not make a new one until EndTimer runs.
-                connectTimer.Change(Timeout.Infinite, 0);
+                Timer parkTimer = connectTimer;
+                if (parkTimer != null)
+                {
+                    parkTimer.Change(Timeout.Infinite, 0);
+                }
             }
             else
             {
