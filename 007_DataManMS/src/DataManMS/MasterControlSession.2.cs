@@ -180,11 +180,10 @@ namespace DataManMS
                                             }
 
                                             XMLHelper sensorResXmlHelper = codecInfoXmlHelper.GetXmlByNames("SENSOR_RESOLUTION");
-                                            // This call is made on the result of GetXmlByNames
-                                            // without the null check used for CODEC_INFO above, so
-                                            // a CODEC_INFO node without SENSOR_RESOLUTION reaches
-                                            // XmlToObj on whatever that lookup returns.
-                                            findedVideoInfo.Data.sCodecInfo.sensorResolution = sensorResXmlHelper.XmlToObj<VNP_SENSOR_RESOLUTION_INFO>();
+                                            // A CODEC_INFO node without SENSOR_RESOLUTION leaves
+                                            // the sensor resolution at its parsed default.
+                                            if (sensorResXmlHelper != null)
+                                                findedVideoInfo.Data.sCodecInfo.sensorResolution = sensorResXmlHelper.XmlToObj<VNP_SENSOR_RESOLUTION_INFO>();
                                         }
 
                                         // Keeps at most one entry per VideoID: an existing entry
