@@ -106,6 +106,16 @@ namespace DataManMS
                     SubCommand = header.command_sub
                 });
             }
+            else
+            {
+                FireResponse(new EventArgs.DeviceEventArgs()
+                {
+                    Seq = header.sequence,
+                    ResponseCode = ResponseCode.GetSetupAuth_Failed,
+                    Command = header.command,
+                    SubCommand = header.command_sub
+                });
+            }
         }
 
         /// <summary>MGConnected</summary>
@@ -357,15 +367,15 @@ namespace DataManMS
                 if (recvObjectList.Count > 0)
                 {
                     // The first parsed unit is taken as the owning server. Only its storage
-                    // entries are replaced, while every disk entry is dropped, whichever server it
-                    // came from.
+                    // entries and its disk entries (held by it or reported again) are replaced;
+                    // disks of other servers stay.
                     UInt32 serverID = recvObjectList[0].uid;
                     lock (_thisLock)
                     {
                         // Old entries are removed under the lock, and only then are the new ones
                         // merged by UpdateObjectList. Reversing the order would delete the entries
                         // that were just received.
-                        _objList.RemoveAll(item => item.type == (int)VNPE_OBJECT_TYPE.VNP_TYPE_DISK);
+                        _objList.RemoveAll(item => item.type == (int)VNPE_OBJECT_TYPE.VNP_TYPE_DISK && (item.parent_p_uid == serverID || recvObjectList.Exists(r => r.uid == item.uid && r.type == (int)VNPE_OBJECT_TYPE.VNP_TYPE_DISK)));
                         _objList.RemoveAll(item => item.uid == serverID && item.type == (int)VNPE_OBJECT_TYPE.VNP_TYPE_STORAGE);
                     }
                     UpdateObjectList(recvObjectList, recvVideoInfoList, header.command_sub);
