@@ -528,14 +528,12 @@ namespace DataManMS
                 NiwDebug.WriteLine(message);
                 return;
             }
-            // If the body has no root element, the method returns quietly and raises no event,
-            // whatever the result code.
-            if (objHelper == null)
+            // If a successful response has no root element, the method returns quietly and
+            // raises no event.
+            if (objHelper == null && packHdr.rescode == (byte) VNPE_RESPONSE_CODE.VNPC_OK)
             {
                 return;
             }
-            // The body is parsed before the result code is checked, so a failure response with an
-            // unreadable body also raises no failure event.
             if (packHdr.rescode == (byte) VNPE_RESPONSE_CODE.VNPC_OK)
             {
                  VNP_SSL_CONFIG sslConfig = objHelper.XmlToObj<VNP_SSL_CONFIG>();
@@ -603,7 +601,7 @@ namespace DataManMS
                 // On a parse failure no event is raised for this sequence.
                 return;
             }
-            if (objHelper == null)
+            if (objHelper == null && packHdr.rescode == (byte)VNPE_RESPONSE_CODE.VNPC_OK)
             {
                 return;
             }
