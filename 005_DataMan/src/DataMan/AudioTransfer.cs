@@ -31,6 +31,7 @@ namespace DataMan
             cameraID2.CopyTo(_packetHeader.dev_id, 0);
 
             _frame = frame;
+            _position = 0;
         }
 
         public byte[] GetAudioBytes()
@@ -48,7 +49,7 @@ namespace DataMan
                         _packetHeader.is_marker = 1;
                         _packetHeader.length = (UInt32)_frame.Length;
 
-                        _position = _frame.Length;
+                        _position = _frame.Length > 0 ? _frame.Length : -1;
                         return _frame;
                     }
                     else
@@ -67,7 +68,7 @@ namespace DataMan
                     _packetHeader.is_marker = 1;
                     _packetHeader.length = (UInt32)_frame.Length;
 
-                    _position = _frame.Length;
+                    _position = _frame.Length > 0 ? _frame.Length : -1;
                     return _frame;
                 }
             }

@@ -32,6 +32,7 @@ namespace DataManMS
             cameraID.CopyTo(_packetHeader.dev_id, 0);
 
             _frame = frame;
+            _position = 0;
         }
 
         /// <summary>
@@ -61,7 +62,7 @@ namespace DataManMS
                         _packetHeader.length = (uint)_frame.Length;
 
                         // Moving the position to the end makes the next call return null.
-                        _position = _frame.Length;
+                        _position = _frame.Length > 0 ? _frame.Length : -1;
 
                         return _frame;
                     }
@@ -82,7 +83,7 @@ namespace DataManMS
                 _packetHeader.is_marker = 1;
                 _packetHeader.length = (uint)_frame.Length;
 
-                _position = _frame.Length;
+                _position = _frame.Length > 0 ? _frame.Length : -1;
 
                 return _frame;
             }
@@ -124,8 +125,8 @@ namespace DataManMS
                 return frame;
             }
 
-            // _position is never reset here, so a new frame starts again at packet zero only if
-            // the position is back at zero.
+            // _position is reset only by SetMetaFrame, so a new frame starts again at packet zero;
+            // an empty frame leaves it at -1 after its one packet.
             return null;
         }
     }
