@@ -97,9 +97,9 @@ namespace DataManMS.Network
 				e.Completed += new EventHandler<SocketAsyncEventArgs>(OnConnect);
 				e.UserToken = _socket;
 				e.RemoteEndPoint = m_RemoteEP;
-				if (_socket.ConnectAsync(e) == false && _socket.Connected == false)
+				if (_socket.ConnectAsync(e) == false)
 				{
-					throw new System.Exception();
+					OnConnect(_socket, e);
 				}
 		
 			}
@@ -185,9 +185,9 @@ namespace DataManMS.Network
 				e.UserToken = _socket;
 				e.RemoteEndPoint = m_RemoteEP;
 
-				if (_socket.ConnectAsync(e) == false && _socket.Connected == false)
+				if (_socket.ConnectAsync(e) == false)
 				{
-					throw new System.Exception();
+					OnConnect(_socket, e);
 				}
 
 			}
@@ -996,7 +996,14 @@ namespace DataManMS.Network
 						}
 						else
 						{
-							Connect(m_strAddress, GetConnectPort());
+							if (m_bUseSSL)
+							{
+								ConnectSSL(m_strAddress, GetConnectPort(), m_strHostName);
+							}
+							else
+							{
+								Connect(m_strAddress, GetConnectPort());
+							}
 						}
 						break;
 					}
