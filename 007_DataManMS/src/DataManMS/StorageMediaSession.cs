@@ -41,6 +41,7 @@ namespace DataManMS
         private static double audioFrameLength;
         private static double metadataFrameLength;
         private static Timer timer;
+        private static readonly object timerLock = new object();
 
         #region :: Properties
 
@@ -63,14 +64,15 @@ namespace DataManMS
 
             // Only the first instance creates the timer. Every constructor call restarts it with a
             // 5000 ms due time and a 5000 ms period.
-            if (timer == null)
+            lock (timerLock)
             {
-                timer = new Timer(OnTimer);
-            }
+                if (timer == null)
+                {
+                    timer = new Timer(OnTimer);
+                }
 
-            // Throws ObjectDisposedException if another instance's Disconnect has disposed the
-            // shared timer without clearing the field yet.
-            timer.Change(5000, 5000);
+                timer.Change(5000, 5000);
+            }
         }
 
         private void OnTimer(object state)
@@ -216,16 +218,19 @@ namespace DataManMS
             // Disconnecting any instance stops the shared statistics timer for all instances. The
             // next constructor creates it again.
             // Taken from the field at once, so two sessions disconnecting together stop it only once.
-            Timer stopped = Interlocked.Exchange(ref timer, null);
-            if (stopped != null)
+            lock (timerLock)
             {
-                // Dispose(WaitHandle) signals once any running OnTimer callback has finished. The
-                // wait ensures nothing logs after the timer is nulled.
-                WaitHandle waitHandle = new AutoResetEvent(false);
-                stopped.Change(-1, -1);
-                stopped.Dispose(waitHandle);
-                waitHandle.WaitOne(-1, false);
-                waitHandle.Close();
+                Timer stopped = Interlocked.Exchange(ref timer, null);
+                if (stopped != null)
+                {
+                    // Dispose(WaitHandle) signals once any running OnTimer callback has finished. The
+                    // wait ensures nothing logs after the timer is nulled.
+                    WaitHandle waitHandle = new AutoResetEvent(false);
+                    stopped.Change(-1, -1);
+                    stopped.Dispose(waitHandle);
+                    waitHandle.WaitOne(-1, false);
+                    waitHandle.Close();
+                }
             }
 
         }
@@ -275,7 +280,7 @@ namespace DataManMS
                     {
                         OnResultToAuthenticate(packet);
 
-                        if (packetHeader.command_sub != 59)
+                        if (packetHeader.command_sub != 59 && packetHeader.rescode == 0)
                         {
                             FireResponse(new DeviceEventArgs() { Seq = packetHeader.sequence, ResponseCode = ResponseCode.MediaLink_OK, Command = packetHeader.command, SubCommand = packetHeader.command_sub });
                         }
