@@ -123,6 +123,23 @@ namespace DllCsServerMan
                     m_RecvSock.Close();
                     return;
                 }
+
+                try
+                {
+                    byte[] dataPacket = new byte[DATA_PACKET_SIZE];
+
+                    m_RecvSock.BeginReceiveFrom(
+                        dataPacket,
+                        0,
+                        DATA_PACKET_SIZE,
+                        SocketFlags.None,
+                        ref tmpSenderEP,
+                        ReceiveDataPacket,
+                        dataPacket);
+                }
+                catch (Exception)
+                {
+                }
                 return;
             }
             catch (Exception)

@@ -221,6 +221,19 @@ namespace DataMan.Utility
                     m_RecvSock.Close();
                     m_RecvSock = null;
                 }
+                else
+                {
+                    try
+                    {
+                        abytDataBuffer = new byte[Marshal.SizeOf(typeof(NIW_DATAPACKET_IPINSTALLER))];
+                        m_RecvSock.BeginReceiveFrom(abytDataBuffer, 0, abytDataBuffer.Length, SocketFlags.None, ref ep,
+                                            new AsyncCallback(this.OnEvent),
+                                            abytDataBuffer);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
             }
             catch (Exception)
             {
