@@ -218,7 +218,8 @@ namespace DllCsServerMan
                 }
             }
 
-            if(useSSL == true)
+            if(useSSL == true &&
+               (bRestartSSLServer || m_ServerMan.GetAcceptor(typeof(ControlSession), PROTOCOL_TYPE.SSL, nListeningPort) == null))
             {
 
                 ConsoleAcceptor NewSslAcceptor = new ConsoleAcceptor(typeof(ControlSession),
@@ -244,6 +245,7 @@ namespace DllCsServerMan
         private void OnTimer_SendMediaCheck(object state)
         {
             const int LOOP_CNT = 60;
+            bool bLocked = false;
             try
             {
                 if (MediaSession.g_dwSkip > 0)
@@ -262,6 +264,7 @@ namespace DllCsServerMan
                 string strLogCam = SystemConfig.GetValue("LogCam", "");
 
                 m_ServerMan.Lock();
+                bLocked = true;
 
                 MediaSession.g_dwCnt++;
                 List<BaseSession> sessionlist = m_ServerMan.GetSessionListWithType(typeof(MediaSession));
@@ -332,6 +335,7 @@ namespace DllCsServerMan
                 }
 
                 m_ServerMan.Unlock();
+                bLocked = false;
 
                 MediaSession.g_dwSkip = 0;
                 MediaSession.g_dwTotalV = 0;
@@ -346,7 +350,20 @@ namespace DllCsServerMan
             }
             finally
             {
-                m_MediaCheckTimer.Change(5000, 0);
+                if (bLocked)
+                    m_ServerMan.Unlock();
+
+                Timer timer = m_MediaCheckTimer;
+                if (timer != null)
+                {
+                    try
+                    {
+                        timer.Change(5000, 0);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                }
             }
         }
         #endregion
