@@ -398,7 +398,13 @@ namespace DllDeviceMan
 				{
 					if (m_nAutoScanIterator > 0)
 					{
-						timer.Change(4000, 0);
+						try
+						{
+							timer.Change(4000, 0);
+						}
+						catch (ObjectDisposedException)
+						{
+						}
 					}
 				}
 				LogManager.OutputDebugString((int)LogManager.LEVEL.level_error, this, "[INFO] OnTimer_AutoScan : End");
