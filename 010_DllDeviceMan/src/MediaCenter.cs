@@ -70,7 +70,7 @@ namespace DllDeviceMan
 
             // An existing session under the same media id is closed first, which also sends a
             // close request to the device.
-            MediaSession p = GetMediaSession(MedReq.m_nMediaID);
+            MediaSession p = GetMediaSession(MedReq.m_nAgentMID);
             if (p != null)
             {
                 CloseMediaSession(p.m_nMediaID);
@@ -94,9 +94,8 @@ namespace DllDeviceMan
             {
                 try
                 {
-                    // Keyed by the agent media id, not the requested media id looked up above, so
-                    // a clash on the agent id throws here, is only logged, and the new session is
-                    // still returned without being stored.
+                    // Keyed by the agent media id, the same id looked up above, so an existing
+                    // session under that id has already been closed and removed before this add.
                     m_dicMediaSess.Add(pSess.m_nMediaID, pSess);
 
                 }
@@ -242,7 +241,13 @@ namespace DllDeviceMan
             {
                 // Rearms one shot at a time, so reports come every 5 s after each log and never
                 // overlap; a null timer means Release has run and the cycle stops.
-                t.Change(5000, 0);
+                try
+                {
+                    t.Change(5000, 0);
+                }
+                catch (ObjectDisposedException)
+                {
+                }
             }
 
         }

@@ -57,7 +57,7 @@ namespace DeviceMan.Tests
         }
 
         [Fact]
-        public void MediaTableKeepsTheFirstStreamOfAnAgentAndFindsItByDeviceHandle()
+        public void MediaTableReplacesTheStreamOfAnAgentAndFindsItByDeviceHandle()
         {
             MGDataCenter dc = new MGDataCenter();
             BaseUnit device = new Recorder(Guid.NewGuid(), Guid.Empty, RECORDER_TYPE.NVR) { m_TimeZone = new TimeZoneInfo2(TimeZoneInfo.Utc) };
@@ -68,11 +68,12 @@ namespace DeviceMan.Tests
                 MediaReq req = new MediaReq { ParentUuid = device.Uuid, Uuid = Guid.NewGuid(), m_nAgentMID = 7, m_nStreamType = STREAM_TYPE.VIDEO };
                 table.AddMediaSession(req, 0x10001);
                 table.AddMediaSession(req, 0x10002);
-                // The table is keyed by the agent id: a second stream of the agent is not stored.
+                // The table is keyed by the agent id: a second stream of the agent closes and
+                // replaces the first.
                 Assert.Single(table.m_dicMediaSess);
-                Assert.Null(table.GetMediaSession(0x10002, STREAM_TYPE.VIDEO));
-                Assert.Equal(7u, table.GetMediaSession(0x10001, STREAM_TYPE.VIDEO).m_nMediaID);
-                Assert.Null(table.GetMediaSession(0x10001, STREAM_TYPE.PLAYBACK));
+                Assert.Null(table.GetMediaSession(0x10001, STREAM_TYPE.VIDEO));
+                Assert.Equal(7u, table.GetMediaSession(0x10002, STREAM_TYPE.VIDEO).m_nMediaID);
+                Assert.Null(table.GetMediaSession(0x10002, STREAM_TYPE.PLAYBACK));
                 Assert.Equal(-1, table.DeleteMediaSession(8));
                 Assert.Equal(0, table.DeleteMediaSession(7));
                 table.Release();
