@@ -747,6 +747,8 @@ namespace DllRtspServerMan
                             {
                                 lock (m_SendQueue)
                                 {
+                                    if (m_SendQueue.Count > 0)
+                                        m_bSkip = true;
                                     m_SendQueue.Clear();
                                     LogManager.OutputDebugString(String.Format("OnResponseEx() : SendQueue Clear - SessID({0}), SendQueueCount({1}), RemoteEP({2}:{3}), ", m_nSessID, m_SendQueue.Count, ((IPEndPoint)m_RemoteEP).Address.ToString(), ((IPEndPoint)m_RemoteEP).Port));
                                 }
