@@ -122,7 +122,7 @@ namespace DllSystemMan
 					
 					// If no file matched, lastFileName is empty and the path names the folder
 					// itself, so the header check below returns false.
-					m_strFileName = m_strFileName + ".\\Talk\\" + lastFileName;
+					m_strFileName = ".\\Talk\\" + lastFileName;
 				}
 				// Null when no Talk folder was found and no name was set earlier.
 				if (m_strFileName == null)
@@ -233,9 +233,11 @@ namespace DllSystemMan
 				// chunk.
 				m_bCapturing = true;
 				Thread readthread = new Thread(AudioCaptureThread);
+				m_hCaptureThread = readthread;
 				readthread.Start();
 
 				Thread Capture = new Thread(AudioEncodeThread);
+				m_hEncodeThread = Capture;
 				Capture.Start();
 			}
 			catch (Exception err)
