@@ -47,6 +47,7 @@ namespace DllSystemMan
         Queue<RequestObj>   m_qReqData;
         public bool         m_bMetadataAgent;
         bool                m_bRecvOpenResponse;
+        readonly object     m_WrapperLock = new object();
 
         /// <summary>
         /// Transcoder limits are taken from the gateway settings. If those are missing, transcoding
@@ -837,15 +838,18 @@ namespace DllSystemMan
 
                 Monitor.Exit(m_qReqData);
 
-                if (m_Wrapper != null)
+                lock (m_WrapperLock)
                 {
-                    m_Wrapper.Destroy();
-                    m_Wrapper = null;
-                }
-                if ( m_DasherWrapper != null )
-                {
-                    m_DasherWrapper.Destroy();
-                    m_DasherWrapper = null;
+                    if (m_Wrapper != null)
+                    {
+                        m_Wrapper.Destroy();
+                        m_Wrapper = null;
+                    }
+                    if ( m_DasherWrapper != null )
+                    {
+                        m_DasherWrapper.Destroy();
+                        m_DasherWrapper = null;
+                    }
                 }
             }
 
@@ -1527,7 +1531,10 @@ namespace DllSystemMan
             }
 
             MedObj.m_nViewMode = m_nViewMode;
+            bool bTranscoded = false;
 
+            // Delivery holds the wrapper lock so the last close cannot destroy a wrapper in use.
+            lock (m_WrapperLock)
             foreach (MediaToken tmToken in tOpenedMid)
             {
                 // Because && binds tighter than ||, this reads as (DASH agent and playback token)
@@ -1575,12 +1582,13 @@ namespace DllSystemMan
                                 {
                                     tmToken.OnMedia(MedObj);
                                 }
-                                else
+                                else if (!bTranscoded)
                                 {
                                     // Audio frames get fixed bits, channels and sampling before
                                     // entering the transcoder, which reads those fields.
                                     SetAudioInfo(MedObj);
                                     m_Wrapper.InputMedia(MedObj, m_TranscoderOutParameter.m_ProfileType);
+                                    bTranscoded = true;
                                 }
                             }
 
@@ -1629,10 +1637,11 @@ namespace DllSystemMan
                                 {
                                     sink.OnMedia(MedObj);
                                 }
-                                else
+                                else if (!bTranscoded)
                                 {
                                     SetAudioInfo(MedObj);
                                     m_Wrapper.InputMedia(MedObj,m_TranscoderOutParameter.m_ProfileType);
+                                    bTranscoded = true;
                                 }
                             }
                         }
