@@ -258,8 +258,18 @@ namespace DllSystemMan
                 // The timer is created with period 0, so it fires only once per arming. Re-arming
                 // it in finally keeps the check running every 20 seconds even after an exception.
                 // Release disposes the timer and sets it to null, so a callback that runs after
-                // that throws here.
-                m_Timer.Change(20000, 0);
+                // that does not re-arm it.
+                Timer timer = m_Timer;
+                if (m_bInit && timer != null)
+                {
+                    try
+                    {
+                        timer.Change(20000, 0);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                }
             }
         }
 
@@ -492,6 +502,11 @@ namespace DllSystemMan
                 if (MAgent != null)
                 {
                     nRet = MAgent.Req_MediaOpen(ref ReqObj);
+                }
+                else
+                {
+                    ReqObj.m_nResCode = RES_CODE.RC_MEDAI_NOT_FOUND_AGENT;
+                    return m_ISysMan.OnResponseEx(ReqObj);
                 }
             }
             else
@@ -872,7 +887,7 @@ namespace DllSystemMan
                 {
                     if (ma != null && ma.GetMediaTokenCount() > 0 && ma.m_nStreamType == STREAM_TYPE.ST_REALTIME)
                     {
-                        RequestObj Req = new RequestObj(REQ_TYPE.RT_MEDIA_CLOSE, SUB_REQ_TYPE.SMR_MEDIA_REOPEN);
+                        RequestObj Req = new RequestObj(REQ_TYPE.RT_MEDIA_OPEN, SUB_REQ_TYPE.SMR_MEDIA_REOPEN);
                         MediaReq req = new MediaReq();
                         req.ParentUuid = ma.m_DeviceUuid;
                         req.Uuid = ma.m_CamUuid;
@@ -1121,9 +1136,11 @@ namespace DllSystemMan
 
             MediaAgent MAgent = null;
 
-            if (MedReq.m_nStreamType == STREAM_TYPE.ST_REALTIME)
+            // The lookup and the add run under one lock, so a shared realtime agent is created
+            // only once.
+            lock (m_MediaAgentCenter)
             {
-                lock (m_MediaAgentCenter)
+                if (MedReq.m_nStreamType == STREAM_TYPE.ST_REALTIME)
                 {
                     // A realtime agent is shared by camera, profile, stream type and protocol. An
                     // existing multicast agent takes the address and port from the request only
@@ -1147,22 +1164,19 @@ namespace DllSystemMan
                         return MAgent;
                     }
                 }
-            }
 
-            MAgent = new MediaAgent(m_ISysMan, m_DataCenter, new DeleGetNextMediaID(GetNextMediaID));
-            // Multicast requests always produce a realtime agent, whatever stream type was asked
-            // for.
-            MAgent.m_nStreamType = (MedReq.m_nPtclType == MEDIA_PROTOCOL_TYPE.MPT_MULTICAST) ? STREAM_TYPE.ST_REALTIME : MedReq.m_nStreamType;
-            MAgent.m_nPtclType = MedReq.m_nPtclType;
-            MAgent.m_DeviceUuid = MedReq.ParentUuid;
-            MAgent.m_CamUuid = MedReq.Uuid;
-            MAgent.m_nVideoProfile = MedReq.m_nProfile;
-            // An agent MID of 0 draws a fresh ID, and any other value makes the agent use that ID.
-            MAgent.m_nAgentMID = (nAgentMID != 0) ? nAgentMID : GetNextMediaID();
-            MAgent.m_strMulticastIP = MedReq.m_strMulticastIP;
-            MAgent.m_nMulticastPort = MedReq.m_nMulticastPort;
-            lock (m_MediaAgentCenter)
-            {
+                MAgent = new MediaAgent(m_ISysMan, m_DataCenter, new DeleGetNextMediaID(GetNextMediaID));
+                // Multicast requests always produce a realtime agent, whatever stream type was asked
+                // for.
+                MAgent.m_nStreamType = (MedReq.m_nPtclType == MEDIA_PROTOCOL_TYPE.MPT_MULTICAST) ? STREAM_TYPE.ST_REALTIME : MedReq.m_nStreamType;
+                MAgent.m_nPtclType = MedReq.m_nPtclType;
+                MAgent.m_DeviceUuid = MedReq.ParentUuid;
+                MAgent.m_CamUuid = MedReq.Uuid;
+                MAgent.m_nVideoProfile = MedReq.m_nProfile;
+                // An agent MID of 0 draws a fresh ID, and any other value makes the agent use that ID.
+                MAgent.m_nAgentMID = (nAgentMID != 0) ? nAgentMID : GetNextMediaID();
+                MAgent.m_strMulticastIP = MedReq.m_strMulticastIP;
+                MAgent.m_nMulticastPort = MedReq.m_nMulticastPort;
                 m_MediaAgentCenter.Add(MAgent);
             }
 
