@@ -65,6 +65,7 @@ namespace DllSystemMan
 
 			PtzCtrl.ListItem item = new PtzCtrl.ListItem();
 			// m_lstPresetIdx must not be empty.
+			m_nNowPresetIdx %= m_presetGroupCtrl.m_lstPresetIdx.Count;
 			item.m_nIndex = (uint)m_presetGroupCtrl.m_lstPresetIdx[m_nNowPresetIdx];
 			item.m_nSubViewIndex = m_nSubViewIdx;
 			ptzCtrl.m_nSubViewIndex = m_nSubViewIdx;

@@ -153,6 +153,31 @@ namespace DeviceMan.Tests
         }
 
         /// <summary>
+        /// A tour set again with fewer presets while it stands past their end goes on from the
+        /// first of them (a duration of 0 sends once).
+        /// </summary>
+        [Fact]
+        public void PresetTourSetAgainWithFewerPresetsGoesOnFromTheFirst()
+        {
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                RES_CODE nRes;
+                string strCamera = (string)JobTests.Connect(gw, console, Guid.NewGuid())[1]["Uuid"];
+                foreach (string strPresets in new[] { "3,5", "9" })
+                {
+                    console.Ask(REQ_TYPE.CMD_PTZ_CONTROL, SUB_REQ_TYPE.NONE, "[{\"TypeName\":\"PtzCtrl\",\"Uuid\":\"" + strCamera + "\",\"Command\":2,\"Action\":8}," +
+                                "{\"TypeName\":\"PresetGroupCtrl\",\"m_CamUuid\":\"" + strCamera + "\",\"m_lstPresetIdx\":[" + strPresets + "],\"m_nPresetDuration\":0}]", out nRes);
+                    Assert.Equal(RES_CODE.RES_SUCCESS, nRes);
+                    Thread.Sleep(1000);
+                }
+                lock (gw.m_Device.Received)
+                    Assert.Equal(new[] { "3", "9" }, gw.m_Device.Received.Where(c => c.Contains("GOTO_PRESET")).Select(c => c.Split(' ').Last()).ToArray());
+                Assert.False(gw.m_Process.HasExited);
+            }
+        }
+
+        /// <summary>
         /// A camera's alarm out and the start of its recording reach the consoles.
         /// </summary>
         [Fact]
