@@ -655,14 +655,21 @@ namespace DllSystemMan
                             RecvData recv = copy_qRecvData.Dequeue();
                             if (recv != null)
                             {
-                                switch (recv.m_nType)
+                                try
                                 {
-                                    case RECV_DATA_TYPE.RESPONSE:
-                                        Response((RequestObj)recv.m_Data);
-                                        break;
-                                    case RECV_DATA_TYPE.EVENT:
-                                        Event((EventObj)recv.m_Data);
-                                        break;
+                                    switch (recv.m_nType)
+                                    {
+                                        case RECV_DATA_TYPE.RESPONSE:
+                                            Response((RequestObj)recv.m_Data);
+                                            break;
+                                        case RECV_DATA_TYPE.EVENT:
+                                            Event((EventObj)recv.m_Data);
+                                            break;
+                                    }
+                                }
+                                catch (Exception ex)
+                                {
+                                    LogManager.OutputDebugString(string.Format("[EXCEPTION] ThreadWork Exception : {0}", ex.Message));
                                 }
                             }
                         }
