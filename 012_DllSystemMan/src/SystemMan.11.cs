@@ -633,17 +633,19 @@ namespace DllSystemMan
                             case ServiceControllerStatus.Running:
                                 return 1;
 
-                            // StopPending and the pause-related states fall through to a full
-                            // Stop, then Start, each waited on for up to 90 seconds.
+                            // StopPending and the pause-related states are brought to Stopped,
+                            // then started, each waited on for up to 90 seconds.
                             case ServiceControllerStatus.StopPending:
 
                             case ServiceControllerStatus.ContinuePending:
                             case ServiceControllerStatus.PausePending:
                             case ServiceControllerStatus.Paused:
-                                // Stop on a service that is already stopping can throw
-                                // InvalidOperationException, which ends up in the general catch
-                                // below.
-                                serviceController.Stop();
+                                // A service that is already stopping is not sent Stop again;
+                                // it is only waited on until it reaches Stopped.
+                                if( serviceController.Status != ServiceControllerStatus.StopPending )
+                                {
+                                    serviceController.Stop();
+                                }
                                 serviceController.WaitForStatus(ServiceControllerStatus.Stopped, timeout );
                                 serviceController.Start();
                                 serviceController.WaitForStatus(ServiceControllerStatus.Running, timeout );
