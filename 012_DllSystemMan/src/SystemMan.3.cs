@@ -407,10 +407,10 @@ namespace DllSystemMan
 
                 foreach (BaseUnit oChannel in oChannelList)
                 {
-                    // When the device supports analog, each channel's capability is overwritten
-                    // with the analog flag alone, so its other bits are dropped.
+                    // When the device supports analog, the analog flag is added to each channel's
+                    // capability, and its other bits are kept.
                     if ((((BaseUnit)oDevice).Capability & ENTITY_CAPABILITY.ANALOG_SUPPORT) == ENTITY_CAPABILITY.ANALOG_SUPPORT)
-                        oChannel.Capability = ENTITY_CAPABILITY.ANALOG_SUPPORT;
+                        oChannel.Capability |= ENTITY_CAPABILITY.ANALOG_SUPPORT;
                     
                     ReqObj.m_lstData.Add(oChannel);
                 }
