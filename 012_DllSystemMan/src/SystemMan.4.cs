@@ -450,9 +450,13 @@ namespace DllSystemMan
 						}
 						else if (Channel.DataType == CommonLib.DATA_TYPE.DATA_TYPE_INDEPENDENT_CHANNEL)
 						{
-							// Unlike the dependent branch, there is no null check here, so an
-							// unknown Uuid reaches CopyChannelWithoutClientData as null.
+							// As in the dependent branch, an element whose Uuid is not in the
+							// store is skipped.
 							BaseUnit oldChannel = (BaseUnit)m_DataCenter.GetChannel(((BaseUnit)Channel).Uuid);
+							if (oldChannel == null)
+							{
+								continue;
+							}
 
 							m_DataCenter.CopyChannelWithoutClientData(oldChannel, (BaseUnit)Channel);
 
