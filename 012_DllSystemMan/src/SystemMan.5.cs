@@ -238,10 +238,13 @@ namespace DllSystemMan
 
 					foreach (KeyValuePair<Guid, ENTITY_TYPE> EntityPair in Channel.m_lstEntity)
 					{
-						// GetEntity may return null for an entity id the channel still lists. That
-						// null is added to the request data as is.
+						// GetEntity may return null for an entity id the channel still lists. Only
+						// entities that are found are added to the request data.
 						BaseEntity DbEntity = ((DataCenter)m_DataCenter).GetEntity(EntityPair.Key);
-						ReqObj.m_lstData.Add(DbEntity);
+						if (DbEntity != null)
+						{
+							ReqObj.m_lstData.Add(DbEntity);
+						}
 					}
 				}								
 			}
@@ -366,13 +369,13 @@ namespace DllSystemMan
 			{
 				MultiPasswordInfo multiPasswordInfo = (MultiPasswordInfo)ResObj.m_lstData[0];
 				BaseComponent component = (BaseComponent)((DataCenter)m_DataCenter).GetChannel(multiPasswordInfo.Uuid);
-				// The list is checked only for Count > 0, yet three entries are read. A list with
-				// one or two items throws here.
+				// Up to three entries are read, as many as the list holds.
 				if (component != null && multiPasswordInfo.AdditionalPasswordList.Count > 0)
 				{
-					component.NetInfo.m_arrAdditionalPassword[0] = multiPasswordInfo.AdditionalPasswordList[0];
-					component.NetInfo.m_arrAdditionalPassword[1] = multiPasswordInfo.AdditionalPasswordList[1];
-					component.NetInfo.m_arrAdditionalPassword[2] = multiPasswordInfo.AdditionalPasswordList[2];
+					for (int i = 0; i < multiPasswordInfo.AdditionalPasswordList.Count && i < 3; i++)
+					{
+						component.NetInfo.m_arrAdditionalPassword[i] = multiPasswordInfo.AdditionalPasswordList[i];
+					}
 					EventObj SetPasswordEvt = new EventObj(EVENT_TYPE.CHANNEL_INFO_CHANGED);					
 					SetPasswordEvt.m_lstData.Add(component);
 					OnEventEx(SetPasswordEvt, new List<MAN_TYPE>() { MAN_TYPE.DATA_ACCESS_MAN });
