@@ -97,9 +97,9 @@ namespace DllSystemMan
                         // Only the two characters at index 16 of each OID are compared, so relay
                         // and alarm-in channels whose OID matches the camera's OID in that slot
                         // are treated as belonging to the same NVR. If the camera has no OID,
-                        // reqOID is null and string.Compare orders null before any string, so no
+                        // reqOID is null and the comparison is skipped, so no
                         // channel matches.
-                        return (string.Compare(obj.m_lstTempParam[DataCenterLib.TEMP_PARAM_KEY.OID], 16, reqOID, 16, 2) == 0);
+                        return reqOID != null && (string.Compare(obj.m_lstTempParam[DataCenterLib.TEMP_PARAM_KEY.OID], 16, reqOID, 16, 2) == 0);
                     }
                 }
 
