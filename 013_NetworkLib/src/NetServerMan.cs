@@ -120,6 +120,7 @@ namespace NetworkLib
             {
                 if (Acceptor.SessionType == SessionType && Acceptor.nProtocolType == nPtclType && Acceptor.nPort == nPort)
                 {
+                    Acceptor.Release();
                     m_lstAcceptor.Remove(Acceptor);
                     break;
                 }

@@ -148,4 +148,17 @@ public class NetworkLibTests
         finally { man.StopListen(); }
     }
 
+    [Fact]
+    public void Deleting_an_acceptor_closes_its_port()
+    {
+        int port = FreePort();
+        var man = Server(PROTOCOL_TYPE.TCP, port);
+        try
+        {
+            man.DeleteAcceptor(typeof(EchoSession), PROTOCOL_TYPE.TCP, port);
+            Assert.Throws<SocketException>(() => Client(port).Dispose());
+        }
+        finally { man.StopListen(); }
+    }
+
 }
