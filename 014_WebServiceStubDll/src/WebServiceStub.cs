@@ -471,6 +471,7 @@ namespace WebServiceStubDll
                     iResCode = (int)((HttpWebResponse)ex.Response).StatusCode;
 
                     WebServiceStubUtil.OutputDebugString(1, this, "[V2 EXCEPTION] POST URL(" + strURL + ") " + ex.Message);
+                    ex.Response.Close();
                 }
             }
             finally
@@ -556,6 +557,7 @@ namespace WebServiceStubDll
                     iResCode = (int)((HttpWebResponse)ex.Response).StatusCode;
 
                     WebServiceStubUtil.OutputDebugString(1, this, "[V2 EXCEPTION] POST URL(" + strURL + ") " + ex.Message);
+                    ex.Response.Close();
                 }
             }
             finally
@@ -641,6 +643,7 @@ namespace WebServiceStubDll
                     iResCode = (int)((HttpWebResponse)ex.Response).StatusCode;
 
                     WebServiceStubUtil.OutputDebugString(1, this, "[V2 EXCEPTION] PUT URL(" + strURL + ") " + ex.Message);
+                    ex.Response.Close();
                 }
             }
             finally
@@ -805,6 +808,7 @@ namespace WebServiceStubDll
                     iResCode = (int)((HttpWebResponse)ex.Response).StatusCode;
 
                     WebServiceStubUtil.OutputDebugString(1, this, "[V2 EXCEPTION] DELETE URL(" + strURL + ") " + ex.Message);
+                    ex.Response.Close();
                 }
             }
             finally
@@ -900,6 +904,7 @@ namespace WebServiceStubDll
                     iResCode = (int)((HttpWebResponse)ex.Response).StatusCode;
 
                     WebServiceStubUtil.OutputDebugString(1, this, "[V2 EXCEPTION] POST URL(" + strURL + ") " + ex.Message);
+                    ex.Response.Close();
                 }
             }
             finally
@@ -1035,7 +1040,7 @@ namespace WebServiceStubDll
                 TsmResponseStubModel tsmResStubModel = JsonConvert.DeserializeObject<TsmResponseStubModel>(strRes);
 
                 //Response Strubmel에서 로그인 실패 응답 코드를 가져와서  코드이넘으로 리턴
-                string[] codeStr = tsmResStubModel.code.Split('-');
+                string[] codeStr = (tsmResStubModel != null) ? tsmResStubModel.code.Split('-') : null;
                 if (codeStr != null && codeStr.Length > 0)
                 {
                     int number = 0;

@@ -92,6 +92,13 @@ namespace WebServiceStubDll.Tests
         }
 
         [Fact]
+        public void Login_WithNoServer_IsRefusedWithoutThrowing()
+        {
+            // port 1 : nothing listens, so the login gets no response body
+            Assert.NotEqual(HTTP_STATUS_CODE.HTTP_OK, Login(new WebServiceStub("127.0.0.1", "1", true), PASSWORD));
+        }
+
+        [Fact]
         public void Call_WithoutSession_GivesNoSessionAndSendsNothing()
         {
             // port 1 : nothing listens, so a call that went out would give 0
