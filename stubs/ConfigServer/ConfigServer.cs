@@ -1,4 +1,4 @@
-// Stand-in of the management server the configuration tool (003) talks to; that server is not in
+// Stand-in of the management server the configuration tool talks to; that server is not in
 // this repository, and its request kinds (unit edits, site tables, tool options) are not the
 // gateway's. It keeps the registered units and configuration records, answers the tool's
 // requests in process and tells every connected tool of units added, deleted and updated (of

@@ -1,5 +1,5 @@
 // Stand-in (not the product): a master (management) server and its storage (recording) server speaking
-// VNP on loopback, for the DataMan client (005) and its DataManMS fork (007). The master answers login
+// VNP on loopback, for the DataMan client and its DataManMS fork. The master answers login
 // (right / wrong user or password), heartbeat, logout and the object list (one NVR, its cameras, their
 // live video channels, alarm ins and outs) and sends object events; the storage server answers login,
 // pushes the media info (TCP live media), opens and closes media sessions, streams generated video and

@@ -1,4 +1,4 @@
-// Stand-in (not the product): the camera/NVR SDK DeviceMan (010) is written against, a native
+// Stand-in (not the product): the camera/NVR SDK DeviceMan is written against, a native
 // library with xns_* structs and C callbacks. Only the calls DeviceCenter makes are here. Callbacks
 // are given as function pointers, as to the native library; replies to requests come back through
 // the response callback with the caller's request id. It speaks to a device over TCP in the text

@@ -1,4 +1,4 @@
-// Module1 (008) as the gateway's device side drives it, against the VNP server stand-in on 127.0.0.1:
+// Module1 as the gateway's device side drives it, against the VNP server stand-in on 127.0.0.1:
 // only Module1's own rules that neither DataManMS.Tests (the library) nor DeviceMan.Tests'
 // MediaServerTests (the gateway's job) reach: the TLS port it names, the wrong password's result and
 // the alarm-in object. Each test owns a connection id and a stand-in on free ports.

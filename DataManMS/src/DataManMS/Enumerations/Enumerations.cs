@@ -175,7 +175,7 @@ namespace DataManMS.Enumerations
     public enum INTEL_RAID_VIRTUAL_STATUS { }
 
     /// <summary>
-    /// Result codes DataManMS reports. The gateway's device module (008 Module1.OnResponse) switches on
+    /// Result codes DataManMS reports. The gateway's device module (Module1.OnResponse) switches on
     /// the numbers and groups them by handler: an X_OK / X_Failed pair shares one handler, so each code
     /// carries the number of the group that answers it. Codes without a group of their own take the
     /// numbers of the module's default case (the generic failure answer).
@@ -219,7 +219,7 @@ namespace DataManMS.Enumerations
     }
 
     /// <summary>
-    /// Event codes DataManMS raises, numbered as 008 Module1.OnEvent switches on them (15 and 30, the
+    /// Event codes DataManMS raises, numbered as Module1.OnEvent switches on them (15 and 30, the
     /// link losses, are handled even before the module is initialized).
     /// </summary>
     public enum EventCode

@@ -16,7 +16,7 @@ namespace DllDeviceMan
 {
     /// <summary>
     /// A media server (a Recorder of type MediaServer or VMS_MEDIASERVER): its CDevice block, through
-    /// which Module1 (008) drives it over DataManMS, and the connection request waiting for both the
+    /// which Module1 drives it over DataManMS, and the connection request waiting for both the
     /// link (MS_OUTPUT.CONNECT) and the object list.
     /// </summary>
     unsafe class MsDeviceSession : DeviceSession
