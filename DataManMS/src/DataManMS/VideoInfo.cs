@@ -10,7 +10,7 @@ namespace DataManMS
         public uint VideoID { get; set; }
         public VNP_VIDEO_INFO Data { get; set; }
 
-        // The parsed list is sorted by video id (MasterControlSession.6).
+        // The parsed list is sorted by video id (MasterControlSession.Parsing).
         public int CompareTo(VideoInfo other) { return VideoID.CompareTo(other.VideoID); }
     }
 }

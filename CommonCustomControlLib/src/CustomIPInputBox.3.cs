@@ -1,7 +1,0 @@
-using System.Windows.Forms;
-using System.Windows.Forms.Design;
-
-
-namespace CommonCustomControlLib
-{
-}
