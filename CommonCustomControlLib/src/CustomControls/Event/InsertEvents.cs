@@ -12,17 +12,17 @@ namespace CommonCustomControlLib.CustomControls.Event {
             string deviceName = "";
             CommonLib.BaseUnit unit = GetUnit(devGuid);
             CommonLib.Channels.SystemInfo sysInfo = CommonLib.Channels.DataCenter.GetInstance().SysInfo;
-            if ((object)unit != null && (object)sysInfo != null) {
+            if (unit != null && sysInfo != null) {
                 // Only cameras and units whose exact type is Recorder honour the alternate-name
                 // setting; subclasses of Recorder fall through to the plain name.
-                if ((object)unit is CommonLib.Channels.Camera || ((object)unit).GetType() == typeof(CommonLib.Channels.Recorder)) {
+                if (unit is CommonLib.Channels.Camera || unit.GetType() == typeof(CommonLib.Channels.Recorder)) {
                     if (!sysInfo.m_bViewCamName2) {
-                        deviceName = string.Format("{0}({1})", (object)unit.Name, (object)unit.PeerAddress);
+                        deviceName = string.Format("{0}({1})", unit.Name, unit.PeerAddress);
                     } else {
-                        deviceName = string.Format("{0}({1})", (object)unit.Name2, (object)unit.PeerAddress);
+                        deviceName = string.Format("{0}({1})", unit.Name2, unit.PeerAddress);
                     }
                 } else {
-                    deviceName = string.Format("{0}({1})", (object)unit.Name, (object)unit.PeerAddress);
+                    deviceName = string.Format("{0}({1})", unit.Name, unit.PeerAddress);
                 }
             }
             return deviceName;
@@ -34,8 +34,8 @@ namespace CommonCustomControlLib.CustomControls.Event {
         public static CommonLib.Channels.Relay GetAlarmOutObject(System.Guid uid) {
             CommonLib.Channels.Relay relay = new CommonLib.Channels.Relay(System.Guid.Empty, System.Guid.Empty);
             CommonLib.BaseUnit unit = GetUnit(uid);
-            if ((object)unit != null && ((object)unit).GetType() == typeof(CommonLib.Channels.Relay)) {
-                return (CommonLib.Channels.Relay)(object)unit;
+            if (unit != null && unit.GetType() == typeof(CommonLib.Channels.Relay)) {
+                return (CommonLib.Channels.Relay)unit;
             }
             return relay;
         }
@@ -46,10 +46,10 @@ namespace CommonCustomControlLib.CustomControls.Event {
         public static CommonLib.Channels.Recorder Search_DeviceInfo(System.Guid nUID) {
             CommonLib.Channels.Recorder recorder = null;
             CommonLib.BaseUnit unit = GetUnit(nUID);
-            if ((object)unit != null) {
-                CommonLib.BaseUnit parent = GetUnit(((CommonLib.BaseObj)unit).ParentUuid);
-                if ((object)parent != null && ((object)parent).GetType() == typeof(CommonLib.Channels.Recorder)) {
-                    recorder = (CommonLib.Channels.Recorder)(object)parent;
+            if (unit != null) {
+                CommonLib.BaseUnit parent = GetUnit(unit.ParentUuid);
+                if (parent != null && parent.GetType() == typeof(CommonLib.Channels.Recorder)) {
+                    recorder = (CommonLib.Channels.Recorder)parent;
                 }
             }
             return recorder;
@@ -64,17 +64,17 @@ namespace CommonCustomControlLib.CustomControls.Event {
         public static CommonLib.TimeZoneInfo2 GetDeviceTzi(System.Guid nUID) {
             CommonLib.TimeZoneInfo2 timeZone = null;
             CommonLib.BaseUnit unit = GetUnit(nUID);
-            if ((object)unit != null) {
+            if (unit != null) {
                 CommonLib.BaseUnit recorderUnit = null;
                 if ((int)unit.ChannelType == 4104) {
                     recorderUnit = unit;
                 } else {
-                    recorderUnit = GetUnit(((CommonLib.BaseObj)unit).ParentUuid);
+                    recorderUnit = GetUnit(unit.ParentUuid);
                 }
                 // The type test is exact, so a unit with channel type 4104 that is not exactly a
                 // Recorder yields null.
-                if ((object)recorderUnit != null && ((object)recorderUnit).GetType() == typeof(CommonLib.Channels.Recorder)) {
-                    timeZone = ((CommonLib.Channels.BaseComponent)(CommonLib.Channels.Recorder)(object)recorderUnit).m_TimeZone;
+                if (recorderUnit != null && recorderUnit.GetType() == typeof(CommonLib.Channels.Recorder)) {
+                    timeZone = ((CommonLib.Channels.Recorder)recorderUnit).m_TimeZone;
                 }
             }
             return timeZone;
@@ -97,23 +97,23 @@ namespace CommonCustomControlLib.CustomControls.Event {
                 CommonLib.Control.EventInfo loginEvent = CommonLib.Channels.DataCenter.GetInstance().EvtTable.Get(log.m_nType);
                 string loginText = "";
                 if (log.m_nSubLogType == 1u) {
-                    loginText = string.Format("{0} (Console)", (object)loginEvent.m_strDescription);
+                    loginText = string.Format("{0} (Console)", loginEvent.m_strDescription);
                 } else if (log.m_nSubLogType == 2u) {
-                    loginText = string.Format("{0} (Schedule Backup)", (object)loginEvent.m_strDescription);
+                    loginText = string.Format("{0} (Schedule Backup)", loginEvent.m_strDescription);
                 } else if (log.m_nSubLogType == 4u) {
-                    loginText = string.Format("{0} (Configuration Manager)", (object)loginEvent.m_strDescription);
+                    loginText = string.Format("{0} (Configuration Manager)", loginEvent.m_strDescription);
                 } else if (log.m_nSubLogType == 8u) {
-                    loginText = string.Format("{0} (Mobile)", (object)loginEvent.m_strDescription);
+                    loginText = string.Format("{0} (Mobile)", loginEvent.m_strDescription);
                 } else if (log.m_nSubLogType == 6u) {
-                    loginText = string.Format("{0} (VMM)", (object)loginEvent.m_strDescription);
+                    loginText = string.Format("{0} (VMM)", loginEvent.m_strDescription);
                 } else if (log.m_nSubLogType == 7u) {
-                    loginText = string.Format("{0} (DMS)", (object)loginEvent.m_strDescription);
+                    loginText = string.Format("{0} (DMS)", loginEvent.m_strDescription);
                 } else if (log.m_nSubLogType == 1000u) {
-                    loginText = string.Format("[Fail] {0} (Console) : {1} ", (object)loginEvent.m_strDescription, (object)log.m_strDescription);
+                    loginText = string.Format("[Fail] {0} (Console) : {1} ", loginEvent.m_strDescription, log.m_strDescription);
                 } else if (log.m_nSubLogType == 3u) {
-                    loginText = string.Format("{0} (Web Client)", (object)loginEvent.m_strDescription);
+                    loginText = string.Format("{0} (Web Client)", loginEvent.m_strDescription);
                 } else {
-                    loginText = string.Format("{0}", (object)loginEvent.m_strDescription);
+                    loginText = string.Format("{0}", loginEvent.m_strDescription);
                 }
                 return InternalGetEventLogTagObj(log, loginText, nEventCount);
             }
@@ -123,13 +123,13 @@ namespace CommonCustomControlLib.CustomControls.Event {
                 CommonLib.Control.EventInfo rebootEvent = CommonLib.Channels.DataCenter.GetInstance().EvtTable.Get(log.m_nType);
                 string rebootText = "";
                 if (log.m_nSubLogType == 3023u) {
-                    rebootText = string.Format("{0} ({1})", (object)rebootEvent.m_strDescription, (object)InsertLog.LangStrings.Device_ShutDown);
+                    rebootText = string.Format("{0} ({1})", rebootEvent.m_strDescription, InsertLog.LangStrings.Device_ShutDown);
                 } else if (log.m_nSubLogType == 3024u) {
-                    rebootText = string.Format("{0} ({1})", (object)rebootEvent.m_strDescription, (object)InsertLog.LangStrings.Reboot_Manually);
+                    rebootText = string.Format("{0} ({1})", rebootEvent.m_strDescription, InsertLog.LangStrings.Reboot_Manually);
                 } else if (log.m_nSubLogType == 3025u) {
-                    rebootText = string.Format("{0} ({1})", (object)rebootEvent.m_strDescription, (object)InsertLog.LangStrings.Reboot_Upgrade);
+                    rebootText = string.Format("{0} ({1})", rebootEvent.m_strDescription, InsertLog.LangStrings.Reboot_Upgrade);
                 } else {
-                    rebootText = string.Format("{0}", (object)rebootEvent.m_strDescription);
+                    rebootText = string.Format("{0}", rebootEvent.m_strDescription);
                 }
                 return InternalGetEventLogTagObj(log, rebootText, nEventCount);
             }
@@ -137,7 +137,7 @@ namespace CommonCustomControlLib.CustomControls.Event {
                 CommonLib.Control.EventInfo countEvent = CommonLib.Channels.DataCenter.GetInstance().EvtTable.Get(log.m_nType);
                 // The format has two placeholders, so nEventCount is passed but not printed; only
                 // the log text and the table description appear.
-                return InternalGetEventLogTagObj(log, string.Format("{0} {1}", (object)log.m_strDescription, (object)countEvent.m_strDescription, (object)nEventCount), nEventCount);
+                return InternalGetEventLogTagObj(log, string.Format("{0} {1}", log.m_strDescription, countEvent.m_strDescription, nEventCount), nEventCount);
             }
             if (log.m_nType == (CommonLib.LOG_TYPE)3016u) {
                 // Removes every "FAN" from the text so only the fan identifier remains, for
@@ -156,27 +156,27 @@ namespace CommonCustomControlLib.CustomControls.Event {
             // Relay on/off entries: the cast throws if the channel exists but is not a Relay, and
             // a missing relay drops the row.
             if (log.m_nType == (CommonLib.LOG_TYPE)6000u || log.m_nType == (CommonLib.LOG_TYPE)6001u || log.m_nType == (CommonLib.LOG_TYPE)6002u) {
-                CommonLib.Channels.Relay relay = (CommonLib.Channels.Relay)(object)CommonLib.Channels.DataCenter.GetInstance().GetChannel(((CommonLib.BaseObj)log).Uuid);
-                if ((object)relay == null) {
+                CommonLib.Channels.Relay relay = (CommonLib.Channels.Relay)CommonLib.Channels.DataCenter.GetInstance().GetChannel(log.Uuid);
+                if (relay == null) {
                     return null;
                 }
                 // Aux is checked before beep, so a relay flagged as both is labelled aux; type
                 // 6000 matches none of the inner tests and ends in the final null.
-                if (((CommonLib.BaseObj)relay).Uuid != System.Guid.Empty && relay.IsAux) {
+                if (relay.Uuid != System.Guid.Empty && relay.IsAux) {
                     if (log.m_nType == (CommonLib.LOG_TYPE)6001u) {
                         return InternalGetEventLogTagObj(log, InsertLog.LangStrings.Str_AuxOn, nEventCount);
                     }
                     if (log.m_nType == (CommonLib.LOG_TYPE)6002u) {
                         return InternalGetEventLogTagObj(log, InsertLog.LangStrings.Str_AuxOff, nEventCount);
                     }
-                } else if (((CommonLib.BaseObj)relay).Uuid != System.Guid.Empty && relay.IsBeep) {
+                } else if (relay.Uuid != System.Guid.Empty && relay.IsBeep) {
                     if (log.m_nType == (CommonLib.LOG_TYPE)6001u) {
                         return InternalGetEventLogTagObj(log, InsertLog.LangStrings.Str_AlramBeepOn, nEventCount);
                     }
                     if (log.m_nType == (CommonLib.LOG_TYPE)6002u) {
                         return InternalGetEventLogTagObj(log, InsertLog.LangStrings.Str_AlramBeepOff, nEventCount);
                     }
-                } else if (((CommonLib.BaseObj)relay).Uuid != System.Guid.Empty) {
+                } else if (relay.Uuid != System.Guid.Empty) {
                     if (log.m_nType == (CommonLib.LOG_TYPE)6001u) {
                         return InternalGetEventLogTagObj(log, InsertLog.LangStrings.Str_AlramOutOn, nEventCount);
                     }
@@ -191,26 +191,26 @@ namespace CommonCustomControlLib.CustomControls.Event {
                     CommonLib.Control.EventInfo configEvent = CommonLib.Channels.DataCenter.GetInstance().EvtTable.Get(log.m_nType);
                     // The log message is added in brackets only when it is not empty.
                     if (log.m_strLogMsg != "") {
-                        return InternalGetEventLogTagObj(log, string.Format("{0}({1})", (object)configEvent.m_strDescription, (object)log.m_strLogMsg), nEventCount);
+                        return InternalGetEventLogTagObj(log, string.Format("{0}({1})", configEvent.m_strDescription, log.m_strLogMsg), nEventCount);
                     }
-                    return InternalGetEventLogTagObj(log, string.Format("{0}", (object)configEvent.m_strDescription), nEventCount);
+                    return InternalGetEventLogTagObj(log, string.Format("{0}", configEvent.m_strDescription), nEventCount);
                 }
                 if (log.m_nType == (CommonLib.LOG_TYPE)8200u || log.m_nType == (CommonLib.LOG_TYPE)8202u || log.m_nType == (CommonLib.LOG_TYPE)8203u || log.m_nType == (CommonLib.LOG_TYPE)8204u || log.m_nType == (CommonLib.LOG_TYPE)8201u || log.m_nType == (CommonLib.LOG_TYPE)8205u || log.m_nType == (CommonLib.LOG_TYPE)8206u) {
                     CommonLib.Control.EventInfo namedEvent = CommonLib.Channels.DataCenter.GetInstance().EvtTable.Get(log.m_nType);
                     // These types show the table entry's name, not its description.
-                    return InternalGetEventLogTagObj(log, string.Format("{0}", (object)namedEvent.m_strName), nEventCount);
+                    return InternalGetEventLogTagObj(log, string.Format("{0}", namedEvent.m_strName), nEventCount);
                 }
                 if (log.m_nType == (CommonLib.LOG_TYPE)9101u) {
                     // EPOS entries list the names of their linked cameras, comma separated, for
                     // example "Sale(Cam1,Cam2)"; unknown cameras are skipped, which can leave the
                     // brackets empty.
-                    CommonLib.Channels.Epos epos = (object)GetUnit(((CommonLib.BaseObj)log).Uuid) as CommonLib.Channels.Epos;
-                    if ((object)epos != null && epos.m_lstCameraGuid.Count > 0) {
+                    CommonLib.Channels.Epos epos = GetUnit(log.Uuid) as CommonLib.Channels.Epos;
+                    if (epos != null && epos.m_lstCameraGuid.Count > 0) {
                         System.Text.StringBuilder cameraNames = new System.Text.StringBuilder();
                         CommonLib.BaseUnit camera;
                         foreach (System.Guid cameraGuid in epos.m_lstCameraGuid) {
                             camera = GetUnit(cameraGuid);
-                            if ((object)camera != null) {
+                            if (camera != null) {
                                 if (cameraNames.Length == 0) {
                                     cameraNames.Append(camera.Name);
                                 } else {
@@ -219,9 +219,9 @@ namespace CommonCustomControlLib.CustomControls.Event {
                                 }
                             }
                         }
-                        return InternalGetEventLogTagObj(log, string.Format("{0}({1})", (object)log.m_strLogMsg, (object)cameraNames.ToString()), nEventCount);
+                        return InternalGetEventLogTagObj(log, string.Format("{0}({1})", log.m_strLogMsg, cameraNames.ToString()), nEventCount);
                     }
-                    return InternalGetEventLogTagObj(log, string.Format("{0}", (object)log.m_strLogMsg), nEventCount);
+                    return InternalGetEventLogTagObj(log, string.Format("{0}", log.m_strLogMsg), nEventCount);
                 }
                 {
                     {
@@ -247,14 +247,14 @@ namespace CommonCustomControlLib.CustomControls.Event {
                                                     channelName = "";
                                                     mqEvent = log.m_evtExtraInfo as CommonLib.MQ_Event;
                                                     sysInfo = CommonLib.Channels.DataCenter.GetInstance().SysInfo;
-                                                    if ((object)mqEvent != null && mqEvent.Parameter != null && mqEvent.Parameter.Count > 0 && mqEvent.Parameter.ContainsKey("message")) {
+                                                    if (mqEvent != null && mqEvent.Parameter != null && mqEvent.Parameter.Count > 0 && mqEvent.Parameter.ContainsKey("message")) {
                                                         message = mqEvent.Parameter["message"];
                                                     }
                                                     channelGuid = default(System.Guid);
                                                     isGuid = System.Guid.TryParse(message, out channelGuid);
                                                     if (isGuid) {
                                                         channel = CommonLib.Channels.DataCenter.GetInstance().GetChannel(channelGuid);
-                                                        if ((object)channel != null) {
+                                                        if (channel != null) {
                                                             // sysInfo is read without a null check in this
                                                             // branch.
                                                             if (sysInfo.m_bViewCamName2) {
@@ -265,10 +265,10 @@ namespace CommonCustomControlLib.CustomControls.Event {
                                                         }
                                                     }
                                                     channelEvent = CommonLib.Channels.DataCenter.GetInstance().EvtTable.Get(log.m_nType);
-                                                    if ((object)channelEvent == null) {
+                                                    if (channelEvent == null) {
                                                         return null;
                                                     }
-                                                    return InternalGetEventLogTagObj(log, string.Format("{0} {1}", (object)channelName, (object)channelEvent.m_strDescription), nEventCount);
+                                                    return InternalGetEventLogTagObj(log, string.Format("{0} {1}", channelName, channelEvent.m_strDescription), nEventCount);
                                                 }
                                                 {
                                                     {
@@ -282,15 +282,15 @@ namespace CommonCustomControlLib.CustomControls.Event {
                                                             if (log.m_nType == (CommonLib.LOG_TYPE)4001u) {
                                                                 eventId = "";
                                                                 cmsEvent = log.m_evtExtraInfo as CommonLib.MQ_Event;
-                                                                if ((object)cmsEvent != null && cmsEvent.Parameter != null && cmsEvent.Parameter.Count > 0 && cmsEvent.Parameter.ContainsKey("message")) {
+                                                                if (cmsEvent != null && cmsEvent.Parameter != null && cmsEvent.Parameter.Count > 0 && cmsEvent.Parameter.ContainsKey("message")) {
                                                                     eventId = cmsEvent.Parameter["message"];
                                                                 }
                                                                 cmsEventInfo = CommonLib.Channels.DataCenter.GetInstance().EvtTable.Get(log.m_nType);
-                                                                if ((object)cmsEventInfo == null) {
+                                                                if (cmsEventInfo == null) {
                                                                     return null;
                                                                 }
                                                                 if (eventId == "") {
-                                                                    return InternalGetEventLogTagObj(log, string.Format("{0}", (object)cmsEventInfo.m_strDescription), nEventCount);
+                                                                    return InternalGetEventLogTagObj(log, string.Format("{0}", cmsEventInfo.m_strDescription), nEventCount);
                                                                 }
                                                                 return InternalGetEventLogTagObj(log, string.Format("{0}({1} {2} : {3})", new object[]{cmsEventInfo.m_strDescription, CommonLib.Language.GetInstance().GetText("IDS_CMS_EVENT"), CommonLib.Language.GetInstance().GetText("IDS_CMS_ID"), eventId}), nEventCount);
                                                             }
@@ -306,17 +306,17 @@ namespace CommonCustomControlLib.CustomControls.Event {
                                                                             detail = "";
                                                                             detailEvent = log.m_evtExtraInfo as CommonLib.MQ_Event;
                                                                             _ = CommonLib.Channels.DataCenter.GetInstance().SysInfo;
-                                                                            if ((object)detailEvent != null && detailEvent.Parameter != null && detailEvent.Parameter.Count > 0 && detailEvent.Parameter.ContainsKey("message")) {
+                                                                            if (detailEvent != null && detailEvent.Parameter != null && detailEvent.Parameter.Count > 0 && detailEvent.Parameter.ContainsKey("message")) {
                                                                                 detail = detailEvent.Parameter["message"];
                                                                             }
                                                                             if (detail != "") {
-                                                                                detail = string.Format(": {0}", (object)detail);
+                                                                                detail = string.Format(": {0}", detail);
                                                                             }
                                                                             detailEventInfo = CommonLib.Channels.DataCenter.GetInstance().EvtTable.Get(log.m_nType);
-                                                                            if ((object)detailEventInfo == null) {
+                                                                            if (detailEventInfo == null) {
                                                                                 return null;
                                                                             }
-                                                                            return InternalGetEventLogTagObj(log, string.Format("{0}{1}", (object)detailEventInfo.m_strDescription, (object)detail), nEventCount);
+                                                                            return InternalGetEventLogTagObj(log, string.Format("{0}{1}", detailEventInfo.m_strDescription, detail), nEventCount);
                                                                         } {
                                                                             // Fallback for all other types; eventInfo is used
                                                                             // without a null check, so an unknown type throws
@@ -325,7 +325,7 @@ namespace CommonCustomControlLib.CustomControls.Event {
                                                                             // Units of type 273 also show the log message after
                                                                             // the description.
                                                                             if (eventInfo.m_nUnitType == (CommonLib.UNIT_TYPE)273) {
-                                                                                return InternalGetEventLogTagObj(log, string.Format("{0} {1}", (object)eventInfo.m_strDescription, (object)log.m_strLogMsg), nEventCount);
+                                                                                return InternalGetEventLogTagObj(log, string.Format("{0} {1}", eventInfo.m_strDescription, log.m_strLogMsg), nEventCount);
                                                                             }
                                                                             return InternalGetEventLogTagObj(log, eventInfo.m_strDescription, nEventCount);
                                                                         }
@@ -373,16 +373,16 @@ namespace CommonCustomControlLib.CustomControls.Event {
                 tagObj.m_strDeviceName = "-";
                 tagObj.m_strUser = log.m_strUser;
             } else if (log.m_nType == (CommonLib.LOG_TYPE)4026u || log.m_nType == (CommonLib.LOG_TYPE)4027u || log.m_nType == (CommonLib.LOG_TYPE)4028u || log.m_nType == (CommonLib.LOG_TYPE)4029u || log.m_nType == (CommonLib.LOG_TYPE)4030u || log.m_nType == (CommonLib.LOG_TYPE)4032u || log.m_nType == (CommonLib.LOG_TYPE)4031u || log.m_nType == (CommonLib.LOG_TYPE)4033u || log.m_nType == (CommonLib.LOG_TYPE)4034u || log.m_nType == (CommonLib.LOG_TYPE)4035u || log.m_nType == (CommonLib.LOG_TYPE)4036u || log.m_nType == (CommonLib.LOG_TYPE)4037u || log.m_nType == (CommonLib.LOG_TYPE)4038u) {
-                tagObj.m_strDeviceName = GetOccurDeviceName(((CommonLib.BaseObj)log).Uuid);
+                tagObj.m_strDeviceName = GetOccurDeviceName(log.Uuid);
                 tagObj.m_strUser = log.m_strUser;
             } else if (EventViewerEventMap.IsDeviceType(log.m_nType)) {
-                tagObj.m_strDeviceName = GetOccurDeviceName(((CommonLib.BaseObj)log).Uuid);
+                tagObj.m_strDeviceName = GetOccurDeviceName(log.Uuid);
                 // Type 3108 takes its device name from the MQ "name" or "name2" parameter,
                 // matching the alternate-name setting, and becomes "" when absent.
                 if (log.m_nType == (CommonLib.LOG_TYPE)3108u) {
                     mqEvent = log.m_evtExtraInfo as CommonLib.MQ_Event;
                     channelName = "";
-                    if ((object)mqEvent != null && mqEvent.Parameter != null && mqEvent.Parameter.Count > 0) {
+                    if (mqEvent != null && mqEvent.Parameter != null && mqEvent.Parameter.Count > 0) {
                         if (!CommonLib.Channels.DataCenter.GetInstance().SysInfo.m_bViewCamName2) {
                             if (mqEvent.Parameter.ContainsKey("name")) {
                                 channelName = mqEvent.Parameter["name"];
@@ -405,7 +405,7 @@ namespace CommonCustomControlLib.CustomControls.Event {
             } else if (EventViewerEventMap.IsHAType(log.m_nType)) {
                 tagObj.m_strDeviceName = "HA Server";
             } else {
-                tagObj.m_strDeviceName = GetOccurDeviceName(((CommonLib.BaseObj)log).Uuid);
+                tagObj.m_strDeviceName = GetOccurDeviceName(log.Uuid);
                 // Rows of other types whose device cannot be named are dropped.
                 if (tagObj.m_strDeviceName == null || tagObj.m_strDeviceName == "") {
                     return null;
@@ -430,14 +430,14 @@ namespace CommonCustomControlLib.CustomControls.Event {
             tagObj.DtOccurrencePCTime = log.m_tTime;
             // Device time is m_nDeviceTime read as unsigned Unix seconds; with a time zone it is
             // shown in that zone, otherwise in the PC's local time.
-            CommonLib.TimeZoneInfo2 deviceTzi = GetDeviceTzi(((CommonLib.BaseObj)log).Uuid);
+            CommonLib.TimeZoneInfo2 deviceTzi = GetDeviceTzi(log.Uuid);
             System.DateTime deviceTime;
             deviceTime = default(System.DateTime);
             System.DateTime utcTime;
             System.TimeZoneInfo timeZone;
             System.DateTime localTime;
             CommonLib.SYSTEM_TIME systemTime;
-            if (deviceTzi != (CommonLib.TimeZoneInfo2)null) {
+            if (deviceTzi != null) {
                 // The uint cast keeps values past 2038 positive, for example 0x80000000 gives
                 // 2038-01-19 03:14:08 UTC instead of a date before 1970.
                 utcTime = CommonLib.CommUtil.ConvertTimeTToDateTime((long)(uint)log.m_nDeviceTime, System.DateTimeKind.Utc);
@@ -452,11 +452,11 @@ namespace CommonCustomControlLib.CustomControls.Event {
             }
             // deviceTime keeps its default value (0001-01-01) when no time zone was found above,
             // so this SYSTEM_TIME is only meaningful when both lookups resolve the same recorder.
-            CommonLib.Channels.Recorder recorder = Search_DeviceInfo(((CommonLib.BaseObj)log).Uuid);
-            if ((object)recorder != null && ((CommonLib.Channels.BaseComponent)recorder).m_TimeZone != (CommonLib.TimeZoneInfo2)null) {
+            CommonLib.Channels.Recorder recorder = Search_DeviceInfo(log.Uuid);
+            if (recorder != null && recorder.m_TimeZone != null) {
                 CommonLib.SYSTEM_TIME recorderTime = new CommonLib.SYSTEM_TIME(deviceTime.Year, deviceTime.Month, deviceTime.Day, deviceTime.Hour, deviceTime.Minute, deviceTime.Second, 0);
                 // The DST flag is 1 or 0 from the recorder's zone at that local time.
-                recorderTime.bDST = ((CommonLib.Channels.BaseComponent)recorder).m_TimeZone.IsDaylightSavingTime(deviceTime) ? (byte)1 : (byte)0;
+                recorderTime.bDST = recorder.m_TimeZone.IsDaylightSavingTime(deviceTime) ? (byte)1 : (byte)0;
                 tagObj.DeviceTime = recorderTime;
             }
             tagObj.m_DeviceTick = log.m_nDeviceTime;
@@ -483,14 +483,14 @@ namespace CommonCustomControlLib.CustomControls.Event {
                 if (channelText == null) {
                     return null;
                 }
-                tagObj.Description = string.Format(description, (object)channelText);
+                tagObj.Description = string.Format(description, channelText);
             } else if (log.m_nType == (CommonLib.LOG_TYPE)3004u || log.m_nType == (CommonLib.LOG_TYPE)3005u || log.m_nType == (CommonLib.LOG_TYPE)3110u || log.m_nType == (CommonLib.LOG_TYPE)3111u) {
-                CommonLib.BaseUnit unit = GetUnit(((CommonLib.BaseObj)log).Uuid);
-                CommonLib.Channels.Recorder logRecorder = (object)unit as CommonLib.Channels.Recorder;
-                if ((object)logRecorder != null) {
+                CommonLib.BaseUnit unit = GetUnit(log.Uuid);
+                CommonLib.Channels.Recorder logRecorder = unit as CommonLib.Channels.Recorder;
+                if (logRecorder != null) {
                     string slotText = "";
-                    if (((CommonLib.Channels.BaseComponent)logRecorder).NetInfo.m_strModelName != "") {
-                        if (((CommonLib.Channels.BaseComponent)logRecorder).NetInfo.m_strModelName.StartsWith("SNS-SF", System.StringComparison.Ordinal) || ((CommonLib.Channels.BaseComponent)logRecorder).NetInfo.m_strModelName.StartsWith("SSM-RS", System.StringComparison.Ordinal)) {
+                    if (logRecorder.NetInfo.m_strModelName != "") {
+                        if (logRecorder.NetInfo.m_strModelName.StartsWith("SNS-SF", System.StringComparison.Ordinal) || logRecorder.NetInfo.m_strModelName.StartsWith("SSM-RS", System.StringComparison.Ordinal)) {
                             string[] slotLetters = new string[]{"A", "B", "C", "D", "E", "F", "G", "H", "I", "J", "K", "L", "M", "N", "O", "P", "Q", "R", "S", "T", "U", "V", "W", "X", "Y", "Z"};
                             uint slotIndex = 0u;
                             // The message is a slot number counted from 1 turned into a letter:
@@ -500,8 +500,8 @@ namespace CommonCustomControlLib.CustomControls.Event {
                                 if (slotIndex > 0u) {
                                     slotIndex--;
                                 }
-                                if ((long)(ulong)slotIndex < slotLetters.Length) {
-                                    slotText = string.Format("{0}:", (object)slotLetters[slotIndex]);
+                                if (slotIndex < slotLetters.Length) {
+                                    slotText = string.Format("{0}:", slotLetters[slotIndex]);
                                 }
                             }
                         }
@@ -520,7 +520,7 @@ namespace CommonCustomControlLib.CustomControls.Event {
                 // Type 3106 fills "%s" with the new time shown in the device zone; a zero time
                 // cuts the text at the first "(". Without a time zone or a numeric message
                 // Description is left unset.
-                if (deviceTzi != (CommonLib.TimeZoneInfo2)null) {
+                if (deviceTzi != null) {
                     uint timeT = 0u;
                     if (uint.TryParse(log.m_strLogMsg, out timeT)) {
                         if (timeT != 0u) {
@@ -544,11 +544,11 @@ namespace CommonCustomControlLib.CustomControls.Event {
                 // "1" and "2" name the live sources; any other value, empty included, means the
                 // record source.
                 if (log.m_strLogMsg == "1") {
-                    tagObj.Description = string.Format(CommonLib.Language.GetInstance().GetText("IDS_CMS_SOURCE_CHANGED"), (object)"Live Source1");
+                    tagObj.Description = string.Format(CommonLib.Language.GetInstance().GetText("IDS_CMS_SOURCE_CHANGED"), "Live Source1");
                 } else if (log.m_strLogMsg == "2") {
-                    tagObj.Description = string.Format(CommonLib.Language.GetInstance().GetText("IDS_CMS_SOURCE_CHANGED"), (object)"Live Source2");
+                    tagObj.Description = string.Format(CommonLib.Language.GetInstance().GetText("IDS_CMS_SOURCE_CHANGED"), "Live Source2");
                 } else {
-                    tagObj.Description = string.Format(CommonLib.Language.GetInstance().GetText("IDS_CMS_SOURCE_CHANGED"), (object)"Record source");
+                    tagObj.Description = string.Format(CommonLib.Language.GetInstance().GetText("IDS_CMS_SOURCE_CHANGED"), "Record source");
                 }
             } else if (log.m_nType == (CommonLib.LOG_TYPE)3112u) {
                 // Only values "1" to "5" set a description; any other leaves it unset.
@@ -569,7 +569,7 @@ namespace CommonCustomControlLib.CustomControls.Event {
                 tagObj.Description = description;
             }
             tagObj.m_nDevUID = log.m_DeviceUuid;
-            tagObj.m_nUID = ((CommonLib.BaseObj)log).Uuid;
+            tagObj.m_nUID = log.Uuid;
             tagObj.m_nLogUid = log.m_nLogID;
             // The keyword is shown only for confirmed rows: first looked up by number in the
             // configured confirm types, then mapped from "1", "2" or "4" to built-in labels.
@@ -605,7 +605,7 @@ namespace CommonCustomControlLib.CustomControls.Event {
             tagObj.CurrentLog = log;
             {
                 CommonLib.Control.EventInfo eventInfo = CommonLib.Channels.DataCenter.GetInstance().EvtTable.Get(log.m_nType);
-                if ((object)eventInfo != null) {
+                if (eventInfo != null) {
                     // Priority stays at its default when the type has no table entry.
                     tagObj.nEventPriority = eventInfo.m_nPriority;
                 }
@@ -622,7 +622,7 @@ namespace CommonCustomControlLib.CustomControls.Event {
             _ = EvtLogObj.CurrentLog.m_systemUuid;
             systemUuid = EvtLogObj.CurrentLog.m_systemUuid;
             CommonLib.Channels.BaseConfig federation = CommonLib.Channels.DataCenter.GetInstance().GetFederationUnit(systemUuid);
-            if ((object)federation != null) {
+            if (federation != null) {
                 EvtLogObj.SystemName = federation.Name;
                 return;
             }
