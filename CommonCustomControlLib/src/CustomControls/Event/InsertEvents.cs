@@ -305,7 +305,6 @@ namespace CommonCustomControlLib.CustomControls.Event {
                                                                         if (log.m_nType == (CommonLib.LOG_TYPE)2009u || log.m_nType == (CommonLib.LOG_TYPE)2009u) {
                                                                             detail = "";
                                                                             detailEvent = log.m_evtExtraInfo as CommonLib.MQ_Event;
-                                                                            _ = CommonLib.Channels.DataCenter.GetInstance().SysInfo;
                                                                             if (detailEvent != null && detailEvent.Parameter != null && detailEvent.Parameter.Count > 0 && detailEvent.Parameter.ContainsKey("message")) {
                                                                                 detail = detailEvent.Parameter["message"];
                                                                             }
@@ -619,7 +618,6 @@ namespace CommonCustomControlLib.CustomControls.Event {
         /// </summary>
         private static void GetSystemDetails(ref EventLogTagObj EvtLogObj) {
             System.Guid systemUuid = System.Guid.Empty;
-            _ = EvtLogObj.CurrentLog.m_systemUuid;
             systemUuid = EvtLogObj.CurrentLog.m_systemUuid;
             CommonLib.Channels.BaseConfig federation = CommonLib.Channels.DataCenter.GetInstance().GetFederationUnit(systemUuid);
             if (federation != null) {
