@@ -368,30 +368,30 @@ namespace CommonCustomControlLib
                     // Each strip holds four equal columns, one per state, so one column's width is
                     // a quarter of the image width. For example, a 40 px wide strip gives 10 px
                     // columns, and state 2 starts at x = 20.
-                    int num2 = _BackgroundImageSet[index].Width / 4;
-                    int num3 = _BackgroundImageSet[index + 1].Width / 4;
-                    int num4 = _BackgroundImageSet[index + 2].Width / 4;
+                    int leftWidth = _BackgroundImageSet[index].Width / 4;
+                    int midWidth = _BackgroundImageSet[index + 1].Width / 4;
+                    int rightWidth = _BackgroundImageSet[index + 2].Width / 4;
                     int height = _BackgroundImageSet[index].Height;
                     // Disabled uses column 3; a read-only enabled box always uses column 0;
                     // otherwise the current _State is used.
-                    int num6 = (!this.Enabled) ? 3 : ((!this.Enabled || !this.ReadOnly) ? this._State : 0);
+                    int column = (!this.Enabled) ? 3 : ((!this.Enabled || !this.ReadOnly) ? this._State : 0);
                     // Nine-slice drawing: the top and bottom 3 px are copied as they are, and the
                     // middle 1 px source row is stretched over Height - 6. The left and right
                     // pieces keep their column width, and the centre piece fills the remaining
                     // width.
-                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index], 0, 0, num2, 3, num2 * num6, 0, num2, 3);
-                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index], 0, 3, num2, this._ControlImage.Height - 6, num2 * num6, 3, num2, 1);
-                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index], 0, this._ControlImage.Height - 3, num2, 3, num2 * num6, height - 3, num2, 3);
-                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index + 1], num2, 0, (this._ControlImage.Width - num2) - num4, 3, num3 * num6, 0, num3, 3);
-                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index + 1], num2, 3, (this._ControlImage.Width - num2) - num4, this._ControlImage.Height - 6, num3 * num6, 3, num3, 1);
-                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index + 1], num2, this._ControlImage.Height - 3, (this._ControlImage.Width - num2) - num4, 3, num3 * num6, height - 3, num3, 3);
-                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index + 2], this._ControlImage.Width - num4, 0, num4, 3, num4 * num6, 0, num4, 3);
-                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index + 2], this._ControlImage.Width - num4, 3, num4, this._ControlImage.Height - 6, num4 * num6, 3, num4, 1);
-                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index + 2], this._ControlImage.Width - num4, this._ControlImage.Height - 3, num4, 3, num4 * num6, height - 3, num4, 3);
+                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index], 0, 0, leftWidth, 3, leftWidth * column, 0, leftWidth, 3);
+                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index], 0, 3, leftWidth, this._ControlImage.Height - 6, leftWidth * column, 3, leftWidth, 1);
+                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index], 0, this._ControlImage.Height - 3, leftWidth, 3, leftWidth * column, height - 3, leftWidth, 3);
+                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index + 1], leftWidth, 0, (this._ControlImage.Width - leftWidth) - rightWidth, 3, midWidth * column, 0, midWidth, 3);
+                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index + 1], leftWidth, 3, (this._ControlImage.Width - leftWidth) - rightWidth, this._ControlImage.Height - 6, midWidth * column, 3, midWidth, 1);
+                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index + 1], leftWidth, this._ControlImage.Height - 3, (this._ControlImage.Width - leftWidth) - rightWidth, 3, midWidth * column, height - 3, midWidth, 3);
+                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index + 2], this._ControlImage.Width - rightWidth, 0, rightWidth, 3, rightWidth * column, 0, rightWidth, 3);
+                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index + 2], this._ControlImage.Width - rightWidth, 3, rightWidth, this._ControlImage.Height - 6, rightWidth * column, 3, rightWidth, 1);
+                    CustomControlLib.DrawImage(graphics, _BackgroundImageSet[index + 2], this._ControlImage.Width - rightWidth, this._ControlImage.Height - 3, rightWidth, 3, rightWidth * column, height - 3, rightWidth, 3);
                 }
                 if (_ForeColorSet != null)
                 {
-                    // Indexed by _State, not num6, so the text colour follows hover and press even
+                    // Indexed by _State, not column, so the text colour follows hover and press even
                     // when the frame shows the disabled or read-only column.
                     this.txtBox.ForeColor = _ForeColorSet[this._State];
                 }
@@ -457,12 +457,12 @@ namespace CommonCustomControlLib
                     selectionStart = 1;
                 }
                 // Characters before the caret are removed until the text fits in MaxLength bytes.
-                int num2 = 1;
-                while (num2 < selectionStart && Encoding.Default.GetByteCount(this.Text.Remove(selectionStart - num2, num2)) > this.MaxLength)
-                    num2++;
-                string text = this.Text.Remove(selectionStart - num2, num2);
+                int removeCount = 1;
+                while (removeCount < selectionStart && Encoding.Default.GetByteCount(this.Text.Remove(selectionStart - removeCount, removeCount)) > this.MaxLength)
+                    removeCount++;
+                string text = this.Text.Remove(selectionStart - removeCount, removeCount);
                 this.Text = text;
-                this.txtBox.SelectionStart = selectionStart - num2;
+                this.txtBox.SelectionStart = selectionStart - removeCount;
                 this.txtBox.TextChanged += new EventHandler(this.txtBox_TextChanged);
             }
             // Subscribers are notified for every change, including after a trim.
