@@ -189,7 +189,7 @@ internal static unsafe partial class Module1
     #region Events
 
     // Link lost (reconnect start, storage connect failure): handled even before initialization.
-    internal static unsafe void iq(CDevice* t, DeviceEventArgs e)
+    internal static unsafe void OnLinkLostEvent(CDevice* t, DeviceEventArgs e)
     {
         *Reconnecting(t) = 1;
         Emit(t, new MsOutput { m_nKind = MS_OUTPUT.DISCONNECT, m_strOID = NvrOid(t) });
@@ -197,7 +197,7 @@ internal static unsafe partial class Module1
 
     // Object added, deleted or updated: one event per camera, alarm in and alarm out; a camera added
     // or deleted brings a fresh object list.
-    internal static unsafe void ir(CDevice* t, DeviceEventArgs e)
+    internal static unsafe void OnObjectEvent(CDevice* t, DeviceEventArgs e)
     {
         List<VNP_BASE_UNIT> list = e.Data as List<VNP_BASE_UNIT>;
         if (list == null)
@@ -250,65 +250,65 @@ internal static unsafe partial class Module1
     }
 
     // Video info (profile) of a camera changed.
-    internal static unsafe void it(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
+    internal static unsafe void OnVideoInfoChangeEvent(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
 
     // System reset / restart.
-    internal static unsafe void iu(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
+    internal static unsafe void OnSystemResetOrRestartEvent(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
 
     // Service start / stop, power fail, network connect / disconnect (Data: event time).
-    internal static unsafe void iv(CDevice* t, DeviceEventArgs e)
+    internal static unsafe void OnServerStateEvent(CDevice* t, DeviceEventArgs e)
     {
         Emit(t, new MsOutput { m_nKind = MS_OUTPUT.EVENT, m_nCode = (int)e.EventCode, m_strOID = NvrOid(t), m_nStatus = e.Data is int ? (uint)(int)e.Data : 0 });
     }
 
     // Licence of the server invalid.
-    internal static unsafe void iw(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
+    internal static unsafe void OnInvalidLicenseEvent(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
 
     // Recording disk changed.
-    internal static unsafe void ix(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
+    internal static unsafe void OnRecordDiskChangeEvent(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
 
     // Media ready (first link up): the connection request is answered.
-    internal static unsafe void iy(CDevice* t, DeviceEventArgs e) { CompleteConnection(t); }
+    internal static unsafe void OnMediaReadyConnection(CDevice* t, DeviceEventArgs e) { CompleteConnection(t); }
 
     // Reconnected: the connection (request) comes back and the object list is fetched again.
-    internal static unsafe void ja(CDevice* t, DeviceEventArgs e)
+    internal static unsafe void OnMasterServerReconnectSuccessEvent(CDevice* t, DeviceEventArgs e)
     {
         CompleteConnection(t);
         RequestObjectList(t);
     }
 
     // Media ready: told to the owner as an event of the server too.
-    internal static unsafe void jb(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
+    internal static unsafe void OnMediaReadyEvent(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
 
     // System log.
-    internal static unsafe void jc(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
+    internal static unsafe void OnSystemLogEvent(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
 
     // Any other event.
-    internal static unsafe void jd(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
+    internal static unsafe void OnOtherEvent(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
 
     // Setup authority returned.
-    internal static unsafe void je(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
+    internal static unsafe void OnSetupAuthEvent(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
 
     // Media info changed.
-    internal static unsafe void jf(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
+    internal static unsafe void OnMediaInfoChangeEvent(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
 
     // Disk added / removed.
-    internal static unsafe void ji(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
+    internal static unsafe void OnDiskAddedOrRemovedEvent(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
 
     // Disk full / failure.
-    internal static unsafe void jj(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
+    internal static unsafe void OnDiskFullOrFailureEvent(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
 
     // Disk space insufficient.
-    internal static unsafe void jk(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
+    internal static unsafe void OnInsufficientDiskSpaceEvent(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
 
     // RAID error / rebuild failed.
-    internal static unsafe void jl(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
+    internal static unsafe void OnRAIDStatusErrorOrRebuildFailedEvent(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
 
     // RAID status.
-    internal static unsafe void jm(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
+    internal static unsafe void OnRAIDStatusInfoEvent(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
 
     // Live profile of a camera changed (Data: the camera with its new live video source).
-    internal static unsafe void jn(CDevice* t, DeviceEventArgs e)
+    internal static unsafe void OnProfileChangedEvent(CDevice* t, DeviceEventArgs e)
     {
         VNP_CAMERA camera = e.Data as VNP_CAMERA;
         if (camera == null)
@@ -320,7 +320,7 @@ internal static unsafe partial class Module1
     }
 
     // NTP status.
-    internal static unsafe void jo(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
+    internal static unsafe void OnNTPStatusEvent(CDevice* t, DeviceEventArgs e) { EmitEvent(t, e); }
 
     #endregion
 

@@ -1021,11 +1021,11 @@ internal static unsafe partial class Module1
 
     internal static unsafe void OnEvent(CDevice *t, DeviceEventArgs e)
     {
-        // Event codes 30 and 15 go to iq before the initialization gate, so they are handled even
+        // Event codes 30 and 15 go to OnLinkLostEvent before the initialization gate, so they are handled even
         // before EC_INITIALIZE.
         if ((int)e.EventCode == 30 || (int)e.EventCode == 15)
         {
-            iq(t, null);
+            OnLinkLostEvent(t, null);
         }
         else if ((*Initialized(t) == 0) && (e.EventCode != EventCode.EC_INITIALIZE))
         {
@@ -1046,15 +1046,15 @@ internal static unsafe partial class Module1
                         {
                             break;
                         }
-                        ir(t, e);
+                        OnObjectEvent(t, e);
                         break;
 
                     case 1:
-                        it(t, e);
+                        OnVideoInfoChangeEvent(t, e);
                         break;
 
                     case 2:
-                        ix(t, e);
+                        OnRecordDiskChangeEvent(t, e);
                         break;
 
                     case 4:
@@ -1062,38 +1062,38 @@ internal static unsafe partial class Module1
                         {
                             break;
                         }
-                        jf(t, e);
+                        OnMediaInfoChangeEvent(t, e);
                         break;
 
                     case 5:
                     // Event codes 9 and 10 share a handler.
                     case 6:
-                        ji(t, e);
+                        OnDiskAddedOrRemovedEvent(t, e);
                         break;
 
                     // Code 14 runs both handlers in this order.
                     case 10:
-                        iy(t, e);
-                        jb(t, e);
+                        OnMediaReadyConnection(t, e);
+                        OnMediaReadyEvent(t, e);
                         break;
 
                     case 11:
                         break;
 
                     case 14:
-                        ja(t, e);
+                        OnMasterServerReconnectSuccessEvent(t, e);
                         break;
 
                     case 16:
-                        jc(t, e);
+                        OnSystemLogEvent(t, e);
                         break;
 
                     case 18:
-                        iw(t, e);
+                        OnInvalidLicenseEvent(t, e);
                         break;
 
                     case 20:
-                        jo(t, e);
+                        OnNTPStatusEvent(t, e);
                         break;
 
                     case 26:
@@ -1104,42 +1104,42 @@ internal static unsafe partial class Module1
                     case 29:
                     case 33:
                     case 34:
-                        iv(t, e);
+                        OnServerStateEvent(t, e);
                         break;
 
                     case 30:
-                        je(t, e);
+                        OnSetupAuthEvent(t, e);
                         break;
 
                     case 31:
                     case 32:
-                        iu(t, e);
+                        OnSystemResetOrRestartEvent(t, e);
                         break;
 
                     case 35:
                     case 36:
-                        jj(t, e);
+                        OnDiskFullOrFailureEvent(t, e);
                         break;
 
                     case 37:
-                        jk(t, e);
+                        OnInsufficientDiskSpaceEvent(t, e);
                         break;
 
                     case 38:
                     case 39:
-                        jl(t, e);
+                        OnRAIDStatusErrorOrRebuildFailedEvent(t, e);
                         break;
 
                     case 40:
-                        jm(t, e);
+                        OnRAIDStatusInfoEvent(t, e);
                         break;
 
                     case 41:
-                        jn(t, e);
+                        OnProfileChangedEvent(t, e);
                         break;
 
                     default:
-                        jd(t, e);
+                        OnOtherEvent(t, e);
                         break;
                 }
             }
