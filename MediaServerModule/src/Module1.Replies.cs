@@ -327,7 +327,7 @@ internal static unsafe partial class Module1
     #region Responses
 
     // Connection failed or closed: fails a pending connection request, else the server is lost.
-    internal static unsafe void mw(CDevice* t, DeviceEventArgs e)
+    internal static unsafe void OnConnectFailedOrDisconnectResponse(CDevice* t, DeviceEventArgs e)
     {
         if (*ConnectionSeq(t) != 0)
         {
@@ -343,7 +343,7 @@ internal static unsafe partial class Module1
     }
 
     // Logged in: events are taken from now on and the object list is asked for.
-    internal static unsafe void mz(CDevice* t, DeviceEventArgs e, string sIP)
+    internal static unsafe void OnAuthenticateOkResponse(CDevice* t, DeviceEventArgs e, string sIP)
     {
         DataManager.WriteLine(string.Format("[{0}:{1}] Device_ms login ok", sIP, GetPort(t)));
         *Initialized(t) = 1;
@@ -351,23 +351,23 @@ internal static unsafe partial class Module1
     }
 
     // Login refused.
-    internal static unsafe void na(CDevice* t, DeviceEventArgs e) { FailConnection(t, e); }
+    internal static unsafe void OnAuthenticateFailedResponse(CDevice* t, DeviceEventArgs e) { FailConnection(t, e); }
 
-    internal static unsafe void nb(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.ConfigImport_OK, ResponseCode.ConfigExport_OK); }
-    internal static unsafe void nc(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e); }
-    internal static unsafe void nd(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.ChangeObject_OK, ResponseCode.SSLConfig_OK); }
-    internal static unsafe void ne(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.ChangeVideoSettings_OK); }
-    internal static unsafe void nf(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.NTP_OK, ResponseCode.InternetTime_OK); }
+    internal static unsafe void OnConfigImportOrExportOkResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.ConfigImport_OK, ResponseCode.ConfigExport_OK); }
+    internal static unsafe void OnConfigImportOrExportFailedResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e); }
+    internal static unsafe void OnChangeObjectOrSSLConfigResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.ChangeObject_OK, ResponseCode.SSLConfig_OK); }
+    internal static unsafe void OnChangeVideoSettingsResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.ChangeVideoSettings_OK); }
+    internal static unsafe void OnNTPOrInternetTimeResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.NTP_OK, ResponseCode.InternetTime_OK); }
 
     // Media open / close and recording searches.
-    internal static unsafe void ng(CDevice* t, DeviceEventArgs e)
+    internal static unsafe void OnMediaOrSearchResponse(CDevice* t, DeviceEventArgs e)
     {
         AnswerPair(t, e, ResponseCode.MediaOpen_OK, ResponseCode.MediaClose_OK, ResponseCode.TimeSearch_OK, ResponseCode.DaySearch_OK, ResponseCode.EventSearch_OK);
     }
 
     // Object list: the server's cameras as MsCamera, in activate order; each camera's uid is kept at
     // its activate slot so a slot taken over by another camera is flagged (ChangedActivate).
-    internal static unsafe void nh(CDevice* t, DeviceEventArgs e)
+    internal static unsafe void OnObjectListResponse(CDevice* t, DeviceEventArgs e)
     {
         List<VNP_BASE_UNIT> list = e.Data as List<VNP_BASE_UNIT>;
         if (list == null)
@@ -389,35 +389,35 @@ internal static unsafe partial class Module1
         Emit(t, new MsOutput { m_nKind = MS_OUTPUT.OBJECT_LIST, m_nCode = (int)e.ResponseCode, m_strXml = XMLSerializeManager.SerializeString(objectList) });
     }
 
-    internal static unsafe void ni(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.Get_IV_Rule_OK); }
-    internal static unsafe void nj(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.Preset_OK); }
-    internal static unsafe void nk(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.GetABSSetupAuth_OK); }
+    internal static unsafe void OnGetIVRuleResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.Get_IV_Rule_OK); }
+    internal static unsafe void OnPresetResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.Preset_OK); }
+    internal static unsafe void OnGetABSSetupAuthResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.GetABSSetupAuth_OK); }
 
     // Storage server auto scan (Data: the scan result XML).
-    internal static unsafe void nl(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.StorageServerAutoScan_OK); }
+    internal static unsafe void OnStorageServerAutoScanResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.StorageServerAutoScan_OK); }
 
     // Manual backup canceled.
-    internal static unsafe void nm(CDevice* t, DeviceEventArgs e) { Answer(t, e, (uint)ConvertDescription(t, e.Description), null); }
+    internal static unsafe void OnManualBackupCanceledResponse(CDevice* t, DeviceEventArgs e) { Answer(t, e, (uint)ConvertDescription(t, e.Description), null); }
 
     // In progress: the request stays pending.
-    internal static unsafe void nn(CDevice* t, DeviceEventArgs e) { Answer(t, e, 0, null, false); }
+    internal static unsafe void OnManualBackupInProgressResponse(CDevice* t, DeviceEventArgs e) { Answer(t, e, 0, null, false); }
 
     // Media info and media link belong to DataManMS's own link handling.
-    internal static unsafe void no(CDevice* t, DeviceEventArgs e) { DataManager.WriteLine("Device_ms media info"); }
+    internal static unsafe void OnMediaInfoResponse(CDevice* t, DeviceEventArgs e) { DataManager.WriteLine("Device_ms media info"); }
 
     // Camera IP install.
-    internal static unsafe void np(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.DeviceIpInstall_OK); }
+    internal static unsafe void OnDeviceIpInstallResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.DeviceIpInstall_OK); }
 
     // Camera auto scan.
-    internal static unsafe void nq(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.DeviceAutoScan_OK); }
+    internal static unsafe void OnDeviceAutoScanResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.DeviceAutoScan_OK); }
 
-    internal static unsafe void nr(CDevice* t, DeviceEventArgs e) { DataManager.WriteLine("Device_ms media link"); }
+    internal static unsafe void OnMediaLinkResponse(CDevice* t, DeviceEventArgs e) { DataManager.WriteLine("Device_ms media link"); }
 
-    internal static unsafe void ns(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, e.ResponseCode); }
-    internal static unsafe void nt(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e); }
+    internal static unsafe void OnCreateOrDeleteObjectOkResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, e.ResponseCode); }
+    internal static unsafe void OnCreateOrDeleteObjectFailedResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e); }
 
     // Monitoring info as MONITORING_SERVER_INFO.
-    internal static unsafe void nu(CDevice* t, DeviceEventArgs e)
+    internal static unsafe void OnGetMonitoringInfoResponse(CDevice* t, DeviceEventArgs e)
     {
         VNPMonitoringInfo info = e.Data as VNPMonitoringInfo;
         string xml = null;
@@ -438,7 +438,7 @@ internal static unsafe partial class Module1
     }
 
     // Network drive check: the drive as NASInfo.
-    internal static unsafe void nv(CDevice* t, DeviceEventArgs e)
+    internal static unsafe void OnCheckNasConnectionResponse(CDevice* t, DeviceEventArgs e)
     {
         List<VNP_BASE_UNIT> list = e.Data as List<VNP_BASE_UNIT>;
         VNP_NAS nas = list == null ? null : list.OfType<VNP_NAS>().FirstOrDefault();
@@ -458,43 +458,43 @@ internal static unsafe partial class Module1
     }
 
     // Any reply without a conversion of its own: answered as failed with its reason.
-    internal static unsafe void nw(CDevice* t, DeviceEventArgs e) { Answer(t, e, (uint)ConvertDescription(t, e.Description), DataToXml(e.Data)); }
+    internal static unsafe void OnOtherResponse(CDevice* t, DeviceEventArgs e) { Answer(t, e, (uint)ConvertDescription(t, e.Description), DataToXml(e.Data)); }
 
-    internal static unsafe void nx(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.SystemInitialization_OK); }
-    internal static unsafe void ny(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.FirmwareUpgrade_OK); }
-    internal static unsafe void nz(CDevice* t, DeviceEventArgs e) { Answer(t, e, 0, null, false); }
-    internal static unsafe void oa(CDevice* t, DeviceEventArgs e) { Answer(t, e, 0, null, false); }
-    internal static unsafe void ob(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.LogSearch_OK); }
-    internal static unsafe void oc(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.DeleteLogSearchResults_OK); }
-    internal static unsafe void od(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.WindowsLogon_OK); }
-    internal static unsafe void oe(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.TestEmail_OK); }
-    internal static unsafe void of(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.TestDDNS_OK); }
-    internal static unsafe void og(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.TestFTPBackup_OK); }
-    internal static unsafe void oh(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.CalculateManualBackupSize_OK); }
-    internal static unsafe void oi(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.ManualBackup_OK); }
-    internal static unsafe void oj(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.CancelManualBackup_OK); }
-    internal static unsafe void ok(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.DeleteRecordingFiles_OK); }
-    internal static unsafe void ol(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.AutoDiskDistribution_OK); }
-    internal static unsafe void om(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.DeviceConnection_OK); }
-    internal static unsafe void oo(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.GetSetupAuth_OK); }
-    internal static unsafe void op(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.PTZ_OK); }
-    internal static unsafe void oq(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.Recording_OK); }
-    internal static unsafe void os(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.RestartDevice_OK); }
+    internal static unsafe void OnSystemInitializationResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.SystemInitialization_OK); }
+    internal static unsafe void OnFirmwareUpgradeResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.FirmwareUpgrade_OK); }
+    internal static unsafe void OnFirmwareUpgradeInProgressResponse(CDevice* t, DeviceEventArgs e) { Answer(t, e, 0, null, false); }
+    internal static unsafe void OnConfigExportInProgressResponse(CDevice* t, DeviceEventArgs e) { Answer(t, e, 0, null, false); }
+    internal static unsafe void OnLogSearchResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.LogSearch_OK); }
+    internal static unsafe void OnDeleteLogSearchResultsResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.DeleteLogSearchResults_OK); }
+    internal static unsafe void OnWindowsLogonResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.WindowsLogon_OK); }
+    internal static unsafe void OnTestEmailResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.TestEmail_OK); }
+    internal static unsafe void OnTestDDNSResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.TestDDNS_OK); }
+    internal static unsafe void OnTestFTPBackupResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.TestFTPBackup_OK); }
+    internal static unsafe void OnCalculateManualBackupSizeResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.CalculateManualBackupSize_OK); }
+    internal static unsafe void OnManualBackupResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.ManualBackup_OK); }
+    internal static unsafe void OnCancelManualBackupResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.CancelManualBackup_OK); }
+    internal static unsafe void OnDeleteRecordingFilesResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.DeleteRecordingFiles_OK); }
+    internal static unsafe void OnAutoDiskDistributionResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.AutoDiskDistribution_OK); }
+    internal static unsafe void OnDeviceConnectionResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.DeviceConnection_OK); }
+    internal static unsafe void OnGetSetupAuthResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.GetSetupAuth_OK); }
+    internal static unsafe void OnPTZResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.PTZ_OK); }
+    internal static unsafe void OnRecordingResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.Recording_OK); }
+    internal static unsafe void OnRestartDeviceResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.RestartDevice_OK); }
 
     // Archiving schedules and the video-analytics mapping.
-    internal static unsafe void ot(CDevice* t, DeviceEventArgs e)
+    internal static unsafe void OnArchivingScheduleOrVaMappingResponse(CDevice* t, DeviceEventArgs e)
     {
         AnswerPair(t, e, ResponseCode.AddArchivingSchedule_OK, ResponseCode.UpdateArchivingSchedule_OK, ResponseCode.DeleteArchivingSchedule_OK, ResponseCode.ChangeVaMappingList_OK);
     }
 
-    internal static unsafe void ou(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.GetSSLConfig_OK); }
-    internal static unsafe void ov(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.DiskInfoList_OK); }
+    internal static unsafe void OnGetSSLConfigResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.GetSSLConfig_OK); }
+    internal static unsafe void OnDiskInfoListResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.DiskInfoList_OK); }
 
     // The schedule list (5/12; Data: its XML).
-    internal static unsafe void ow(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.GetDashSchedule_OK); }
+    internal static unsafe void OnGetDashScheduleResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.GetDashSchedule_OK); }
 
     // Camera requests of the Execute* family (image, tracking, focus, normalized PTZ, defog, alarm-out setup).
-    internal static unsafe void ox(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.CameraRequest_OK); }
+    internal static unsafe void OnCameraRequestResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.CameraRequest_OK); }
 
     internal static unsafe void hg(CDevice* t, VNP_RES_TIMEZONE_INFO timeZoneInfo)
     {
@@ -507,7 +507,7 @@ internal static unsafe partial class Module1
 
     /// <summary>
     /// Camera auto scan of the media server (command 31): the XML is an AutoScan. Returns 5 when it
-    /// is not one or the request could not go out (nothing is sent), otherwise 0; nq answers it.
+    /// is not one or the request could not go out (nothing is sent), otherwise 0; OnDeviceAutoScanResponse answers it.
     /// </summary>
     internal static unsafe uint ConfigDeviceAutoScan(CDevice* e, xns_ms_config_tag* obj, ReqSeq* currentSeq, string xml)
     {

@@ -2015,15 +2015,15 @@ internal static unsafe partial class Module1
 
                 case 1:
                 case 4:
-                    mw(t, e);
+                    OnConnectFailedOrDisconnectResponse(t, e);
                     break;
 
                 case 2:
-                    mz(t, e, sIP);
+                    OnAuthenticateOkResponse(t, e, sIP);
                     break;
 
                 case 3:
-                    na(t, e);
+                    OnAuthenticateFailedResponse(t, e);
                     break;
 
                 case 26:
@@ -2031,40 +2031,40 @@ internal static unsafe partial class Module1
 
                 case 28:
                 case 30:
-                    nb(t, e);
+                    OnConfigImportOrExportOkResponse(t, e);
                     break;
 
                 case 29:
                 case 31:
-                    nc(t, e);
+                    OnConfigImportOrExportFailedResponse(t, e);
                     break;
 
                 case 32:
                 case 34:
-                    ns(t, e);
+                    OnCreateOrDeleteObjectOkResponse(t, e);
                     break;
 
                 case 33:
                 case 35:
-                    nt(t, e);
+                    OnCreateOrDeleteObjectFailedResponse(t, e);
                     break;
 
                 case 36:
                 case 37:
                 case 99:
-                    nd(t, e);
+                    OnChangeObjectOrSSLConfigResponse(t, e);
                     break;
 
                 case 38:
                 case 39:
-                    ne(t, e);
+                    OnChangeVideoSettingsResponse(t, e);
                     break;
 
                 case 40:
                 case 41:
                 case 42:
                 case 43:
-                    nf(t, e);
+                    OnNTPOrInternetTimeResponse(t, e);
                     break;
 
                 case 83:
@@ -2076,23 +2076,23 @@ internal static unsafe partial class Module1
                 case 108:
                 case 124:
                 case 144:
-                    ng(t, e);
+                    OnMediaOrSearchResponse(t, e);
                     break;
 
                 case 93:
-                    nh(t, e);
+                    OnObjectListResponse(t, e);
                     break;
 
                 case 97:
-                    ni(t, e);
+                    OnGetIVRuleResponse(t, e);
                     break;
 
                 case 98:
-                    nj(t, e);
+                    OnPresetResponse(t, e);
                     break;
 
                 case 100:
-                    nk(t, e);
+                    OnGetABSSetupAuthResponse(t, e);
                     break;
 
                 case 104:
@@ -2105,33 +2105,33 @@ internal static unsafe partial class Module1
                     break;
 
                 case 118:
-                    nl(t, e);
+                    OnStorageServerAutoScanResponse(t, e);
                     break;
 
                 case 120:
-                    nn(t, e);
+                    OnManualBackupInProgressResponse(t, e);
                     break;
 
                 case 122:
-                    nm(t, e);
+                    OnManualBackupCanceledResponse(t, e);
                     break;
 
                 case 126:
-                    no(t, e);
+                    OnMediaInfoResponse(t, e);
                     break;
 
                 case 128:
                 case 129:
-                    np(t, e);
+                    OnDeviceIpInstallResponse(t, e);
                     break;
 
                 case 130:
                 case 131:
-                    nq(t, e);
+                    OnDeviceAutoScanResponse(t, e);
                     break;
 
                 case 132:
-                    nr(t, e);
+                    OnMediaLinkResponse(t, e);
                     break;
 
                 case 138:
@@ -2142,110 +2142,110 @@ internal static unsafe partial class Module1
 
                 case 140:
                 case 141:
-                    nu(t, e);
+                    OnGetMonitoringInfoResponse(t, e);
                     break;
 
                 case 142:
                 case 143:
-                    nv(t, e);
+                    OnCheckNasConnectionResponse(t, e);
                     break;
 
                 case 147:
                 case 148:
-                    nx(t, e);
+                    OnSystemInitializationResponse(t, e);
                     break;
 
                 case 151:
                 case 152:
-                    ny(t, e);
+                    OnFirmwareUpgradeResponse(t, e);
                     break;
 
                 case 153:
-                    nz(t, e);
+                    OnFirmwareUpgradeInProgressResponse(t, e);
                     break;
 
                 case 154:
-                    oa(t, e);
+                    OnConfigExportInProgressResponse(t, e);
                     break;
 
                 case 155:
                 case 156:
-                    ob(t, e);
+                    OnLogSearchResponse(t, e);
                     break;
 
                 case 157:
                 case 158:
-                    oc(t, e);
+                    OnDeleteLogSearchResultsResponse(t, e);
                     break;
 
                 case 159:
                 case 160:
-                    od(t, e);
+                    OnWindowsLogonResponse(t, e);
                     break;
 
                 case 161:
                 case 162:
-                    oe(t, e);
+                    OnTestEmailResponse(t, e);
                     break;
 
                 case 163:
                 case 164:
-                    of(t, e);
+                    OnTestDDNSResponse(t, e);
                     break;
 
                 case 165:
                 case 166:
-                    og(t, e);
+                    OnTestFTPBackupResponse(t, e);
                     break;
 
                 case 167:
                 case 168:
-                    oh(t, e);
+                    OnCalculateManualBackupSizeResponse(t, e);
                     break;
 
                 case 169:
                 case 170:
-                    oi(t, e);
+                    OnManualBackupResponse(t, e);
                     break;
 
                 case 171:
                 case 172:
-                    oj(t, e);
+                    OnCancelManualBackupResponse(t, e);
                     break;
 
                 case 173:
                 case 174:
-                    ok(t, e);
+                    OnDeleteRecordingFilesResponse(t, e);
                     break;
 
                 case 175:
                 case 176:
-                    ol(t, e);
+                    OnAutoDiskDistributionResponse(t, e);
                     break;
 
                 case 177:
                 case 178:
-                    om(t, e);
+                    OnDeviceConnectionResponse(t, e);
                     break;
 
                 case 179:
                 case 180:
-                    oo(t, e);
+                    OnGetSetupAuthResponse(t, e);
                     break;
 
                 case 181:
                 case 182:
-                    op(t, e);
+                    OnPTZResponse(t, e);
                     break;
 
                 case 183:
                 case 184:
-                    oq(t, e);
+                    OnRecordingResponse(t, e);
                     break;
 
                 case 185:
                 case 186:
-                    os(t, e);
+                    OnRestartDeviceResponse(t, e);
                     break;
 
                 case 187:
@@ -2256,31 +2256,31 @@ internal static unsafe partial class Module1
                 case 192:
                 case 193:
                 case 194:
-                    ot(t, e);
+                    OnArchivingScheduleOrVaMappingResponse(t, e);
                     break;
 
                 case 195:
                 case 196:
-                    ou(t, e);
+                    OnGetSSLConfigResponse(t, e);
                     break;
 
                 case 197:
                 case 198:
-                    ov(t, e);
+                    OnDiskInfoListResponse(t, e);
                     break;
 
                 case 199:
                 case 200:
-                    ow(t, e);
+                    OnGetDashScheduleResponse(t, e);
                     break;
 
                 case 219:
                 case 220:
-                    ox(t, e);
+                    OnCameraRequestResponse(t, e);
                     break;
 
                 default:
-                    nw(t, e);
+                    OnOtherResponse(t, e);
                     break;
             }
         }
