@@ -122,7 +122,7 @@ namespace DllDeviceMan
                 return 0;
             lock (DataManager.seqLock)
             {
-                Module1.hu(pSess.m_pDevice, pSeq);
+                Module1.ClearSeqSlot(pSess.m_pDevice, pSeq);
             }
             TakeReqData((ushort)nSeqID);
             ReqObj.m_nResCode = RES_CODE.RES_FAILED;

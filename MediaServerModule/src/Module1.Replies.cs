@@ -68,7 +68,7 @@ internal static unsafe partial class Module1
     /// <summary>
     /// Clears a request-sequence slot (all 36 bytes).
     /// </summary>
-    internal static unsafe void hu(CDevice* e, ReqSeq* pSeq)
+    internal static unsafe void ClearSeqSlot(CDevice* e, ReqSeq* pSeq)
     {
         byte* p = (byte*)pSeq;
         for (int i = 0; i < sizeof(ReqSeq); i++)
@@ -121,7 +121,7 @@ internal static unsafe partial class Module1
         {
             lock (DataManager.seqLock)
             {
-                hu(t, pSeq);
+                ClearSeqSlot(t, pSeq);
             }
         }
     }
@@ -496,7 +496,7 @@ internal static unsafe partial class Module1
     // Camera requests of the Execute* family (image, tracking, focus, normalized PTZ, defog, alarm-out setup).
     internal static unsafe void OnCameraRequestResponse(CDevice* t, DeviceEventArgs e) { AnswerPair(t, e, ResponseCode.CameraRequest_OK); }
 
-    internal static unsafe void hg(CDevice* t, VNP_RES_TIMEZONE_INFO timeZoneInfo)
+    internal static unsafe void EmitTimeZone(CDevice* t, VNP_RES_TIMEZONE_INFO timeZoneInfo)
     {
         Emit(t, new MsOutput { m_nKind = MS_OUTPUT.TIME_ZONE, m_nStatus = (uint)timeZoneInfo.timezone, m_nEventStatus = timeZoneInfo.is_daylight });
     }

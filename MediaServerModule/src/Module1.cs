@@ -367,7 +367,7 @@ internal static unsafe partial class Module1
     }
 
     /// <summary>
-    /// Hands out the slot at the current position and resets it through hu before reuse. The
+    /// Hands out the slot at the current position and resets it through ClearSeqSlot before reuse. The
     /// position wraps to 0 on reaching 1023, so only slots 0..1022 are ever taken. The caller
     /// advances the position and must hold DataManager.seqLock.
     /// </summary>
@@ -378,7 +378,7 @@ internal static unsafe partial class Module1
             *SeqPosition(e) = 0;
         }
 
-        hu(e, SeqSlot(e, (ushort)*SeqPosition(e)));
+        ClearSeqSlot(e, SeqSlot(e, (ushort)*SeqPosition(e)));
 
         return SeqSlot(e, *SeqPosition(e));
     }
@@ -422,7 +422,7 @@ internal static unsafe partial class Module1
 
     internal static unsafe void ResetSeq(CDevice *e, ushort nSeq)
     {
-        hu(e, SeqSlot(e, nSeq));
+        ClearSeqSlot(e, SeqSlot(e, nSeq));
     }
 
     internal static unsafe MsCamera MakeMsCamera(CDevice *e, VNP_CAMERA pCamera, VNP_DEVICE pDevice, MsDevice msDevice, int nIdx, MsCamera msCamera)
@@ -2297,7 +2297,7 @@ internal static unsafe partial class Module1
 
         // Response data must be a VNP_RES_TIMEZONE_INFO, or the cast throws and OnResponse logs
         // it.
-        hg(t, timeZoneInfo);
+        EmitTimeZone(t, timeZoneInfo);
     }
 
     internal static unsafe void RequestObjectList(CDevice* e)
