@@ -696,19 +696,19 @@ internal static unsafe partial class Module1
         return msCamera;
     }
 
-    internal static unsafe MsVideo MakeMsVideo(CDevice *e, VNP_VIDEO pCamera, MsCamera msCam, int nVideoIndex, int nIdx, MsVideo msVideo)
+    internal static unsafe MsVideo MakeMsVideo(CDevice *e, VNP_VIDEO pVideo, MsCamera msCam, int nVideoIndex, int nIdx, MsVideo msVideo)
     {
         msVideo.MsUnit = new MsUnit();
 
-        msVideo.FisheyeLensType = pCamera.fisheye_lens_type;
-        msVideo.FisheyeLensLocation = pCamera.fisheye_lens_location;
-        msVideo.FisheyeViewMode = pCamera.fisheye_view_mode;
+        msVideo.FisheyeLensType = pVideo.fisheye_lens_type;
+        msVideo.FisheyeLensLocation = pVideo.fisheye_lens_location;
+        msVideo.FisheyeViewMode = pVideo.fisheye_view_mode;
 
         MsFishEyeSubMenu temp;
         FISHEYE_SUBMENU temp2;
 
         List<MsFishEyeSubMenu> listMsFishEyeSubMenu = new List<MsFishEyeSubMenu>();
-        foreach (var item in pCamera.lstFishEyeSubMemu)
+        foreach (var item in pVideo.lstFishEyeSubMemu)
         {
             temp2 = item;
 
@@ -725,12 +725,12 @@ internal static unsafe partial class Module1
 
         // Video capabilities inherit the camera's UnitCap minus bit 0x2.
         msVideo.UnitCap = msCam.UnitCap & 0xFFFFFFFD;
-        msVideo.UnitCap2 = vnp2xns_UnitCap2(pCamera.unit_cap);
-        msVideo.UnitCap3 = vnp2xns_UnitCap3(pCamera.unit_cap);
-        msVideo.UnitCap4 = vnp2xns_UnitCap4(pCamera.unit_cap);
+        msVideo.UnitCap2 = vnp2xns_UnitCap2(pVideo.unit_cap);
+        msVideo.UnitCap3 = vnp2xns_UnitCap3(pVideo.unit_cap);
+        msVideo.UnitCap4 = vnp2xns_UnitCap4(pVideo.unit_cap);
 
         // Status is 32 when video status bit 0x0200 is set, otherwise 1.
-        if ((pCamera.status & 0x0200) != 0)
+        if ((pVideo.status & 0x0200) != 0)
         {
             msVideo.MsUnit.Status = 32;
         }
@@ -1157,12 +1157,12 @@ internal static unsafe partial class Module1
         int eventIndex;
         List<VNP_BASE_UNIT> cameraUnitList, alarmOutUnitList;
 
-        VNP_BASE_UNIT eUnit2 = DataManager.DM.GetObject(ConnectionId(e), pDeviceEvent.uid, (byte)VNPE_OBJECT_TYPE.VNP_OBJECT_DO_ALARM, (byte)0);
+        VNP_BASE_UNIT alarmOutUnit = DataManager.DM.GetObject(ConnectionId(e), pDeviceEvent.uid, (byte)VNPE_OBJECT_TYPE.VNP_OBJECT_DO_ALARM, (byte)0);
 
-        if (eUnit2 != null)
+        if (alarmOutUnit != null)
         {
-            cameraUnitList = DataManager.DM.GetAllCameras(ConnectionId(e), eUnit2.parent_p_uid);
-            alarmOutUnitList = DataManager.DM.GetAllAlarmOuts(ConnectionId(e), eUnit2.parent_p_uid);
+            cameraUnitList = DataManager.DM.GetAllCameras(ConnectionId(e), alarmOutUnit.parent_p_uid);
+            alarmOutUnitList = DataManager.DM.GetAllAlarmOuts(ConnectionId(e), alarmOutUnit.parent_p_uid);
             if (cameraUnitList != null && cameraUnitList.Count > 0 && alarmOutUnitList != null)
             {
                 VNP_CAMERA cameraUnit = (VNP_CAMERA)cameraUnitList[0];
