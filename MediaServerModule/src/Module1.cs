@@ -705,19 +705,16 @@ internal static unsafe partial class Module1
         msVideo.FisheyeViewMode = pVideo.fisheye_view_mode;
 
         MsFishEyeSubMenu temp;
-        FISHEYE_SUBMENU temp2;
 
         List<MsFishEyeSubMenu> listMsFishEyeSubMenu = new List<MsFishEyeSubMenu>();
         foreach (var item in pVideo.lstFishEyeSubMemu)
         {
-            temp2 = item;
-
             temp = new MsFishEyeSubMenu();
-            temp.Index = temp2.index;
-            temp.Type = temp2.type;
-            temp.Pan = temp2.pan;
-            temp.Tilt = temp2.tilt;
-            temp.Zoom = temp2.zoom;
+            temp.Index = item.index;
+            temp.Type = item.type;
+            temp.Pan = item.pan;
+            temp.Tilt = item.tilt;
+            temp.Zoom = item.zoom;
             listMsFishEyeSubMenu.Add(temp);
         }
 
