@@ -1020,7 +1020,7 @@ internal static unsafe partial class Module1
     {
         // Event codes 30 and 15 go to OnLinkLostEvent before the initialization gate, so they are handled even
         // before EC_INITIALIZE.
-        if ((int)e.EventCode == 30 || (int)e.EventCode == 15)
+        if (e.EventCode == EventCode.DeviceDisconnect || e.EventCode == EventCode.MasterServerReconnectStart)
         {
             OnLinkLostEvent(t, null);
         }
