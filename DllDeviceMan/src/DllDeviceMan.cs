@@ -70,7 +70,7 @@ namespace DllDeviceMan
 			}
 		}
 
-		private void en()
+		private void ReleaseOnDispose()
 		{
 			Debug.WriteLine("[ENTER] MediaMan::~MediaMan()");
 			Release();
@@ -417,13 +417,13 @@ namespace DllDeviceMan
 		/// corrupted-state exception.
 		/// </summary>
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose(bool t)
+		protected virtual void Dispose(bool disposing)
 		{
-			if (t)
+			if (disposing)
 			{
 				try
 				{
-					en();
+					ReleaseOnDispose();
 				}
 				finally
 				{
