@@ -51,7 +51,6 @@ namespace DllCsServerMan
         private Guid m_nCameraUID = Guid.Empty;
 
         private AudioTranscoder m_AudioTranscoder = new AudioTranscoder();
-        // #3136
         private SortedSet<UInt32> m_sessSet = new SortedSet<UInt32>();
 
         public RtpMediaSession(String ipAddress)
@@ -330,7 +329,6 @@ namespace DllCsServerMan
         /// Key built from camera and video UID, e.g. "&lt;camera guid&gt;_3" for video UID 3.
         /// </summary>
         public string VideoKey { get { return string.Format("{0}_{1}", m_nCameraUID, m_nVideoUID); } }
-        // #3136
         public int SessionCount() {
             // This locks m_sessSet, while IncreaseRefCount and DecreaseRefCount lock this, so the
             // lock objects differ.
@@ -338,7 +336,6 @@ namespace DllCsServerMan
                 return m_sessSet.Count;
             }
         }
-        // #3136
         public bool IsExistSession(UInt32 nSessID) {
             lock (m_sessSet) {
                 return m_sessSet.Contains(nSessID);

@@ -11,7 +11,6 @@ using Newtonsoft.Json.Linq;
 
 namespace DllCsServerMan
 {
-    // #3136 add
     enum SESSION_STAT : int {
         STAT_INIT = 0,           // ÃÊ±â±¸µ¿ ½ÃÁ¡
         STAT_CONNECTING,     // ¿¬°á ÁøÇàÁß ÀÎÁö?
