@@ -629,8 +629,7 @@ namespace DllCsServerMan
                 Array.Reverse(bXmlLength);
             }
 
-            int nBufferLength = BitConverter.ToInt32(bXmlLength, 0);
-            return nBufferLength;
+            return BitConverter.ToInt32(bXmlLength, 0);
         }
 
         public DeleOnMedia GetDeleOnMedia()

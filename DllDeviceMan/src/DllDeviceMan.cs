@@ -205,8 +205,7 @@ namespace DllDeviceMan
 
 		public override int OnResponse(RequestObj ResObj)
 		{
-			int ret = this.OnResponseEx(ResObj);
-			return ret;
+			return this.OnResponseEx(ResObj);
 		}
 
 		public override int OnEvent(EventObj EvtObj)

@@ -265,8 +265,7 @@ namespace DllSystemMan
         {
             // Media objects are handed straight to the media provider, and its result is returned
             // unchanged.
-            int rt = m_MedProvider.OnMedia(MedObj);
-            return rt;
+            return m_MedProvider.OnMedia(MedObj);
         }
         
         public override int RequestEx(ref RequestObj ReqObj, MAN_TYPE nDestManType)
