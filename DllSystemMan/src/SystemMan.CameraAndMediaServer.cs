@@ -453,7 +453,7 @@ namespace DllSystemMan
 
             if (MsReconfig.m_strXmlData != null)
             {
-                MsScheduleInfo = XMLSerializeManager.DeserializeObject<ObjectList>((string)MsReconfig.m_strXmlData);
+                MsScheduleInfo = XMLSerializeManager.DeserializeObject<ObjectList>(MsReconfig.m_strXmlData);
             }
 
             RequestObj ReqSchListObj = new RequestObj(REQ_TYPE.GET, SUB_REQ_TYPE.GET_SCHEDULE_LIST);
