@@ -180,7 +180,7 @@ namespace DllCsServerMan
                 }
 
                 // Falls back to port 4510 when "MGPort" is not configured.
-                autoscanPacket.m_nPort = SystemConfig.GetValue("MGPort", 4510);
+                autoscanPacket.m_nPort = SystemConfig.GetValue("MGPort", DEF_VALUE.DEFAULT_REMOTE_PORT);
                 
                 autoscanPacket.m_strGatewayAddress = "";
                 autoscanPacket.m_strSubnetMask = "";

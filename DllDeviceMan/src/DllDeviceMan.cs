@@ -268,7 +268,7 @@ namespace DllDeviceMan
 		public override int StartService()
 		{
 			m_nStatus = SERVICE_STATUS.SERVICE_RUNNING;
-			return 0;
+			return IOT_SUCCESS;
 		}
 
 		public override int StopService()
@@ -279,7 +279,7 @@ namespace DllDeviceMan
 			m_DevCenter.Req_CallbackEvent(false, 0);
 			m_DevCenter.DeleteAllDeviceSession();
 
-			return 0;
+			return IOT_SUCCESS;
 		}
 
 		public void AC_OnResponse(IAsyncResult ar)
