@@ -1092,8 +1092,8 @@ namespace DllRtspServerMan
                     {
                         try
                         {
-                            AudioFrame e = (AudioFrame)frame;
-                            TranscodeAudio(ref e);
+                            AudioFrame audioFrame = (AudioFrame)frame;
+                            TranscodeAudio(ref audioFrame);
                         }
                         catch (Exception e)
                         {
