@@ -23,6 +23,23 @@ namespace CommonLib
         }
 
         /// <summary>
+        /// Re-arms a one-shot timer for nDueTime ms. A timer that a release has already cleared
+        /// (null) or disposed is left alone, so a callback running during a stop ends quietly.
+        /// </summary>
+        public static void RearmTimer(System.Threading.Timer timer, int nDueTime)
+        {
+            if (timer == null)
+                return;
+            try
+            {
+                timer.Change(nDueTime, 0);
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+        }
+
+        /// <summary>
         /// Keeps the name of the service this process runs as (the hub sets "MG" at its start);
         /// nothing reads it: the log lines are named by LogLib's manager and sub log types.
         /// </summary>

@@ -353,17 +353,7 @@ namespace DllCsServerMan
                 if (bLocked)
                     m_ServerMan.Unlock();
 
-                Timer timer = m_MediaCheckTimer;
-                if (timer != null)
-                {
-                    try
-                    {
-                        timer.Change(5000, 0);
-                    }
-                    catch (ObjectDisposedException)
-                    {
-                    }
-                }
+                CommUtil.RearmTimer(m_MediaCheckTimer, 5000);
             }
         }
         #endregion

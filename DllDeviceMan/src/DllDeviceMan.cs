@@ -392,19 +392,9 @@ namespace DllDeviceMan
 			{
 				// The timer is re-armed in finally, so a failed scan still counts toward the
 				// remaining runs. A timer already cleared by Release is not restarted.
-				System.Threading.Timer timer = m_hAutoScanTimer;
-				if (timer != null)
+				if (m_nAutoScanIterator > 0)
 				{
-					if (m_nAutoScanIterator > 0)
-					{
-						try
-						{
-							timer.Change(4000, 0);
-						}
-						catch (ObjectDisposedException)
-						{
-						}
-					}
+					CommUtil.RearmTimer(m_hAutoScanTimer, 4000);
 				}
 				LogManager.OutputDebugString((int)LogManager.LEVEL.level_error, this, "[INFO] OnTimer_AutoScan : End");
 			}

@@ -236,19 +236,9 @@ namespace DllDeviceMan
 
             LogManager.OutputDebugString(LogLib.LEVEL.LEVEL_INFO, this, st, LogLib.DEBUG_LOG_TYPE.DEBUG_LOG_IMAGE);
 
-            Timer t = m_Timer;
-            if (t != null)
-            {
-                // Rearms one shot at a time, so reports come every 5 s after each log and never
-                // overlap; a null timer means Release has run and the cycle stops.
-                try
-                {
-                    t.Change(5000, 0);
-                }
-                catch (ObjectDisposedException)
-                {
-                }
-            }
+            // Rearms one shot at a time, so reports come every 5 s after each log and never
+            // overlap; a null timer means Release has run and the cycle stops.
+            CommUtil.RearmTimer(m_Timer, 5000);
 
         }
 

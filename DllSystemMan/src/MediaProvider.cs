@@ -259,16 +259,9 @@ namespace DllSystemMan
                 // it in finally keeps the check running every 20 seconds even after an exception.
                 // Release disposes the timer and sets it to null, so a callback that runs after
                 // that does not re-arm it.
-                Timer timer = m_Timer;
-                if (m_bInit && timer != null)
+                if (m_bInit)
                 {
-                    try
-                    {
-                        timer.Change(20000, 0);
-                    }
-                    catch (ObjectDisposedException)
-                    {
-                    }
+                    CommUtil.RearmTimer(m_Timer, 20000);
                 }
             }
         }
