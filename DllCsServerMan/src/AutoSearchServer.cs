@@ -49,20 +49,10 @@ namespace DllCsServerMan
             try
             {
                 m_RecvSock.Bind(recvEP);
-                
-                byte[] dataPacket = new byte[DATA_PACKET_SIZE];
 
                 // Only one receive is posted here; each completion posts the next in
                 // ReceiveDataPacket, so the loop continues until the socket is closed.
-                m_RecvSock.BeginReceiveFrom(
-                            dataPacket,
-                            0,
-                            DATA_PACKET_SIZE,
-                            SocketFlags.None,
-                            ref senderEP,
-                            ReceiveDataPacket,
-                            dataPacket
-                        );
+                ReceiveNext(ref senderEP);
             }
             catch (System.Net.Sockets.SocketException sockExp)
             {
@@ -99,19 +89,7 @@ namespace DllCsServerMan
                 // delays handling of the next request.
                 OnResponseOfScan(recvBuffer);
 
-
-                byte[] dataPacket = new byte[DATA_PACKET_SIZE];
-
-                // A fresh buffer per receive, so the buffer just parsed is never overwritten by
-                // the next datagram.
-                m_RecvSock.BeginReceiveFrom(
-                    dataPacket,
-                    0,
-                    DATA_PACKET_SIZE,
-                    SocketFlags.None,
-                    ref tmpSenderEP,
-                    ReceiveDataPacket,
-                    dataPacket);
+                ReceiveNext(ref tmpSenderEP);
             }
             catch (System.Net.Sockets.SocketException sockExp)
             {
@@ -126,16 +104,7 @@ namespace DllCsServerMan
 
                 try
                 {
-                    byte[] dataPacket = new byte[DATA_PACKET_SIZE];
-
-                    m_RecvSock.BeginReceiveFrom(
-                        dataPacket,
-                        0,
-                        DATA_PACKET_SIZE,
-                        SocketFlags.None,
-                        ref tmpSenderEP,
-                        ReceiveDataPacket,
-                        dataPacket);
+                    ReceiveNext(ref tmpSenderEP);
                 }
                 catch (Exception)
                 {
@@ -145,6 +114,22 @@ namespace DllCsServerMan
             catch (Exception)
             {
             }
+        }
+
+        private void ReceiveNext(ref EndPoint senderEP)
+        {
+            // A fresh buffer per receive, so the buffer just parsed is never overwritten by the
+            // next datagram.
+            byte[] dataPacket = new byte[DATA_PACKET_SIZE];
+
+            m_RecvSock.BeginReceiveFrom(
+                dataPacket,
+                0,
+                DATA_PACKET_SIZE,
+                SocketFlags.None,
+                ref senderEP,
+                ReceiveDataPacket,
+                dataPacket);
         }
 
         private void OnResponseOfScan(byte[] abytData)

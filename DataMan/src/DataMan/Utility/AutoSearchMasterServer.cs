@@ -166,12 +166,7 @@ namespace DataMan.Utility
 
                 // Need a cast to convert from ep to recvIPEndPoint
                 EndPoint ep = recvIPEndPoint;
-                int nLength = Marshal.SizeOf(typeof(NIW_DATAPACKET_IPINSTALLER));
-                byte[] Buf = abytDataBuffer = new byte[Marshal.SizeOf(typeof(NIW_DATAPACKET_IPINSTALLER))];
-
-                m_RecvSock.BeginReceiveFrom(Buf, 0, nLength, SocketFlags.None, ref ep,
-                                    new AsyncCallback(this.OnEvent),
-                                    Buf);
+                ReceiveNext(ref ep);
             }
             catch (SocketException e)
             {
@@ -206,11 +201,7 @@ namespace DataMan.Utility
             {
                 m_RecvSock.EndReceiveFrom(iar, ref ep);
                 string IPAddress = ((IPEndPoint)ep).Address.ToString();
-                int nLength = Marshal.SizeOf(typeof(NIW_DATAPACKET_IPINSTALLER));
-                abytDataBuffer = new byte[Marshal.SizeOf(typeof(NIW_DATAPACKET_IPINSTALLER))];
-                m_RecvSock.BeginReceiveFrom(abytDataBuffer, 0, nLength, SocketFlags.None, ref ep,
-                                    new AsyncCallback(this.OnEvent),
-                                    abytDataBuffer);
+                ReceiveNext(ref ep);
             }
             catch (SocketException e)
             {
@@ -225,10 +216,7 @@ namespace DataMan.Utility
                 {
                     try
                     {
-                        abytDataBuffer = new byte[Marshal.SizeOf(typeof(NIW_DATAPACKET_IPINSTALLER))];
-                        m_RecvSock.BeginReceiveFrom(abytDataBuffer, 0, abytDataBuffer.Length, SocketFlags.None, ref ep,
-                                            new AsyncCallback(this.OnEvent),
-                                            abytDataBuffer);
+                        ReceiveNext(ref ep);
                     }
                     catch (Exception)
                     {
@@ -239,6 +227,17 @@ namespace DataMan.Utility
             {
                 m_RecvSock = null;
             }
+        }
+
+        /// <summary>
+        /// Posts the next receive into a fresh buffer; its completion goes to OnEvent.
+        /// </summary>
+        private void ReceiveNext(ref EndPoint ep)
+        {
+            abytDataBuffer = new byte[Marshal.SizeOf(typeof(NIW_DATAPACKET_IPINSTALLER))];
+            m_RecvSock.BeginReceiveFrom(abytDataBuffer, 0, abytDataBuffer.Length, SocketFlags.None, ref ep,
+                                new AsyncCallback(this.OnEvent),
+                                abytDataBuffer);
         }
 
         /// <summary>
