@@ -58,8 +58,7 @@ namespace SolleRel
         static void dm_AutoScanEvent(int serverGroupID, DeviceEventArgs e)
         {
 
-            DeviceEventSink handler = DataManager.Event;
-            if (handler != null) handler(serverGroupID, e);
+            DataManager.Event?.Invoke(serverGroupID, e);
         }
 
         static int dm_Audio(uint medaiID, AudioStream audioStream)
@@ -69,8 +68,7 @@ namespace SolleRel
             if (stream != null)
             {
                 MEDIA_AUDIO_HEADER header = (MEDIA_AUDIO_HEADER)ObjectByteArrayConverter.ByteArrayToObject(stream, typeof(MEDIA_AUDIO_HEADER));
-                AudioEventSink handler = DataManager.Audio;
-                if (handler != null) handler(medaiID, 40, header, stream.Length, stream);
+                DataManager.Audio?.Invoke(medaiID, 40, header, stream.Length, stream);
             }
             return -1;
         }
@@ -82,22 +80,19 @@ namespace SolleRel
             if (stream != null)
             {
                 MEDIA_VIDEO_HEADER header = (MEDIA_VIDEO_HEADER)ObjectByteArrayConverter.ByteArrayToObject(stream, typeof(MEDIA_VIDEO_HEADER));
-                VideoEventSink handler = DataManager.Video;
-                if (handler != null) handler(medaiID, 28, header, stream.Length, stream);
+                DataManager.Video?.Invoke(medaiID, 28, header, stream.Length, stream);
             }
             return -1;
         }
 
         static void dm_Response(int serverGroupID, DeviceEventArgs e)
         {
-            DeviceEventSink handler = DataManager.Response;
-            if (handler != null) handler(serverGroupID, e);
+            DataManager.Response?.Invoke(serverGroupID, e);
         }
 
         static void dm_Event(int serverGroupID, DeviceEventArgs e)
         {
-            DeviceEventSink handler = DataManager.Event;
-            if (handler != null) handler(serverGroupID, e);
+            DataManager.Event?.Invoke(serverGroupID, e);
         }
 
         public static bool IsAddrContain(this string strAddr, byte addr1, byte addr2, byte addr3, byte addr4, byte addr5, byte addr6)
