@@ -217,10 +217,12 @@ namespace DataManMS
 
             // Disconnecting any instance stops the shared statistics timer for all instances. The
             // next constructor creates it again.
-            // Taken from the field at once, so two sessions disconnecting together stop it only once.
+            // Taken from the field under the lock, so two sessions disconnecting together stop it
+            // only once.
             lock (timerLock)
             {
-                Timer stopped = Interlocked.Exchange(ref timer, null);
+                Timer stopped = timer;
+                timer = null;
                 if (stopped != null)
                 {
                     // Dispose(WaitHandle) signals once any running OnTimer callback has finished. The
