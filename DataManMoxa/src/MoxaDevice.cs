@@ -407,11 +407,7 @@ namespace DataManMoxa
                 {
                     Trace.WriteLine("[MOXA_SP - Connection Timer] Device Info Error : " + ex.Message);
                     MXIO_CS.MXEIO_Disconnect(hConnection[0]);
-                    Timer retryTimer = connectTimer;
-                    if (retryTimer != null)
-                    {
-                        retryTimer.Change(5000, 0);
-                    }
+                    connectTimer?.Change(5000, 0);
                     return;
                 }
                 DeviceEventArgs deviceEvent = new DeviceEventArgs();
@@ -420,11 +416,7 @@ namespace DataManMoxa
                 Event(connectionID, deviceEvent);
                 // Success parks the timer instead of disposing it, so connectTimer stays non-null
                 // and StartTimer will not make a new one until EndTimer runs.
-                Timer parkTimer = connectTimer;
-                if (parkTimer != null)
-                {
-                    parkTimer.Change(Timeout.Infinite, 0);
-                }
+                connectTimer?.Change(Timeout.Infinite, 0);
             }
             else
             {
