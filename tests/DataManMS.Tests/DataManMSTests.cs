@@ -95,6 +95,14 @@ public partial class DataManMSTests
         Assert.Equal(s.MasterSslPort, Dm.GetSslCtrlPort(2));
         Assert.NotNull(Dm.GetObject(2, 11));
         Close(2, s);
+
+        // The self-signed certificate is taken for the host name the server names, not for another.
+        System.Reflection.MethodInfo validate = typeof(DataManager).Assembly.GetType("DataManMS.Network.TCPConnection").GetMethod("ValidateServerCertificate");
+        X509Certificate2 cert = new X509Certificate2(Path.Combine(dir, "c.pem"));
+        X509Chain chain = new X509Chain();
+        chain.Build(cert);
+        Assert.True((bool)validate.Invoke(null, new object[] { null, cert, chain, System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors }));
+        Assert.False((bool)validate.Invoke(null, new object[] { null, cert, chain, System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors | System.Net.Security.SslPolicyErrors.RemoteCertificateNameMismatch }));
         Directory.Delete(dir, true);
     }
 

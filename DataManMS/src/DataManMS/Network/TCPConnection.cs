@@ -1078,8 +1078,8 @@ namespace DataManMS.Network
 
 			SolralixDebug.WriteLine(String.Format("Certificate error: {0}", sslPolicyErrors));
 
-			// Allow Untrusted Root
-			if (chain.ChainStatus.Length == 1)
+			// Allow Untrusted Root, for the host name the server names only
+			if (chain.ChainStatus.Length == 1 && (sslPolicyErrors & SslPolicyErrors.RemoteCertificateNameMismatch) == 0)
 			{
 				SolralixDebug.WriteLine(String.Format("chain.ChainStatus.Length == 1"));
 				if ((sslPolicyErrors & SslPolicyErrors.RemoteCertificateChainErrors) == SslPolicyErrors.RemoteCertificateChainErrors ||
