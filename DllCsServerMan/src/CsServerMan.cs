@@ -723,6 +723,17 @@ namespace DllCsServerMan
             else if (session.GetType() == typeof(MediaSession))
             {
                 BaseSession parentSession = m_ServerMan.GetSession(tmpInfoLogInMedia.m_nParentSessID);
+                // The parent must be a control session of the same client (its address).
+                if (!(parentSession is ControlSession) || !parentSession.GetRemoteIPEndPoint().Address.Equals(session.GetRemoteIPEndPoint().Address))
+                {
+                    LogManager.OutputDebugString(LOG_TYPE.COMM, this,
+                                            string.Format("[INFO] [LOGIN - ERR_AUTHORITY] ParentSessID({0}) is no control session of Address({1})",
+                                            tmpInfoLogInMedia.m_nParentSessID, session.GetRemoteIPEndPoint().Address.ToString()));
+
+                    ReqObj.m_nResCode = RES_CODE.ERR_AUTHORITY;
+                    tmpInfoLogInMedia.m_nSessID = session.nSessID;
+                    return (session as MediaSession).OnResponse(ReqObj);
+                }
                 if(parentSession != null)
                     session.nClientType = parentSession.nClientType;
                 tmpInfoLogInMedia.m_nSessID = session.nSessID;

@@ -139,11 +139,18 @@ namespace MediaGateway.Tests
 
             using (CsClient media = new CsClient(m_nPort + 1))
             {
-                CS_LOGIN_PACKET login = new CS_LOGIN_PACKET { strProtocolVersion = "1.60.00", strID = "", strPassword = "", nSessType = STREAM_TYPE.VIDEO, nParentSessID = nSessID };
+                // A login naming no control session is refused.
+                CS_LOGIN_PACKET login = new CS_LOGIN_PACKET { strProtocolVersion = "1.60.00", strID = "", strPassword = "", nSessType = STREAM_TYPE.VIDEO, nParentSessID = 0 };
                 media.Send(CS_PACKET_TYPE.CS_PACKET_LEGACY_BINARY, (ushort)REQ_TYPE.REQ_SERV_LIVE_START, SUB_REQ_TYPE.NONE, CS_HEADER_PACKET.StructureToBytes(login));
                 CS_HEADER_PACKET header;
                 Assert.NotNull(media.Read(out header));
+                Assert.Equal((ushort)RES_CODE.ERR_AUTHORITY, header.nResCode);
+
+                login.nParentSessID = nSessID;
+                media.Send(CS_PACKET_TYPE.CS_PACKET_LEGACY_BINARY, (ushort)REQ_TYPE.REQ_SERV_LIVE_START, SUB_REQ_TYPE.NONE, CS_HEADER_PACKET.StructureToBytes(login));
+                Assert.NotNull(media.Read(out header));
                 Assert.Equal((ushort)REQ_TYPE.REQ_SERV_REGIST_MEDIA_SRC, header.nCommand);
+                Assert.Equal((ushort)RES_CODE.RES_SUCCESS, header.nResCode);
 
                 MediaObj medObj = new MediaObj { m_Uuid = Guid.NewGuid(), m_nSessID = nSessID, m_nMediaID = 7, m_nStreamType = STREAM_TYPE.VIDEO };
                 medObj.m_lstFrame.Add(new VideoFrame { m_nCodecType = CODEC_TYPE.MJPEG, m_nWidth = 320, m_nHeight = 240, m_btFrame = new byte[] { 0xFF, 0xD8, 1, 2, 0xFF, 0xD9 } });
