@@ -21,6 +21,9 @@ namespace DllCsServerMan
     {
         private IManager.DeleRequest D_Request;
         private CS_PACKET_TYPE m_nCsPacketType = CS_PACKET_TYPE.CS_PACKET_JSON;
+        // Largest body + extension a packet may announce (a firmware upload comes in one packet);
+        // the receive buffer is grown to it before the bytes arrive.
+        private const int MAX_BODY_SIZE = 256 * 1024 * 1024;
 
         public ControlSession(IManager.DeleRequest _Request, Socket sock) : base(sock)
         {
@@ -48,6 +51,12 @@ namespace DllCsServerMan
                 if ((header.delimeter[0] != 'T') || (header.delimeter[1] != 'S') || (header.delimeter[2] != 'M') || (header.delimeter[3] != 0))
                 {
                     LogManager.OutputDebugString(1, this, string.Format("[LOG] ConsoleSession::IsDoneRecvPacket() [IP:Port({0}:{1}), MgUID({2})] : Close by Error delimeter", base.strAddress, base.nPort, base.m_Uuid));
+                    base.Close();
+                    return false;
+                }
+                if ((header.nBodySize < 0) || (header.nExtBodySize < 0) || (((long)header.nBodySize + header.nExtBodySize) > MAX_BODY_SIZE))
+                {
+                    LogManager.OutputDebugString(1, this, string.Format("[LOG] ConsoleSession::IsDoneRecvPacket() [IP:Port({0}:{1}), MgUID({2})] : Close by Error body size({3}+{4})", base.strAddress, base.nPort, base.m_Uuid, header.nBodySize, header.nExtBodySize));
                     base.Close();
                     return false;
                 }

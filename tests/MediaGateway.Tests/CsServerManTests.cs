@@ -171,6 +171,22 @@ namespace MediaGateway.Tests
         }
 
         [Fact]
+        public void HeaderAnnouncingANegativeOrHugeBodyClosesTheConnection()
+        {
+            foreach (int nBodySize in new[] { -100, 2000000000 })
+            {
+                using (CsClient client = new CsClient(m_nPort))
+                {
+                    CS_HEADER_PACKET header = new CS_HEADER_PACKET();
+                    header.SetHeader(0, CS_PACKET_TYPE.CS_PACKET_JSON, new RequestObj(REQ_TYPE.REQ_LOGIN, SUB_REQ_TYPE.NONE), nBodySize);
+                    byte[] btPacket = CS_HEADER_PACKET.Binary_StructuresToBytes(header, null);
+                    client.m_Stream.Write(btPacket, 0, btPacket.Length);
+                    Assert.Equal(0, client.m_Stream.Read(new byte[1], 0, 1));
+                }
+            }
+        }
+
+        [Fact]
         public void DiscoveryAnswersAGatewayScan()
         {
             using (UdpClient reply = new UdpClient(new IPEndPoint(IPAddress.Loopback, (int)DEF_VALUE.AUTOSCAN_CLIENT_MG_PORT)))
