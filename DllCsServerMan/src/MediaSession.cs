@@ -322,13 +322,13 @@ namespace DllCsServerMan
 						Marshal.Copy(headBuffer, bSendData, 0, byteOfCSHeaderPacket);
 						Marshal.FreeHGlobal(headBuffer);
 					}
-
-					if (bSendData != null)
-					{      
-						SendPacket packet = new SendPacket(Client, bSendData);
-						base.BeginSend(packet, true);
-					}             
 				}
+
+				if (bSendData != null)
+				{      
+					SendPacket packet = new SendPacket(Client, bSendData);
+					base.BeginSend(packet, true);
+				}             
 			}
             catch (Exception e)
             {
