@@ -1051,8 +1051,12 @@ namespace NetworkLib
             if (!m_bConnected || m_Sock == null)
             {
                 // A session closed while this write was under way has disposed the event.
-                if (m_SendEvent != null)
-                    m_SendEvent.Set();
+                try
+                {
+                    if (m_SendEvent != null)
+                        m_SendEvent.Set();
+                }
+                catch (Exception ee) { }
                 return; 
             }
 
