@@ -2416,7 +2416,7 @@ namespace WebServiceStubDll
 
         public HTTP_STATUS_CODE DELETE_USERGROUP_MAPPING(long usergroup_id, long spot_id)
         {
-            string str = m_strHttp + m_strAddress + ":" + m_strPort + "/v2/domains/usergroups/" + usergroup_id + "/mapping";
+            string str = m_strHttp + m_strAddress + ":" + m_strPort + "/v2/domains/usergroups/" + usergroup_id + "/mapping/" + spot_id;
 
             HTTP_STATUS_CODE eRet = DELETE(str, m_bUser);
 
