@@ -849,7 +849,8 @@ namespace NetworkLib
         /// <summary>
         /// Queues a packet and starts the send chain if no chain is running. Returns false only
         /// when not connected, or when starting the chain returned an error code. If the chain is
-        /// already running, the packet is only queued, and the running chain picks it up.
+        /// already running, the packet is only queued, and the running chain picks it up; a chain
+        /// that ended meanwhile leaves it to be sent from here.
         /// </summary>
         public bool BeginSend(SendPacket packet, bool bRetry)
         {
@@ -909,6 +910,13 @@ namespace NetworkLib
                     }
 
                     this.PushSendQueue(packet);
+
+                    // A chain that ended between the gate test above and this push has left the
+                    // packet behind: the gate is free again, so the packet is sent from here.
+                    if (m_SendEvent.WaitOne(0, false) && this.BeginSend(0) != 0)
+                    {
+                        EndSendChain();
+                    }
                 }
             }
             catch (SocketException se)
