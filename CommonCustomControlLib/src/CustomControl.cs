@@ -241,9 +241,7 @@ namespace CommonCustomControlLib
     {
         public CustomDataGridViewCheckBoxColumn()
         {
-            // This column uses the radio button cell as its template, not
-            // CustomDataGridViewCheckBoxCell.
-            this.CellTemplate = new CustomDataGridViewRadioButtonCell();
+            this.CellTemplate = new CustomDataGridViewCheckBoxCell();
             this.ReadOnly = true;
             this.DefaultCellStyle.NullValue = null;
         }

@@ -275,5 +275,14 @@ namespace CommonCustomControlLib.Tests
             Assert.Equal("04-03-2024 14:05", SystemControl.ConvertDateTimeFormat(dt, DATE_FORMAT_TYPE.DATE_FORMAT_DD_MM_YY, TIME_FORMAT_TYPE.TIME_FORMAT_24));
             Assert.Equal("03-04-2024 14:05:09", SystemControl.ConvertDateTimeFormat(dt, DATE_FORMAT_TYPE.DATE_FORMAT_MM_DD_YY, TIME_FORMAT_TYPE.TIME_FORMAT_24_HOURS));
         }
+
+        [Fact]
+        public void CheckBoxColumnMakesCheckBoxCells()
+        {
+            DataGridView grid = new DataGridView();
+            grid.Columns.Add(new CustomDataGridViewCheckBoxColumn());
+            grid.Rows.Add();
+            Assert.IsType<CustomDataGridViewCheckBoxCell>(grid.Rows[0].Cells[0]);
+        }
     }
 }
