@@ -180,13 +180,16 @@ namespace CommonCustomControlLib
 					CustomControlLib.DrawImage(_gpControl, _BackgroundImageSet[2], _ControlImage.Width - iRightWidth, 3, iRightWidth, _ControlImage.Height - 6, (iRightWidth * iUsedState), 3, iRightWidth, 1);
 					CustomControlLib.DrawImage(_gpControl, _BackgroundImageSet[2], _ControlImage.Width - iRightWidth, _ControlImage.Height - 3, iRightWidth, 3, (iRightWidth * iUsedState), iSrcBtmBgnY - 3, iRightWidth, 3);
 				}
-				Color cBlueFore = _ForeColorSet[0];
-				Color cSilverFore = _ForeColorSet[1];
-				Color cOrangeFore = _ForeColorSet[2];
-				Color cBlackFore = _ForeColorSet[3];
-				// Needs ForeColorSet with at least three entries once BackgroundImageSet is set
-				// and painting has started. Text colour follows _State, not the disabled frame.
-				txtIpBox.ForeColor = _ForeColorSet[_State];
+				if (_ForeColorSet != null)
+				{
+					Color cBlueFore = _ForeColorSet[0];
+					Color cSilverFore = _ForeColorSet[1];
+					Color cOrangeFore = _ForeColorSet[2];
+					Color cBlackFore = _ForeColorSet[3];
+					// An unset ForeColorSet leaves the text colour as it is; a set one needs four
+					// entries. Text colour follows _State, not the disabled frame.
+					txtIpBox.ForeColor = _ForeColorSet[_State];
+				}
 				Invalidate();
 				_gpControl.Dispose();
 			}

@@ -284,5 +284,15 @@ namespace CommonCustomControlLib.Tests
             grid.Rows.Add();
             Assert.IsType<CustomDataGridViewCheckBoxCell>(grid.Rows[0].Cells[0]);
         }
+
+        [Fact]
+        public void IPInputBoxTakesBackgroundImagesBeforeForeColors()
+        {
+            CustomIPInputBox box = new CustomIPInputBox { Size = new Size(120, 24) };
+            Bitmap strip = new Bitmap(40, 24);
+            using (Graphics g = Graphics.FromImage(new Bitmap(1, 1)))
+                Call(box, "OnPaint", new PaintEventArgs(g, box.ClientRectangle));
+            Assert.Null(Record.Exception(() => box.BackgroundImageSet = new Image[] { strip, strip, strip }));
+        }
     }
 }
