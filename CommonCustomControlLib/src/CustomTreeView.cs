@@ -62,6 +62,7 @@ namespace CommonCustomControlLib
         private TreeNode                      TempNode                = null;
         private TreeNode                      tempNode                = null;
         private Font                          DrawFont                = null;
+        private Font                          TileFont                = new Font("Tahoma", 9, FontStyle.Bold);
         private TreeStyle                     m_TreeStyle;
         /// <summary>
         /// Nodes chosen by Ctrl or Shift multi-selection. Every member also has NodeMultiSelected
@@ -1351,8 +1352,7 @@ namespace CommonCustomControlLib
                             if (((NodeInfo)CurrentNode.Tag).NodeOnTile)
                             {
                                 nTextForeColorSet = 5;
-                                Font aFont = new Font("Tahoma", 9, FontStyle.Bold);
-                                DrawFont = aFont;
+                                DrawFont = TileFont;
                             }
                             //-- 클릭되었을 때의 배경 색과 폰트를 선택 --//
                             if (IsMultiSelection && ((NodeInfo)CurrentNode.Tag).NodeOvered)
@@ -2475,12 +2475,12 @@ namespace CommonCustomControlLib
             TempNode = null;
 
             /* 폰트 */
-            // DrawFont is usually the control's own Font (shared with every control), which is
-            // not this control's to dispose.
-            if (DrawFont != null && DrawFont != Font)
+            // DrawFont is either the control's own Font (shared with every control), which is
+            // not this control's to dispose, or TileFont, which is.
+            if (TileFont != null)
             {
-                DrawFont.Dispose();
-                DrawFont = null;
+                TileFont.Dispose();
+                TileFont = null;
             }
         }
         #endregion
