@@ -49,11 +49,11 @@ namespace DllSystemMan
             AddInput(new ISystemInput(this, MAN_TYPE.SM_MAN));
         }
         /// <summary>
-        /// The finalizer calls Release, which ends the process with Environment.Exit, so collecting
-        /// an instance that was never explicitly stopped still shuts the whole service down.
+        /// The finalizer calls Release without ending the process, so collecting an instance that
+        /// was never explicitly stopped leaves the process running.
         /// </summary>
-        ~SystemMan() { Release(); }
-        public void Release()
+        ~SystemMan() { Release(false); }
+        public void Release(bool bExit = true)
         {
             m_nStatus = SERVICE_STATUS.SS_STOP;
             try 
@@ -124,12 +124,13 @@ namespace DllSystemMan
             }
             catch (Exception e) { LogLib.LogManager.OutputDebugString(string.Format("[EXCEPTION] Release : {0}\n{1}", e.Message, e.StackTrace)); }
 
-            // Release always ends the process here, so StopService, the finalizer and any other
-            // caller never return; anything that must be saved or flushed has to happen before
-            // this line. This object's finalizer is taken off first, so the exit, which runs the
-            // finalizers still pending, does not run its Release again.
+            // Release ends the process here unless called with bExit false (the finalizer), so
+            // StopService and any other caller never return; anything that must be saved or
+            // flushed has to happen before this line. This object's finalizer is taken off first,
+            // so the exit, which runs the finalizers still pending, does not run its Release again.
             GC.SuppressFinalize(this);
-            System.Environment.Exit(0);
+            if (bExit)
+                System.Environment.Exit(0);
         }
 
         public override int StartService()

@@ -40,5 +40,22 @@ namespace MediaGateway.Tests
                 Assert.Equal(0, gateway.Stop());
             }
         }
+
+        /// <summary>
+        /// A hub never started and dropped is finalized without ending the process.
+        /// </summary>
+        [Fact]
+        public void ACollectedHubThatWasNeverStartedLeavesTheProcessRunning()
+        {
+            Drop();
+            System.GC.Collect();
+            System.GC.WaitForPendingFinalizers();
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void Drop()
+        {
+            new DllSystemMan.SystemMan(new DataCenterLib.MGDataCenter());
+        }
     }
 }
