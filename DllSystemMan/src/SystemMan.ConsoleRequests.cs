@@ -130,12 +130,12 @@ namespace DllSystemMan
             {
                 return Req2_VideoInfo(ReqObj);
             }
-            else if (ReqObj.m_nSubCommand == CommonLib.SUB_REQ_TYPE.SUB_REQ_GET_CHANNELS)
+            else if (ReqObj.m_nSubCommand == CommonLib.SUB_REQ_TYPE.SUB_REQ_GET_CHANNELS && ReqObj.m_lstData.Count > 0)
             {
-                // The cast throws if the channel exists but is not a CameraEx. Only the first
-                // element is replaced, and no response is sent here; the caller gets only the
-                // return code 0.
-                DataCenterLib.CameraEx tgCam = (DataCenterLib.CameraEx)m_DataCenter.GetChannel(ReqObj.m_lstData[0].Uuid);
+                // A channel that is not a CameraEx is left as it is. Only the first element is
+                // replaced, and no response is sent here; the caller gets only the return code 0.
+                // An empty list falls to the end and is answered as an invalid UUID.
+                DataCenterLib.CameraEx tgCam = m_DataCenter.GetChannel(ReqObj.m_lstData[0].Uuid) as DataCenterLib.CameraEx;
                 if (tgCam != null)
                 {
                     ReqObj.m_lstData[0] = tgCam;

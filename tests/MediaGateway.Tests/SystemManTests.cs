@@ -9,9 +9,9 @@ namespace MediaGateway.Tests
     /// </summary>
     public class SystemManTests
     {
-        private static RES_CODE Ask(CsClient client, REQ_TYPE nCommand)
+        private static RES_CODE Ask(CsClient client, REQ_TYPE nCommand, SUB_REQ_TYPE nSub = SUB_REQ_TYPE.NONE)
         {
-            client.Send(CS_PACKET_TYPE.CS_PACKET_JSON, nCommand, SUB_REQ_TYPE.NONE, "[]");
+            client.Send(CS_PACKET_TYPE.CS_PACKET_JSON, nCommand, nSub, "[]");
             CS_HEADER_PACKET header;
             Assert.NotNull(client.Read(out header));
             Assert.Equal((ushort)nCommand, header.nCommand);
@@ -38,6 +38,27 @@ namespace MediaGateway.Tests
                 Assert.Equal(RES_CODE.RES_SUCCESS, Ask(first, REQ_TYPE.CMD_LOGOUT));
                 Assert.Equal(RES_CODE.RES_SUCCESS, Ask(second, REQ_TYPE.CMD_LOGIN));
                 Assert.Equal(0, gateway.Stop());
+            }
+        }
+
+        /// <summary>
+        /// A channel query with an empty list is answered as an invalid UUID, and one naming a
+        /// channel that is not a camera leaves the console's connection open.
+        /// </summary>
+        [Fact]
+        public void GetObjectWithAnEmptyListOrANonCameraIsAnsweredAndKeepsTheConnection()
+        {
+            using (GatewayProcess gateway = new GatewayProcess())
+            using (CsClient console = new CsClient(gateway.m_nPort))
+            {
+                RES_CODE nRes;
+                string strSm = "[{\"TypeName\":\"ManagementServer\",\"Uuid\":\"" + System.Guid.NewGuid() + "\"}]";
+                console.LogIn("", out nRes);
+                console.Send(CS_PACKET_TYPE.CS_PACKET_JSON, REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.FORCE_ADD_OBJECT, strSm);
+                CS_HEADER_PACKET header;
+                Assert.NotNull(console.Read(out header));
+                console.Send(CS_PACKET_TYPE.CS_PACKET_JSON, REQ_TYPE.GET_OBJECT, SUB_REQ_TYPE.SUB_REQ_GET_CHANNELS, strSm);
+                Assert.Equal(RES_CODE.RES_OBJECT_UUID_INVALID, Ask(console, REQ_TYPE.GET_OBJECT, SUB_REQ_TYPE.SUB_REQ_GET_CHANNELS));
             }
         }
 
