@@ -61,11 +61,11 @@ namespace DllSystemMan
                 {
                     return OnResponseEx(ReqObj);
                 }
-                else
+                else if (ReqObj.m_lstData.Count > 0)
                 {
-                    // This fallback indexes the first element without checking the count, so an
-                    // empty m_lstData throws here, and a first element that is not a BaseComponent
-                    // fails the cast.
+                    // This fallback is taken only with a first element (an empty m_lstData falls to
+                    // the end and is answered as an invalid UUID); a first element that is not a
+                    // BaseComponent fails the cast.
                     BaseComponent GW = (BaseComponent)ReqObj.m_lstData[0];
                     List<BaseUnit> lstDeviceUnit = new List<BaseUnit>();
                     List<BaseUnit> lstDevice = new List<BaseUnit>();

@@ -42,8 +42,8 @@ namespace MediaGateway.Tests
         }
 
         /// <summary>
-        /// A channel query with an empty list is answered as an invalid UUID, and one naming a
-        /// channel that is not a camera leaves the console's connection open.
+        /// Channel and init-config queries with an empty list are answered as an invalid UUID, and
+        /// a channel query naming a channel that is not a camera leaves the connection open.
         /// </summary>
         [Fact]
         public void GetObjectWithAnEmptyListOrANonCameraIsAnsweredAndKeepsTheConnection()
@@ -59,6 +59,7 @@ namespace MediaGateway.Tests
                 Assert.NotNull(console.Read(out header));
                 console.Send(CS_PACKET_TYPE.CS_PACKET_JSON, REQ_TYPE.GET_OBJECT, SUB_REQ_TYPE.SUB_REQ_GET_CHANNELS, strSm);
                 Assert.Equal(RES_CODE.RES_OBJECT_UUID_INVALID, Ask(console, REQ_TYPE.GET_OBJECT, SUB_REQ_TYPE.SUB_REQ_GET_CHANNELS));
+                Assert.Equal(RES_CODE.RES_OBJECT_UUID_INVALID, Ask(console, REQ_TYPE.GET_OBJECT, SUB_REQ_TYPE.SUB_REQ_GET_CFG_INITILIZE));
             }
         }
 
