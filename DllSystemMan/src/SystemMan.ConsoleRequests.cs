@@ -517,11 +517,9 @@ namespace DllSystemMan
                                                         FileInfo fInfo = new FileInfo(DEF_VALUE.CERTIFICATION_FILENAME);
                                                         mssl.CertFileSize = Convert.ToUInt32(fInfo.Length);
 
-                                                        // The stream and reader are not disposed, so the
-                                                        // file handle stays open until finalization.
-                                                        FileStream stream = new FileStream(DEF_VALUE.CERTIFICATION_FILENAME, FileMode.Open, FileAccess.Read);
-                                                        BinaryReader br = new BinaryReader(stream);
-                                                        databuf.m_btMsBinaryData = br.ReadBytes((Int32)stream.Length);
+                                                        using (FileStream stream = new FileStream(DEF_VALUE.CERTIFICATION_FILENAME, FileMode.Open, FileAccess.Read))
+                                                        using (BinaryReader br = new BinaryReader(stream))
+                                                            databuf.m_btMsBinaryData = br.ReadBytes((Int32)stream.Length);
                                                     }
                                                     else
                                                     {

@@ -49,5 +49,34 @@ namespace DeviceMan.Tests
                 Assert.DoesNotContain("DELETE_SCHEDULE", gw.Log);
             }
         }
+
+        /// <summary>
+        /// A console's SSL setting (8/70) carries the gateway's certificate to the server, and the
+        /// gateway keeps no handle of the certificate file open afterwards.
+        /// </summary>
+        [Fact]
+        public void SslPushSendsTheCertificateAndLeavesItsFileClosed()
+        {
+            string strCert = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DEF_VALUE.CERTIFICATION_FILENAME);
+            using (VnpStandIn ms = new VnpStandIn())
+            using (Gateway gw = new Gateway())
+            using (Console console = new Console(gw.m_nPort))
+            {
+                ms.Start(IPAddress.Loopback);
+                Guid device = Guid.NewGuid();
+                RES_CODE nRes;
+                System.IO.File.WriteAllBytes(strCert, new byte[100]);
+                try
+                {
+                    console.Ask(REQ_TYPE.ADD_OBJECT, SUB_REQ_TYPE.FORCE_ADD_OBJECT, "[{\"TypeName\":\"ManagementServer\",\"Uuid\":\"" + Guid.NewGuid() + "\",\"NetInfo\":{\"m_bUseSSL\":true}}]", out nRes);
+                    MediaServerTests.Register(console, ms, device);
+                    console.Ask(REQ_TYPE.CMD_MEDIA_SERVER_CONFIG, SUB_REQ_TYPE.NONE, new JArray(new JObject { { "TypeName", "MediaServerConfig" }, { "Uuid", device }, { "MsCommand", 8 }, { "MsSubCommand", 70 }, { "XmlData", "<ObjectList><MsSSLCfg><UseSSL>1</UseSSL></MsSSLCfg></ObjectList>" } }).ToString(), out nRes, 30000);
+                    Assert.Equal(100, ms.SslCertificate.Length);
+                    System.Diagnostics.Process ls = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("ls", "-l /proc/" + gw.m_Process.Id + "/fd") { RedirectStandardOutput = true, UseShellExecute = false });
+                    Assert.DoesNotContain(strCert, ls.StandardOutput.ReadToEnd());
+                }
+                finally { System.IO.File.Delete(strCert); }
+            }
+        }
     }
 }
